@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with no members.
+/// </summary>
+public class AnimationClipUtility : MonoBehaviour {
+}

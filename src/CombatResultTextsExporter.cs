@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+public class CombatResultTextsExporter : MonoBehaviour
+{
+    public string CsvFileName;
+
+    /// <summary>
+    /// Row shape: popup name; categories joined by "/"; actors joined by "/"; title; description.
+    /// </summary>
+    string GetResultString(CombatResultsSpec spec)
+    {
+        string str =
+            spec.EndPopupName + ";";
+        // An empty array adds no ";" at all, which shifts every later column left by one.
+        for (int i = 0; i < spec.EnemyCategories.Length; i++)
+        {
+            str += spec.EnemyCategories[i].ToString();
+            if (i < spec.EnemyCategories.Length - 1)
+                str += "/";
+            else
+                str += ";";
+        }
+        for (int i = 0; i < spec.EnemyActors.Length; i++)
+        {
+            str += spec.EnemyActors[i].ToString();
+            if (i < spec.EnemyActors.Length - 1)
+                str += "/";
+            else
+                str += ";";
+        }
+        str +=
+            spec.EndPopupTitle + ";" +
+          spec.EndPopupDescription;
+        return str;
+    }
+
+    [ContextMenu("Export")]
+    void Export()
+    {
+        var strings = new List<string>();
+        // The header has four columns, but each row below has five fields.
+        strings.Add("ResultType;Enemies;PopupTitle;PopupDescription");
+
+        foreach (var spec in Singleton<CombatGUISingleton>.Instance.CombatResultsSpecs)
+        {
+            strings.Add(GetResultString(spec));
+        }
+        var csv = Utils.GetCSVFromStrings(strings);
+        File.WriteAllText(CsvFileName, csv);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DontDestroyOnLoad : MonoBehaviour
+{
+    void Awake()
+    {
+        // Keeps this object alive across scene loads.
+        DontDestroyOnLoad(transform.gameObject);
+    }
+}

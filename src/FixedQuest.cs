@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Extensions;
+
+
+[Serializable]
+public class FixedQuest {
+    public CityDB.CityID City;
+    public int Month;
+    public int Year;
+    public int Slot;
+    public UnityEngine.Events.UnityEvent Callback;
+    public List<int> Parameters;
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Serializable type with no fields.
+/// </summary>
+[System.Serializable]
+public class NewCombatCommandTargetSpec {
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class ShootCommandIconGUIComponent : CommandIconGUIComponent {
+    public ShootCommandIconGUIComponent() {
+    }
+    public override bool OnClick(bool mainAction) {
+        if (mainAction) {
+            CombatGUIManager guiManager = (CombatGUIManager)(object)Manager;
+            return guiManager.OnClick((CommandIconGUIComponent)this);
+        }
+        return false;
+    }
+    public override bool OnClickConfirmed(bool mainAction) {
+        if (mainAction) {
+            CombatGUIManager guiManager = (CombatGUIManager)(object)Manager;
+            return guiManager.OnClickConfirmed(this);
+        }
+        return false;
+    }
+    public override bool OnDragStart() {
+        CombatGUIManager guiManager = (CombatGUIManager)(object)Manager;
+        return guiManager.OnDragStart(this);
+    }
+    public override void OnDragCancelled() {
+        CombatGUIManager guiManager = (CombatGUIManager)(object)Manager;
+        guiManager.OnDragCancelled(this);
+    }
+    public override void OnDragSuccessful() {
+        CombatGUIManager guiManager = (CombatGUIManager)(object)Manager;
+        guiManager.OnDragSuccessful(this);
+    }
+    public override void SetCommandActive(bool active) {
+    }
+    public override CombatManager.Command GetCommand() {
+        return CombatManager.Command.Shoot;
+    }
+}
