@@ -1,5 +1,4 @@
 using UnityEngine;
-using Pathfinding;
 
 // overboard just chains another effect, so we can override the turn neccessities of the main class
 public class CapsizedCombatEffect : OverboardCombatEffect

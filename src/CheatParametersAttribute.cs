@@ -10,7 +10,7 @@ public class CheatParametersAttribute : Attribute
 {
 	public string[] possibleValues;
 
-	public CheatParametersAttribute(Type[] paramTypes)
+	public CheatParametersAttribute(params Type[] paramTypes)
 	{
 		// One tooltip per parameter, in the same order as paramTypes.
 		possibleValues = new string[paramTypes.Length];

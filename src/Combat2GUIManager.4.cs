@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using i2.Loc;
 using Smooth.Delegates;
 using Smooth.Pools;
 using Smooth.Slinq;
-using SRDebugger;
 using UnityEngine;
 
 public partial class Combat2GUIManager : GUIManager

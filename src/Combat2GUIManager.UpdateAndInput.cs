@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Smooth.Slinq;
 using System;
-using UFB;
 
 public partial class Combat2GUIManager : GUIManager
 {

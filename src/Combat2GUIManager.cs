@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Smooth.Collections;
-using Colorful;
-using Smooth.Algebra;
 
 public partial class Combat2GUIManager : GUIManager {
 

@@ -1,4 +1,3 @@
-using Assets.Scripts.Combat;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using ModifierInfo;
+using static ModifierInfo;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using Object = UnityEngine.Object;
 
-using LocTools;
 
 [System.Serializable]
 public class RandomConditionGUIElements {

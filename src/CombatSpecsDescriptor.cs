@@ -1,4 +1,3 @@
-using Assets.Scripts.Combat;
 using System;
 using System.Collections.Generic;
 using System.Linq;

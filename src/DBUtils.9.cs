@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using SimpleSQL;
-using Smooth.Algebraic;
 using Smooth.Slinq;
-using AdInMo;
 
 public partial class DBUtils : Singleton<DBUtils>
 {

@@ -1,14 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Common.Specs;
 using System.Linq;
-using Common.Map;
-using Common.Quests;
-using Common.Crew;
-using Common.Gamasutra;
-using Common.Unique;
-using Common.Utils;
 //
 // EventsEffectsHandler.cs: This class handles the effects of the events. When applying effects on the game, use this class.
 //

@@ -1,5 +1,3 @@
-using Hydra.Common;
-using Hydra.Utils;
 using System;
 using System.Linq;
 using System.Text;

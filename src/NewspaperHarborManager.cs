@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using GarvoTo;
 
 /// <summary>
 /// Builds the current month's three news slots (positions 0 to 2) when the newspaper is opened in a

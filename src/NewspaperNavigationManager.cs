@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using GarvoTo;
 using System;
 
 public class NewspaperNavigationManager : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GarvoTo;
 
 /// <summary>
 /// A clickable element of a non-city harbor screen that forwards hover and click to its

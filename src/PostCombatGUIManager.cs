@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using FSM;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Extensions;
 
 [Serializable]
 public class QuestCategoryIcons {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Extensions;
 
 /// <summary>
 /// Routes each quest to the first QuestHandler child whose QuestType matches and whose QuestNumber

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Extensions;
 
 public class QuestMapManager : MonoBehaviour {
     public List<QuestCategoryIcons> QuestIcons;

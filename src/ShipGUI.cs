@@ -1,6 +1,4 @@
 using UnityEngine;
-using SchemaTypes;
-using Utilities;
 using System;
 
 /// <summary>

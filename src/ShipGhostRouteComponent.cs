@@ -5,7 +5,7 @@ using Smooth.Slinq;
 using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
-using CityDB;
+using static CityDB;
 
 /// <summary>
 /// Previews the route from the ship to the mouse, one pooled sprite per path segment, with the path

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SchemaTypes;
-using Utilities;
 using System;
 
 /// <summary>

@@ -53,7 +53,7 @@ public class SwitchPhaseManager : MonoBehaviour
 
                 // The target is chosen from the freshly loaded data: no city means Navigation,
                 // otherwise Sailing.
-                nextLevel = gameDB.CurrentCity == CityDB.CityID.NoCity ? LevelManager.LevelType.Navigation : LevelManager.LevelType.Sailing;
+                nextLevel = gameDB.CurrentCity == CityDB.CityID.NoCity ? LevelManager.LevelType.Navigation : LevelManager.LevelType.Harbor;
 
                 System.GC.Collect();
                 yield return new WaitForEndOfFrame();
@@ -81,7 +81,7 @@ public class SwitchPhaseManager : MonoBehaviour
         }
         if (loadingGame)
         {
-            return gameDB.CurrentCity == CityDB.CityID.NoCity ? LevelManager.LevelType.Navigation : LevelManager.LevelType.Sailing;
+            return gameDB.CurrentCity == CityDB.CityID.NoCity ? LevelManager.LevelType.Navigation : LevelManager.LevelType.Harbor;
         }
         else
         {
@@ -222,7 +222,7 @@ public class SwitchPhaseManager : MonoBehaviour
 
         // gameDB still holds the current game here, so this level is only provisional and is
         // chosen again after loading.
-        LevelManager.LevelType newLevelType = gameDB.CurrentCity == CityDB.CityID.NoCity ? LevelManager.LevelType.Navigation : LevelManager.LevelType.Sailing;
+        LevelManager.LevelType newLevelType = gameDB.CurrentCity == CityDB.CityID.NoCity ? LevelManager.LevelType.Navigation : LevelManager.LevelType.Harbor;
 
         SwitchLevelImmediate(newLevelType);
 

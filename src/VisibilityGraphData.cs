@@ -1,4 +1,4 @@
-using CityDB;
+using static CityDB;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine (UnityEngine.TextAnchor): where text is anchored to its position.
+namespace UnityEngine
+{
+    public enum TextAnchor
+    {
+        UpperLeft = 0, UpperCenter = 1, UpperRight = 2,
+        MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5,
+        LowerLeft = 6, LowerCenter = 7, LowerRight = 8
+    }
+}
