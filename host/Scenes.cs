@@ -4,19 +4,46 @@ namespace Host
 {
     /// <summary>
     /// One builder per level index: each creates the objects of its level as the scene held them,
-    /// with the public fields that the scene set. LevelManager.Levels maps the levels to these indices.
+    /// with the public fields that the scene set. LevelManager.Levels maps the levels to these
+    /// indices. Each part builds its level, or its objects inside another level, in a file of its own.
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         public const int Start = 0;
+        public const int MainMenu = 1;
+        public const int Navigation = 2;
+        public const int Harbor = 3;
+        public const int Loading = 4;
+        public const int TestLevel = 5;
 
         public static void RegisterAll()
         {
             EngineLoop.RegisterScene(Start, "Start", BuildStart);
+            EngineLoop.RegisterScene(MainMenu, "MainMenu", () => { BuildCamera(); BuildMainMenu(); AddOverlays(MainMenu); });
+            EngineLoop.RegisterScene(Navigation, "Navigation", () => { BuildCamera(); BuildNavigation(); AddOverlays(Navigation); });
+            EngineLoop.RegisterScene(Harbor, "Harbor", () => { BuildCamera(); BuildHarbor(); AddOverlays(Harbor); });
+            EngineLoop.RegisterScene(Loading, "Loading", () => { BuildCamera(); BuildLoading(); });
+            EngineLoop.RegisterScene(TestLevel, "TestLevel", () => { BuildCamera(); BuildTestLevel(); });
         }
 
-        /// <summary>The first scene: the cameras that every level draws through.</summary>
+        /// <summary>The first scene: the objects that live through every level, then the default level.</summary>
         static void BuildStart()
+        {
+            BuildCamera();
+            BuildStartObjects();
+        }
+
+        static void AddOverlays(int level)
+        {
+            AddMetaOverlays(level);
+            AddEventsOverlay(level);
+            AddCombatRules(level);
+            AddCombatScreen(level);
+            AddTools(level);
+        }
+
+        /// <summary>The camera that each scene holds.</summary>
+        public static Camera BuildCamera()
         {
             var cam = new GameObject("Main Camera");
             cam.tag = "MainCamera";
@@ -24,6 +51,20 @@ namespace Host
             camera.orthographic = true;
             camera.orthographicSize = 5.4f;
             cam.transform.position = new Vector3(0, 0, -10);
+            return camera;
         }
+
+        // Each part implements its own in host/Scenes.<Part>.cs.
+        static partial void BuildStartObjects();          // core: LevelManager, GameDB, GameStaticDB, ...
+        static partial void BuildMainMenu();              // meta
+        static partial void BuildLoading();               // meta
+        static partial void BuildNavigation();            // navigation
+        static partial void BuildHarbor();                // harbor
+        static partial void BuildTestLevel();             // tools
+        static partial void AddMetaOverlays(int level);   // meta: popups, options, load/save, tutorial ...
+        static partial void AddEventsOverlay(int level);  // events
+        static partial void AddCombatRules(int level);    // combat rules
+        static partial void AddCombatScreen(int level);   // combat screen
+        static partial void AddTools(int level);          // tools: debug panels
     }
 }

@@ -1,5 +1,4 @@
 using System.IO;
-using Host;
 using Xunit;
 
 public class HostStartTests
@@ -8,8 +7,7 @@ public class HostStartTests
     public void StartBuildsFirstSceneAndQuitEnds()
     {
         var output = new StringWriter();
-        var player = new Player(output);
-        player.Start(Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N")));
+        var player = Play.Start(output);
         player.Execute("show");
         player.Execute("quit");
 
