@@ -133,7 +133,7 @@ public class AutoCombatManager : MonoBehaviour {
 
     float huntingValue = GetHuntingValue();
     var dice = GetRiskDice(Manager.CCR * huntingValue);
-    var roll = dice.Dice.GetRandomArrayElement<AutoCombatRoll>();
+    var roll = Utils.GetRandomArrayElement(dice.Dice);
 
     Debug.Log( "[AUTOCOMBAT] huntingValue: " + huntingValue + " / result: " + roll.Result + " / dead: " + roll.CrewDeadPerc + "% / injured: " + roll.CrewInjuredPerc + "%" );
 

@@ -44,7 +44,7 @@ public class AutosaveManager : MonoBehaviour {
     {
       return;
     }
-    else if( gameDB.CurrentTime.Day == 1 && ( optionsDB.Options.Autosave == OptionsDB.AutosaveType.MonthlyAndYearly && gameDB.CurrentTime.Month != -1) == false)
+    else if( gameDB.CurrentTime.Day == 1 && ( optionsDB.Options.Autosave == OptionsDB.AutosaveType.Yearly && gameDB.CurrentTime.Month != 1) == false)
     {
       SaveManager.AutosaveGame();
     }

@@ -39,7 +39,7 @@ public class BackgroundBugReportManager : MonoBehaviour {
     /// Unsent reports are only resumed when the main menu loads, not on other levels.
     /// </summary>
     void OnLevelLoaded() {
-        if (Singleton<LevelManager>.Instance.CurrentLevelType == LevelType.MainMenu) {
+        if (Singleton<LevelManager>.Instance.CurrentLevelType == LevelManager.LevelType.MainMenu) {
             GetIssuesFromFiles();
             Issues.ForEach(i => RestoreReport(i));
         }

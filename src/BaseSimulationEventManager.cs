@@ -65,6 +65,11 @@ public abstract class BaseSimulationEventManager : EventManager
 		QuestCutsceneFinished = 49,
 		IntroCutsceneFinished = 50,
 		MeetCutsceneFinished = 51,
+		ShowTopBar = 52,
+		CloseMemberDescription = 53,
+		TreasureChestUnlocked = 54,
+		SailingCaptainLevelUp = 55,
+		SailingCrewMemberLevelUp = 56,
 	}
 
 	/// <summary>

@@ -85,7 +85,7 @@ public class BugReporter : MonoBehaviour {
         }
 
         Logger.WriteLogFile();
-        if (!feedback && Singleton<LevelManager>.Instance.CurrentLevelType != LevelType.MainMenu) //Bug in Game
+        if (!feedback && Singleton<LevelManager>.Instance.CurrentLevelType != LevelManager.LevelType.MainMenu) //Bug in Game
         {
             // Hides the GUI and waits two frames before capturing so the screenshot shows only the
             // game; waits again before restoring the GUI.
@@ -202,7 +202,7 @@ public class BugReporter : MonoBehaviour {
         File.Copy(Logger.LogFileName, BackgroundBugReporter.GetLogFileName(bugTime));
 
         //Get screenshot and save game, if needed
-        if (reportType == ReportType.Bug && Singleton<LevelManager>.Instance.CurrentLevelType != LevelType.MainMenu) //Bug in Game
+        if (reportType == ReportType.Bug && Singleton<LevelManager>.Instance.CurrentLevelType != LevelManager.LevelType.MainMenu) //Bug in Game
         {
             onBeforeScreenshot(); //Hide GUI
             yield return new WaitForEndOfFrame(); //screen

@@ -1344,7 +1344,7 @@ public class CaptainGUIManager : GUIManager
 		return false;
 	}
 
-	public void SetExpanded(bool expand, bool clicked)
+	public void SetExpanded(bool expand, bool clicked = false)
 	{
 		bool wasExpanded = ExpandedGUI.activeInHierarchy;
 

@@ -749,7 +749,7 @@ public class CharacterCreationGUIManager : GUIManager
 			.Select(	(t) => { return t.Type;}).ToList();
 		
 		gameDB.Captain.Traits.Clear();
-		Singleton<DBUtils>.Instance.SetTrait(-1, traits[traitPopupSelected]);
+		Singleton<DBUtils>.Instance.SetTrait(-1, traits[traitPopupSelected], true);
 		traitPopupSelected = -1;
 		TraitSelected = false;
 		

@@ -499,7 +499,7 @@ public class Cheats : MonoBehaviour
 		}
 		GameStaticDB gameStaticDB = LevelManager.Instance.gameStaticDB;
 		CityDB cityRecord = gameStaticDB.GetCityRecord(city);
-		if (cityRecord.HarborType != HarborTypeDB.HarborType.City)
+		if (cityRecord.HarborType != HarborTypeDB.HarborTypeID.City)
 		{
 			return cityName + " is not a city";
 		}

@@ -106,12 +106,12 @@ public class CityComponent : MonoBehaviour
     void OnEnable()
     {
         simEventManager = (SimulationEventManager)FindObjectOfType(typeof(SimulationEventManager));
-        simEventManager.RegisterTo(OnDateChanged, EventManager.EventID.DATE_CHANGED);
+        simEventManager.RegisterTo(OnDateChanged, SimulationEventManager.SimulationEvent.DateChanged);
     }
 
     void OnDisable()
     {
-        simEventManager.UnregisterTo(OnDateChanged, EventManager.EventID.DATE_CHANGED);
+        simEventManager.UnregisterTo(OnDateChanged, SimulationEventManager.SimulationEvent.DateChanged);
     }
 
     private void UpdateCityTooltip()

@@ -16,7 +16,7 @@ public partial class Combat2GUIManager : GUIManager
 		
 		// Once a result exists only the pot name is shown; before that the pot and the random
 		// condition are formatted together.
-		if (this.CombatManager.Result != NewCombatManager.CombatResult.Undefined)
+		if (this.CombatManager.Result != NewCombatManager.CombatResult.Going)
 		{
 			guiComp.Change(condPot.Name);
 		}
@@ -29,7 +29,7 @@ public partial class Combat2GUIManager : GUIManager
 	
 	private	void			UpdateRandomConditionDescription(CombatTextGUIComponent guiComp)
 	{
-		if (this.CombatManager.Result != NewCombatManager.CombatResult.Undefined)
+		if (this.CombatManager.Result != NewCombatManager.CombatResult.Going)
 		{
 			guiComp.Change(string.Empty);
 		}
@@ -163,7 +163,7 @@ public partial class Combat2GUIManager : GUIManager
 		
 		// Tooltip text is built only during deployment or while the combat has no result;
 		// otherwise the card's tooltip is set empty.
-		if (this.CombatManager.Result == NewCombatManager.CombatResult.Deployment || this.CombatManager.Result == NewCombatManager.CombatResult.Undefined)
+		if (this.CombatManager.Result == NewCombatManager.CombatResult.Deployment || this.CombatManager.Result == NewCombatManager.CombatResult.Going)
 		{
 			if (isCardVisible)
 			{
@@ -244,7 +244,7 @@ public partial class Combat2GUIManager : GUIManager
 					builder.Append(GetTooltip(this.tp_COMBATCOMMAND_05));
 				}
 			}
-			else if (command.Phase == NewCombatManager.CombatPhase.Inactive && command.IDTargets.Count == 0 && actor.Side == NewCombatManager.CombatSide.Friendly)
+			else if (command.Phase == NewCombatManager.CombatPhase.Inactive && command.IDTargets.Count == 0 && actor.Side == NewCombatManager.CombatSide.Player)
 			{
 				builder.Append("\n----\n");
 				
@@ -331,7 +331,7 @@ public partial class Combat2GUIManager : GUIManager
 		// and before a result exists.
 		if (!isCardVisible && CommandBeingAssigned == null)
 		{
-			if (this.CombatManager.Result == NewCombatManager.CombatResult.Deployment || this.CombatManager.Result == NewCombatManager.CombatResult.Undefined)
+			if (this.CombatManager.Result == NewCombatManager.CombatResult.Deployment || this.CombatManager.Result == NewCombatManager.CombatResult.Going)
 				cardComp.SetTooltipText(GetTooltip(this.tp_COMBATCOMMAND_06));
 		}
 	}
@@ -418,7 +418,7 @@ public partial class Combat2GUIManager : GUIManager
 		
 		if (command == null)
 		{
-			guiComp.Change((Texture2D)null);
+			guiComp.Change((Sprite)null);
 			return;
 		}		
 	
@@ -426,7 +426,7 @@ public partial class Combat2GUIManager : GUIManager
 		
 		if (!isCardVisible)
 		{
-			guiComp.Change((Texture2D)null);
+			guiComp.Change((Sprite)null);
 			return;
 		}	
 		
@@ -434,7 +434,7 @@ public partial class Combat2GUIManager : GUIManager
 		
 		if (guiComp.UIIndex >= commandElements.EffectElements.Length)
 		{
-			guiComp.Change((Texture2D)null);
+			guiComp.Change((Sprite)null);
 			return;
 		}
 		

@@ -92,7 +92,7 @@ public partial class Combat2GUIManager : GUIManager
 	private string GetActorTooltip(NewCombatActor actor, NewCombatActorSpec.ActorCategory category)
 	{
 		var sb = new System.Text.StringBuilder(100);
-		if (CombatManager.Result == NewCombatManager.CombatResult.Undefined || CombatManager.Result == NewCombatManager.CombatResult.Deployment)
+		if (CombatManager.Result == NewCombatManager.CombatResult.Going || CombatManager.Result == NewCombatManager.CombatResult.Deployment)
 		{
 			var spec = CombatSpecs.ActorSpecs.First(s => s.Actor == actor.Actor);
 			
@@ -355,7 +355,7 @@ public partial class Combat2GUIManager : GUIManager
 		var sb = new System.Text.StringBuilder(100);
 		// Ability tooltips are filled only during Undefined or Deployment. Otherwise the tooltip
 		// is set empty.
-		if (CombatManager.Result == NewCombatManager.CombatResult.Deployment || CombatManager.Result == NewCombatManager.CombatResult.Undefined)
+		if (CombatManager.Result == NewCombatManager.CombatResult.Deployment || CombatManager.Result == NewCombatManager.CombatResult.Going)
 		{
 			var ability = CombatSpecs.AbilitySpecs.First(s => s.Ability == allActorAbilities[guiComp.UIIndex]);
 			sb.AppendLine(GetFilledTooltip(tp_COMBATPLAYERABILITY_00, new[]{ ability.Name }));
@@ -569,9 +569,9 @@ public partial class Combat2GUIManager : GUIManager
 	private bool IsActorDiceSideHighlight(NewCombatActor actor, int diceSideIndex)
 	{
 		var highlighting = HighlightManager.GetHighlightingForCard(actor.ID, diceSideIndex, NewCombatGUIHighlightManager.CardType.ActorDiceSide);
-		// Returns true both for NoHighlight and for a HighlightOnHover side that is currently
+		// Returns true both for None and for a HighlightOnHover side that is currently
 		// hovered.
-		return highlighting == NewCombatGUIHighlightManager.Highlighting.NoHighlight || (highlighting == NewCombatGUIHighlightManager.Highlighting.HighlightOnHover && ActorDiceSideHighlight == diceSideIndex);
+		return highlighting == NewCombatGUIHighlightManager.Highlighting.None || (highlighting == NewCombatGUIHighlightManager.Highlighting.HighlightOnHover && ActorDiceSideHighlight == diceSideIndex);
 	}
 	
 	private bool IsActorDiceSideShaded(NewCombatActor actor, int diceSideIndex)

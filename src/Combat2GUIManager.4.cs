@@ -159,7 +159,7 @@ public partial class Combat2GUIManager : GUIManager
 			&& (CurrentSpecialCase == SpecialInputCaseType.None)
 			&& !IsAnimationBusy()
 			&& (CombatManager.Statuses.Slinq().Count(s => s.Status == NewCombatStatusSpec.StatusType.Escaping) == 0)
-			&& (CombatManager.Result == NewCombatManager.CombatResult.None)
+			&& (CombatManager.Result == NewCombatManager.CombatResult.Going)
 			&& ((CombatManager.Round == NewCombatManager.CombatRound.PlayerTurn) || (CombatManager.Round == NewCombatManager.CombatRound.EnemyPlan))
 			&& !CombatManager.SpecialRules.Contains(NewCombatSpecialRuleSpec.SpecialRule.NoRetreat);
 	}
@@ -541,9 +541,9 @@ public partial class Combat2GUIManager : GUIManager
 			// place.
 			guiComp.SetTooltipText(string.Empty);
 			StringBuilder sb = new StringBuilder(30);
-			if (actor.Actor == Combat2Actor.FirstMate)
+			if (actor.Actor == NewCombatActorSpec.ActorType.Captain)
 			{
-				// The first mate gets a special explanation only when a rule forces the captain
+				// The captain gets a special explanation only when a rule forces the captain
 				// onto the field.
 				if (CombatManager.SpecialRules.Contains(NewCombatSpecialRuleSpec.SpecialRule.CaptainMustBeDeployed) || CombatManager.SpecialRules.Contains(NewCombatSpecialRuleSpec.SpecialRule.OnlyCaptainDeployed))
 				{

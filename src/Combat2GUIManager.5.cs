@@ -254,8 +254,8 @@ public partial class Combat2GUIManager : GUIManager {
     private void UpdateStatusIcon(CombatSpriteGUIComponent guiComp) {
         var actor = GetActorFromComponent(guiComp);
         if (actor == null) {
-            // The cast to Texture selects the Change overload that takes a texture.
-            guiComp.Change((Texture)null);
+            // The cast to Sprite selects the Change overload that takes a sprite.
+            guiComp.Change((Sprite)null);
             return;
         }
         var statuses = GetStatusesWithOverlay(actor);
@@ -265,7 +265,7 @@ public partial class Combat2GUIManager : GUIManager {
                 guiComp.Change(guiSpec.Icon);
                 guiComp.ChangeColor(guiSpec.IconColor);
             } else {
-                guiComp.Change((Texture)null);
+                guiComp.Change((Sprite)null);
             }
         } else if (statuses.Count == 2) {
             if (guiComp.UIIndex == 2) {
@@ -277,7 +277,7 @@ public partial class Combat2GUIManager : GUIManager {
                 guiComp.Change(guiSpec.Icon);
                 guiComp.ChangeColor(guiSpec.IconColor);
             } else {
-                guiComp.Change((Texture)null);
+                guiComp.Change((Sprite)null);
             }
         } else if (statuses.Count == 3) {
             if (guiComp.UIIndex == 4) {
@@ -293,10 +293,10 @@ public partial class Combat2GUIManager : GUIManager {
                 guiComp.Change(guiSpec.Icon);
                 guiComp.ChangeColor(guiSpec.IconColor);
             } else {
-                guiComp.Change((Texture)null);
+                guiComp.Change((Sprite)null);
             }
         } else {
-            guiComp.Change((Texture)null);
+            guiComp.Change((Sprite)null);
         }
     }
 

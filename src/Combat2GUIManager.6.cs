@@ -73,7 +73,7 @@ public partial class Combat2GUIManager : GUIManager
 		var stringBuilder = new System.Text.StringBuilder(50);
 		// The tooltip text is filled only during deployment or while the fight is in progress; in
 		// any other result it stays empty, and the rope shows no tooltip.
-		if (CombatManager.Result == NewCombatManager.CombatResult.Deployment || CombatManager.Result == NewCombatManager.CombatResult.InProgress)
+		if (CombatManager.Result == NewCombatManager.CombatResult.Deployment || CombatManager.Result == NewCombatManager.CombatResult.Going)
 		{
 			stringBuilder.AppendLine(GetTooltip(tp_COMBATFASTEN_00));
 			stringBuilder.AppendLine(GetTooltip(tp_COMBATFASTEN_01));

@@ -141,11 +141,11 @@ public partial class Combat2GUIManager : GUIManager
             {
                 if (this.CombatUtils.IsCombatOnSea())
                 {
-                    this.tutorialPopupManager.ShowPopup(TutorialPopupManager.TutorialPopupType.CombatDeploymentSea, 0);
+                    this.tutorialPopupManager.ShowPopup(TutorialPopupManager.TutorialPopupType.DeploymentSea, 0);
                 }
                 else
                 {
-                    this.tutorialPopupManager.ShowPopup(TutorialPopupManager.TutorialPopupType.CombatDeploymentLand, 0);
+                    this.tutorialPopupManager.ShowPopup(TutorialPopupManager.TutorialPopupType.DeploymentDeck, 0);
                 }
             }
             else
@@ -331,7 +331,7 @@ public partial class Combat2GUIManager : GUIManager
             return true;
         }
 
-        if (this.CombatManager.Result == NewCombatManager.CombatResult.NONE)
+        if (this.CombatManager.Result == NewCombatManager.CombatResult.Going)
         {
             if (this.CombatManager.Round == NewCombatManager.CombatRound.PlayerTurn)
             {

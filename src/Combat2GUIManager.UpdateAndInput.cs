@@ -44,7 +44,7 @@ public partial class Combat2GUIManager : GUIManager
         // card slot instead of as an offensive slot on the target.
         if (command.IDTargets.Slinq().Count(t => enemyActorIDs.Contains(t)) > 0)
         {
-            var issuerCardSlot = CardSlots.Slinq().First(s => s.Type == CardSlot.SlotType.ActorSlot
+            var issuerCardSlot = CardSlots.Slinq().First(s => s.Type == CardSlot.SlotType.DefensiveSlot
                 && s.ActorIndex == issuerCardIndex
                 && s.OnDeck == !onSea);
             return issuerCardSlot.SlotObjects.Slinq().First(s => s.activeInHierarchy).transform;
@@ -409,7 +409,7 @@ public partial class Combat2GUIManager : GUIManager
             List<NewCombatActor> outOfCombat = CombatUtils.GetActorsOutOfCombat(NewCombatManager.CombatSide.Enemy);
             actorsInCategory.RemoveAll(a => outOfCombat.Contains(a));
         }
-        List<GUIComponent> actorNameComps = GetGUIComponentsByID((int)CombatGUIType.ActorName, false).Slinq().Where(c => c.guiIndex == actorBackCompGuiIndex).Select(c => c.component).ToList();
+        List<GUIComponent> actorNameComps = GetGUIComponentsByID((int)CombatGUIType.ActorName, false).Slinq().Where(c => GetActorBackgroundComponentFromComponent(c.component).GetGuiIndex() == actorBackCompGuiIndex).Select(c => c.component).ToList();
 
         int index = actorsInCategory.IndexOf(actor);
         // A crew member still waiting to be deployed is not in the category list. It is mapped to

@@ -360,7 +360,7 @@ public partial class Combat2GUIManager : GUIManager {
 
 		// Only commands being selected or resolved are shown, plus inactive player commands;
 		// anything else on a slot is treated as no command.
-		if(command.Phase == NewCombatManager.CombatPhase.Selecting || command.Phase == NewCombatManager.CombatPhase.Resolving || (commandIssuer.Side == NewCombatActorSpec.ActorCategory.Player && command.Phase == NewCombatManager.CombatPhase.Inactive)) {
+		if(command.Phase == NewCombatManager.CombatPhase.Unresolved || command.Phase == NewCombatManager.CombatPhase.Resolving || (commandIssuer.Side == NewCombatManager.CombatSide.Player && command.Phase == NewCombatManager.CombatPhase.Inactive)) {
 			return command;
 		}
 
@@ -388,7 +388,7 @@ public partial class Combat2GUIManager : GUIManager {
 
 		var commandIssuer = CombatManager.Actors.First(a => a.ID == command.IDIssuer);
 
-		if(command.Phase == NewCombatManager.CombatPhase.Selecting || command.Phase == NewCombatManager.CombatPhase.Resolving || (commandIssuer.Side == NewCombatActorSpec.ActorCategory.Player && command.Phase == NewCombatManager.CombatPhase.Inactive)) {
+		if(command.Phase == NewCombatManager.CombatPhase.Unresolved || command.Phase == NewCombatManager.CombatPhase.Resolving || (commandIssuer.Side == NewCombatManager.CombatSide.Player && command.Phase == NewCombatManager.CombatPhase.Inactive)) {
 			var guiComponent = GetGUIComponentByIDandIndex(9, index).component;
 			return guiComponent.gameObject;
 		}

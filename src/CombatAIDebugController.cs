@@ -21,7 +21,7 @@ public class CombatAIDebugController : MonoBehaviour
 		if(aiController.Manager.CanPlay())
 		{
 			AITailSlapCombatCommand tailSlapCommand = (AITailSlapCombatCommand)aiController.GetCommand(CombatManager.Command.AI_TailSlap);
-			CombatAISolution sol = aiController.GetTailSlapSolution(tailSlapCommand);
+			CommandSolution sol = aiController.GetTailSlapSolution(tailSlapCommand);
 			IsJumpOK = sol.value > 0;
 		}
 

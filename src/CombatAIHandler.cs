@@ -128,7 +128,7 @@ public class CombatAIHandler : MonoBehaviour
     {
         List<CombatMemoryItem> targetMemItems = State.MemoryItems.Where(
             m => m.Turn == State.Turn &&
-                 m.Action == CombatMemoryItem.ActionType.AttackReceived &&
+                 m.Action == CombatMemoryItem.ActionType.AttackHit &&
                  m.IDTarget == in_Issuer.ID).ToList();
 
         if (targetMemItems.Count > 0)
@@ -149,7 +149,7 @@ public class CombatAIHandler : MonoBehaviour
     public void Target_TillDeath()
     {
         CombatMemoryItem firstAttacked = State.MemoryItems.FirstOrDefault(
-            m => (m.Action == CombatMemoryItem.ActionType.AttackReceived ||
+            m => (m.Action == CombatMemoryItem.ActionType.AttackHit ||
                   m.Action == CombatMemoryItem.ActionType.AttackMissed) &&
                   m.IDIssuer == in_Issuer.ID);
 

@@ -135,7 +135,7 @@ public class CombatAttackDiceFace
         if (Face == CombatAttackDice.FaceType.Special)
         {
             // Special faces display the ability name taken from Value.
-            return EnumUtil<CombatAbilitySpec.AbilityType>.ToString(Value);
+            return EnumUtil<CombatAbilitySpec.AbilityType>.ToString((CombatAbilitySpec.AbilityType)Value);
         }
 
         // Shows the first letter of the type followed by the value, for example "H3". An Empty

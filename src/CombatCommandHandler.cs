@@ -766,7 +766,7 @@ public class CombatCommandHandler : MonoBehaviour
 			targets = new List<CombatActor>();
 			// A deck healer treats every living Attacker-side actor on deck, himself included.
 			// This uses the fixed Attacker side, not State.AttackingSide.
-			targets.AddRange(State.Actors.Where(a => a.Side == CombatActorSpec.Side.Attacker && a.Position == CombatActorSpec.CombatPosition.Deck && a.ActiveStatuses.Count(s => s.Status == CombatActorStatus.ActorStatusType.Dead) == 0));
+			targets.AddRange(State.Actors.Where(a => a.Side == CombatState.CombatSide.Player && a.Position == CombatActorSpec.CombatPosition.Deck && a.ActiveStatuses.Count(s => s.Status == CombatActorStatus.ActorStatusType.Dead) == 0));
 		}
 		targets.ForEach(a => a.AddStatus(CombatActorStatus.ActorStatusType.HPUp, healing, healer.ID, State.Turn));
 		// Clears every Bleeding status whoever caused it. Fastened stays on the target.

@@ -238,7 +238,7 @@ public class CombatFactory : MonoBehaviour {
         entityComp.HealthMax = DBUtils.Instance.GetMemberMaxHealth(member);
         // Only the skill that matches the member's class gets the member's level; the other three
         // are 0.
-        entityComp.Hunting = member.Class == CrewClassDB.ClassType.Hunter ? DBUtils.Instance.GetCrewMemberLevel(member) : 0;
+        entityComp.Hunting = member.Class == CrewClassDB.ClassType.Harpooner ? DBUtils.Instance.GetCrewMemberLevel(member) : 0;
         entityComp.Science =  member.Class == CrewClassDB.ClassType.Scientist ? DBUtils.Instance.GetCrewMemberLevel(member) : 0;
         entityComp.Sailing = member.Class == CrewClassDB.ClassType.Sailor ? DBUtils.Instance.GetCrewMemberLevel(member) : 0;
         entityComp.Crafting = member.Class == CrewClassDB.ClassType.Craftsman ? DBUtils.Instance.GetCrewMemberLevel(member) : 0;

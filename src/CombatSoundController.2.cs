@@ -141,9 +141,9 @@ public class CombatSoundController : MonoBehaviour
 
 	private void FilterCallback_Command(NewCombatEffect effect, CombatSoundFilter filter)
 	{
-		// Only skill effects are checked; any other source leaves out_Filter false and rejects the
+		// Only command effects are checked; any other source leaves out_Filter false and rejects the
 		// sound.
-		if (effect.Source != NewCombatEffectSpec.EffectSource.SkillEffect) return;
+		if (effect.Source != NewCombatEffectSpec.EffectSource.Command) return;
 		List<NewCombatCommandSpec.CommandType> filters = filter.FilterParams.Cast<NewCombatCommandSpec.CommandType>().ToList();
 		NewCombatCommand command = this.Manager.Commands.FirstOrDefault(c => c.ID == effect.IDCommandStatus);
 		if (command == null) return;

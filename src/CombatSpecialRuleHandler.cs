@@ -29,7 +29,7 @@ public class CombatSpecialRuleHandler : MonoBehaviour
 				// Assumes at least as many substitutes as dead enemies remain.
 				CombatActor toAdd = this.State.ActorsSubstitutes.GetRandomListElement();
 				this.State.ActorsSubstitutes.Remove(toAdd);
-				toAdd.ID = this.State.Actors.Select(a => a.ID).ToArray().GetFirstAvailableInt();
+				toAdd.ID = Utils.GetFirstAvailableInt(this.State.Actors.Select(a => a.ID).ToArray());
 				this.State.Actors.Add(toAdd);
 			}
 

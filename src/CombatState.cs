@@ -354,7 +354,7 @@ public class CombatState : MonoBehaviour {
     /// </summary>
     public bool AssignCommand(string comm, int idIssuer, List<int> idTargets) {
 		CombatCommandSpec.CommandType command = CombatCommandSpec.CommandType.AttackCreature;
-		if (!Utils.ParsePartialEnum<CombatCommandSpec.CommandType>(comm, ref command)) {
+		if (!Utils.ParsePartialEnum<CombatCommandSpec.CommandType>(comm, out command)) {
 			return false;
 		}
 		CombatActor combatActor = Actors.FirstOrDefault((CombatActor a) => a.ID == idIssuer);

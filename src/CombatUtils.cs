@@ -42,17 +42,17 @@ public class CombatUtils : MonoBehaviour
 	{
 		if (attack)
 		{
-			if (face1.Face == CombatAttackDice.FaceType.Damage && face2.Face == CombatAttackDice.FaceType.Damage)
+			if (face1.Face == CombatAttackDice.FaceType.Hunting && face2.Face == CombatAttackDice.FaceType.Hunting)
 			{
 				return face1.Value > face2.Value;
 			}
 			
-			if (face1.Face == CombatAttackDice.FaceType.Damage && (face2.Face == CombatAttackDice.FaceType.Empty || face2.Face == CombatAttackDice.FaceType.Sailing))
+			if (face1.Face == CombatAttackDice.FaceType.Hunting && (face2.Face == CombatAttackDice.FaceType.Empty || face2.Face == CombatAttackDice.FaceType.Sailing))
 			{
 				return true;
 			}
 
-			if (face1.Face == CombatAttackDice.FaceType.Special && face2.Face != CombatAttackDice.FaceType.Damage)
+			if (face1.Face == CombatAttackDice.FaceType.Special && face2.Face != CombatAttackDice.FaceType.Hunting)
 			{
 				return true;
 			}
@@ -64,7 +64,7 @@ public class CombatUtils : MonoBehaviour
 				return face1.Value > face2.Value;
 			}
 
-			if (face1.Face == CombatAttackDice.FaceType.Sailing && (face2.Face == CombatAttackDice.FaceType.Empty || face2.Face == CombatAttackDice.FaceType.Damage))
+			if (face1.Face == CombatAttackDice.FaceType.Sailing && (face2.Face == CombatAttackDice.FaceType.Empty || face2.Face == CombatAttackDice.FaceType.Hunting))
 			{
 				return true;
 			}
@@ -89,7 +89,7 @@ public class CombatUtils : MonoBehaviour
 			return emptyFace;
 		}
 		
-		List<CombatAttackDiceFace> lowDiceFaces = dice.Faces.Where(f => f.Face == CombatAttackDice.FaceType.Damage || f.Face == CombatAttackDice.FaceType.Sailing).OrderBy(f => f.Value).ToList();
+		List<CombatAttackDiceFace> lowDiceFaces = dice.Faces.Where(f => f.Face == CombatAttackDice.FaceType.Hunting || f.Face == CombatAttackDice.FaceType.Sailing).OrderBy(f => f.Value).ToList();
 		if (lowDiceFaces.Count > 0)
 		{
 			return lowDiceFaces.First();
@@ -212,20 +212,20 @@ public class CombatUtils : MonoBehaviour
 
 		// This matches any non-Damage face, Special included, whose value equals the threshold. It
 		// differs from the Sailing-only test used for HaidaOars in IsSpecialDiceSideAvailable.
-		if (defActor != null && defActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.HaidaOars) && defCommand.Roll.Face != CombatAttackDice.FaceType.Damage && defCommand.Roll.Value == Specs.HaidaOarsDefenseThreshold)
+		if (defActor != null && defActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.HaidaOars) && defCommand.Roll.Face != CombatAttackDice.FaceType.Hunting && defCommand.Roll.Value == Specs.HaidaOarsDefenseThreshold)
 		{
 			damageType = CombatCommandSpec.DamageType.Miss;
 			return true;
 		}
 
 		// The raw rolled value is compared, before any bonuses.
-		if (attActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.PowerfulGrip) && attCommand.Roll.Face == CombatAttackDice.FaceType.Damage && attCommand.Roll.Value >= Specs.PowerfulGripAttackThreshold)
+		if (attActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.PowerfulGrip) && attCommand.Roll.Face == CombatAttackDice.FaceType.Hunting && attCommand.Roll.Value >= Specs.PowerfulGripAttackThreshold)
 		{
 			damageType = CombatCommandSpec.DamageType.Critical;
 			return true;
 		}
 
-		if (defActor != null && defActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.Fencing) && defCommand.Roll.Face == CombatAttackDice.FaceType.Damage && defCommand.Roll.Value >= Specs.FencingDefenseThreshold)
+		if (defActor != null && defActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.Fencing) && defCommand.Roll.Face == CombatAttackDice.FaceType.Hunting && defCommand.Roll.Value >= Specs.FencingDefenseThreshold)
 		{
 			damageType = CombatCommandSpec.DamageType.Miss;
 			return true;
@@ -271,7 +271,7 @@ public class CombatUtils : MonoBehaviour
 
 		// Only a Damage face gives attack value. Empty, Sailing and Special faces all count as 0
 		// here.
-		attValue = attCommand.Roll.Face == CombatAttackDice.FaceType.Damage ? attCommand.Roll.Value : 0;
+		attValue = attCommand.Roll.Face == CombatAttackDice.FaceType.Hunting ? attCommand.Roll.Value : 0;
 		// Only a Sailing face gives defence value, and a missing dodge command counts as 0.
 		defValue = defCommand == null || defCommand.Roll.Face != CombatAttackDice.FaceType.Sailing ? 0 : defCommand.Roll.Value;
 
@@ -462,7 +462,7 @@ public class CombatUtils : MonoBehaviour
 			if (bowActor != null)
 			{
 				CombatAttackDiceFace roll = bowActor.AttackDice.Roll();
-				if (roll.Face == CombatAttackDice.FaceType.Damage)
+				if (roll.Face == CombatAttackDice.FaceType.Hunting)
 				{
 					CombatActorSpec spec = GetActorSpec(bowActor);
 					int faces = spec.BaseCombatDiceFaces;
@@ -525,7 +525,7 @@ public class CombatUtils : MonoBehaviour
 			attActor.ActiveStatuses.RemoveAll(s => s.Status == CombatActorStatus.ActorStatusType.Fastened || s.Status == CombatActorStatus.ActorStatusType.Bleeding);
 		}
 
-		if ((attActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.PowerfulGrip) && attCommand.Roll.Face == CombatAttackDice.FaceType.Damage && attCommand.Roll.Value >= Specs.PowerfulGripAttackThreshold) ||
+		if ((attActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.PowerfulGrip) && attCommand.Roll.Face == CombatAttackDice.FaceType.Hunting && attCommand.Roll.Value >= Specs.PowerfulGripAttackThreshold) ||
 		    attActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.SharpenedSpears) || attActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.TheDevilsTouch) ||
 		    (attCommand.Roll.Face == CombatAttackDice.FaceType.Special && (attCommand.Roll.Value == 32 || attCommand.Roll.Value == 36) && IsSpecialDiceSideAvailable(attActor)))
 		{
@@ -595,7 +595,7 @@ public class CombatUtils : MonoBehaviour
 	{
 		// The counter fires only when the defender is its own hit target, and only when its dodge
 		// landed a Damage face.
-		if (defCommand != null && defActor == GetDefenderTarget(defActor) && defCommand.Roll.Face == CombatAttackDice.FaceType.Damage && defActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.RavenSpear))
+		if (defCommand != null && defActor == GetDefenderTarget(defActor) && defCommand.Roll.Face == CombatAttackDice.FaceType.Hunting && defActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.RavenSpear))
 		{
 			CombatActorSpec spec = GetActorSpec(defActor);
 			int faces = spec.BaseCombatDiceFaces;
@@ -650,7 +650,7 @@ public class CombatUtils : MonoBehaviour
 			}
 		}
 
-		if ((attActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.PowerfulGrip) && attCommand.Roll.Face == CombatAttackDice.FaceType.Damage && attCommand.Roll.Value >= Specs.PowerfulGripAttackThreshold) ||
+		if ((attActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.PowerfulGrip) && attCommand.Roll.Face == CombatAttackDice.FaceType.Hunting && attCommand.Roll.Value >= Specs.PowerfulGripAttackThreshold) ||
 			attActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.SharpenedSpears) || attActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.TheDevilsTouch) ||
 			(attCommand.Roll.Face == CombatAttackDice.FaceType.Special && (attCommand.Roll.Value == 32 || attCommand.Roll.Value == 36) && IsSpecialDiceSideAvailable(attActor)))
 		{
@@ -933,7 +933,7 @@ public class CombatUtils : MonoBehaviour
 			CombatActor defender = State.Actors.First(a => a.ID == attCommand.IDTargets.First());
 			if (CombatActorSpec.IsBoat(defender.Actor))
 			{
-				if (defender.ActiveStatuses.Count(s => s.Status == CombatActorStatus.ActorStatusType.Escaping) > 0 && attCommand.Roll.Face == CombatAttackDice.FaceType.Damage)
+				if (defender.ActiveStatuses.Count(s => s.Status == CombatActorStatus.ActorStatusType.Escaping) > 0 && attCommand.Roll.Face == CombatAttackDice.FaceType.Hunting)
 				{
 					// Against an escaping boat, the attacker's Damage face value is added again,
 					// so it effectively counts twice.
@@ -1026,7 +1026,7 @@ public class CombatUtils : MonoBehaviour
 		}
 
 		// defActor is read here and at the CoveringFire check below without a null test.
-		if (defCommand != null && defCommand.Roll != null && defCommand.Roll.Face == CombatAttackDice.FaceType.Damage && defActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.RavenSpear))
+		if (defCommand != null && defCommand.Roll != null && defCommand.Roll.Face == CombatAttackDice.FaceType.Hunting && defActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.RavenSpear))
 		{
 			bonus += defCommand.Roll.Value;
 		}
@@ -1064,7 +1064,7 @@ public class CombatUtils : MonoBehaviour
 		}
 
 		int coveringFireBonus = 0;
-		if (defCommand != null && defCommand.Roll.Face == CombatAttackDice.FaceType.Damage && defActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.CoveringFire) && CombatActorSpec.IsHuman(attActor.Actor))
+		if (defCommand != null && defCommand.Roll.Face == CombatAttackDice.FaceType.Hunting && defActor.ActiveAbilities.Contains(CombatAbilitySpec.AbilityType.CoveringFire) && CombatActorSpec.IsHuman(attActor.Actor))
 		{
 			coveringFireBonus += defCommand.Roll.Value;
 		}
@@ -1788,7 +1788,7 @@ public class CombatUtils : MonoBehaviour
 				enemyScore += crewMedLevel / lvl;
 				if (!escaped)
 				{
-					List<CombatMemoryItem> hitMemItems = State.MemoryItems.Where(m => m.Action == CombatMemoryItem.ActionType.Hit && m.IDTarget == enemy.ID).OrderByDescending(m => m.Turn).ToList();
+					List<CombatMemoryItem> hitMemItems = State.MemoryItems.Where(m => m.Action == CombatMemoryItem.ActionType.AttackHit && m.IDTarget == enemy.ID).OrderByDescending(m => m.Turn).ToList();
 					if (hitMemItems.Count > 0)
 					{
 						// Credit goes to anyone who hit in the last turn the enemy was hit, so
@@ -1995,7 +1995,7 @@ public class CombatUtils : MonoBehaviour
 
 	public void Retreat()
 	{
-		if (State.AttackingSide == CombatState.CombatSide.Enemy || State.CurrentPhase != CombatState.CombatPhase.CommandInput || State.Result != CombatState.CombatResult.None)
+		if (State.AttackingSide == CombatState.CombatSide.Enemy || State.CurrentPhase != CombatState.GamePhase.AttackPlan || State.Result != CombatState.CombatResult.Going)
 		{
 			return;
 		}

@@ -20,7 +20,8 @@ public class CrewClassDB
         CabinBoy,
         IndigenousRower,
         IndigenousShaman,
-        IndigenousWarrior
+        IndigenousWarrior,
+        Captain
     }
 
     public enum WorkingSkillType

@@ -27,6 +27,13 @@ public class AssignedState {
 [Serializable]
 public class CrewDB {
 
+	// Index of a class's (or the captain's) icon in its Icons array, by size.
+	public enum ClassIconSizes {
+		Small,
+		Medium,
+		Big
+	}
+
 	// Class copy constructor
 	public CrewDB(CrewDB other) {
 		// The member list is deep copied so that edits to this copy do not change the source

@@ -66,7 +66,7 @@ public partial class DBUtils : Singleton<DBUtils>
 		foreach (NewCombatActor actor in actors)
 		{
 			// Whaleboats themselves are not stored; only the friendly actors riding in them are.
-			if (actor.Side == NewCombatActorSpec.ActorSide.Friend && actor.Actor != NewCombatActorSpec.ActorType.Whaleboat)
+			if (actor.Side == NewCombatManager.CombatSide.Player && actor.Actor != NewCombatActorSpec.ActorType.Whaleboat)
 			{
 				// Only sea monsters have a deployment group
 				if (enemyType != EnemiesDB.EnemyType.Pirate)

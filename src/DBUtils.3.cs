@@ -206,7 +206,7 @@ public partial class DBUtils : Singleton<DBUtils>
         return 0;
     }
 
-    public float GetResourceConsumedPerDay(ShipDB.ResourceType resource, bool includeRationing)
+    public float GetResourceConsumedPerDay(ShipDB.ResourceType resource, bool includeRationing = true)
     {
         switch (resource)
         {
@@ -769,7 +769,7 @@ public partial class DBUtils : Singleton<DBUtils>
         // Only the level that is currently active gets told to refresh its cash display.
         if (LevelManager.Instance.CurrentLevelType == LevelManager.LevelType.Navigation)
         {
-            NavigationGUICoordinator.Instance.EventManager.Fire(NavigationEventManager.NavigationEvent.ShowTopBar);
+            NavigationGUICoordinator.Instance.EventManager.Fire(SimulationEventManager.Slot.ShowTopBar);
         }
         else if (LevelManager.Instance.CurrentLevelType == LevelManager.LevelType.Harbor)
         {

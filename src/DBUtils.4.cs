@@ -170,7 +170,7 @@ public partial class DBUtils : Singleton<DBUtils>
 
     }
 
-    public List<CrewTraitSpecsDB.CrewTraitType> GetCommonTraits(int memberIndex1, int memberIndex2)
+    public List<CrewTraitSpecsDB.CrewTraitType> GetCommonTraits(int memberIndex1, int memberIndex2 = -1)
     {
 
         List<CrewTraitSpecsDB.CrewTraitType> traitsMember1 = GetMemberTraits(memberIndex1);
@@ -182,7 +182,7 @@ public partial class DBUtils : Singleton<DBUtils>
 
     }
 
-    public List<CrewTraitSpecsDB.CrewTraitType> GetOppositeTraits(int memberIndex1, int memberIndex2)
+    public List<CrewTraitSpecsDB.CrewTraitType> GetOppositeTraits(int memberIndex1, int memberIndex2 = -1)
     {
 
         List<CrewTraitSpecsDB.CrewTraitType> traitsMember1 = GetMemberTraits(memberIndex1);
@@ -403,7 +403,7 @@ public partial class DBUtils : Singleton<DBUtils>
         // GUI updates only happen while in the navigation level.
         if (LevelManager.Instance.CurrentLevelType == LevelManager.LevelType.Navigation)
         {
-            NavigationGUICoordinator.Instance.EventManager.Fire(NavigationGUIEnum.EventType.CloseMemberDescription);
+            NavigationGUICoordinator.Instance.EventManager.Fire(SimulationEventManager.Slot.CloseMemberDescription);
             NavigationGUICoordinator.Instance.OnMemberKilled();
         }
 

@@ -751,7 +751,7 @@ public partial class DBUtils : Singleton<DBUtils> {
                 UpdateCaptainCombatDices();
 
                 if (Singleton<LevelManager>.Instance.CurrentLevelType == LevelManager.LevelType.Navigation) {
-                    Singleton<NavigationGUICoordinator>.Instance.EventManager.Fire((int)EventsData.EventType.SailingCaptainLevelUp);
+                    Singleton<NavigationGUICoordinator>.Instance.EventManager.Fire((int)SimulationEventManager.Slot.SailingCaptainLevelUp);
                 }
             }
 
@@ -773,7 +773,7 @@ public partial class DBUtils : Singleton<DBUtils> {
                 // The sailing level-up event is only fired during navigation. In other scenes only
                 // the stats and HP change.
                 if (Singleton<LevelManager>.Instance.CurrentLevelType == LevelManager.LevelType.Navigation) {
-                    Singleton<NavigationGUICoordinator>.Instance.EventManager.Fire((int)EventsData.EventType.SailingCrewMemberLevelUp);
+                    Singleton<NavigationGUICoordinator>.Instance.EventManager.Fire((int)SimulationEventManager.Slot.SailingCrewMemberLevelUp);
                 }
             }
         }

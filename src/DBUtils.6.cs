@@ -164,11 +164,11 @@ public partial class DBUtils : Singleton<DBUtils>
         int nationalityCaptainFactor = 0;
         // The captain's nationality trait is judged against USA sailors, not against the crew.
         // Xenophilous applies to USA sailors and Xenophobic to everyone else.
-        if (HasTrait(-1, CrewTraitSpecsDB.CrewTraitType.Xenophilous) && member.Nationality == CrewClassDB.Nationality.USA)
+        if (HasTrait(-1, CrewTraitSpecsDB.CrewTraitType.Xenophilous) && member.Nationality == NationDB.NationType.USA)
         {
             nationalityCaptainFactor = (int)valueTrait.GetParameter(CrewTraitSpecsDB.CrewTraitType.Xenophilous, captain: true);
         }
-        else if (HasTrait(-1, CrewTraitSpecsDB.CrewTraitType.Xenophobic) && member.Nationality != CrewClassDB.Nationality.USA)
+        else if (HasTrait(-1, CrewTraitSpecsDB.CrewTraitType.Xenophobic) && member.Nationality != NationDB.NationType.USA)
         {
             nationalityCaptainFactor = (int)valueTrait.GetParameter(CrewTraitSpecsDB.CrewTraitType.Xenophobic, captain: true);
         }

@@ -684,8 +684,8 @@ public partial class DBUtils : Singleton<DBUtils>
 		int newDicePointsInFaces = 0;
 		foreach (CombatAttackDiceFace face in faces)
 		{
-			//Assign only Weapon and Sailing types of faces
-			if (face.Face == CombatAttackDice.FaceType.Weapon || face.Face == CombatAttackDice.FaceType.Sailing)
+			//Assign only Hunting (weapon) and Sailing types of faces
+			if (face.Face == CombatAttackDice.FaceType.Hunting || face.Face == CombatAttackDice.FaceType.Sailing)
 			{
 				newDicePointsInFaces += face.Value;
 			}

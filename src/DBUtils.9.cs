@@ -751,7 +751,7 @@ public partial class DBUtils : Singleton<DBUtils>
 
         if (Singleton<LevelManager>.Instance.CurrentLevelType == LevelManager.LevelType.Navigation)
         {
-            Singleton<NavigationGUICoordinator>.Instance.EventManager.Fire(NavigationGUI.NavigationGUIEventType.TreasureChestUnlocked);
+            Singleton<NavigationGUICoordinator>.Instance.EventManager.Fire(SimulationEventManager.Slot.TreasureChestUnlocked);
         }
 
         return true;

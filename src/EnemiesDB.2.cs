@@ -26,4 +26,15 @@ public partial class EnemiesDB
 		actor = CombatActorSpec.ActorType.SpermWhale;
 		return false;
 	}
+
+	/// <summary>
+	/// The actor of the new combat that fights as this creature category (same names as above).
+	/// </summary>
+	public static bool ToCombatActor(EnemyCategory category, out NewCombatActorSpec.ActorType actor)
+	{
+		CombatActorSpec.ActorType old;
+		bool found = ToCombatActor(category, out old);
+		actor = (NewCombatActorSpec.ActorType)Enum.Parse(typeof(NewCombatActorSpec.ActorType), old.ToString());
+		return found;
+	}
 }

@@ -437,7 +437,8 @@ public class EffectString
         Random1Except,
         RandomMultiple,
         RandomMultipleExcept,
-        Special
+        Special,
+        Stop
     }
 
     public EventsData.EventEffectType Effect;

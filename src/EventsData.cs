@@ -110,6 +110,8 @@ public class EventsData : MonoBehaviour
 		RandomPlusSkillBased,
 		RandomPlusLevelBased,
 		RandomPlusUpgradeBased,
+		UseStateChance,
+		CharacterPresence
 	}
 
 	public enum EventOptionTarget

@@ -379,6 +379,154 @@ public class EventsDataDescriptor : MonoBehaviour
 		return Utils.GetCSVFromLists(bigList);
 	}
 	
+	/// <summary>
+	/// Fills EventsDatabase from the tables: the spec tables through GetEditorParamsSpec, one
+	/// category, sub-category or string a row after the header, and the Events table in the layout
+	/// GetCSVStringFromEvents writes. Runs before EventsData.Init, which needs the specs' source
+	/// types.
+	/// </summary>
+	[ContextMenu("Load events from CSV")]
+	public void LoadFromCSV()
+	{
+		EventsDatabase.PrerequisiteSpecs = GetEditorParamsSpec<EventPrerequisiteSpec2, EventsData.EventPrerequisiteType>(EventPrerequisitesSpec.text.SplitCsvGrid()).ToArray();
+		EventsDatabase.ChanceSpecs = GetEditorParamsSpec<EventChanceSpec, EventsData.EventChanceType>(EventChancesSpec.text.SplitCsvGrid()).ToArray();
+		EventsDatabase.EffectSpecs = GetEditorParamsSpec<EventEffectSpec2, EventsData.EventEffectType>(EventEffectsSpec.text.SplitCsvGrid()).ToArray();
+
+		string[,] csv = EventCategories.text.SplitCsvGrid();
+		List<EventCategory> categories = new List<EventCategory>();
+		for (int row = 1; row < csv.GetUpperBound(1); row++)
+		{
+			EventCategory category = new EventCategory();
+			category.Type = (EventCategory.CategoryType)System.Enum.Parse(typeof(EventCategory.CategoryType), csv[0, row], true);
+			category.SpecialCase = (EventCategory.SpecialCaseType)System.Enum.Parse(typeof(EventCategory.SpecialCaseType), csv[1, row], true);
+			category.BaseChance = int.Parse(csv[2, row]);
+			EventCategoryImage image = CategoryImages.FirstOrDefault(c => c.Category == category.Type);
+			category.Image = image != null ? image.Image : null;
+			categories.Add(category);
+		}
+		EventsDatabase.Categories = categories.ToArray();
+
+		csv = EventSubCategories.text.SplitCsvGrid();
+		List<EventSubCategory> subCategories = new List<EventSubCategory>();
+		for (int row = 1; row < csv.GetUpperBound(1); row++)
+		{
+			EventSubCategory subCategory = new EventSubCategory();
+			subCategory.Type = (EventSubCategory.SubCategoryType)System.Enum.Parse(typeof(EventSubCategory.SubCategoryType), csv[0, row], true);
+			subCategory.Category = (EventCategory.CategoryType)System.Enum.Parse(typeof(EventCategory.CategoryType), csv[1, row], true);
+			subCategory.SleepingDays = int.Parse(csv[2, row]);
+			subCategory.Image = GetEventSubCategoryIcon(subCategory.Type, subCategory.Category);
+			subCategories.Add(subCategory);
+		}
+		EventsDatabase.SubCategories = subCategories.ToArray();
+
+		// Effect, special case, popup 2 text, tooltip text; an empty text is no entry.
+		csv = EventsEffectStrings.text.SplitCsvGrid();
+		List<EffectString> popup2Strings = new List<EffectString>();
+		List<EffectString> tooltipStrings = new List<EffectString>();
+		for (int row = 1; row < csv.GetUpperBound(1); row++)
+		{
+			for (int col = 2; col <= 3; col++)
+			{
+				if (csv[col, row] == string.Empty)
+					continue;
+				EffectString effectString = new EffectString();
+				effectString.Effect = (EventsData.EventEffectType)System.Enum.Parse(typeof(EventsData.EventEffectType), csv[0, row], true);
+				effectString.SpecialCase = (EffectString.SpecialCaseType)System.Enum.Parse(typeof(EffectString.SpecialCaseType), csv[1, row], true);
+				effectString.Text = csv[col, row];
+				(col == 2 ? popup2Strings : tooltipStrings).Add(effectString);
+			}
+		}
+		EventsDatabase.Popup2EffectStrings = popup2Strings.ToArray();
+		EventsDatabase.TooltipEffectStrings = tooltipStrings.ToArray();
+
+		csv = EventsTargetStrings.text.SplitCsvGrid();
+		List<TargetString> targetStrings = new List<TargetString>();
+		for (int row = 1; row < csv.GetUpperBound(1); row++)
+		{
+			TargetString targetString = new TargetString();
+			targetString.Target = (EventsData.EventTarget)System.Enum.Parse(typeof(EventsData.EventTarget), csv[0, row], true);
+			targetString.Text = csv[1, row];
+			targetStrings.Add(targetString);
+		}
+		EventsDatabase.TooltipTargetStrings = targetStrings.ToArray();
+
+		EventsDatabase.Events = GetEventsFromCSV(Events.text.SplitCsvGrid()).ToArray();
+	}
+
+	/// <summary>
+	/// Reads the rows GetCSVStringFromEvents writes: a row with an ID starts an event, and the item
+	/// from column 4 on belongs to the event until its first Option, then to the last option (an
+	/// Effect to its last Outcome).
+	/// </summary>
+	List<EventInfo2> GetEventsFromCSV(string[,] csv)
+	{
+		List<EventInfo2> events = new List<EventInfo2>();
+		EventInfo2 newEvent = null;
+		EventOption2 option = null;
+		EventOutcome outcome = null;
+
+		for (int row = 0; row < csv.GetUpperBound(1); row++)
+		{
+			if (csv[0, row] != string.Empty)
+			{
+				newEvent = new EventInfo2(csv[0, row], (EventSubCategory.SubCategoryType)System.Enum.Parse(typeof(EventSubCategory.SubCategoryType), csv[2, row], true));
+				newEvent.Description = csv[1, row];
+				newEvent.OnlyInChains = bool.Parse(csv[3, row]);
+				events.Add(newEvent);
+				option = null;
+				outcome = null;
+			}
+
+			switch (csv[4, row])
+			{
+			case "Prerequisite":
+				EventPrerequisite2 prerequisite = GetParametersFromCSV<EventPrerequisite2, EventPrerequisiteSpec2, EventsData.EventPrerequisiteType>(csv, EventsDatabase.PrerequisiteSpecs, 5, row);
+				if (option != null)
+					option.Prerequisites = option.Prerequisites.Concat(new[] { prerequisite }).ToArray();
+				else
+					newEvent.Prerequisites = newEvent.Prerequisites.Concat(new[] { prerequisite }).ToArray();
+				break;
+			case "Mark":
+				EventMark mark = new EventMark();
+				mark.Actor = (EventMark.ActorMarkType)System.Enum.Parse(typeof(EventMark.ActorMarkType), csv[5, row], true);
+				mark.PrerequisiteNum = int.Parse(csv[6, row]);
+				if (option != null)
+					option.Marks = option.Marks.Concat(new[] { mark }).ToArray();
+				else
+					newEvent.Marks = newEvent.Marks.Concat(new[] { mark }).ToArray();
+				break;
+			case "Option":
+				option = new EventOption2();
+				option.Description = csv[5, row];
+				option.ActiveTooltip = csv[6, row].Replace("\\n", "\n");
+				option.InactiveTooltip = csv[7, row].Replace("\\n", "\n");
+				newEvent.Options = newEvent.Options.Concat(new[] { option }).ToArray();
+				outcome = null;
+				break;
+			case "Chance":
+				option.Chance = GetParametersFromCSV<EventChance, EventChanceSpec, EventsData.EventChanceType>(csv, EventsDatabase.ChanceSpecs, 5, row);
+				break;
+			case "Outcome":
+				outcome = new EventOutcome();
+				outcome.Popup2Description = csv[5, row];
+				option.Outcomes = option.Outcomes.Concat(new[] { outcome }).ToArray();
+				break;
+			case "Effect":
+				EventEffect2 effect = GetParametersFromCSV<EventEffect2, EventEffectSpec2, EventsData.EventEffectType>(csv, EventsDatabase.EffectSpecs, 6, row);
+				effect.Target = (EventsData.EventTarget)System.Enum.Parse(typeof(EventsData.EventTarget), csv[5, row], true);
+				outcome.Effects = outcome.Effects.Concat(new[] { effect }).ToArray();
+				break;
+			case "Target":
+				EventPrerequisiteTarget target = new EventPrerequisiteTarget();
+				target.Target = (EventsData.EventOptionTarget)System.Enum.Parse(typeof(EventsData.EventOptionTarget), csv[5, row], true);
+				target.PrerequisiteNum = int.Parse(csv[6, row]);
+				option.Targets = option.Targets.Concat(new[] { target }).ToArray();
+				break;
+			}
+		}
+		return events;
+	}
+
 	[ContextMenu("Save events to CSV")]
 	public void SaveToCSV()
 	{

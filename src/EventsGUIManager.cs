@@ -89,7 +89,7 @@ public class EventsGUIManager : GUIManager
 	public void ShowPopup1(EventInfo2 ev, int optionNumber)
 	{
 		activePopup = null;
-		List<TaggedGUIComponent> gUIComponentsByID = GetGUIComponentsByID(0, global: false);
+		List<TaggedGUIComponent> gUIComponentsByID = GetGUIComponentsByID(0, sortByIndex: false);
 		foreach (TaggedGUIComponent item in gUIComponentsByID)
 		{
 			EventTitleGUIComponent eventTitleGUIComponent = (EventTitleGUIComponent)item.component;
@@ -312,7 +312,7 @@ public class EventsGUIManager : GUIManager
 	/// </summary>
 	public void HidePopup2()
 	{
-		List<TaggedGUIComponent> gUIComponentsByID = GetGUIComponentsByID(2, global: false);
+		List<TaggedGUIComponent> gUIComponentsByID = GetGUIComponentsByID(2, sortByIndex: false);
 		foreach (TaggedGUIComponent item in gUIComponentsByID)
 		{
 			item.component.gameObject.SetActive(false);
@@ -446,7 +446,7 @@ public class EventsGUIManager : GUIManager
 
 	protected override void Init()
 	{
-		List<TaggedGUIComponent> gUIComponentsByID = GetGUIComponentsByID(0, global: false);
+		List<TaggedGUIComponent> gUIComponentsByID = GetGUIComponentsByID(0, sortByIndex: false);
 		foreach (TaggedGUIComponent item in gUIComponentsByID)
 		{
 			item.component.gameObject.SetActive(false);

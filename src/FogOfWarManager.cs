@@ -161,14 +161,14 @@ public class FogOfWarManager : MonoBehaviour
 
 	void OnEnable()
 	{
-		SimEventManager.RegisterTo(OnShipChangedTile, (int)EventManager.EventType.OnShipChangedNode);
-		SimEventManager.RegisterTo(OnDateChanged, (int)EventManager.EventType.LevelDateChanged);
+		SimEventManager.RegisterTo(OnShipChangedTile, (int)BaseSimulationEventManager.Slot.ShipChangedNode);
+		SimEventManager.RegisterTo(OnDateChanged, (int)BaseSimulationEventManager.Slot.DateChanged);
 	}
 	
 	void OnDisable()
 	{
-		SimEventManager.UnregisterTo(OnShipChangedTile, (int)EventManager.EventType.OnShipChangedNode);
-		SimEventManager.UnregisterTo(OnDateChanged, (int)EventManager.EventType.LevelDateChanged);
+		SimEventManager.UnregisterTo(OnShipChangedTile, (int)BaseSimulationEventManager.Slot.ShipChangedNode);
+		SimEventManager.UnregisterTo(OnDateChanged, (int)BaseSimulationEventManager.Slot.DateChanged);
 	}
 	
 	void Awake()

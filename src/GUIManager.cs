@@ -129,6 +129,10 @@ public abstract class GUIManager : MonoBehaviour {
 		}
 	}
 
+	public void SetComponentsDirty(Enum ID) {
+		SetComponentsDirty(Convert.ToInt32(ID));
+	}
+
 	// Call this function to notify this manager all gui components should be updated after next OnGUI
 	public void SetAllComponentsDirty() {
 		allGUIDirty = true;
@@ -149,7 +153,7 @@ public abstract class GUIManager : MonoBehaviour {
 	bool allGUIDirty = false;
 
 	// Returns a string containing the tooltip related to that ID and filled with the parameters
-	public string GetFilledTooltip(int ID, string[] parameters) {
+	public string GetFilledTooltip(int ID, params string[] parameters) {
 		tooltip.Length = 0;
 		// The tooltip text is a composite format string, so {0}, {1} and so on are filled from
 		// parameters. A placeholder beyond the length of parameters throws FormatException.
@@ -280,7 +284,7 @@ public abstract class GUIManager : MonoBehaviour {
 	}
 
 	// Get all components linked to this gui that have the parameter ID and index
-	public TaggedGUIComponent GetGUIComponentByIDandIndex(int ID, int index) {
+	public TaggedGUIComponent GetGUIComponentByIDandIndex(int ID, int index = 0) {
 		foreach (var comp in GUIComponents)
 			if (comp.ID == ID && comp.index == index)
 				return comp;

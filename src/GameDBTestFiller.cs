@@ -68,7 +68,7 @@ public class GameDBTestFiller : MonoBehaviour {
             // Replaces the object made on the line above.
             member = new CrewMember();
             member.ID = i;
-            member.Name = startLanguage.Names.GetRandomArrayElement<string>();
+            member.Name = Utils.GetRandomArrayElement<string>(startLanguage.Names);
             member.Class = Utils.GetRandomEnumElement<CrewClassDB.ClassType>();
             // Cabin boys always start at 0 XP. The others draw from 3500 to 5499, since the int
             // Range excludes the upper bound.
@@ -99,7 +99,7 @@ public class GameDBTestFiller : MonoBehaviour {
                 CrewMember member = new CrewMember();
                 // IDs continue on from the hired block, so every ID stays equal to its list index.
                 member.ID = crewList.Count;
-                member.Name = startLanguage.Names.GetRandomArrayElement<string>();
+                member.Name = Utils.GetRandomArrayElement<string>(startLanguage.Names);
                 member.Class = cType;
                 member.XP = (member.Class == CrewClassDB.ClassType.CabinBoy) ? 0 : UnityEngine.Random.Range(3500, 5500);                
                 CrewClassDB memberClassInfo = SDB.GetClassFromType(member.Class);

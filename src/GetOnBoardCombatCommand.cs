@@ -51,7 +51,7 @@ public class GetOnBoardCombatCommand : CombatCommand {
 	}
 	
 	public override bool CanChangeTargetEntity(CombatEntity target, ref Vector3 pos) {
-		if (target.GetEntityType() != CombatManager.EntityType.Whaleboat ) {
+		if (target.GetEntityType() != CombatManager.Entity.WhaleBoat ) {
 			return false;
 		}
 

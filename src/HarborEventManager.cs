@@ -32,6 +32,14 @@ public class HarborEventManager : EventManager
 		RefreshTavern = 15,
 		AnimationComplete = 16,
 		StatsApplied = 17,
+		OpenNavReport = 18,
+		CloseNavReport = 19,
+	}
+
+	public enum HarborGUIType
+	{
+		DEF_NAV_REPORT = (int)Slot.OpenNavReport,
+		DEF_CLOSE_NAV_REPORT = (int)Slot.CloseNavReport,
 	}
 
 	public enum HarborEvent

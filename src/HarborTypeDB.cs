@@ -12,6 +12,7 @@ public class HarborTypeDB
 
 	public enum HarborTypeID
 	{
+		Unknown = -1,
 		City = 0,
 		WhalingStation,
 		SafeDock

@@ -202,7 +202,7 @@ public class HarpoonCombatCommand : CombatCommand
             CombatEntity en = c.GetComponent<CombatEntity>();
             if (en == null || en == target || en == entity)
                 continue;
-            if (en.GetEntityType() != CombatManager.Entity.Whaleboat && en.GetEntityType() != CombatManager.Entity.ManOverBoard)
+            if (en.GetEntityType() != CombatManager.Entity.WhaleBoat && en.GetEntityType() != CombatManager.Entity.ManOverBoard)
                 continue;
 
             possibleTargets.Add(en);

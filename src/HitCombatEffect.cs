@@ -63,7 +63,7 @@ public class HitCombatEffect : CombatEffect
         EndPosition = entity.Manager.GetMoveAwayPosition(entity, MoveAwayDir, MaxAngleMove, MaxAngleYaw, ref EndDirection,
             MinDistance, MaxDistanceMultiplier);
 
-        if (entity.GetEntityType() == CombatManager.Entity.Whaleboat)
+        if (entity.GetEntityType() == CombatManager.Entity.WhaleBoat)
         {
             entity.SetAnimationParameter(HitForceHash, velocityT);
             entity.SetAnimationParameter(HitDirHash, angleFactor);
@@ -101,7 +101,7 @@ public class HitCombatEffect : CombatEffect
         if (entity.GetEntityType() != CombatManager.Entity.ManOverBoard)
             entity.RemoveEffect(GetEffectType());
 
-        if (entity.GetEntityType() == CombatManager.Entity.Whaleboat)
+        if (entity.GetEntityType() == CombatManager.Entity.WhaleBoat)
             entity.TriggerAnimation(endHitHash);
     }
 

@@ -19,11 +19,11 @@ public class HourglassManager : MonoBehaviour {
 
 	private void OnEnable() {
 		simEventManager = FindObjectOfType<SimulationEventManager>();
-		simEventManager.RegisterTo(OnResume, EventManager.Event.Resume);
+		simEventManager.RegisterTo(OnResume, SimulationEventManager.SimulationEvent.Resumed);
 	}
 
 	private void OnDisable() {
-		simEventManager.UnregisterTo(OnResume, EventManager.Event.Resume);
+		simEventManager.UnregisterTo(OnResume, SimulationEventManager.SimulationEvent.Resumed);
 	}
 	#endregion
 

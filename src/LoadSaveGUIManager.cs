@@ -319,15 +319,15 @@ public class LoadSaveGUIManager : GUIManager
 		{
 			guiComp.Change(string.Empty);
 		}
-		else if (save.FileName.StartsWith(".\\" + SwitchPhaseManager.AutoSavePrefix))
+		else if (save.FileName.StartsWith("." + Path.DirectorySeparatorChar + SwitchPhaseManager.AutoSavePrefix))
 		{
 			guiComp.Change(Singleton<LoadSaveGUISingleton>.Instance.AutoSaveSpecialText);
 		}
-		else if (save.FileName.StartsWith(".\\" + SwitchPhaseManager.QuickSavePrefix))
+		else if (save.FileName.StartsWith("." + Path.DirectorySeparatorChar + SwitchPhaseManager.QuickSavePrefix))
 		{
 			guiComp.Change(Singleton<LoadSaveGUISingleton>.Instance.QuickSaveSpecialText);
 		}
-		else if (save.FileName.StartsWith(".\\" + SwitchPhaseManager.IronmanSavePrefix))
+		else if (save.FileName.StartsWith("." + Path.DirectorySeparatorChar + SwitchPhaseManager.IronmanSavePrefix))
 		{
 			guiComp.Change(Singleton<LoadSaveGUISingleton>.Instance.IronmanSaveSpecialText);
 		}
@@ -594,7 +594,7 @@ public class LoadSaveGUIManager : GUIManager
 		// Saving lists only ordinary saves, since auto, quick and ironman files must not be
 		// offered for overwriting; loading lists every ".save" file.
 		string[] rightFiles = (from f in Directory.GetFiles(".")
-			where f.EndsWith(".save") && (isLoad || (!f.StartsWith(".\\" + SwitchPhaseManager.AutoSavePrefix) && !f.StartsWith(".\\" + SwitchPhaseManager.QuickSavePrefix) && !f.StartsWith(".\\" + SwitchPhaseManager.IronmanSavePrefix)))
+			where f.EndsWith(".save") && (isLoad || (!f.StartsWith("." + Path.DirectorySeparatorChar + SwitchPhaseManager.AutoSavePrefix) && !f.StartsWith("." + Path.DirectorySeparatorChar + SwitchPhaseManager.QuickSavePrefix) && !f.StartsWith("." + Path.DirectorySeparatorChar + SwitchPhaseManager.IronmanSavePrefix)))
 			select f).ToArray();
 		// Drops cached entries whose files were deleted or are filtered out for the current mode.
 		saveFiles.RemoveAll((SaveFile f) => !rightFiles.Contains(f.FileName));

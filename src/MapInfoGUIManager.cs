@@ -148,7 +148,7 @@ public class MapInfoGUIManager : GUIManager
 		// The first wind spec with a tile at this cell is used. If no spec covers the cell, it
 		// counts as no wind.
 		WindSpec					curWind = gameStaticDB.Winds.Specs.FirstOrDefault(s => s.AffectedTiles.FirstOrDefault(t => t.X == curCell.X && t.Y == curCell.Y) != null);
-		if (curWind == null || curWind.Prevailing == PrevailingType.PREVAILING_TYPE_DO_NOTHING)
+		if (curWind == null || curWind.Prevailing == WindsManager.PrevailingWindType.NoPrevailingWind)
 		{
 			// The inactive entry stands for no wind or a wind that does nothing.
 			out_Item = Singleton<MapInfoGUISingleton>.Instance.Items.First(i => i.EntrySlot == 2 && i.EntryActive == false);

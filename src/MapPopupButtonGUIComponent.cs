@@ -6,6 +6,8 @@ using UnityEngine.Events;
 /// </summary>
 public class MapPopupButtonGUIComponent : GUIComponent
 {
+	public GameObject UITextObject;
+	public GameObject UISpriteObject;
 	public int									UIIndex;
 	public MapPopupGUIManager.MapPopupGUIType 	GUIType;
 

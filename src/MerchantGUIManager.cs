@@ -244,12 +244,12 @@ public class MerchantGUIManager : GUIManager
 		harborEventManager = UnityEngine.Object.FindObjectOfType<HarborEventManager>();
 		// Opening the screen is driven by the harbour event; the handler is removed again in
 		// OnDisable so a disabled manager does not react.
-		harborEventManager.RegisterTo(base.ShowGUI, HarborEventManager.HarborEvent.ShowMerchantGUI);
+		harborEventManager.RegisterTo(ShowGUI, HarborEventManager.HarborEvent.ShowMerchantGUI);
 	}
 
 	void OnDisable()
 	{
-		harborEventManager.UnregisterTo(base.ShowGUI, HarborEventManager.HarborEvent.ShowMerchantGUI);
+		harborEventManager.UnregisterTo(ShowGUI, HarborEventManager.HarborEvent.ShowMerchantGUI);
 	}
 
 	protected override void OnLevelLoaded ()

@@ -123,14 +123,14 @@ public class NavReportGUIManager : GUIManager
 		CrewNewsList = new List<NavReportCrewNewsItem>();
 		oilPriceManager = FindObjectOfType<OilPriceManagerHarbor>();
 		harborEventManager = FindObjectOfType<HarborEventManager>();
-		harborEventManager.RegisterTo(ShowGUI, HarborGUIType.DEF_NAV_REPORT);
+		harborEventManager.RegisterTo(ShowGUI, HarborEventManager.HarborGUIType.DEF_NAV_REPORT);
 		notificationsHandler = FindObjectOfType<HarborNotificationsHandler>();
 		tutorialPopupManager = FindObjectOfType<TutorialPopupManager>();
 	}
 
 	private void OnDisable()
 	{
-		harborEventManager.UnregisterTo(ShowGUI, HarborGUIType.DEF_NAV_REPORT);
+		harborEventManager.UnregisterTo(ShowGUI, HarborEventManager.HarborGUIType.DEF_NAV_REPORT);
 	}
 
 	/// <summary>
@@ -615,7 +615,7 @@ public class NavReportGUIManager : GUIManager
 		// Lays are recomputed after departing members have been removed, so they cover only the
 		// remaining crew.
 		Singleton<DBUtils>.Instance.UpdateAllCurrentLays();
-		harborEventManager.Fire(HarborGUIType.DEF_CLOSE_NAV_REPORT);
+		harborEventManager.Fire(HarborEventManager.HarborGUIType.DEF_CLOSE_NAV_REPORT);
 		
 		return true;
 	}

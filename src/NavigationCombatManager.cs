@@ -241,7 +241,7 @@ public class NavigationCombatManager : MonoBehaviour {
 	                  int victoryParam, float challengeRating, List<NewCombatSpecialRuleSpec.SpecialRule> specialRules) {
 		// An early return here leaves the manager untouched. None of the fields set below are
 		// applied.
-		if (CombatManager2.Result == NewCombatManager.CombatResult.None || CombatManager2.Result == NewCombatManager.CombatResult.PostCombat) {
+		if (CombatManager2.Result == NewCombatManager.CombatResult.Going || CombatManager2.Result == NewCombatManager.CombatResult.PostCombat) {
 			return;
 		}
 		

@@ -27,12 +27,12 @@ public class NavigationGameOverManager : MonoBehaviour
 		SimEventManager = UnityEngine.Object.FindObjectOfType<SimulationEventManager>();
 		// Registration happens in OnEnable and removal in OnDisable so the handler is never left
 		// subscribed to a disabled object.
-		SimEventManager.RegisterTo(OnDateChanged, EventManager.EventType.DateChanged);
+		SimEventManager.RegisterTo(OnDateChanged, BaseSimulationEventManager.Slot.DateChanged);
 	}
 
 	private void OnDisable()
 	{
-		SimEventManager.UnregisterTo(OnDateChanged, EventManager.EventType.DateChanged);
+		SimEventManager.UnregisterTo(OnDateChanged, BaseSimulationEventManager.Slot.DateChanged);
 	}
 
 	private void OnDateChanged()

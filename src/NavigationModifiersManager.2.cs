@@ -55,13 +55,13 @@ public class NavigationModifiersManager : MonoBehaviour {
 
     void OnEnable() {
         simEventManager = FindObjectOfType<SimulationEventManager>();
-        simEventManager.RegisterTo(OnDateChanged, e2.SimulationProcess.ManageBeginDay);
-        simEventManager.RegisterTo(OnCombatFinished, e2.OtherEvents.OnCombatFinished);
+        simEventManager.RegisterTo(OnDateChanged, BaseSimulationEventManager.Slot.DateChanged);
+        simEventManager.RegisterTo(OnCombatFinished, BaseSimulationEventManager.Slot.CombatFinished);
     }
 
     void OnDisable() {
-        simEventManager.UnregisterTo(OnDateChanged, e2.SimulationProcess.ManageBeginDay);
-        simEventManager.UnregisterTo(OnCombatFinished, e2.OtherEvents.OnCombatFinished);
+        simEventManager.UnregisterTo(OnDateChanged, BaseSimulationEventManager.Slot.DateChanged);
+        simEventManager.UnregisterTo(OnCombatFinished, BaseSimulationEventManager.Slot.CombatFinished);
     }
 
     GameObject CreateModifierObject(Modifier modifier) {
@@ -642,7 +642,7 @@ public class NavigationModifiersManager : MonoBehaviour {
 
     void CheckVisibilityChangeOnLastCombat() {
         CombatItem LastCombat = gameDB.CombatHistory.GetLastCombat();
-        if (LastCombat != null && LastCombat.Type == CombatInfo.CombatType.ModifierBased &&
+        if (LastCombat != null && LastCombat.Type == CombatItem.CombatType.Normal &&
             LastCombat.IDModifier != -1) {
             Modifier mod = gameDB.Modifiers.Modifiers.Slinq().Where(m => m.ID == LastCombat.IDModifier).FirstOrDefault();
             if (mod != null) {

@@ -236,7 +236,7 @@ public class NewCombatAI : MonoBehaviour {
 		if (inout_Command == null) {return;}
 
 		List<int> allTargets = Manager.GetAllSingleTargetsForCommand (inout_Command);
-		List<CombatHistoryItem> pastAttacks = History.Items.Where (i => i.Item == NewCombatHistory.HistoryItemType.Damage && i.IDTargets.Contains (inout_Command.IDIssuer)).OrderByDescending(i => i.Turn).ToList ();	
+		List<CombatHistoryItem> pastAttacks = History.Items.Where (i => i.Item == NewCombatHistory.ItemType.DamageDealt && i.IDTargets.Contains (inout_Command.IDIssuer)).OrderByDescending(i => i.Turn).ToList ();	
 
 		if (pastAttacks.Count == 0) {return;}
 		// The list is sorted by turn descending, so this equals the first item's turn.
@@ -253,7 +253,7 @@ public class NewCombatAI : MonoBehaviour {
 		List<int> allTargets = Manager.GetAllSingleTargetsForCommand (inout_Command);
 		// Uses the first matching history item, so it keeps targeting whoever this issuer damaged
 		// first.
-		CombatHistoryItem damageDealt = History.Items.FirstOrDefault (i => i.Item == NewCombatHistory.HistoryItemType.Damage && i.IDIssuer == inout_Command.IDIssuer);
+		CombatHistoryItem damageDealt = History.Items.FirstOrDefault (i => i.Item == NewCombatHistory.ItemType.DamageDealt && i.IDIssuer == inout_Command.IDIssuer);
 
 		if (damageDealt != null) {
 			out_Targets.AddRange (allTargets.Where (t => damageDealt.IDTargets.Contains (t)));

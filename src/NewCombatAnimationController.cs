@@ -744,7 +744,7 @@ public class NewCombatAnimationController : MonoBehaviour {
         // The rope slot is the status's position among all Fastened statuses. If the status is not
         // in that list, the index is -1.
         var index = Manager.Statuses.Where(s => s.Status == NewCombatStatusSpec.StatusType.Fastened).ToList().IndexOf(instance.Status);
-        var ropeGui = GUIManager.GetGUIComponentByIDandIndex((int)Combat2GUIManager.CombatGUIType.Rope, index).component;
+        var ropeGui = GUIManager.GetGUIComponentByIDandIndex((int)Combat2GUIManager.CombatGUIType.FastenRope, index).component;
         var gui = GetGUIComponentOnObjectHierarchy(behaviour, ropeGui.gameObject, guiIndex);
         return gui;
     }
@@ -994,8 +994,8 @@ public class NewCombatAnimationController : MonoBehaviour {
         if (command == null || in_Instance.Effect.Source != NewCombatEffectSpec.EffectSource.Command)
             return;
         var issuerActor = Manager.Actors.First(a => a.ID == command.IDIssuer);
-        // Skips commands issued by Party1, so only the other side animates.
-        if (issuerActor.Side == NewCombatActorSpec.ActorSide.Party1)
+        // Skips commands issued by the player, so only the other side animates.
+        if (issuerActor.Side == NewCombatManager.CombatSide.Player)
             return;
         var commandObj = GUIManager.GetCommandGameObjectFromCommand(command);
         var guiComp = GetGUIComponentOnObjectHierarchy(in_Behaviour, commandObj, 0);
@@ -1195,9 +1195,9 @@ public class NewCombatAnimationController : MonoBehaviour {
     }
 
     private void AbilityEffect_LearningPath() {
-        // Requires another productive command that shares a target with this effect.
+        // Requires another attack command that shares a target with this effect.
         out_AbilityStatusCheck = in_Effect.Source == NewCombatEffectSpec.EffectSource.Command &&
-                                 Manager.Commands.FirstOrDefault(c => CombatUtils.GetCommandCategory(c.CommandType) == NewCombatCommandSpec.CommandCategory.Productive &&
+                                 Manager.Commands.FirstOrDefault(c => CombatUtils.GetCommandCategory(c.CommandType) == NewCombatCommandCategorySpec.CommandCategory.Attack &&
                                                                       c.IDTargets.Count(t => in_Effect.IDTargets.Contains(t)) > 0 &&
                                                                       in_Effect.IDCommandStatus != c.ID) != null;
     }

@@ -45,7 +45,7 @@ public class NewCombatCommandSpec
     public NewCombatManager Manager;
     public NewCombatSpecs Specs;
 
-    public enum CommandActivationType { OnResolve, OnAttack, OnAttacked, OnYoungMateAttacked, OnEndTurn }
+    public enum CommandActivationType { OnResolve, OnAttack, OnAttacked, OnYoungMateAttacked, OnEndTurn, OnDamaged }
 
     /// <summary>
     /// With staticOnly, only prerequisites whose spec is Static are checked; prerequisites marked

@@ -1405,7 +1405,7 @@ public class NewCombatEffectSpec {
       NewCombatCommandSpec newCombatCommandSpec = Manager.Specs.CommandSpecs.First((NewCombatCommandSpec c) => c.Command == curCommand.CommandType);
       // An attack command being resolved triggers damage back on its issuer if any of its targets
       // is among this effect's targets.
-      if (newCombatCommandSpec.Category == NewCombatCommandSpec.CommandCategory.Attack && curCommand.IDTargets.Count((int t) => in_Effect.IDTargets.Contains(t)) > 0) {
+      if (newCombatCommandSpec.Category == NewCombatCommandCategorySpec.CommandCategory.Attack && curCommand.IDTargets.Count((int t) => in_Effect.IDTargets.Contains(t)) > 0) {
         NewCombatEffect newCombatEffect = new NewCombatEffect(in_Effect){
           Effect2 = EffectType2.CheckDealDamage
         };

@@ -39,7 +39,7 @@ public class NewCombatHistory : NewCombatListener{
 	List<CombatHistoryItem> out_Items;
 
 	public void Init(){
-		Manager.RegisterToListeners(this);
+		Manager.RegisterToListeners(this, 0);
 		EffectResolvedCallbacks=Utils.GetActionsFromEnum<NewCombatEffectSpec.EffectType2>(this,"EffectResolved_");
 		out_Items=new List<CombatHistoryItem>();
 	}

@@ -779,7 +779,7 @@ public class NewCombatManager : MonoBehaviour
 		List<NewCombatActor> combatActors = this.Actors.Where((NewCombatActor a) => this.CombatUtils.GetActorCategories(a).Contains(NewCombatActorSpec.ActorCategory.CrewMember)).ToList<NewCombatActor>();
 		List<NewCombatEffect> newEffects = new List<NewCombatEffect>();
 		// Pirate encounters use the disordered form of retreat.
-		NewCombatStatusSpec.StatusType status = (this.CombatUtils.GetEncounterType() == EnemiesDB.EnemyType.Pirate) ? NewCombatStatusSpec.StatusType.DisorderedRetreat : NewCombatStatusSpec.StatusType.Retreat;
+		NewCombatStatusSpec.StatusType status = (this.CombatUtils.GetEncounterType() == EnemiesDB.EnemyType.Pirate) ? NewCombatStatusSpec.StatusType.Surrender : NewCombatStatusSpec.StatusType.Escaping;
 		foreach (NewCombatActor combatActor in combatActors)
 		{
 			NewCombatEffect checkStatus = new NewCombatEffect(NewCombatEffectSpec.EffectType2.CheckAddStatus);

@@ -515,7 +515,7 @@ public class NewCombatModifierManager : MonoBehaviour
             // Counts every StatusDamageReceived history entry that names the issuer, across the
             // whole combat. Three hits with Parameters[0] = 10 give 30 percent.
             int hitsReceived = Manager.History.Items.Count(i => 
-                i.Item == CombatHistoryItem.ItemType.StatusDamageReceived 
+                i.Item == NewCombatHistory.ItemType.DamageDealt 
                 && i.IDTargets.Contains(issuer.ID));
 
             return modifier.Parameters[0] * hitsReceived;

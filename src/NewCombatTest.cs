@@ -149,7 +149,7 @@ public class NewCombatTest : MonoBehaviour
 
 		// The listener is registered in Awake, so Manager must already be assigned in the
 		// inspector before the component loads, or this throws.
-		Manager.RegisterToListeners(Listener, CombatListenerSpec.CombatListenerType.Temporal);
+		Manager.RegisterToListeners(Listener, 1);
 	}
 
 	/// <summary>
@@ -216,7 +216,7 @@ public class NewCombatTest : MonoBehaviour
 	{
 		// First throws if a command's issuer ID has no matching actor, so every queued command is
 		// assumed to have a live issuer in Manager.Actors.
-		List<NewCombatCommandSpec.CommandType> commandsAvailable = Manager.Commands.Where(c => Manager.Actors.First(a => a.ID == c.IDIssuer).Side == NewCombatActorSpec.ActorSide.SIDE_ONE
+		List<NewCombatCommandSpec.CommandType> commandsAvailable = Manager.Commands.Where(c => Manager.Actors.First(a => a.ID == c.IDIssuer).Side == NewCombatManager.CombatSide.Player
 			&& c.IDTargets.Count == 0).Select(c => c.CommandType).ToList();
 
 		foreach(NewCombatCommandSpec.CommandType commandType in commandsAvailable)

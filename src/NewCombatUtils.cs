@@ -1125,7 +1125,7 @@ public class NewCombatUtils : MonoBehaviour
   return Specs.ConditionPots.First(p => p.Pot == pot).Conditions.Sum(p => p.Number);
  }
  
- public List<NewCombatActor> GetActorsFromSide(NewCombatManager.CombatSide side, bool includeParents)
+ public List<NewCombatActor> GetActorsFromSide(NewCombatManager.CombatSide side, bool includeParents = false)
  {
   List<NewCombatActor> result = Manager.Actors.Where(a => a.Side == side).ToList();
   if (includeParents == false)
@@ -1456,7 +1456,7 @@ public class NewCombatUtils : MonoBehaviour
   NewCombatActor mobyActor = Manager.Actors.FirstOrDefault(a => a.IDUniqueCharacter == moby.ID && a.ID == actor.ID);
   if (mobyActor == null || Manager.HasAbility(NewCombatAbilitySpec.AbilityType.BeyondNature, mobyActor.ID))
    return 0;
-  List<CombatHistoryItem> data = Manager.History.Items.Where(i => (i.Item == NewCombatHistory.ItemType.AbilityRemoved || (i.Item == NewCombatHistory.ItemType.CommandRemoved && i.Parameters[0] == (int)NewCombatCommandSpec.CommandType.AntecedentImmunityAbility)) && i.IDTargets.Contains(mobyActor.ID)).ToList();
+  List<CombatHistoryItem> data = Manager.History.Items.Where(i => (i.Item == NewCombatHistory.ItemType.AbilityRemoved || (i.Item == NewCombatHistory.ItemType.CommandRemoved && i.Parameters[0] == (int)NewCombatCommandSpec.CommandType.AbyssCloak)) && i.IDTargets.Contains(mobyActor.ID)).ToList();
   if (data.Count == 0)
    return 0;
   CombatHistoryItem latestItem = data.OrderByDescending(i => i.Turn).First();

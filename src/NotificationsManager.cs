@@ -67,7 +67,7 @@ public class NotificationsManager : MonoBehaviour
 
         // Fires LoadingFinished only when entries were added, not on removals.
         if (newNotifications.Count > 0)
-            SimEventManager.Fire(EventManager.EventType.LoadingFinished);
+            SimEventManager.Fire(BaseSimulationEventManager.Slot.NotificationsChanged);
 
         // The triggers and a GUI rebuild run only on change, keeping ticks with nothing new cheap.
         if (changed)

@@ -19,12 +19,12 @@ public class OilPriceManager : MonoBehaviour
 
     private void OnEnable()
     {
-        eventManager.RegisterTo(OnDateChanged, EventManager.EventType.DateChanged);
+        eventManager.RegisterTo(OnDateChanged, BaseSimulationEventManager.Slot.DateChanged);
     }
 
     private void OnDisable()
     {
-        eventManager.UnregisterTo(OnDateChanged, EventManager.EventType.DateChanged);
+        eventManager.UnregisterTo(OnDateChanged, BaseSimulationEventManager.Slot.DateChanged);
     }
 
     private void OnLevelLoaded()

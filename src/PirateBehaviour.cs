@@ -119,17 +119,17 @@ public class PirateBehaviour : ShipNavigation
     }
 
     void OnEnable() {
-        eventManager.RegisterTo(OnDateChanged, EventManager.EventType.EndOfDay);
-        eventManager.RegisterTo(OnCombatFinished, EventManager.EventType.CombatFinished);
-        eventManager.RegisterTo(OnPause, EventManager.EventType.Pause);
+        eventManager.RegisterTo(OnDateChanged, BaseSimulationEventManager.Slot.DateChanged);
+        eventManager.RegisterTo(OnCombatFinished, BaseSimulationEventManager.Slot.CombatFinished);
+        eventManager.RegisterTo(OnPause, BaseSimulationEventManager.Slot.Paused);
 
     }
 
     void OnDisable() {
         
-        eventManager.UnregisterTo(OnPause, EventManager.EventType.Pause);
-        eventManager.UnregisterTo(OnCombatFinished, EventManager.EventType.CombatFinished);
-        eventManager.UnregisterTo(OnDateChanged, EventManager.EventType.EndOfDay);
+        eventManager.UnregisterTo(OnPause, BaseSimulationEventManager.Slot.Paused);
+        eventManager.UnregisterTo(OnCombatFinished, BaseSimulationEventManager.Slot.CombatFinished);
+        eventManager.UnregisterTo(OnDateChanged, BaseSimulationEventManager.Slot.DateChanged);
     }
 
     #region State Machine Callbacks

@@ -24,12 +24,12 @@ public class PropagatePositionOnEndScroll : MonoBehaviour {
 
     private void OnEnable()
     {
-        uiEventManager.RegisterTo(OnEndScroll, UIEvent.EventType.EndScroll);
+        uiEventManager.RegisterTo(OnEndScroll, (int)UIEventManager.UIEvent.EndMapScroll);
     }
 
     private void OnDisable()
     {
-        uiEventManager.UnregisterTo(OnEndScroll, UIEvent.EventType.EndScroll);
+        uiEventManager.UnregisterTo(OnEndScroll, (int)UIEventManager.UIEvent.EndMapScroll);
     }
 
     void OnEndScroll()

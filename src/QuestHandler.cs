@@ -109,7 +109,7 @@ public class QuestHandler : MonoBehaviour
         // Send quest update event
         if (eventManager != null && StatusChanges.Count > 0)
         {
-            eventManager.Fire(GameSpecsDB.GameEventType.NEW_QUEST);
+            eventManager.Fire(SimulationEventManager.SimulationEvent.QuestChanged);
         }
 
         // Cleared after the loop, so queuing from inside the OnStateStart calls above would change
@@ -143,7 +143,7 @@ public class QuestHandler : MonoBehaviour
         // Send quest update event
         if (eventManager != null && StepChanges.Count > 0)
         {
-            eventManager.Fire(GameSpecsDB.GameEventType.NEW_QUEST);
+            eventManager.Fire(SimulationEventManager.SimulationEvent.QuestChanged);
         }
 
         StepChanges.Clear();
@@ -174,7 +174,7 @@ public class QuestHandler : MonoBehaviour
         // Send quest update event
         if (eventManager != null)
         {
-            eventManager.Fire(GameSpecsDB.GameEventType.NEW_QUEST);
+            eventManager.Fire(SimulationEventManager.SimulationEvent.QuestChanged);
         }
     }
 

@@ -35,7 +35,7 @@ public class RightWhaleboatCombatCommand : CombatCommand {
 	}
 
 	public override bool CanChangeTargetEntity(CombatEntity target, ref Vector3 pos) {
-		if(target.GetEntityType() != CombatManager.Entity.Whaleboat) {
+		if(target.GetEntityType() != CombatManager.Entity.WhaleBoat) {
 			return false;
 		}
 

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class ShipButtonGUIComponent : GUIComponent {
     public int UIIndex = 0;
-    public ShipGUIManager.ShipGUIType GUIType = ShipGUIManager.ShipGUIType.ShipControl;
+    public ShipGUIManager.ShipGUIType GUIType;
 
     /// <summary>
     /// The GUI type enum value doubles as the GUI ID.

@@ -10,7 +10,7 @@ public class ShipCompartmentGUIComponent : GUIComponent {
     public int Slots;
 
     public int UIIndex = 0;
-    public ShipGUIManager.ShipGUIType GUIType = ShipGUIManager.ShipGUIType.ShipControl;
+    public ShipGUIManager.ShipGUIType GUIType;
 
     public override int GetGuiID() {
         return (int)GUIType;

@@ -243,7 +243,7 @@ public class ShipGUIManager : GUIManager
 	{
 		List<Modifier> modifiers = modifiersManager.GetModifiersOnShip().Where(m =>
 		{
-			return (m.Type == ModifierInfo.ModifierType.Unknown ||
+			return (m.Type == ModifierInfo.ModifierType.PerilousWaters ||
 					m.Type == ModifierInfo.ModifierType.PerilousSeabed ||
 					m.Type == ModifierInfo.ModifierType.Icebergs) && ((m.Visible && m.FogOfWarVisible) || gameStaticDB.Debug.ShowAllModifiers);
 		}).ToList();
@@ -1572,12 +1572,12 @@ public class ShipGUIManager : GUIManager
 
 		if (roomAssignment.CrewIndex == -1)
 		{
-			Singleton<NavigationGUICoordinator>.Instance.OnCaptainSelected(NavigationGUICoordinator.GUIType.Ship);
+			Singleton<NavigationGUICoordinator>.Instance.OnCaptainSelected(NavigationGUICoordinator.GUIType.Ship, true);
 		}
 		else
 		{
 			int index = gameDB.GetHiredMemberIndexFromID(roomAssignment.CrewIndex);
-			Singleton<NavigationGUICoordinator>.Instance.OnCrewMemberSelected(index, NavigationGUICoordinator.GUIType.Ship);
+			Singleton<NavigationGUICoordinator>.Instance.OnCrewMemberSelected(index, NavigationGUICoordinator.GUIType.Ship, true);
 		}
 
 		SlotClicked = guiComp;

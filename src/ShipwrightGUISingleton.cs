@@ -46,6 +46,8 @@ public class ShipwrightGUISingleton : GUIResourceLoader<ShipwrightGUISingleton>{
     /// </summary>
     public Sprite[] ShipQualityIcons;
 	public Sprite SupportedUpgradeIcon;
+	public Sprite TabButtonActive;
+	public Sprite TabButtonInactive;
 	public Sprite UnsupportedUpgradeIcon;
     public String SupportedUpgradeText;
     public String UnsupportedUpgradeText;

@@ -100,6 +100,9 @@ public class SimulationEventManager : BaseSimulationEventManager
 	/// </summary>
 	public PopupType CurrentPopup = PopupType.None;
 
+	// The tutorial's locks, set step by step by TutorialItem.
+	[System.NonSerialized] public bool BlockEvents, BlockPause, BlockScroll, BlockNavigation, CanOnlyNavigateOnQuests;
+
 	bool userPaused;
 	readonly List<bool> pauseStack = new List<bool>();
 	bool resuming;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using System.Text;
+using Smooth.Slinq;
 
 public class TavernGUIManager : GUIManager {
 
@@ -974,7 +975,7 @@ public class TavernGUIManager : GUIManager {
 		if (CantClose) {
 			return false;
 		}
-		if (buttonGuiComp.buttonType == TavernOKCancelButtonGUIComponent.ButtonType.Ok) {
+		if (buttonGuiComp.buttonType == TavernOKCancelButtonGUIComponent.ButtonType.Confirm) {
 			if (buttonGuiComp.UIIndex == 0) {
 				if (!confirmPopupOpened) {
 					if (GetFiredVip() != null) {
@@ -2174,7 +2175,7 @@ public class TavernGUIManager : GUIManager {
 		
 		// The captain's Xenophilous bonus shows only for members with no nation. Xenophobic
 		// applies whatever the member's nation.
-		if (Singleton<DBUtils>.Instance.HasTrait(-1, CrewTraitSpecsDB.CrewTraitType.Xenophilous) && member.Nationality == NationsDB.Nation.NoNation) {
+		if (Singleton<DBUtils>.Instance.HasTrait(-1, CrewTraitSpecsDB.CrewTraitType.Xenophilous) && member.Nationality == Utils.Nationality.NoNation) {
 			int bonus = (int)gameStaticDB.Traits.GetParameter(CrewTraitSpecsDB.CrewTraitType.Xenophilous, true);
 			tooltip.AppendLine(GetFilledTooltip(tp_MORALE_38, new string[] { Utils.GetSignedNumber(bonus) }));
 		} else if (Singleton<DBUtils>.Instance.HasTrait(-1, CrewTraitSpecsDB.CrewTraitType.Xenophobic)) {
@@ -2567,7 +2568,7 @@ public class TavernGUIManager : GUIManager {
 		}
 		
 		string tooltip = string.Empty;
-		if (guiComp.buttonType == TavernOKCancelButtonGUIComponent.ButtonType.Ok) {
+		if (guiComp.buttonType == TavernOKCancelButtonGUIComponent.ButtonType.Confirm) {
 			tooltip += GetTooltip(tp_CONFIRMTAVERN_00);
 		} else if (guiComp.UIIndex == 1) {
 			tooltip += GetTooltip(tp_CONFIRMTAVERN_01);

@@ -268,7 +268,7 @@ public class TooltipObjectsManager : MonoBehaviour
 	/// Gets the best tooltip for objects where space is very limited
 	/// </summary>
 	public GameObject GetBestTooltip(Camera cam, ref string text, Rect box, out Vector2 tooltipPosition, 
-	                                 TooltipObject.TooltipDirection preferredDirection, bool ignoreBorders)
+	                                 TooltipObject.TooltipDirection preferredDirection, bool ignoreBorders = false)
 	{
 		// Text tooltips are more strict of exact screen placement. 
 		// If a tooltip does not fit in the screen, show else (it's emergency mode)
@@ -277,7 +277,7 @@ public class TooltipObjectsManager : MonoBehaviour
 		{
 			TooltipObject tooltip = go.GetComponent<TooltipObject>();
 			// Skips non-text, variable-size, and (unless ignoreBorders) off-screen templates.
-			if(tooltip.GetTooltipType() != TooltipObject.TooltipObjectType.DynamicText
+			if(tooltip.GetTooltipType() != TooltipObject.TooltipObjectType.Standard
 			   || tooltip.VariableSize||
 			   (!tooltip.DoesFitInScreen(GetTooltipPosition(box, tooltip.ArrowDirection), cam) && !ignoreBorders))
 				continue;
@@ -430,7 +430,7 @@ public class TooltipObjectsManager : MonoBehaviour
 	/// placement; the text is still rewrapped in place.
 	/// </summary>
 	public GameObject GetBestTooltip(Camera cam, ref string text, Vector2 position, 
-	                                 TooltipObject.TooltipDirection preferredDirection, bool ignoreBorders)
+	                                 TooltipObject.TooltipDirection preferredDirection, bool ignoreBorders = false)
 	{
 		// Text tooltips are more strict of exact screen placement. 
 		// If a tooltip does not fit in the screen, show else (it's emergency mode)
@@ -438,7 +438,7 @@ public class TooltipObjectsManager : MonoBehaviour
 		foreach(var go in tooltipObjects)
 		{
 			TooltipObject tooltip = go.GetComponent<TooltipObject>();
-			if(tooltip.GetTooltipType() != TooltipObject.TooltipObjectType.DynamicText
+			if(tooltip.GetTooltipType() != TooltipObject.TooltipObjectType.Standard
 			   || tooltip.VariableSize||
 			   (!tooltip.DoesFitInScreen(position, cam) && !ignoreBorders))
 				continue;

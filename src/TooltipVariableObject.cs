@@ -213,6 +213,15 @@ public partial class TooltipVariableObject : TooltipObject
         return ArrowRotationAngles.Slinq().First(delegate(ArrowRotation a) { return a.Direction == arrowDirection; }).ZRotation;
     }
 
+    /// <summary>
+    /// The arrow's local position on the body and its rotation about z for the two directions.
+    /// </summary>
+    private void GetArrowPositionAndRotation(float height, TooltipDirection arrowDirection, TooltipDirection secondDirection, out Vector3 localPos, out float zRot)
+    {
+        localPos = new Vector3(GetArrowX(arrowDirection, secondDirection), GetArrowY(height, arrowDirection, secondDirection), 0f);
+        zRot = GetArrowZRotation(arrowDirection);
+    }
+
     public void ShowVariableTooltip(string text, Vector2 position, TooltipDirection arrowDirection, TooltipDirection secondDirection, TooltipComponent.TooltipAlignment alignment = TooltipComponent.TooltipAlignment.Left)
     {
         this.TextMesh.text = text;

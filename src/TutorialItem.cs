@@ -1025,7 +1025,7 @@ public class TutorialItem {
 
 		foreach (NewCombatActor a in overboardActors) {
 			a.HP = Mathf.RoundToInt (Singleton<NavigationGUICoordinator>.Instance.CombatGUI.CombatUtils.GetMaxHealth (a) * 0.5f);
-			Singleton<NavigationGUICoordinator>.Instance.CombatGUI.CombatManager.AddStatusNoCheck (NewCombatStatusSpec.StatusType.Overboard, enemy.ID, a.ID);
+			Singleton<NavigationGUICoordinator>.Instance.CombatGUI.CombatManager.AddStatusNoCheck (NewCombatStatusSpec.StatusType.Overboard, enemy.ID, a.ID, new List<int> (), -1);
 		}
 	}
 

@@ -9,7 +9,7 @@ using UnityEngine;
 [Serializable]
 public class TutorialPopupItem {
 
-    public TutorialPopupManager.TutorialPopupType PopupType = TutorialPopupManager.TutorialPopupType.About;
+    public TutorialPopupManager.TutorialPopupType PopupType = TutorialPopupManager.TutorialPopupType.Map;
     public int PopupIndex = 0;
 
     public string Subtitle;

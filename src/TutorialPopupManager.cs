@@ -301,7 +301,7 @@ public class TutorialPopupManager : MonoBehaviour
         // Only storms and weather conditions that are both visible and revealed by fog of war are
         // highlighted.
         var mods = Singleton<LevelManager>.Instance.gameDB.Modifiers.Modifiers
-            .Where(m => { var inf = Singleton<LevelManager>.Instance.gameStaticDB.Modifiers.GetModifierSpec(m.Type); return (inf.Class == ModifierClass.ModifierClassType.Storm || inf.Class == ModifierClass.ModifierClassType.WeatherCondition) && m.Visible && m.FogOfWarVisible; })
+            .Where(m => { var inf = Singleton<LevelManager>.Instance.gameStaticDB.Modifiers.GetModifierSpec(m.Type); return (inf.Class == ModifierClass.ModifierClassType.WeatherCondition) && m.Visible && m.FogOfWarVisible; })
             .ToList();
         List<NavigationModifierComponent> gameObjects = mods.Select(m => Singleton<DBUtils>.Instance.ModifiersManager.GetGameObjectFromModifier(m.ID).GetComponent<NavigationModifierComponent>()).ToList();
         // The modifier object's own scale is reset to one, not the blink's scale.
@@ -313,7 +313,7 @@ public class TutorialPopupManager : MonoBehaviour
         // Close drops the visibility filter and turns off the blink on every storm and weather
         // modifier, including any that changed visibility while the page was shown.
         var mods = Singleton<LevelManager>.Instance.gameDB.Modifiers.Modifiers
-            .Where(m => { var inf = Singleton<LevelManager>.Instance.gameStaticDB.Modifiers.GetModifierSpec(m.Type); return (inf.Class == ModifierClass.ModifierClassType.Storm || inf.Class == ModifierClass.ModifierClassType.WeatherCondition); })
+            .Where(m => { var inf = Singleton<LevelManager>.Instance.gameStaticDB.Modifiers.GetModifierSpec(m.Type); return (inf.Class == ModifierClass.ModifierClassType.WeatherCondition); })
             .ToList();
         List<NavigationModifierComponent> gameObjects = mods.Select(m => Singleton<DBUtils>.Instance.ModifiersManager.GetGameObjectFromModifier(m.ID).GetComponent<NavigationModifierComponent>()).ToList();
         gameObjects.ForEach(m => m.Blink.SetActive(false));
@@ -861,7 +861,7 @@ public class TutorialPopupManager : MonoBehaviour
             if (comm == null || crewComp) return false;
             var issuer = NavigationGUICoordinator.Instance.CombatGUI.CombatManager.Actors.FirstOrDefault(a => a.ID == comm.IDIssuer);
             if (issuer == null) return false;
-            return issuer.Side == NewCombatManager.CombatSide.Captain && comm.Phase == NewCombatManager.CombatPhase.Inactive && comm.IDTargets.Count == 0;
+            return issuer.Side == NewCombatManager.CombatSide.Player && comm.Phase == NewCombatManager.CombatPhase.Inactive && comm.IDTargets.Count == 0;
         })
         .ToList().ForEach(e => e.SetActive(true));
     }

@@ -7,7 +7,7 @@ using UnityEngine;
 [Serializable]
 public class TutorialPopupTitle {
 
-    public TutorialPopupManager.TutorialPopupType PopupType = TutorialPopupManager.TutorialPopupType.About;
+    public TutorialPopupManager.TutorialPopupType PopupType = TutorialPopupManager.TutorialPopupType.Map;
     public string Title;
 
 }

@@ -427,6 +427,16 @@ public static class Utils
 	}
 
 	/// <summary>
+	/// Days from the date "from" to the date "to", with the fraction of the day elapsed in each
+	/// (negative when "to" is earlier).
+	/// </summary>
+	public static float GetDaysDifference(TimeStamp to, TimeStamp from)
+	{
+		float secondsPerDay = GetGameSecondsPerDay();
+		return (float)(to.GetDateTime() - from.GetDateTime()).TotalDays + (to.DaySeconds - from.DaySeconds) / secondsPerDay;
+	}
+
+	/// <summary>
 	/// Adds days to a day of the year (no year, 365-day year).
 	/// </summary>
 	public static void AddDays(int day, int month, int days, out int newDay, out int newMonth)

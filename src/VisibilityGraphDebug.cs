@@ -50,7 +50,7 @@ public class VisibilityGraphDebug : MonoBehaviour
             for (int i = 0; i < GraphData.Grid.Cells.Length; i++)
             {
                 // Blue is crossable, green is coast, red is any other cell type.
-                if (GraphData.Grid.Cells[i].CellType == GridCell.GridCellType.Crossable)
+                if (GraphData.Grid.Cells[i].CellType == GridCell.GridCellType.Sea)
                     Gizmos.color = Color.blue;
                 else if(GraphData.Grid.Cells[i].CellType == GridCell.GridCellType.Coast)
                     Gizmos.color = Color.green;
@@ -71,7 +71,7 @@ public class VisibilityGraphDebug : MonoBehaviour
             for (int i = 0; i < GraphData.Grid.Cells.Length; i++)
             {
                 cell = GraphData.Grid.Cells[i];
-                if (cell.CellType == GridCell.GridCellType.Crossable)
+                if (cell.CellType == GridCell.GridCellType.Sea)
                 {
                     Gizmos.color = Color.blue;
                     Gizmos.DrawSphere(GraphData.Grid.GetCellCenter(cell), GraphData.Grid.CellWidth * 0.2f);
@@ -91,7 +91,7 @@ public class VisibilityGraphDebug : MonoBehaviour
                             if (j >= GraphData.Grid.Rows || k >= GraphData.Grid.Columns)
                                 continue;
 
-                            if (GraphData.Grid.GetCellAt(j, k).CellType == GridCell.GridCellType.Crossable)
+                            if (GraphData.Grid.GetCellAt(j, k).CellType == GridCell.GridCellType.Sea)
                             {
                                 Gizmos.DrawLine(GraphData.Grid.GetCellCenter(cell), GraphData.Grid.GetCellCenter(GraphData.Grid.GetCellAt(j, k)));
                             }

@@ -100,7 +100,7 @@ public class VisibilityGraphPathfinding : MonoBehaviour
         return this.lastPath;
     }
 
-    public List<Vector2> GetPath(Vector2 start, CityDB.CityID startCity, int startCityID, Vector2 end, CityDB.CityID endCity, int endCityID)
+    public List<Vector2> GetPath(Vector2 start, CityDB.CityID startCity, int startCityID, Vector2 end, CityDB.CityID endCity, int endCityID = 0)
     {
         this.SetEndPoints(start, startCity,startCityID, end, endCity, endCityID);
         this.CalculatePath();

@@ -36,7 +36,7 @@ public class VisibilityPathfindingMTCoroutineTest : MonoBehaviour
             LineRend.SetVertexCount(PathfindingMT.Path.Count);
             LineRend.SetPositions(PathfindingMT.Path.Select((p) => { return (Vector3)p; }).ToArray());
 
-            PathfindingMT.CalculatePath(StartObj.transform.position, mousePos);
+            PathfindingMT.CalculatePath(StartObj.transform.position, mousePos, false);
             // Yields until the background search finishes, so at most one search runs at a time.
             yield return PathfindingMT.WaitFor();
         }

@@ -42,22 +42,22 @@ public class VisibilityPathfindingMTTest : MonoBehaviour
         {
             if (EndCity == CityDB.CityID.NoCity)
             {
-                PathfindingMT.CalculatePath(StartObj.transform.position, mousePos);
+                PathfindingMT.CalculatePath(StartObj.transform.position, mousePos, false);
             }
             else
             {
-                PathfindingMT.CalculatePath(StartObj.transform.position, mousePos, EndCity);
+                PathfindingMT.CalculatePath(StartObj.transform.position, mousePos, EndCity, 0);
             }
         }
         else
         {
             if (EndCity == CityDB.CityID.NoCity)
             {
-                PathfindingMT.CalculatePath(StartObj.transform.position, StartCity, 0, mousePos);
+                PathfindingMT.CalculatePath(StartObj.transform.position, StartCity, 0, mousePos, false);
             }
             else
             {
-                PathfindingMT.CalculatePath(StartObj.transform.position, StartCity, 0, mousePos, EndCity);
+                PathfindingMT.CalculatePath(StartObj.transform.position, StartCity, 0, mousePos, EndCity, 0);
             }
         }
     }

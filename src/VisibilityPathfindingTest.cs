@@ -23,7 +23,7 @@ public class VisibilityPathfindingTest : MonoBehaviour
 
         Vector2 mousePos = CurrentCamera.MouseToWorldPoint();
         // Runs a full synchronous search every frame, before the click moves the start.
-        List<Vector2> positions = Pathfinding.GetPath(Start.transform.position, mousePos);
+        List<Vector2> positions = Pathfinding.GetPath(Start.transform.position, mousePos, false);
 
         if (Input.GetMouseButtonDown(0))
         {

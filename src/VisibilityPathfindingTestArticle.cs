@@ -37,6 +37,6 @@ public class VisibilityPathfindingTestArticle : MonoBehaviour
         LineRend.SetVertexCount(PathfindingMT.Path.Count);
         LineRend.SetPositions(PathfindingMT.Path.Select((p) => { return (Vector3)p; }).ToArray());
 
-        PathfindingMT.CalculatePath((Vector2)StartObj.transform.position, (Vector2)EndObj.transform.position);
+        PathfindingMT.CalculatePath((Vector2)StartObj.transform.position, (Vector2)EndObj.transform.position, false);
     }
 }

@@ -198,7 +198,7 @@ public class WindsManager:MonoBehaviour
   /// <summary>
   /// Every spec needs a matching Wind in gameDB, otherwise First throws.
   /// </summary>
-  void DailyUpdate()
+  public void DailyUpdate()
   {
     foreach (var curWindSpec in gameStaticDB.Winds.Specs)
     {

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.AnimationClip): a named clip with a length in seconds (no curves are held).
+// Stand-in for the Unity engine (UnityEngine.AnimationClip): a named clip with a length in seconds and its animation
+// events (no curves are held).
 namespace UnityEngine
 {
     public class AnimationClip : Object
@@ -13,6 +14,12 @@ namespace UnityEngine
             this.name = name;
             clipLength = length;
         }
+
+        readonly System.Collections.Generic.List<AnimationEvent> clipEvents = new System.Collections.Generic.List<AnimationEvent>();
+
+        public AnimationEvent[] events { get { return clipEvents.ToArray(); } set { clipEvents.Clear(); if (value != null) clipEvents.AddRange(value); } }
+
+        public void AddEvent(AnimationEvent evt) { clipEvents.Add(evt); }
 
         public float length { get { return clipLength; } }
         public float frameRate { get; set; } = 60f;

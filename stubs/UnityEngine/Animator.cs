@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Animator): keeps parameters and triggers, plays states of its controller
-// (Play or a trigger transition) and reports state time from game time; nothing is animated.
+// (Play or a trigger transition) and reports state time from game time; nothing is animated, but the clips'
+// animation events are called when the state's time passes them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,6 +14,54 @@ namespace UnityEngine
             public string tag = "";
             public float enteredAt;
             public float startNormalized;
+            public float eventsFiredUpTo;
+            public bool firedStart;
+        }
+
+        // Every animator made, so that the clips' animation events can be fired each frame.
+        static readonly List<Animator> all = new List<Animator>();
+
+        static Animator()
+        {
+            EngineLoop.BeforeUpdate += FireAnimationEvents;
+        }
+
+        public Animator()
+        {
+            lock (all) all.Add(this);
+        }
+
+        // Calls each animation event whose time the playing clip has passed since the last frame, as the engine does.
+        static void FireAnimationEvents()
+        {
+            Animator[] current;
+            lock (all)
+            {
+                all.RemoveAll(a => a.isDestroyed);
+                current = all.ToArray();
+            }
+            foreach (Animator a in current)
+            {
+                if (a.isDestroyed || !a.enabled || a.gameObject == null || !a.gameObject.activeInHierarchy) continue;
+                foreach (LayerState s in new List<LayerState>(a.layers.Values))
+                {
+                    if (s.clip == null) continue;
+                    AnimationEvent[] evts = s.clip.events;
+                    if (evts.Length == 0) continue;
+                    float t = s.startNormalized * s.clip.length + (Time.time - s.enteredAt) * a.m_Speed;
+                    float from = s.eventsFiredUpTo;
+                    s.eventsFiredUpTo = t;
+                    foreach (AnimationEvent e in evts)
+                    {
+                        if (e.time > from && e.time <= t || (from == 0f && e.time == 0f && t >= 0f && !s.firedStart))
+                        {
+                            if (string.IsNullOrEmpty(e.stringParameter)) a.gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+                            else a.gameObject.SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
+                        }
+                    }
+                    s.firedStart = true;
+                }
+            }
         }
 
         static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
@@ -88,6 +137,8 @@ namespace UnityEngine
             s.tag = state != null ? state.tag : "";
             s.enteredAt = Time.time;
             s.startNormalized = normalizedTime;
+            s.eventsFiredUpTo = 0f;
+            s.firedStart = false;
         }
 
         // ---- parameters ----

@@ -16,6 +16,7 @@ namespace UnityEngine
             string text = message == null ? "Null" : message.ToString();
             if (!ReferenceEquals(context, null)) text += " [" + context.name + "]";
             Console.Error.WriteLine("[" + kind + "] " + text);
+            Application.RaiseLog(text, kind == "Error" ? LogType.Error : kind == "Warning" ? LogType.Warning : kind == "Exception" ? LogType.Exception : LogType.Log);
         }
 
         public static void Log(object message) { Write("Log", message, null); }
