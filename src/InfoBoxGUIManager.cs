@@ -1,8 +1,10 @@
+using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// The main menu's info box: a panel with a close button. It is hidden when the intro video
-/// starts; closing it hides its objects.
+/// The main menu's info box: the game's name and version string, and the release notes of the
+/// versions, shown over the menu the first time a version runs (the menu takes no input while they
+/// are up). Closing the notes remembers the version and hands the menu back.
 /// </summary>
 public class InfoBoxGUIManager : GUIManager {
 
@@ -11,8 +13,26 @@ public class InfoBoxGUIManager : GUIManager {
 	}
 
 	public GameObject[] GUIObjects;
+	public MainMenuGUIManager MainMenuGUI;
+	public TextMesh VersionText;
+	public TextMesh ReleaseNotesText;
 
-	bool closeHighlight;
+	public static readonly string ReleaseNotesSeenKey = "ReleaseNotesSeen";
+
+	VersionManager versionManager;
+
+	void Start() {
+		versionManager = FindObjectOfType<VersionManager>();
+		if(versionManager == null) {
+			return;
+		}
+		VersionText.text = versionManager.GetGameName() + " " + versionManager.GetCurrentGameVersion();
+
+		if(PlayerPrefs.GetString(ReleaseNotesSeenKey, string.Empty) != versionManager.GetCurrentGameVersion()) {
+			ShowGUI();
+			MainMenuGUI.OnReleaseNotesAppeared();
+		}
+	}
 
 	public override void ShowGUI() {
 		foreach(GameObject o in GUIObjects) {
@@ -30,20 +50,19 @@ public class InfoBoxGUIManager : GUIManager {
 	}
 
 	public bool OnHover(InfoBoxButtonGUIComponent guiComp) {
-		closeHighlight = guiComp.GUIType == InfoBoxGUIType.CloseButton;
-		return closeHighlight;
+		return guiComp.GUIType == InfoBoxGUIType.CloseButton;
 	}
 
 	public bool OnClick(InfoBoxButtonGUIComponent guiComp) {
 		if(guiComp.GUIType != InfoBoxGUIType.CloseButton) {
 			return false;
 		}
+		if(versionManager != null) {
+			PlayerPrefs.SetString(ReleaseNotesSeenKey, versionManager.GetCurrentGameVersion());
+		}
 		HideGUI();
+		MainMenuGUI.OnBack();
 		return true;
-	}
-
-	protected override void OnHoverNothing() {
-		closeHighlight = false;
 	}
 
 	protected override void UpdateGUIComponent(TaggedGUIComponent comp) {
@@ -53,7 +72,17 @@ public class InfoBoxGUIManager : GUIManager {
 	}
 
 	protected override void Init() {
-		closeHighlight = false;
+		if(versionManager == null) {
+			return;
+		}
+		StringBuilder notes = new StringBuilder(512);
+		foreach(ReleaseNotes release in versionManager.GetReleaseNotes()) {
+			notes.AppendLine(versionManager.GetGameVersion(release.MajorVersion, release.MinorVersion));
+			foreach(string note in release.Notes) {
+				notes.AppendLine("- " + note);
+			}
+		}
+		ReleaseNotesText.text = notes.ToString();
 		SetAllComponentsDirty();
 	}
 }

@@ -81,7 +81,7 @@ public class ShipNavigation : MonoBehaviour
 		}
 	}
 
-	void Start()
+	void OnLevelLoaded()
 	{
 		if (!IsUserShip()) {
 			return;
@@ -92,7 +92,7 @@ public class ShipNavigation : MonoBehaviour
 
 		// The ship stands where the game state left it
 		transform.localPosition = gameDB.Ship.MapPosition;
-		UpdateCurrentCell();
+		currentCell = Pathfinding.GraphData.Grid.GetCellFromPosition(transform.position.x, transform.position.y, true);
 
 		CityDB.CityID city;
 		int safeDock;

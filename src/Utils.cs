@@ -779,7 +779,7 @@ public static class Utils
 
 	/// <summary>
 	/// One action per enum value, indexed by the value: prefix + value name. Values with no
-	/// method stay null.
+	/// method get a no-op, as the callers invoke every slot.
 	/// </summary>
 	public static UnityAction[] GetActionsFromEnum<E>(object target, string prefix)
 	{
@@ -788,7 +788,7 @@ public static class Utils
 		UnityAction[] actions = new UnityAction[size];
 		foreach (object value in values)
 		{
-			actions[Convert.ToInt32(value, CultureInfo.InvariantCulture)] = GetActionOrNull(target, prefix + value.ToString());
+			actions[Convert.ToInt32(value, CultureInfo.InvariantCulture)] = GetActionOrNull(target, prefix + value.ToString()) ?? (() => { });
 		}
 		return actions;
 	}

@@ -11,7 +11,7 @@ public class HostStartTests
         player.Execute("show");
         player.Execute("quit");
 
-        Assert.Contains("level: Start", output.ToString());
+        Assert.Contains("level: MainMenu", output.ToString());
         Assert.True(player.Quit);
     }
 }

@@ -251,7 +251,9 @@ namespace UnityEngine
 
         internal static void SyncComponent(Component c)
         {
-            if (c.isDestroyed) return;
+            // While a scene is built, Awake and OnEnable wait until all its objects exist and hold
+            // the values the scene set, as in a scene load.
+            if (c.isDestroyed || buildingScene >= 0) return;
             GameObject go = c.gameObject;
             MonoBehaviour mb = c as MonoBehaviour;
             if (!c.awoken && go.activeInHierarchy)
@@ -665,6 +667,12 @@ namespace UnityEngine
             finally
             {
                 buildingScene = -1;
+            }
+            foreach (GameObject go in gameObjects.ToArray())
+            {
+                if (go.isAsset || go.transform.parent != null) continue;
+                try { SyncHierarchy(go); }
+                catch (Exception e) { ReportScriptError(e); }
             }
             p.Op.Complete();
             if (p.Mode == LoadSceneMode.Single)

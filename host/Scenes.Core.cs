@@ -1,0 +1,91 @@
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// Core: the Start scene's objects. One object that lives through every level holds the level
+    /// manager, the game's state (GameDB), the static tables (GameStaticDB, filled from src/Data as the
+    /// editor's "Fill Game Static Database" menu did), the combat specs, the save manager, DBUtils,
+    /// the sound manager and the hotkeys. LevelManager.Awake then loads the default level.
+    /// </summary>
+    public static partial class Scenes
+    {
+        /// <summary>The new-game state that the scene's GameDB held, as a save in the data folder.</summary>
+        public const string NewGameData = "Saves/NewGame.dat";
+        /// <summary>The tutorial's starting state (TutorialSaveFilePath), in the data folder.</summary>
+        public const string TutorialData = "Saves/Tutorial.dat";
+
+        // Combat rules: fills the CombatSpecs (and its descriptor) on the Start object.
+        static partial void FillCombatSpecs(GameObject holder);
+
+        static partial void BuildStartObjects()
+        {
+            // The player runs with the save folder as its working folder: the game writes and lists
+            // its saves (SwitchPhaseManager, LoadSaveGUIManager) in ".".
+            Directory.SetCurrentDirectory(Application.persistentDataPath);
+
+            // Built inactive so that every field is set before the Awakes run, as the scene did.
+            var holder = new GameObject("LevelManager");
+            holder.SetActive(false);
+
+            GameDB gameDB = holder.AddComponent<GameDB>();
+            Utils.LoadObjectFromFileWithMeta(ref gameDB, Path.Combine(Application.dataPath, NewGameData));
+
+            GameStaticDB gameStaticDB = holder.AddComponent<GameStaticDB>();
+            GameStaticDBDescriptor descriptor = holder.AddComponent<GameStaticDBDescriptor>();
+            FillStaticDB(descriptor);
+
+            FillCombatSpecs(holder);
+
+            SwitchPhaseManager saveManager = holder.AddComponent<SwitchPhaseManager>();
+            saveManager.gameDB = gameDB;
+
+            holder.AddComponent<DBUtils>();
+            holder.AddComponent<SoundManager>();
+            holder.AddComponent<HotkeyManager>();
+            holder.AddComponent<DontDestroyOnLoad>();
+
+            LevelManager levelManager = holder.AddComponent<LevelManager>();
+            levelManager.Levels.Add(new LevelManager.Level { Type = LevelManager.LevelType.MainMenu, Index = MainMenu });
+            levelManager.Levels.Add(new LevelManager.Level { Type = LevelManager.LevelType.Navigation, Index = Navigation });
+            levelManager.Levels.Add(new LevelManager.Level { Type = LevelManager.LevelType.Harbor, Index = Harbor });
+            levelManager.Levels.Add(new LevelManager.Level { Type = LevelManager.LevelType.Loading, Index = Loading });
+            levelManager.Levels.Add(new LevelManager.Level { Type = LevelManager.LevelType.TestLevel, Index = TestLevel });
+            levelManager.DefaultLevel = LevelManager.LevelType.MainMenu;
+            levelManager.gameDB = gameDB;
+            levelManager.gameStaticDB = gameStaticDB;
+            levelManager.CombatSpecs = holder.GetComponent<CombatSpecs>();
+            levelManager.LoadSaveManager = saveManager;
+            // GameDB mends its loaded data on each level load.
+            levelManager.RegisteredToLevelLoaded.Add(holder);
+            // The tutorial keeps the player's new game here while it runs (in the save folder).
+            levelManager.NewGameSaveFilePath = "NewGame.dat";
+            levelManager.TutorialSaveFilePath = Path.Combine(Application.dataPath, TutorialData);
+
+            // Awakes in the order added: GameStaticDB.Init on the filled tables, LevelManager last.
+            holder.SetActive(true);
+        }
+
+        /// <summary>
+        /// What the editor held on the descriptor: each table field names its CSV under
+        /// src/Data/StaticDB; then its "Fill Game Static Database" menu fills the GameStaticDB.
+        /// </summary>
+        static void FillStaticDB(GameStaticDBDescriptor descriptor)
+        {
+            foreach (FieldInfo field in typeof(GameStaticDBDescriptor).GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (field.FieldType == typeof(TextAsset))
+                    field.SetValue(descriptor, Resources.Load<TextAsset>("StaticDB/" + field.Name));
+            }
+            descriptor.MilesToUnits = 0.1f;
+            string[] sprites = { "issue_image", "news_NewPirate", "news_DefeatedPirate", "news_CapturedPirate", "news_GenericPirate", "news_WhalingStations" };
+            descriptor.SpriteAssets = new SpriteDBAsset[sprites.Length];
+            for (int i = 0; i < sprites.Length; i++)
+                descriptor.SpriteAssets[i] = new SpriteDBAsset { ID = sprites[i], sprite = Resources.Load<Sprite>(sprites[i]) };
+            typeof(GameStaticDBDescriptor).GetMethod("FillDB", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .Invoke(descriptor, null);
+        }
+    }
+}

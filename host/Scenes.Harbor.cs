@@ -1,0 +1,766 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// Harbour part: the Harbor level as its scene held it. The city view (background, the four
+    /// buildings with their buttons, the sail-away button, the calendar, the menu and help
+    /// buttons), the harbour's state and event bus, each building's screen (tavern, merchant,
+    /// newspaper and jobs board, shipwright and ship upgrades) with its manager, singleton and GUI
+    /// components, colliders and text meshes, the quests and the tooltips.
+    /// Everything is built under inactive roots and switched on at the end, the level's
+    /// LevelBehaviour last, so that each Awake/OnEnable finds the objects it looks for.
+    /// </summary>
+    public static partial class Scenes
+    {
+        const int HarborUILayer = 5;        // the screens' GUI components
+        const int HarborBuildingLayer = 8;  // the city view's buildings
+
+        // Each clickable object gets its own cell of the screen so that clicks reach it alone.
+        static int harborCell;
+        static readonly List<GameObject> harborLevelLoaded = new List<GameObject>();
+
+        static partial void BuildHarbor()
+        {
+            harborCell = 0;
+            harborLevelLoaded.Clear();
+            Camera camera = Camera.main;
+
+            var root = new GameObject("Harbor");
+            root.SetActive(false);
+            Transform r = root.transform;
+
+            // The harbour's event bus, state and coordinator.
+            HarborEventManager events = Node("HarborEventManager", r).AddComponent<HarborEventManager>();
+            HarborGameManager game = Node("HarborGameManager", r).AddComponent<HarborGameManager>();
+            HarborGUICoordinator coordinator = Node("HarborGUICoordinator", r).AddComponent<HarborGUICoordinator>();
+            coordinator.EventManager = events;
+            coordinator.HarborManager = game;
+
+            // What the pointer is over, by layer priority: the screens block the buildings.
+            ColliderManager colliders = Node("ColliderManager", r).AddComponent<ColliderManager>();
+            colliders.MasksPriority = new List<ColliderManager.MaskItem> {
+                new ColliderManager.MaskItem { Mask = 1 << HarborUILayer, BlocksLowerLayers = true },
+                new ColliderManager.MaskItem { Mask = 1 << HarborBuildingLayer, BlocksLowerLayers = false },
+            };
+
+            BuildHarborSingletons(r);
+            coordinator.HarborBack = BuildHarborBackground(r, game);
+            game.HarborBack = coordinator.HarborBack;
+
+            coordinator.TavernGUI = BuildTavern(r, camera);
+            coordinator.MerchantGUI = BuildMerchant(r, camera);
+            coordinator.NewspaperGUI = BuildNewspaper(r, camera);
+            coordinator.JobsGUI = BuildJobs(r, camera);
+            coordinator.ShipwrightGUI = BuildShipwright(r, camera);
+            coordinator.ShipUpgradesGUI = BuildShipUpgrades(r, camera, coordinator.ShipwrightGUI);
+            BuildHarborQuests(r);
+            BuildHarborTooltips(r, camera);
+
+            root.SetActive(true);
+
+            // The level itself, last: its Awake tells the LevelManager that the level is loaded.
+            var levelObject = new GameObject("HarborLevel");
+            levelObject.SetActive(false);
+            LevelBehaviour level = levelObject.AddComponent<LevelBehaviour>();
+            level.levelType = LevelManager.LevelType.Harbor;
+            level.RegisteredToLevelLoaded = new List<GameObject>(harborLevelLoaded);
+            level.RegisteredToLevelUnloaded = new List<GameObject>(harborLevelLoaded);
+            levelObject.SetActive(true);
+        }
+
+        // ---------------------------------------------------------------- the city view
+
+        static HarborBackgroundController BuildHarborBackground(Transform r, HarborGameManager game)
+        {
+            GameObject back = Node("HarborBackground", r);
+            HarborBackgroundController controller = back.AddComponent<HarborBackgroundController>();
+            controller.Layer = 1 << HarborBuildingLayer;
+            back.AddComponent<TooltipCache>();
+            harborLevelLoaded.Add(back);
+
+            controller.BackgroundObject = SpriteNode("Background", back.transform);
+            controller.BackgroundNightObject = SpriteNode("BackgroundNight", back.transform);
+            controller.BackgroundAnimatedObject = SpriteNode("BackgroundAnimated", back.transform);
+            controller.BackgroundNightAnimatedObject = SpriteNode("BackgroundNightAnimated", back.transform);
+            controller.BackgroundNightObject.SetActive(false);
+            controller.BackgroundAnimatedObject.SetActive(false);
+            controller.BackgroundNightAnimatedObject.SetActive(false);
+            controller.LightBackground = Art("Harbor/LightBackground");
+            controller.DarkBackground = Art("Harbor/DarkBackground");
+            controller.TavernState = BuildingHighlightType.Default;
+            controller.NewspaperState = BuildingHighlightType.Default;
+            controller.MerchantState = BuildingHighlightType.Default;
+            controller.ShipwrightState = BuildingHighlightType.Default;
+
+            HarborNotificationsHandler notifications = Node("HarborNotificationsHandler", r).AddComponent<HarborNotificationsHandler>();
+            harborLevelLoaded.Add(notifications.gameObject);
+
+            controller.BuildingSounds = Node("HarborBuildingsSound", back.transform).AddComponent<HarborBuildingsSound>();
+            foreach (HarborBackgroundController.HarborItem item in Enum.GetValues(typeof(HarborBackgroundController.HarborItem)))
+            {
+                GameObject s = Node("Sound" + item, controller.BuildingSounds.transform);
+                controller.BuildingSounds.Sounds.Add(new BuildingSound { Building = item, OnHover = s.AddComponent<AudioSource>(), OnClick = s.AddComponent<AudioSource>() });
+            }
+
+            controller.TavernButton = Building(back.transform, "Tavern", HarborBackgroundController.HarborItem.Tavern, "HARBOR_00", notifications, new Vector2(-6, 1));
+            controller.NewspaperButton = Building(back.transform, "Newspaper", HarborBackgroundController.HarborItem.Newspaper, "HARBOR_01", notifications, new Vector2(-2, 1));
+            controller.MerchantButton = Building(back.transform, "Merchant", HarborBackgroundController.HarborItem.Merchant, "HARBOR_02", notifications, new Vector2(2, 1));
+            controller.ShipwrightButton = Building(back.transform, "Shipwright", HarborBackgroundController.HarborItem.Shipwright, "HARBOR_03", notifications, new Vector2(6, 1));
+
+            // Each building's art, day and night, shown while it is hovered or open.
+            controller.TavernObject = SpriteNode("TavernArt", back.transform);
+            controller.NewspaperObject = SpriteNode("NewspaperArt", back.transform);
+            controller.MerchantObject = SpriteNode("MerchantArt", back.transform);
+            controller.ShipwrightObject = SpriteNode("ShipwrightArt", back.transform);
+            controller.TavernNightObject = SpriteNode("TavernNightArt", back.transform);
+            controller.NewspaperNightObject = SpriteNode("NewspaperNightArt", back.transform);
+            controller.MerchantNightObject = SpriteNode("MerchantNightArt", back.transform);
+            controller.ShipwrightNightObject = SpriteNode("ShipwrightNightArt", back.transform);
+            foreach (GameObject art in new[] { controller.TavernObject, controller.NewspaperObject, controller.MerchantObject, controller.ShipwrightObject,
+                controller.TavernNightObject, controller.NewspaperNightObject, controller.MerchantNightObject, controller.ShipwrightNightObject })
+                art.SetActive(false);
+
+            GameObject boy = Node("NewspaperBoy", back.transform);
+            controller.NewspaperBoyAnimators.Add(boy.AddComponent<Animator>());
+            return controller;
+        }
+
+        static HarborButtonComponent Building(Transform parent, string name, HarborBackgroundController.HarborItem item, string tooltip,
+            HarborNotificationsHandler notifications, Vector2 position)
+        {
+            GameObject b = Node(name, parent);
+            b.layer = HarborBuildingLayer;
+            b.transform.position = new Vector3(position.x, position.y, 0);
+            b.AddComponent<SpriteRenderer>();
+            BoxCollider2D box = b.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(3, 3);
+            b.AddComponent<TooltipComponent>();
+            HarborButtonComponent button = b.AddComponent<HarborButtonComponent>();
+            button.NotificationsHandler = notifications;
+            button.BuildingType = item;
+            button.TooltipID = tooltip;
+            button.Active = Art("Harbor/" + name + "Active");
+            button.Inactive = Art("Harbor/" + name + "Inactive");
+            button.Disabled = Art("Harbor/" + name + "Disabled");
+            button.Level1Stars = Art("Harbor/Level1Stars");
+            button.Level2Stars = Art("Harbor/Level2Stars");
+            button.Level3Stars = Art("Harbor/Level3Stars");
+            button.Notification = SpriteNode("Notification", b.transform);
+            button.Notification.SetActive(false);
+            button.Overlay = SpriteNode("Overlay", b.transform);
+            button.Overlay.SetActive(false);
+            button.Level = SpriteNode("Level", b.transform).GetComponent<SpriteRenderer>();
+            button.LevelBack = SpriteNode("LevelBack", b.transform).GetComponent<SpriteRenderer>();
+            return button;
+        }
+
+        // ---------------------------------------------------------------- the screens' resources
+
+        static void BuildHarborSingletons(Transform r)
+        {
+            Transform s = Node("Singletons", r).transform;
+
+            TavernGUISingleton tavern = Node("TavernGUISingleton", s).AddComponent<TavernGUISingleton>();
+            tavern.CaptainHPString = "{0}/{1}";
+            tavern.CaptainXPString = "{0}/{1}";
+            tavern.PrestigeUsedString = "{0}/{1}";
+            tavern.FireButtonText = "Fire";
+            tavern.HireButtonText = "Hire";
+            tavern.ReHireButtonText = "Rehire";
+            tavern.LetGoButtonText = "Let go";
+            tavern.ConfirmPopupTitle = "Let {0} go?";
+            tavern.FirePrestigeBonusText = "+{0}";
+            tavern.RehirePrestigeBonusText = "-{0}";
+            tavern.BuildingElements = new[] {
+                new BuildingInfo { Building = HarborBackgroundController.HarborItem.Tavern, Name = "Tavern", Description = "Hire and fire your crew." },
+                new BuildingInfo { Building = HarborBackgroundController.HarborItem.Newspaper, Name = "Newspaper", Description = "The news and the jobs of the city." },
+                new BuildingInfo { Building = HarborBackgroundController.HarborItem.Merchant, Name = "Merchant", Description = "Buy and sell supplies." },
+                new BuildingInfo { Building = HarborBackgroundController.HarborItem.Shipwright, Name = "Shipwright", Description = "Buy, repair and upgrade ships." },
+            };
+
+            CrewGUISingleton crew = Node("CrewGUISingleton", s).AddComponent<CrewGUISingleton>();
+            foreach (NationDB.NationType nation in Enum.GetValues(typeof(NationDB.NationType)))
+                crew.NationIcons.Add(new NationalityGUIElements { Nation = nation, IconActive = Art("Nations/" + nation), IconInactive = Art("Nations/" + nation) });
+            crew.NationIcons.Add(new NationalityGUIElements { Nation = Utils.Nationality.NoNation, IconActive = Art("Nations/None"), IconInactive = Art("Nations/None") });
+            foreach (CrewClassDB.ClassType cls in Enum.GetValues(typeof(CrewClassDB.ClassType)))
+                crew.ClassIcons.Add(new ClassGUIElements { Class = cls, TooltipImage = Art("Classes/" + cls), BigImage = Art("Classes/" + cls + "Big"),
+                    SelectedTabUp = Art("Classes/" + cls + "TabSelected"), UnselectedTabUp = Art("Classes/" + cls + "Tab") });
+
+            CaptainGUISingleton captain = Node("CaptainGUISingleton", s).AddComponent<CaptainGUISingleton>();
+            captain.HPText = "{0}/{1}";
+            captain.XPText = "{0}/{1}";
+            captain.NavigationPortraits = new Sprite[4];
+            captain.HarborPortraits = new Sprite[4];
+            captain.CombatPortraits = new Sprite[4];
+            for (int age = 0; age < 4; age++)
+            {
+                captain.NavigationPortraits[age] = Art("Captain/Navigation" + age);
+                captain.HarborPortraits[age] = Art("Captain/Harbor" + age);
+                captain.CombatPortraits[age] = Art("Captain/Combat" + age);
+            }
+
+            Node("TavernClassTabSingleton", s).AddComponent<TavernClassTabSingleton>();
+            Node("TavernCrewSlotSingleton", s).AddComponent<TavernCrewSlotSingleton>();
+            Node("TraitGUISingleton", s).AddComponent<TraitGUISingleton>();
+            Node("StateGUISingleton", s).AddComponent<StateGUISingleton>();
+            Node("SkillsGUISingleton", s).AddComponent<SkillsGUISingleton>();
+            Node("ResourcesGUISingleton", s).AddComponent<ResourcesGUISingleton>();
+            Node("InventoryGUISingleton", s).AddComponent<InventoryGUISingleton>();
+            Node("JournalGUISingleton", s).AddComponent<JournalGUISingleton>();
+            Node("JobsGUISingleton", s).AddComponent<JobsGUISingleton>();
+            Node("PostQuestGUISingleton", s).AddComponent<PostQuestGUISingleton>();
+            Node("TutorialPopupGUISingleton", s).AddComponent<TutorialPopupGUISingleton>();
+
+            MerchantGUISingleton merchant = Node("MerchantGUISingleton", s).AddComponent<MerchantGUISingleton>();
+            merchant.BuyString = "Buy";
+            merchant.BuyReturnString = "Return";
+            merchant.SellString = "Sell";
+            merchant.SellReturnString = "Return";
+            merchant.BarrelPriceHeader = "Price";
+
+            NewspaperGUISingleton news = Node("NewspaperGUISingleton", s).AddComponent<NewspaperGUISingleton>();
+            news.NewsTabText = "News";
+            news.JobsTabText = "Jobs";
+            news.CloseTabText = "Close";
+
+            ShipwrightGUISingleton shipwright = Node("ShipwrightGUISingleton", s).AddComponent<ShipwrightGUISingleton>();
+            shipwright.BuyButtonTitle = "Buy";
+            shipwright.RepairButtonTitle = "Repair";
+            shipwright.RequirementsTitle = "Requirements";
+            shipwright.ResearchText = "Research";
+            shipwright.ResearchingText = "Researching";
+            shipwright.NotResearchableText = "Not researchable";
+            shipwright.ShortDateString = "{0}/{1}/{2}";
+            shipwright.UpgradeCostDurationText = "{0}$ {1} days";
+            shipwright.ShipQualityIcons = new Sprite[Enum.GetValues(typeof(ShipsDB.ShipQualityType)).Length];
+            var shipElements = new List<ShipGUIElements>();
+            foreach (ShipsDB.ShipType ship in Enum.GetValues(typeof(ShipsDB.ShipType)))
+                shipElements.Add(new ShipGUIElements { ShipType = ship, Image = Art("Ships/" + ship), SmallImage = Art("Ships/" + ship + "Small") });
+            shipwright.ShipElements = shipElements.ToArray();
+
+            ShipUpgradesGUISingleton upgrades = Node("ShipUpgradesGUISingleton", s).AddComponent<ShipUpgradesGUISingleton>();
+            upgrades.ResearchText = "Research";
+            upgrades.ResearchingText = "Researching";
+            upgrades.NotResearchableText = "Not researchable";
+            upgrades.MetRequirementIconAlpha = 1f;
+            upgrades.UnmetRequirementIconAlpha = 0.5f;
+            foreach (ShipsDB.ShipUpgradeType upgrade in Enum.GetValues(typeof(ShipsDB.ShipUpgradeType)))
+                upgrades.Upgrades.Add(new ShipUpgradeGUIElements { Upgrade = upgrade, InShipSelected = Art("Upgrades/" + upgrade), InShipUnselected = Art("Upgrades/" + upgrade) });
+            foreach (ShipUpgradesGUIManager.RequirementType req in Enum.GetValues(typeof(ShipUpgradesGUIManager.RequirementType)))
+                upgrades.Requirement.Add(new ShipUpgradesGUISingleton.RequirementGUIElements { Requirement = req, Requirement2 = (ShipwrightGUIManager.UpgradeRequirementType)(int)req, Icon = Art("Upgrades/Requirement" + req) });
+            var prefabs = new List<Transform>();
+            foreach (ShipsDB.ShipType ship in Enum.GetValues(typeof(ShipsDB.ShipType)))
+            {
+                GameObject model = Node("ShipModel" + ship, s);
+                model.SetActive(false);
+                prefabs.Add(model.transform);
+            }
+            upgrades.ShipPrefabs = prefabs.ToArray();
+        }
+
+        // ---------------------------------------------------------------- tavern
+
+        static TavernGUIManager BuildTavern(Transform r, Camera camera)
+        {
+            TavernGUIManager m = Manager<TavernGUIManager>(r, "TavernGUIManager", camera);
+            m.AllowDuplicateComponents = true;   // the three trait scrolls share their indices
+            m.SailAwayHighlight = BuildingHighlightType.Default;
+            m.IDOnlyForcedCrew = -1;
+            m.TraitSlots = 3;
+            m.DiceTooltipDelay = 0.5f;
+            Transform t = m.transform;
+            var TT = typeof(TavernGUIManager.TavernGUIType);
+
+            // In the city view: sail away, calendar, the menu and the harbour's help.
+            Comp<HarborSailAwayGUIComponent>(t, "SailAway", m, TavernGUIManager.TavernGUIType.SailAwayButton, 0, true);
+            Comp<HarborCalendarGUIComponent>(t, "Calendar", m, TavernGUIManager.TavernGUIType.Calendar, 0, false);
+            Comp<TavernPauseMenuGUIComponent>(t, "MenuButton", m, TavernGUIManager.TavernGUIType.MainMenuButton, 0, true);
+            Comp<TavernHelpGUIComponent>(t, "HarborHelp", m, TavernGUIManager.TavernGUIType.HelpButton, 0, true);
+
+            // The tavern's window, hidden until the tavern opens.
+            GameObject window = Node("TavernWindow", t);
+            m.GUIObjects = new[] { window };
+            Transform w = window.transform;
+            Comp<TavernHelpGUIComponent>(w, "TavernHelp", m, TavernGUIManager.TavernGUIType.HelpButton, 1, true);
+            Comp<TavernNoUpdateGUIComponent>(w, "ClickShield", m, TavernGUIManager.TavernGUIType.ClickShield, 0, false);
+
+            TavernConfirmPopupGUIComponent popup = Comp<TavernConfirmPopupGUIComponent>(w, "ConfirmPopup", m, TavernGUIManager.TavernGUIType.ConfirmPopup, 0, false);
+            OkCancel(w, "TavernOK", m, TavernOKCancelButtonGUIComponent.ButtonType.Confirm, 0);
+            OkCancel(w, "TavernCancel", m, TavernOKCancelButtonGUIComponent.ButtonType.Cancel, 1);
+            OkCancel(popup.transform, "PopupYes", m, TavernOKCancelButtonGUIComponent.ButtonType.Confirm, 2);
+            OkCancel(popup.transform, "PopupNo", m, TavernOKCancelButtonGUIComponent.ButtonType.Cancel, 3);
+
+            const int forHire = 5, hired = 12, fired = 5, dice = 3;
+            for (int i = 0; i < forHire; i++)
+                CrewBox(w, "ForHire" + i, m, TavernGUIManager.TavernGUIType.CrewMemberForHire, i);
+            for (int i = 0; i < hired; i++)
+            {
+                CrewBox(w, "Hired" + i, m, TavernGUIManager.TavernGUIType.CrewMemberHired, i);
+                Comp<TavernCrewSlotGUIComponent>(w, "HiredSlot" + i, m, TavernGUIManager.TavernGUIType.CrewSlotHired, i, false);
+            }
+            for (int i = 0; i < fired; i++)
+            {
+                Comp<TavernFiredSlotGUIComponent>(w, "Fired" + i, m, TavernGUIManager.TavernGUIType.CrewSlotFired, i, true, typeof(TooltipCrewComponent));
+            }
+            Comp<TavernCrewDetailGUIComponent>(w, "ForHireDetail", m, TavernGUIManager.TavernGUIType.CrewDetailForHire, 0, false);
+            Comp<TavernCrewDetailGUIComponent>(w, "HiredDetail", m, TavernGUIManager.TavernGUIType.CrewDetailHired, 0, false);
+            for (int i = 0; i < dice; i++)
+            {
+                Comp<TavernDiceGUIComponent>(w, "ForHireDice" + i, m, TavernGUIManager.TavernGUIType.DiceForHire, i, true);
+                Comp<TavernDiceGUIComponent>(w, "HiredDice" + i, m, TavernGUIManager.TavernGUIType.DiceHired, i, true);
+                Comp<TavernDiceGUIComponent>(w, "CaptainDice" + i, m, TavernGUIManager.TavernGUIType.CaptainDice, i, true);
+            }
+
+            // One tab per class that the tavern hires.
+            CrewClassDB.ClassType[] tabs = { CrewClassDB.ClassType.Harpooner, CrewClassDB.ClassType.Sailor, CrewClassDB.ClassType.Scientist,
+                CrewClassDB.ClassType.Craftsman, CrewClassDB.ClassType.CabinBoy };
+            for (int i = 0; i < tabs.Length; i++)
+            {
+                TavernClassTabGUIComponent tab = Comp<TavernClassTabGUIComponent>(w, "Tab" + tabs[i], m, TavernGUIManager.TavernGUIType.ClassTab, i, true);
+                tab.Class = tabs[i];
+            }
+
+            Comp<TavernCaptainGUIComponent>(w, "CaptainPanel", m, TavernGUIManager.TavernGUIType.CaptainPanel, 0, false);
+            CrewClassDB.ClassType[] levelUps = { CrewClassDB.ClassType.Harpooner, CrewClassDB.ClassType.Sailor, CrewClassDB.ClassType.Scientist, CrewClassDB.ClassType.Craftsman };
+            for (int i = 0; i < levelUps.Length; i++)
+            {
+                TavernCaptainLevelUpGUIComponent up = Comp<TavernCaptainLevelUpGUIComponent>(w, "LevelUp" + levelUps[i], m, TavernGUIManager.TavernGUIType.CaptainLevelUp, i, true);
+                up.Class = levelUps[i];
+            }
+            Comp<TavernPrestigeUsedGUIComponent>(w, "PrestigeUsed", m, TavernGUIManager.TavernGUIType.PrestigeUsed, 0, false);
+
+            TavernFireHireButtonGUIComponent fire = Comp<TavernFireHireButtonGUIComponent>(w, "FireButton", m, TavernGUIManager.TavernGUIType.FireHireButton, 0, true);
+            fire.buttonType = TavernFireHireButtonGUIComponent.ButtonType.Fire;
+            TavernFireHireButtonGUIComponent hire = Comp<TavernFireHireButtonGUIComponent>(w, "HireButton", m, TavernGUIManager.TavernGUIType.FireHireButton, 1, true);
+            hire.buttonType = TavernFireHireButtonGUIComponent.ButtonType.Hire;
+
+            string[] scrolls = { "Captain", "ForHire", "Hired" };
+            foreach (string who in scrolls)
+                for (int i = 0; i < 2; i++)
+                {
+                    TavernTraitScrollGUIComponent scroll = Comp<TavernTraitScrollGUIComponent>(w, who + (i == 0 ? "TraitsUp" : "TraitsDown"), m, TavernGUIManager.TavernGUIType.TraitScroll, i, true);
+                    scroll.IsCaptain = who == "Captain";
+                    scroll.ForHire = who == "ForHire";
+                }
+
+            // The box that follows the pointer while a member is dragged.
+            m.DraggedCrewObject = Node("DraggedCrew", t);
+            var dragged = m.DraggedCrewObject.AddComponent<TavernCrewBoxGUIComponent>();
+            dragged.Manager = m;
+            dragged.GUIType = TavernGUIManager.TavernGUIType.NoUpdateGUI;
+            dragged.UIIndex = 99;
+            WireChildren(dragged);
+            m.DraggedCrewObject.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+            m.DraggedCrewObject.SetActive(false);
+            m.FireBoxHighlightObject = SpriteNode("FireBoxHighlight", w);
+            return m;
+        }
+
+        static void CrewBox(Transform parent, string name, TavernGUIManager m, TavernGUIManager.TavernGUIType type, int index)
+        {
+            Comp<TavernCrewBoxGUIComponent>(parent, name, m, type, index, true, typeof(TooltipCrewComponent));
+        }
+
+        static void OkCancel(Transform parent, string name, TavernGUIManager m, TavernOKCancelButtonGUIComponent.ButtonType type, int index)
+        {
+            TavernOKCancelButtonGUIComponent b = Comp<TavernOKCancelButtonGUIComponent>(parent, name, m, TavernGUIManager.TavernGUIType.ConfirmCancelButton, index, true);
+            b.buttonType = type;
+        }
+
+        // ---------------------------------------------------------------- merchant
+
+        static MerchantGUIManager BuildMerchant(Transform r, Camera camera)
+        {
+            MerchantGUIManager m = Manager<MerchantGUIManager>(r, "MerchantGUIManager", camera);
+            m.BlockWaterAtBarrels = -1;
+            m.BlockFoodAtBarrels = -1;
+            m.BlockGrogAtBarrels = -1;
+            m.BlockWoodAtBarrels = -1;
+            GameObject window = Node("MerchantWindow", m.transform);
+            window.SetActive(false);
+            m.GUIObjects = new[] { window };
+            Transform w = window.transform;
+
+            Comp<MerchantTextGUIComponent>(w, "MerchantHold", m, MerchantGUIManager.MerchantGUIType.Hold, 0, false);
+            Comp<MerchantTextGUIComponent>(w, "MerchantCash", m, MerchantGUIManager.MerchantGUIType.Cash, 0, false);
+            foreach (ShipDB.ResourceType res in new[] { ShipDB.ResourceType.Water, ShipDB.ResourceType.Food, ShipDB.ResourceType.Grog, ShipDB.ResourceType.Wood })
+            {
+                int i = (int)res;
+                Comp<MerchantTextGUIComponent>(w, "Barrels" + res, m, MerchantGUIManager.MerchantGUIType.BarrelsAmount, i, false);
+                Comp<MerchantTextGUIComponent>(w, "Days" + res, m, MerchantGUIManager.MerchantGUIType.BarrelsDuration, i, false);
+                Comp<MerchantTextGUIComponent>(w, "Price" + res, m, MerchantGUIManager.MerchantGUIType.BarrelsPrice, i, false);
+                Comp<MerchantTextGUIComponent>(w, "BuyPrice" + res, m, MerchantGUIManager.MerchantGUIType.SingleBarrelBuyPrice, i, false);
+                Comp<MerchantTextGUIComponent>(w, "SellPrice" + res, m, MerchantGUIManager.MerchantGUIType.SingleBarrelSellPrice, i, false);
+                Comp<MerchantSpriteGUIComponent>(w, "Warning" + res, m, MerchantGUIManager.MerchantGUIType.BarrelsWarningIcon, i, false);
+                Comp<MerchantSpriteGUIComponent>(w, "Icon" + res, m, MerchantGUIManager.MerchantGUIType.ResourceIcon, i, false);
+                Comp<MerchantSpriteGUIComponent>(w, "BuyOverlay" + res, m, MerchantGUIManager.MerchantGUIType.BuyOverlay, i, false);
+                Comp<MerchantButtonGUIComponent>(w, "Buy" + res, m, MerchantGUIManager.MerchantGUIType.BuyButton, i, true);
+                Comp<MerchantButtonGUIComponent>(w, "Sell" + res, m, MerchantGUIManager.MerchantGUIType.SellButton, i, true);
+            }
+            Comp<MerchantButtonGUIComponent>(w, "MerchantOK", m, MerchantGUIManager.MerchantGUIType.ConfirmButton, 0, true);
+            Comp<MerchantButtonGUIComponent>(w, "MerchantCancel", m, MerchantGUIManager.MerchantGUIType.CancelButton, 0, true);
+            Comp<MerchantButtonGUIComponent>(w, "MerchantHelp", m, MerchantGUIManager.MerchantGUIType.HelpButton, 0, true);
+            return m;
+        }
+
+        // ---------------------------------------------------------------- newspaper and jobs
+
+        static NewspaperGUIManager BuildNewspaper(Transform r, Camera camera)
+        {
+            NewspaperGUIManager m = Manager<NewspaperGUIManager>(r, "NewspaperGUIManager", camera);
+            NewspaperHarborManager news = m.gameObject.AddComponent<NewspaperHarborManager>();
+            GameObject window = Node("NewspaperWindow", m.transform);
+            window.SetActive(false);
+            m.GUIObjects = new[] { window };
+            Transform w = window.transform;
+            Comp<NewspaperGUITextGUIComponent>(w, "NewsDate", m, NewspaperGUIManager.NewspaperGUIType.Date, 0, false);
+            Comp<NewspaperGUITextGUIComponent>(w, "NewsTitle", m, NewspaperGUIManager.NewspaperGUIType.MainTitle, 0, false);
+            Comp<NewspaperGUISpriteGUIComponent>(w, "NewsImage", m, NewspaperGUIManager.NewspaperGUIType.MainImage, 0, false);
+            Comp<NewspaperGUITextGUIComponent>(w, "NewsSubtitle", m, NewspaperGUIManager.NewspaperGUIType.MainSubtitle, 0, false);
+            for (int i = 0; i < 3; i++)
+                Comp<NewspaperGUITextGUIComponent>(w, "NewsMinor" + i, m, NewspaperGUIManager.NewspaperGUIType.MinorTitle, i, false);
+            Comp<NewspaperGUIButtonGUIComponent>(w, "NewsUpdateMap", m, NewspaperGUIManager.NewspaperGUIType.UpdateMapButton, 0, true);
+            Comp<NewspaperGUIButtonGUIComponent>(w, "NewsClose", m, NewspaperGUIManager.NewspaperGUIType.CloseButton, 0, true);
+            Comp<NewspaperGUIButtonGUIComponent>(w, "NewsTab", m, NewspaperGUIManager.NewspaperGUIType.NewsButton, 0, true);
+            Comp<NewspaperGUIButtonGUIComponent>(w, "JobsTab", m, NewspaperGUIManager.NewspaperGUIType.JobsButton, 0, true);
+            Comp<NewspaperGUISpriteGUIComponent>(w, "JobsOverlay", m, NewspaperGUIManager.NewspaperGUIType.JobsOverlay, 0, false);
+            Comp<NewspaperGUIButtonGUIComponent>(w, "NewsHelp", m, NewspaperGUIManager.NewspaperGUIType.HelpButton, 0, true);
+            return m;
+        }
+
+        static JobsGUIManager BuildJobs(Transform r, Camera camera)
+        {
+            JobsGUIManager m = Manager<JobsGUIManager>(r, "JobsGUIManager", camera);
+            GameObject window = Node("JobsWindow", m.transform);
+            window.SetActive(false);
+            m.GUIObjects = new[] { window };
+            Transform w = window.transform;
+            Comp<JobsSpriteGUIComponent>(w, "JobsBackground", m, JobsGUIManager.JobsGUIType.Background, 0, false);
+            Comp<JobsTextGUIComponent>(w, "JobsDate", m, JobsGUIManager.JobsGUIType.Date, 0, false);
+            Comp<JobsTextGUIComponent>(w, "JobsSubtitle", m, JobsGUIManager.JobsGUIType.Subtitle, 0, false);
+            Comp<JobsTextGUIComponent>(w, "PrerequisiteTitle", m, JobsGUIManager.JobsGUIType.PrerequisiteTitle, 0, false);
+            // Two quest slots on the board.
+            for (int i = 0; i < 2; i++)
+            {
+                Comp<JobsSpriteGUIComponent>(w, "QuestIcon" + i, m, JobsGUIManager.JobsGUIType.QuestIcon, i, false);
+                Comp<JobsTextGUIComponent>(w, "QuestTitle" + i, m, JobsGUIManager.JobsGUIType.QuestTitle, i, false);
+                Comp<JobsTextGUIComponent>(w, "QuestDescription" + i, m, JobsGUIManager.JobsGUIType.QuestDescription, i, false);
+                Comp<JobsSpriteGUIComponent>(w, "QuestRewardIcon" + i, m, JobsGUIManager.JobsGUIType.QuestRewardIcon, i, false);
+                Comp<JobsSpriteGUIComponent>(w, "QuestRewardBack" + i, m, JobsGUIManager.JobsGUIType.QuestRewardValueBack, i, false);
+                Comp<JobsTextGUIComponent>(w, "QuestReward" + i, m, JobsGUIManager.JobsGUIType.QuestRewardValue, i, false);
+                Comp<JobsSpriteGUIComponent>(w, "QuestPrerequisiteIcon" + i, m, JobsGUIManager.JobsGUIType.QuestPrerequisiteIcon, i, false);
+                Comp<JobsSpriteGUIComponent>(w, "QuestPrerequisiteBack" + i, m, JobsGUIManager.JobsGUIType.QuestPrerequisiteValueBack, i, false);
+                Comp<JobsTextGUIComponent>(w, "QuestPrerequisite" + i, m, JobsGUIManager.JobsGUIType.QuestPrerequisiteValue, i, false);
+                Comp<JobsSpriteGUIComponent>(w, "QuestPrerequisiteStatus" + i, m, JobsGUIManager.JobsGUIType.QuestPrerequisiteStatusIcon, i, false);
+                Comp<JobsSpriteGUIComponent>(w, "QuestStatus" + i, m, JobsGUIManager.JobsGUIType.QuestStatusIcon, i, false);
+                Comp<JobsSpriteGUIComponent>(w, "QuestAcceptOverlay" + i, m, JobsGUIManager.JobsGUIType.QuestAcceptOverlay, i, false);
+                Comp<JobsTextGUIComponent>(w, "QuestRewardEffect" + i, m, JobsGUIManager.JobsGUIType.QuestRewardTextEffect, i, false);
+                Comp<JobsTextGUIComponent>(w, "QuestDuration" + i, m, JobsGUIManager.JobsGUIType.QuestDuration, i, false);
+                Comp<JobsButtonGUIComponent>(w, "Accept" + i, m, JobsGUIManager.JobsGUIType.QuestAcceptButton, i, true);
+                Comp<JobsButtonGUIComponent>(w, "Abandon" + i, m, JobsGUIManager.JobsGUIType.AbandonButton, i, true);
+            }
+            Comp<JobsButtonGUIComponent>(w, "JobsNews", m, JobsGUIManager.JobsGUIType.NewsButton, 0, true);
+            Comp<JobsButtonGUIComponent>(w, "JobsJobs", m, JobsGUIManager.JobsGUIType.JobsButton, 0, true);
+            Comp<JobsButtonGUIComponent>(w, "JobsClose", m, JobsGUIManager.JobsGUIType.CloseButton, 0, true);
+            Comp<JobsButtonGUIComponent>(w, "JobsHelp", m, JobsGUIManager.JobsGUIType.HelpButton, 0, true);
+            return m;
+        }
+
+        // ---------------------------------------------------------------- shipwright and upgrades
+
+        static ShipwrightGUIManager BuildShipwright(Transform r, Camera camera)
+        {
+            ShipwrightGUIManager m = Manager<ShipwrightGUIManager>(r, "ShipwrightGUIManager", camera);
+            m.ForceShipwrightLevel = -1;
+            m.ResourcesSellingOrder = new List<ShipDB.ResourceType> { ShipDB.ResourceType.Water, ShipDB.ResourceType.Food, ShipDB.ResourceType.Grog, ShipDB.ResourceType.Wood };
+            m.KeyboardManager = m.gameObject.AddComponent<KeyboardInputManager>();
+            m.EditableText = m.gameObject.AddComponent<EditableTextManager>();
+            m.PopupNameTextMesh = TextNode("PopupName", m.transform).GetComponent<TextMesh>();
+            m.ResearchingUpgradeHighlight = SpriteNode("ResearchingHighlight", m.transform);
+            m.TabUpgradeHighlight = SpriteNode("TabHighlight", m.transform);
+            m.AvailableShipObject = Node("AvailableShip", m.transform);
+            m.CurrentShipObject = Node("CurrentShip", m.transform);
+
+            // One window per shipwright level (1 to 3), each with its close button's anchor; the
+            // components are shared between them.
+            var levels = new List<ShipwrightGUIObject>();
+            GameObject shared = Node("ShipwrightWindow", m.transform);
+            for (int level = 1; level <= 3; level++)
+            {
+                GameObject frame = Node("ShipwrightLevel" + level, m.transform);
+                frame.SetActive(false);
+                levels.Add(new ShipwrightGUIObject { Level = level, GUIObjects = new List<GameObject> { shared, frame }, OKCancelAnchor = Node("OKCancelAnchor", frame.transform) });
+            }
+            m.GUIObjects = levels.ToArray();
+            Transform w = shared.transform;
+
+            // Every element of the screen by its GUI type: buttons are clickable, texts and
+            // sprites show what the manager writes.
+            foreach (ShipwrightGUIManager.ShipwrightGUIType type in Enum.GetValues(typeof(ShipwrightGUIManager.ShipwrightGUIType)))
+            {
+                string name = type.ToString();
+                int count = name.StartsWith("AvailableShip") ? 3 : name.Contains("Requirement") || name.Contains("Compartment") ? 4 : 1;
+                for (int i = 0; i < count; i++)
+                {
+                    string objName = "Shipwright" + name + (count > 1 ? i.ToString() : "");
+                    if (name.EndsWith("Button"))
+                        Comp<ShipwrightButtonGUIComponent>(w, objName, m, type, i, true);
+                    else if (name.EndsWith("Text") || name.EndsWith("Title") || name.EndsWith("Name") || name.EndsWith("Level") || name.EndsWith("Price")
+                        || name.EndsWith("Cost") || name.EndsWith("Duration") || name.EndsWith("CostDuration") || name.EndsWith("Type") || name.EndsWith("Size")
+                        || name.EndsWith("Whaleboats") || name.EndsWith("MaxCrew") || name.EndsWith("Speed") || name.EndsWith("Hp") || name.EndsWith("Cargo")
+                        || name.EndsWith("Cash") || name.EndsWith("Effect") || name.EndsWith("Description"))
+                        Comp<ShipwrightTextGUIComponent>(w, objName, m, type, i, false);
+                    else
+                        Comp<ShipwrightSpriteGUIComponent>(w, objName, m, type, i, false);
+                }
+            }
+            shared.SetActive(false);
+            return m;
+        }
+
+        static ShipUpgradesGUIManager BuildShipUpgrades(Transform r, Camera camera, ShipwrightGUIManager shipwright)
+        {
+            ShipUpgradesGUIManager m = Manager<ShipUpgradesGUIManager>(r, "ShipUpgradesGUIManager", camera);
+            m.ShipwrightGuiManager = shipwright;
+            GameObject window = Node("ShipUpgradesWindow", m.transform);
+            m.GUIObjects = new[] { window };
+            m.ShipObject = Node("ShipUpgradesShip", window.transform);
+            m.ResearchingUpgradeHighlight = SpriteNode("UpgradesResearchingHighlight", window.transform);
+            Transform w = window.transform;
+            foreach (ShipUpgradesGUIManager.ShipUpgradesGUIType type in Enum.GetValues(typeof(ShipUpgradesGUIManager.ShipUpgradesGUIType)))
+            {
+                string name = type.ToString();
+                string objName = "Upgrades" + name;
+                if (name.EndsWith("Button") || name.EndsWith("Tab"))
+                    Comp<ShipUpgradesButtonGUIComponent>(w, objName, m, type, 0, true);
+                else if (name.EndsWith("Text") || name.EndsWith("Title") || name.EndsWith("Name") || name.EndsWith("Level") || name.EndsWith("Cost")
+                    || name.EndsWith("Duration") || name.EndsWith("Description") || name.EndsWith("Effect"))
+                    Comp<ShipUpgradesTextGUIComponent>(w, objName, m, type, 0, false);
+                else
+                    Comp<ShipUpgradesSpriteGUIComponent>(w, objName, m, type, 0, false);
+            }
+            window.SetActive(false);
+            return m;
+        }
+
+        // ---------------------------------------------------------------- quests and tooltips
+
+        /// <summary>
+        /// The quest manager with one handler per quest type (the jobs board and the journal ask
+        /// it for rewards, prerequisites and positions), each with a state handler per status
+        /// whose callbacks call the state's methods (Delivery_Going_Start, ...). The sea map holds
+        /// the same, so this is public to the navigation builder.
+        /// </summary>
+        public static GameObject BuildQuests(Transform parent)
+        {
+            GameObject quests = Node("QuestManager", parent);
+            quests.AddComponent<QuestManager>();
+            foreach (QuestsSpecsDB.QuestType type in new[] { QuestsSpecsDB.QuestType.Delivery, QuestsSpecsDB.QuestType.WhalingArea,
+                QuestsSpecsDB.QuestType.Shipwreck, QuestsSpecsDB.QuestType.LegendaryCreature, QuestsSpecsDB.QuestType.Trivial })
+            {
+                GameObject h = Node("Quest" + type, quests.transform);
+                QuestHandler handler = h.AddComponent<QuestHandler>();
+                handler.QuestType = type;
+                handler.QuestNumber = -1;
+                Wire(handler.RewardsCallback, handler, type + "_Rewards");
+                Wire(handler.PrerequisitesCallback, handler, type + "_Prerequisites");
+                Wire(handler.AcceptCallback, handler, type + "_Accept");
+                Wire(handler.PositionCallback, handler, type + "_Position");
+                Wire(handler.VisibleCallback, handler, type + "_Visible");
+                Wire(handler.RemoveCallback, handler, type + "_Remove");
+                foreach (QuestsSpecsDB.QuestStatusType status in Enum.GetValues(typeof(QuestsSpecsDB.QuestStatusType)))
+                {
+                    GameObject st = Node(type + "_" + status, h.transform);
+                    QuestStateHandler state = st.AddComponent<QuestStateHandler>();
+                    state.Status = status;
+                    state.Step = 0;
+                    Wire(state.OnStart, state, type + "_" + status + "_Start");
+                    Wire(state.OnUpdate, state, type + "_" + status + "_Update");
+                    Wire(state.OnEnd, state, type + "_" + status + "_End");
+                }
+            }
+            return quests;
+        }
+
+        static void BuildHarborQuests(Transform r)
+        {
+            harborLevelLoaded.Add(BuildQuests(r));
+            GameObject minor = Node("QuestMinorCreation", r);
+            minor.AddComponent<QuestMinorCreation>();
+            harborLevelLoaded.Add(minor);
+        }
+
+        static void Wire(UnityEngine.Events.UnityEvent callback, object target, string method)
+        {
+            MethodInfo m = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            if (m != null)
+                callback.AddListener(() => m.Invoke(target, null));
+        }
+
+        static void BuildHarborTooltips(Transform r, Camera camera)
+        {
+            GameObject tooltips = Node("Tooltips", r);
+            TooltipObjectsManager objects = tooltips.AddComponent<TooltipObjectsManager>();
+            TooltipManager manager = tooltips.AddComponent<TooltipManager>();
+            manager.TargetCamera = camera;
+            manager.TimeBeforeShowTooltip = 0.5f;
+            manager.PreferredDirection = TooltipObject.TooltipDirection.ArrowUp;
+            manager.TooltipLayers.Add(new TooltipLayer { LayerMask = 1 << HarborUILayer, Camera = camera });
+            manager.TooltipLayers.Add(new TooltipLayer { LayerMask = 1 << HarborBuildingLayer, Camera = camera });
+            objects.DefaultTextMesh = TextNode("DefaultTooltipText", tooltips.transform).GetComponent<TextMesh>();
+
+            // The tooltip that fits its text.
+            GameObject variable = Node("TooltipVariable", tooltips.transform);
+            TextNode("Text", variable.transform).AddComponent<TextMeshExtra>().lineWidth = 4;
+            TooltipVariableObject v = variable.AddComponent<TooltipVariableObject>();
+            v.LineNumber = -1;
+            v.VariableSize = true;
+            v.Header = SpriteNode("Header", variable.transform);
+            v.Body = SpriteNode("Body", variable.transform).GetComponent<SpriteRenderer>();
+            v.Footer = SpriteNode("Footer", variable.transform);
+            v.Arrow = SpriteNode("Arrow", variable.transform).GetComponent<SpriteRenderer>();
+            v.Width = 4; v.WidthNoBorder = 3.8f; v.MaxBodyHeight = 6; v.LineHeight = 0.25f; v.ArrowOffset = 0.2f;
+            foreach (TooltipObject.TooltipDirection d in Enum.GetValues(typeof(TooltipObject.TooltipDirection)))
+            {
+                v.ArrowRotationAngles.Add(new ArrowRotation { Direction = d, ZRotation = 0 });
+                v.HorizArrowPositionRatios.Add(new SecondArrowPositionRatio { Direction = d, PosRatio = 0.5f });
+                v.VertArrowPositionRatios.Add(new SecondArrowPositionRatio { Direction = d, PosRatio = 0.5f });
+            }
+            variable.SetActive(false);
+
+            // The crew and compartment tooltips.
+            GameObject crew = Node("TooltipCrew", tooltips.transform);
+            TextNode("Text", crew.transform).AddComponent<TextMeshExtra>().lineWidth = 4;
+            WireChildren(crew.AddComponent<TooltipCrewObject>());
+            crew.SetActive(false);
+        }
+
+        // ---------------------------------------------------------------- helpers
+
+        static GameObject Node(string name, Transform parent)
+        {
+            var g = new GameObject(name);
+            g.transform.SetParent(parent, false);
+            g.layer = parent != null ? parent.gameObject.layer : 0;
+            return g;
+        }
+
+        static GameObject SpriteNode(string name, Transform parent)
+        {
+            GameObject g = Node(name, parent);
+            g.AddComponent<SpriteRenderer>();
+            return g;
+        }
+
+        static GameObject TextNode(string name, Transform parent)
+        {
+            GameObject g = Node(name, parent);
+            g.AddComponent<TextMesh>();
+            g.AddComponent<MeshRenderer>();
+            return g;
+        }
+
+        static Sprite Art(string path)
+        {
+            return Resources.Load<Sprite>(path);
+        }
+
+        /// <summary>A screen's manager on its own object, on the GUI layer, seen by the main camera.</summary>
+        static T Manager<T>(Transform parent, string name, Camera camera) where T : GUIManager
+        {
+            GameObject g = Node(name, parent);
+            g.layer = HarborUILayer;
+            g.AddComponent<TooltipCache>();
+            T m = g.AddComponent<T>();
+            m.GUILayer = 1 << HarborUILayer;
+            m.Cameras.Add(camera);
+            harborLevelLoaded.Add(g);
+            return m;
+        }
+
+        /// <summary>
+        /// A GUI component of a screen: its manager, GUI type and index, the child objects that
+        /// its fields name (texts get a TextMesh, the rest a SpriteRenderer, bars their slicer),
+        /// a tooltip, and for the ones that react to the pointer a collider in a cell of its own.
+        /// </summary>
+        static T Comp<T>(Transform parent, string name, GUIManager manager, object guiType, int index, bool clickable, Type tooltip = null) where T : GUIComponent
+        {
+            GameObject g = Node(name, parent);
+            g.layer = HarborUILayer;
+            if (tooltip != null)
+                g.AddComponent(tooltip);
+            T c = g.AddComponent<T>();
+            c.Manager = manager;
+            SetField(c, "GUIType", guiType);
+            SetField(c, "UIIndex", index);
+            WireChildren(c);
+            if (g.GetComponent<TooltipComponent>() == null)
+                g.AddComponent<TooltipComponent>();
+            if (clickable)
+            {
+                int cell = harborCell++;
+                // 30 columns of 0.6 world units across the screen, rows downward from the top.
+                g.transform.position = new Vector3(-9f + (cell % 30) * 0.6f, 5f - (cell / 30) * 0.6f, 0);
+                g.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            }
+            return c;
+        }
+
+        static void SetField(object target, string field, object value)
+        {
+            FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public);
+            if (f != null)
+                f.SetValue(target, value is Enum && f.FieldType != value.GetType() && f.FieldType.IsEnum ? Enum.ToObject(f.FieldType, Convert.ToInt32(value)) : value);
+        }
+
+        /// <summary>
+        /// The child objects that a component's GameObject fields name, as its prefab held them,
+        /// each a holder of what the component draws on it; lists get six entries (a die's faces,
+        /// skill, trait and state icons).
+        /// </summary>
+        static void WireChildren(Component c)
+        {
+            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (f.FieldType == typeof(GameObject) && f.GetValue(c) == null)
+                    f.SetValue(c, Child(f.Name, c.transform));
+                else if (f.FieldType == typeof(List<GameObject>))
+                {
+                    var list = (List<GameObject>)f.GetValue(c) ?? new List<GameObject>();
+                    if (list.Count == 0)
+                        for (int i = 0; i < 6; i++)
+                            list.Add(Child(f.Name + i, c.transform));
+                    f.SetValue(c, list);
+                }
+                else if (f.FieldType == typeof(GameObject[]))
+                {
+                    var array = (GameObject[])f.GetValue(c);
+                    if (array == null || array.Length == 0)
+                    {
+                        array = new GameObject[6];
+                        for (int i = 0; i < 6; i++)
+                            array[i] = Child(f.Name + i, c.transform);
+                        f.SetValue(c, array);
+                    }
+                }
+            }
+        }
+
+        static GameObject Child(string name, Transform parent)
+        {
+            // A display holder: whatever the component writes to it (sprite, text, bar, tooltip).
+            GameObject g = TextNode(name, parent);
+            g.AddComponent<SpriteRenderer>();
+            g.AddComponent<HorizScaleSliceController>();
+            g.AddComponent<TooltipComponent>();
+            if (name.Contains("Tooltip"))
+                g.SetActive(false);
+            return g;
+        }
+    }
+}

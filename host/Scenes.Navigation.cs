@@ -1,0 +1,598 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// Navigation part: the Navigation level as its scene held it. The sea map with its grid and
+    /// visibility graph (from src/Data/Navigation, generated as the editor's "Generate Visibility
+    /// Graph" menus did), the harbours on it (CityComponent with colliders), the sea areas, the
+    /// player's ship (ShipNavigation, its fog of war and route preview), the winds, the modifiers,
+    /// pirates, notifications and oil price managers, the map camera, and the calendar bar with its
+    /// GUI manager, singletons and components. Everything is built under an inactive root and
+    /// switched on at the end, the level's LevelBehaviour last.
+    /// </summary>
+    public static partial class Scenes
+    {
+        const int NavUILayer = 5;        // the GUI components, seen by the GUI camera only
+        const int NavCityLayer = 9;      // the harbours on the map
+        const int NavMapLayer = 10;      // the sea map
+        const int NavObstacleLayer = 11; // the land
+        const int NavQuestMapLayer = 12; // the quest marks
+        const int NavModifierLayer = 13; // the modifiers' areas
+        const int NavMapGUILayer = 14;   // the GUI components that stand on the map (route flag, popups)
+
+        // The GUI camera looks at this spot, far from the map, so its components never overlap it.
+        static readonly Vector3 NavGUIOrigin = new Vector3(1000f, 0f, 0f);
+
+        static readonly List<GameObject> navLevelLoaded = new List<GameObject>();
+
+        static partial void BuildNavigation()
+        {
+            navLevelLoaded.Clear();
+            LayerMask.HostDefineLayer(NavCityLayer, "City");
+            LayerMask.HostDefineLayer(NavMapLayer, "Map");
+            LayerMask.HostDefineLayer(NavObstacleLayer, "Obstacle");
+            LayerMask.HostDefineLayer(NavQuestMapLayer, "QuestMap");
+            LayerMask.HostDefineLayer(NavModifierLayer, "Modifier");
+            LayerMask.HostDefineLayer(NavMapGUILayer, "MapGUI");
+
+            var root = new GameObject("Navigation");
+            root.SetActive(false);
+            Transform r = root.transform;
+
+            // The bus and clock of the simulation, first so that every OnEnable finds it awake.
+            SimulationEventManager sim = NavNode("SimulationEventManager", r).AddComponent<SimulationEventManager>();
+
+            // What the pointer is over, by layer priority: the GUI blocks the harbours and the map.
+            ColliderManager colliders = NavNode("ColliderManager", r).AddComponent<ColliderManager>();
+            colliders.MasksPriority = new List<ColliderManager.MaskItem> {
+                new ColliderManager.MaskItem { Mask = 1 << NavUILayer, BlocksLowerLayers = true },
+                new ColliderManager.MaskItem { Mask = 1 << NavMapGUILayer, BlocksLowerLayers = true },
+                new ColliderManager.MaskItem { Mask = 1 << NavCityLayer, BlocksLowerLayers = false },
+                new ColliderManager.MaskItem { Mask = 1 << NavQuestMapLayer, BlocksLowerLayers = false },
+                new ColliderManager.MaskItem { Mask = 1 << NavMapLayer, BlocksLowerLayers = false },
+            };
+
+            // The cameras: the map camera (the scene's main camera) and the GUI camera.
+            Camera mapCamera = Camera.main;
+            mapCamera.cullingMask = ~(1 << NavUILayer);
+            GameObject guiCameraObject = NavNode("GUICamera", r);
+            guiCameraObject.transform.position = NavGUIOrigin + new Vector3(0f, 0f, -10f);
+            Camera guiCamera = guiCameraObject.AddComponent<Camera>();
+            guiCamera.orthographic = true;
+            guiCamera.orthographicSize = mapCamera.orthographicSize;
+            guiCamera.depth = 1;
+            guiCamera.cullingMask = 1 << NavUILayer;
+            NavigationCameraController cameraController = NavNode("CameraController", r).AddComponent<NavigationCameraController>();
+            cameraController.MainCamera = mapCamera;
+            mapCamera.gameObject.AddComponent<MouseWheelZoomController>();
+
+            VisibilityGraphData graphData = NavGraphData();
+            DBUtils dbUtils = UnityEngine.Object.FindObjectOfType<DBUtils>();
+            if (dbUtils != null)
+                dbUtils.GraphData = graphData;
+
+            // The sea map and the land.
+            GameObject map = NavNode("Map", r);
+            map.layer = NavMapLayer;
+            BoxCollider2D mapCollider = map.AddComponent<BoxCollider2D>();
+            mapCollider.size = graphData.Grid.Bounds.size;
+            mapCollider.offset = graphData.Grid.Bounds.center;
+            map.AddComponent<SpriteRenderer>();
+            for (int p = 0; p < graphData.GraphData.Polygons.Length; p++)
+            {
+                GameObject land = NavNode("Land" + p, map.transform);
+                land.layer = NavObstacleLayer;
+                land.AddComponent<PolygonCollider2D>().points = graphData.GraphData.Polygons[p].Vertices;
+            }
+            VisibilityGraphDataHandler graphHandler = map.AddComponent<VisibilityGraphDataHandler>();
+            graphHandler.GraphData = graphData;
+
+            // The pathfinders of the ship and of the route preview (each its own instance).
+            VisibilityGraphPathfinding shipPathfinding = NavNode("ShipPathfinding", r).AddComponent<VisibilityGraphPathfinding>();
+            shipPathfinding.GraphData = graphData;
+            VisibilityGraphPathfinding ghostPathfinding = NavNode("RoutePathfinding", r).AddComponent<VisibilityGraphPathfinding>();
+            ghostPathfinding.GraphData = graphData;
+
+            // The harbours.
+            GameObject cities = NavNode("Cities", r);
+            cities.AddComponent<TooltipCache>();
+            navLevelLoaded.Add(cities);
+            foreach (string[] row in NavCsv("MapCities"))
+            {
+                var cityId = (CityDB.CityID)Enum.Parse(typeof(CityDB.CityID), row[0]);
+                GameObject city = NavNode(row[0], cities.transform);
+                city.layer = NavCityLayer;
+                city.transform.position = new Vector3(NavFloat(row[2]), NavFloat(row[3]), 0f);
+                CityComponent comp = city.AddComponent<CityComponent>();
+                comp.City = cityId;
+                comp.IDSafeDock = int.Parse(row[1]);
+                comp.UnselectedIcon = Resources.Load<Sprite>("CityIcon");
+                comp.SelectedIcon = Resources.Load<Sprite>("CityIconSelected");
+                city.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+                NavNode("Icon", city.transform).AddComponent<SpriteRenderer>();
+                GameObject blink = NavNode("Blink", city.transform);
+                blink.SetActive(false);
+                comp.BlinkObject = blink;
+                navLevelLoaded.Add(city);
+            }
+
+            // The sea areas: the cells of each area, as the editor's "Fill areas info" left them.
+            SeaAreasManager seaAreas = NavNode("SeaAreas", r).AddComponent<SeaAreasManager>();
+            SeaAreasFiller seaFiller = seaAreas.gameObject.AddComponent<SeaAreasFiller>();
+            seaFiller.SeaAreas = seaAreas;
+            seaFiller.GraphData = graphData;
+            seaAreas.Areas = new List<AreaNavigationInfo>();
+            foreach (string[] row in NavCsv("SeaAreas"))
+            {
+                var area = (SeaAreasDB.SeaAreaType)Enum.Parse(typeof(SeaAreasDB.SeaAreaType), row[0]);
+                var rect = new Rect(NavFloat(row[1]), NavFloat(row[2]), NavFloat(row[3]), NavFloat(row[4]));
+                seaAreas.SeaCollidersZOrder.Add(area);
+                seaAreas.Areas.Add(new AreaNavigationInfo {
+                    SeaArea = area,
+                    Cells = graphData.Grid.Cells.Where(c => c.CellType != GridCell.GridCellType.Land && rect.Contains(graphData.Grid.GetCellCenter(c))).ToList()
+                });
+            }
+
+            // The sounds of the map.
+            NavigationSoundController sound = NavNode("NavigationSound", r).AddComponent<NavigationSoundController>();
+            sound.SimEventManager = sim;
+
+            // The player's ship.
+            GameObject shipObject = NavNode("Ship", r);
+            shipObject.AddComponent<Rigidbody2D>();
+            GameObject shipSprite = NavNode("ShipSprite", shipObject.transform);
+            shipSprite.AddComponent<SpriteRenderer>();
+            Animator shipAnimator = shipSprite.AddComponent<Animator>();
+            GameObject shipBlink = NavNode("ShipBlink", shipObject.transform);
+            shipBlink.SetActive(false);
+            ShipNavigation ship = shipObject.AddComponent<ShipNavigation>();
+            ship.Pathfinding = shipPathfinding;
+            ship.AnimatorController = shipAnimator;
+            ship.Blink = shipBlink;
+            ship.questRadius = 1f;
+            ship.bigQuestRadius = 2f;
+            sound.Ship = ship;
+            navLevelLoaded.Add(shipObject);
+
+            // The fog of war: the explored mask around the ship and the fog manager.
+            FogOfWarProcessor fogProcessor = NavNode("FogOfWarProcessor", r).AddComponent<FogOfWarProcessor>();
+            // One texel a hundredth of a map unit, over the whole map; the ship's sight is a
+            // round mask of MaskWorldSize units.
+            fogProcessor.TextureWidth = Mathf.RoundToInt(graphData.Grid.Bounds.width * 100f);
+            fogProcessor.TextureHeight = Mathf.RoundToInt(graphData.Grid.Bounds.height * 100f);
+            fogProcessor.ShipMask = NavRoundMask(300);
+            GameObject mapRender = NavNode("MapRenderer", map.transform);
+            MeshRenderer mapRenderer = mapRender.AddComponent<MeshRenderer>();
+            mapRenderer.material = new Material(Shader.Find("FogOfWar"));
+            GameObject waterRender = NavNode("WaterRenderer", map.transform);
+            MeshRenderer waterRenderer = waterRender.AddComponent<MeshRenderer>();
+            waterRenderer.material = new Material(Shader.Find("FogOfWar"));
+            ShipFogOfWarComponent shipFog = shipObject.AddComponent<ShipFogOfWarComponent>();
+            shipFog.MaskWorldSize = 3f;
+            shipFog.MapSize = graphData.Grid.Bounds.size;
+            shipFog.EventManager = sim;
+            shipFog.MapRenderer = mapRenderer;
+            shipFog.WaterRenderer = waterRenderer;
+            shipFog.GraphData = graphData;
+            FogOfWarManager fog = NavNode("FogOfWarManager", r).AddComponent<FogOfWarManager>();
+            fog.Ship = ship;
+            fog.SimEventManager = sim;
+            fog.GraphData = graphData;
+            fog.TilesContainerRows = 2;
+            fog.TilesContainerColumns = 2;
+            navLevelLoaded.Add(fog.gameObject);
+
+            // The route preview that follows the pointer.
+            ShipGhostRouteComponent ghost = NavNode("ShipGhostRoute", r).AddComponent<ShipGhostRouteComponent>();
+            ghost.Ship = ship;
+            ghost.CameraController = cameraController;
+            ghost.EventManager = sim;
+            ghost.Pathfinding = ghostPathfinding;
+            GameObject routeLine = NavNode("RouteLine", ghost.transform);
+            routeLine.AddComponent<SpriteRenderer>().enabled = false;
+            routeLine.AddComponent<SpriteRepeatingController>();
+            routeLine.SetActive(false);
+            ghost.RouteLineObject = routeLine;
+
+            // The winds and the arrows of the prevailing ones.
+            NavFillWinds();
+            WindsManager winds = NavNode("WindsManager", r).AddComponent<WindsManager>();
+            winds.MaxDistanceForWindward = 2;
+            winds.SimEventManager = sim;
+            winds.Ship = ship;
+            GameObject windRoot = NavNode("Winds", r);
+            GameObject windTemplate = NavNode("WindTemplate", r);
+            windTemplate.AddComponent<SpriteRenderer>();
+            WindMapObject windArrow = windTemplate.AddComponent<WindMapObject>();
+            GameObject windBlink = NavNode("WindBlink", windTemplate.transform);
+            windBlink.SetActive(false);
+            windArrow.Blink = windBlink;
+            windTemplate.SetActive(false);
+            winds.WindTemplate = windTemplate;
+            winds.WindRoot = windRoot;
+            navLevelLoaded.Add(winds.gameObject);
+
+            // The modifiers on the map and the day's simulation.
+            GameObject modifiersParent = NavNode("Modifiers", r);
+            NavigationModifiersManager modifiers = NavNode("NavigationModifiersManager", r).AddComponent<NavigationModifiersManager>();
+            modifiers.ModifiersParent = modifiersParent;
+            modifiers.Ship = ship;
+            modifiers.ModifierLayer = 1 << NavModifierLayer;
+            modifiers.GraphData = graphData;
+            modifiers.AreaBaseZOrder = 10;
+            modifiers.IconBaseZOrder = 20;
+            navLevelLoaded.Add(modifiers.gameObject);
+            SimulationManager simulation = NavNode("SimulationManager", r).AddComponent<SimulationManager>();
+            simulation.simEventManager = sim;
+            simulation.modManager = modifiers;
+            simulation.Sound = sound;
+            simulation.Ship = ship;
+            simulation.ShipNotConsideredDestroyedLeeway = 5f;
+            navLevelLoaded.Add(simulation.gameObject);
+
+            // The oil price, the pirates and the game over watch.
+            OilPriceManager oil = NavNode("OilPriceManager", r).AddComponent<OilPriceManager>();
+            oil.eventManager = sim;
+            navLevelLoaded.Add(oil.gameObject);
+            NavNode("NavigationGameOverManager", r).AddComponent<NavigationGameOverManager>().SimEventManager = sim;
+
+            // The calendar bar and the map's popups.
+            BuildNavigationGUI(r, sim, ship, cameraController, winds, sound, mapCamera, guiCamera);
+
+            root.SetActive(true);
+
+            // The level itself, last: its Awake tells the LevelManager that the level is loaded.
+            var levelObject = new GameObject("NavigationLevel");
+            levelObject.SetActive(false);
+            LevelBehaviour level = levelObject.AddComponent<LevelBehaviour>();
+            level.levelType = LevelManager.LevelType.Navigation;
+            level.RegisteredToLevelLoaded = new List<GameObject>(navLevelLoaded);
+            level.RegisteredToLevelUnloaded = new List<GameObject>(navLevelLoaded);
+            level.RegisteredToGameSaving = new List<GameObject>(navLevelLoaded);
+            levelObject.SetActive(true);
+        }
+
+        // ---------------------------------------------------------------- the calendar bar
+
+        static void BuildNavigationGUI(Transform r, SimulationEventManager sim, ShipNavigation ship, NavigationCameraController cameraController,
+            WindsManager winds, NavigationSoundController sound, Camera mapCamera, Camera guiCamera)
+        {
+            GameObject singletons = NavNode("NavigationSingletons", r);
+            NavigationCalendarSingleton calendarArt = singletons.AddComponent<NavigationCalendarSingleton>();
+            calendarArt.TimePausedText = "Time paused";
+            calendarArt.TimePausedColor = Color.white;
+            calendarArt.LevelingUpText = "Leveling up";
+            calendarArt.LevelingUpColor = Color.yellow;
+            calendarArt.GameSpeedColorSelected = Color.white;
+            calendarArt.GameSpeedColorHighlight = Color.yellow;
+            calendarArt.GameSpeedColorUnselected = Color.grey;
+            calendarArt.MenuTextColorSelected = Color.yellow;
+            calendarArt.MenuTextColorUnselected = Color.white;
+            calendarArt.MenuTextColorDisabled = Color.grey;
+            WindsGUISingleton windArt = singletons.AddComponent<WindsGUISingleton>();
+            windArt.SpriteColorUnpaused = Color.white;
+            windArt.SpriteColorPaused = Color.grey;
+            singletons.AddComponent<MapPopupGUISingleton>();
+            NavigationPopupOptionsSingleton optionColors = singletons.AddComponent<NavigationPopupOptionsSingleton>();
+            optionColors.SelectedColor = Color.yellow;
+            optionColors.UnselectedColor = Color.white;
+
+            GameObject guiObject = NavNode("NavigationGUI", r);
+            guiObject.AddComponent<TooltipCache>();
+            NavigationGUIManager gui = guiObject.AddComponent<NavigationGUIManager>();
+            gui.GUILayer = (1 << NavUILayer) | (1 << NavMapGUILayer);
+            gui.Cameras.Add(guiCamera);
+            gui.Cameras.Add(mapCamera);
+            gui.Ship = ship;
+            gui.CameraController = cameraController;
+            gui.WindManager = winds;
+            gui.SoundController = sound;
+            gui.MinViewportMap = new Vector2(0f, 0f);
+            gui.MaxViewportMap = new Vector2(1f, 0.85f);
+            gui.MaxStandardDelay = 1f;
+            gui.MaxDaysLeft = 99;
+            gui.MaxDaysLate = 99;
+            gui.BlinkAll = NavInactive("BlinkAll", guiObject.transform);
+            gui.BlinkWindRose = NavInactive("BlinkWindRose", guiObject.transform);
+            navLevelLoaded.Add(guiObject);
+            Transform g = guiObject.transform;
+
+            // The date and the sea area.
+            GameObject calendar = NavGUINode("Calendar", g, new Vector2(-7f, 4.8f), new Vector2(4f, 0.6f));
+            NavigationCalendarGUIComponent date = calendar.AddComponent<NavigationCalendarGUIComponent>();
+            date.GUIType = NavigationGUIManager.NavigationGUIType.Calendar;
+            date.UIDateObject = NavText("Date", calendar.transform);
+            date.UISeaAreaObject = NavText("SeaArea", calendar.transform);
+            date.UIArmadaObject = NavNode("Armada", calendar.transform);
+            date.UIArmadaObject.AddComponent<SpriteRenderer>();
+            date.UIPausedObject = NavNode("Paused", calendar.transform);
+            date.UIPausedTextObject = NavText("PausedText", date.UIPausedObject.transform);
+            date.UIPausedBackObject = NavNode("PausedBack", date.UIPausedObject.transform);
+            date.UIPausedBackObject.AddComponent<SpriteRenderer>();
+            date.UIBlinkObject = NavNode("DateBlink", calendar.transform);
+            date.UIBlinkObject.AddComponent<Animator>();
+            NavGUI(date, gui);
+
+            // The watch: pause and resume.
+            GameObject watch = NavGUINode("Watch", g, new Vector2(-4.5f, 4.8f), new Vector2(0.8f, 0.8f));
+            NavigationCalendarWatchGUIComponent watchComp = watch.AddComponent<NavigationCalendarWatchGUIComponent>();
+            watchComp.GUIType = NavigationGUIManager.NavigationGUIType.CalendarWatch;
+            watchComp.UISpriteObject = NavNode("WatchFace", watch.transform);
+            watchComp.UISpriteObject.AddComponent<SpriteRenderer>();
+            watchComp.UINeedlesObject = NavNode("Needles", watch.transform);
+            watchComp.UIBlinkObject = NavInactive("WatchBlink", watch.transform);
+            NavGUI(watchComp, gui);
+
+            // The game speed buttons, slow and fast.
+            int[] speeds = { 10, 5 };
+            string[] speedLabels = { "x1", "x2" };
+            var speedButtons = new List<GameSpeedButton>();
+            for (int i = 0; i < speeds.Length; i++)
+            {
+                GameObject speed = NavGUINode("GameSpeed" + speedLabels[i], g, new Vector2(-3.5f + i, 4.8f), new Vector2(0.8f, 0.6f));
+                NavigationGameSpeedGUIComponent speedComp = speed.AddComponent<NavigationGameSpeedGUIComponent>();
+                speedComp.GUIType = NavigationGUIManager.NavigationGUIType.GameSpeed;
+                speedComp.UIIndex = i;
+                speedComp.UISpriteObject = NavNode("Back", speed.transform);
+                speedComp.UISpriteObject.AddComponent<SpriteRenderer>();
+                speedComp.UITextObject = NavText("Label", speed.transform);
+                speedComp.UITextObject.GetComponent<TextMesh>().text = speedLabels[i];
+                NavGUI(speedComp, gui);
+                speedButtons.Add(new GameSpeedButton { UIIndex = i, SecondsPerDay = speeds[i] });
+            }
+            gui.GameSpeedButtons = speedButtons.ToArray();
+
+            // The wind rose and its flags.
+            GameObject rose = NavGUINode("WindRose", g, new Vector2(-1f, 4.6f), new Vector2(1f, 1f));
+            WindsCalendarGUIComponent roseComp = rose.AddComponent<WindsCalendarGUIComponent>();
+            roseComp.GUIType = NavigationGUIManager.NavigationGUIType.Wind;
+            roseComp.UIDirectionObjects = new GameObject[WindsManager.DirectionAngles.Length];
+            for (int i = 0; i < roseComp.UIDirectionObjects.Length; i++)
+            {
+                roseComp.UIDirectionObjects[i] = NavNode("Direction" + i, rose.transform);
+                roseComp.UIDirectionObjects[i].AddComponent<SpriteRenderer>();
+            }
+            roseComp.UIWindArrowObject = NavNode("WindArrow", rose.transform);
+            roseComp.UIBlinkObject = NavInactive("RoseBlink", rose.transform);
+            NavGUI(roseComp, gui);
+            var flags = new List<WindFlagObject>();
+            foreach (WindsManager.Intensity intensity in Enum.GetValues(typeof(WindsManager.Intensity)))
+            {
+                foreach (WindsManager.SailingStatus status in Enum.GetValues(typeof(WindsManager.SailingStatus)))
+                {
+                    GameObject flag = NavNode("Flag" + intensity + status, rose.transform);
+                    flag.AddComponent<SpriteRenderer>();
+                    flags.Add(new WindFlagObject { Intensity = intensity, Status = status, Object = flag });
+                }
+            }
+            gui.FlagObjects = flags.ToArray();
+
+            // The sea button: centres the map on the ship.
+            GameObject sea = NavGUINode("Sea", g, new Vector2(1f, 4.8f), new Vector2(1f, 0.6f));
+            NavigationCalendarSeaGUIComponent seaComp = sea.AddComponent<NavigationCalendarSeaGUIComponent>();
+            seaComp.GUIType = NavigationGUIManager.NavigationGUIType.Sea;
+            seaComp.UISpriteObject = NavNode("Back", sea.transform);
+            seaComp.UISpriteObject.AddComponent<SpriteRenderer>();
+            seaComp.UITextObject = NavText("Label", sea.transform);
+            seaComp.UITextObject.GetComponent<TextMesh>().text = "Sea";
+            NavGUI(seaComp, gui);
+
+            // The days left button: pause and play while sailing.
+            GameObject daysLeft = NavGUINode("DaysLeft", g, new Vector2(2.5f, 4.8f), new Vector2(0.8f, 0.8f));
+            NavigationPopupDaysLeftGUIComponent daysLeftComp = daysLeft.AddComponent<NavigationPopupDaysLeftGUIComponent>();
+            daysLeftComp.GUIType = NavigationGUIManager.NavigationGUIType.DaysLeft;
+            daysLeftComp.UISpriteObject = NavNode("Icon", daysLeft.transform);
+            daysLeftComp.UISpriteObject.AddComponent<SpriteRenderer>();
+            daysLeftComp.UISpriteOverlay = NavInactive("Overlay", daysLeft.transform);
+            NavGUI(daysLeftComp, gui);
+
+            // The route's target flag on the map, with its days left.
+            GameObject target = NavNode("RouteTarget", g);
+            target.layer = NavMapGUILayer;
+            target.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+            NavigationRouteTargetGUIComponent targetComp = target.AddComponent<NavigationRouteTargetGUIComponent>();
+            targetComp.GUIType = NavigationGUIManager.NavigationGUIType.RouteTarget;
+            targetComp.UIIndex = -1;
+            targetComp.UISpriteFlagObject = NavNode("Flag", target.transform);
+            targetComp.UISpriteFlagObject.AddComponent<SpriteRenderer>();
+            targetComp.UITextDaysLeftObject = NavText("DaysLeftText", target.transform);
+            targetComp.UITextDelayObject = NavText("DelayText", target.transform);
+            NavGUI(targetComp, gui);
+
+            // The map popup of a harbour: enter or sail away.
+            GameObject popups = NavNode("PopupOptions", g);
+            popups.layer = NavMapGUILayer;
+            TooltipObjectsManager popupManager = popups.AddComponent<TooltipObjectsManager>();
+            popupManager.IgnoreTooltipObjectsSize = true;
+            popupManager.DefaultTextMesh = NavText("DefaultText", popups.transform).GetComponent<TextMesh>();
+            GameObject popup = NavNode("HarborPopup", popups.transform);
+            popup.layer = NavMapGUILayer;
+            TooltipObject popupTooltip = popup.AddComponent<TooltipObject>();
+            popupTooltip.LineNumber = -1;
+            popupTooltip.ArrowDirection = TooltipObject.TooltipDirection.ArrowDown;
+            NavText("Text", popup.transform);
+            NavNode("Back", popup.transform).AddComponent<SpriteRenderer>();
+            NavigationPopupOptionsGUIComponent options = popup.AddComponent<NavigationPopupOptionsGUIComponent>();
+            options.GUIType = NavigationGUIManager.NavigationGUIType.PopupOptionGroup;
+            NavGUI(options, gui);
+            options.UITextOption1 = NavPopupOption(popup.transform, "Option1", NavigationPopupOptionsGUIComponent.Selection.Option1, new Vector2(0f, 0.6f), gui);
+            options.UITextOption2 = NavPopupOption(popup.transform, "Option2", NavigationPopupOptionsGUIComponent.Selection.Option2, new Vector2(0f, 0.2f), gui);
+            popup.SetActive(false);
+            gui.PopupOptionsManager = popupManager;
+            gui.PopupOptionHighlightObject = NavInactive("PopupOptionHighlight", g);
+            gui.DaysLeftPopupManager = popupManager;
+        }
+
+        static GameObject NavPopupOption(Transform popup, string name, NavigationPopupOptionsGUIComponent.Selection option, Vector2 offset, GUIManager gui)
+        {
+            GameObject o = NavText(name, popup);
+            o.transform.localPosition = offset;
+            o.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.35f);
+            o.AddComponent<TooltipComponent>();
+            NavigationPopupOptionGUIComponent comp = o.AddComponent<NavigationPopupOptionGUIComponent>();
+            comp.Option = option;
+            comp.GUIType = NavigationGUIManager.NavigationGUIType.PopupOption;
+            comp.UIIndex = (int)option;
+            NavGUI(comp, gui);
+            return o;
+        }
+
+        // ---------------------------------------------------------------- the map's data
+
+        /// <summary>
+        /// The visibility graph as the editor generated it: the land polygons, their convex corners
+        /// as nodes ("Generate Visibility Graph"), the corners that join other polygons marked
+        /// CrossPolygon and their edges made ("Use current nodes"), then the grid's cells and the
+        /// nodes each sees ("Reset Visibility Cache"); the harbours are the nodes at their places.
+        /// </summary>
+        static VisibilityGraphData NavGraphData()
+        {
+            VisibilityGraphData data = ScriptableObject.CreateInstance<VisibilityGraphData>();
+            string[] grid = NavCsv("MapGrid").First();
+            data.Grid = new GridMap();
+            data.Grid.Bounds = new Rect(NavFloat(grid[0]), NavFloat(grid[1]), NavFloat(grid[2]), NavFloat(grid[3]));
+            data.Grid.Rows = int.Parse(grid[4]);
+            data.Grid.Columns = int.Parse(grid[5]);
+            data.CityLayer = 1 << NavCityLayer;
+            data.ObstacleLayer = 1 << NavObstacleLayer;
+            data.MapLayer = 1 << NavMapLayer;
+            data.MaxDistanceFromCity = 0.15f;
+
+            List<string[]> corners = NavCsv("VisibilityGraph");
+            int polygonCount = corners.Max(c => int.Parse(c[0])) + 1;
+            var polygons = new Polygon[polygonCount];
+            for (int p = 0; p < polygonCount; p++)
+                polygons[p] = new Polygon(corners.Where(c => int.Parse(c[0]) == p).Select(c => new Vector2(NavFloat(c[1]), NavFloat(c[2]))).ToArray());
+
+            var graph = new Graph();
+            graph.CreateGraphFromPolygons(polygons, data.Grid.Bounds);
+            foreach (string[] c in corners.Where(c => bool.Parse(c[3])))
+            {
+                var at = new Vector2(NavFloat(c[1]), NavFloat(c[2]));
+                foreach (GraphNode node in graph.Nodes.Where(n => n.Vertex == at))
+                    node.CrossPolygon = true;
+            }
+            graph.CreateEdges();
+
+            var cityNodes = new List<CityNode>();
+            foreach (string[] row in NavCsv("MapCities"))
+            {
+                var at = new Vector2(NavFloat(row[2]), NavFloat(row[3]));
+                int index = Array.FindIndex(graph.Nodes, n => n.Vertex == at);
+                cityNodes.Add(new CityNode {
+                    City = (CityDB.CityID)Enum.Parse(typeof(CityDB.CityID), row[0]),
+                    IDSafeDock = int.Parse(row[1]),
+                    VertexIndex = index
+                });
+            }
+            graph.CityNodes = cityNodes.ToArray();
+            data.GraphData = graph;
+            data.Grid.CreateFromGraph(graph);
+            return data;
+        }
+
+        /// <summary>
+        /// The winds of the map, which the scene's static database held: each wind's area, the
+        /// speed bonuses and the daily chances.
+        /// </summary>
+        static void NavFillWinds()
+        {
+            GameStaticDB staticDB = UnityEngine.Object.FindObjectOfType<GameStaticDB>();
+            if (staticDB == null || (staticDB.Winds != null && staticDB.Winds.Specs != null && staticDB.Winds.Specs.Length > 0))
+                return;
+            var winds = new WindsSpecsDB();
+            winds.Specs = NavCsv("Winds").Select(row => new WindSpec {
+                ID = int.Parse(row[0]),
+                Prevailing = (WindsManager.PrevailingWindType)Enum.Parse(typeof(WindsManager.PrevailingWindType), row[1]),
+                Direction = (WindsManager.Direction)Enum.Parse(typeof(WindsManager.Direction), row[2]),
+                AffectedTiles = row[3].Split(';').Select(t => t.Split(':')).Select(t => new WindSpec.Tile { X = int.Parse(t[0]), Y = int.Parse(t[1]) }).ToArray()
+            }).ToArray();
+            winds.SpeedBonuses = NavCsv("WindSpeedBonuses").Select(row => new WindSpeedBonus {
+                Intensity = (WindsManager.Intensity)Enum.Parse(typeof(WindsManager.Intensity), row[0]),
+                Status = (WindsManager.SailingStatus)Enum.Parse(typeof(WindsManager.SailingStatus), row[1]),
+                SpeedBonus = int.Parse(row[2])
+            }).ToArray();
+            var param = NavCsv("WindParams", false).ToDictionary(row => row[0], row => int.Parse(row[1]));
+            winds.DirectionChangeDailyChance = param["DirectionChangeDailyChance"];
+            winds.IntensityChangeDailyChanceDefault = param["IntensityChangeDailyChanceDefault"];
+            winds.IntensityChangeBackDailyChance = param["IntensityChangeBackDailyChance"];
+            staticDB.Winds = winds;
+        }
+
+        // ---------------------------------------------------------------- helpers
+
+        /// <summary>The art of the ship's sight: opaque inside the circle, clear outside.</summary>
+        static Texture2D NavRoundMask(int size)
+        {
+            var mask = new Texture2D(size, size);
+            var pixels = new Color[size * size];
+            float radius = size * 0.5f;
+            for (int y = 0; y < size; y++)
+                for (int x = 0; x < size; x++)
+                {
+                    float d = new Vector2(x + 0.5f - radius, y + 0.5f - radius).magnitude;
+                    pixels[x + y * size] = new Color(1f, 1f, 1f, d <= radius ? 1f : 0f);
+                }
+            mask.SetPixels(pixels);
+            mask.Apply();
+            return mask;
+        }
+
+        /// <summary>The rows of src/Data/Navigation/NAME.csv (without the header row).</summary>
+        static List<string[]> NavCsv(string name, bool header = true)
+        {
+            string text = Resources.Load<TextAsset>("Navigation/" + name).text;
+            return text.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).Skip(header ? 1 : 0)
+                .Select(l => l.Split(',')).ToList();
+        }
+
+        static float NavFloat(string s)
+        {
+            return float.Parse(s, CultureInfo.InvariantCulture);
+        }
+
+        static GameObject NavNode(string name, Transform parent)
+        {
+            var o = new GameObject(name);
+            o.transform.SetParent(parent, false);
+            return o;
+        }
+
+        static GameObject NavInactive(string name, Transform parent)
+        {
+            GameObject o = NavNode(name, parent);
+            o.SetActive(false);
+            return o;
+        }
+
+        static GameObject NavText(string name, Transform parent)
+        {
+            GameObject o = NavNode(name, parent);
+            o.layer = parent.gameObject.layer;
+            o.AddComponent<MeshRenderer>();
+            o.AddComponent<TextMesh>();
+            return o;
+        }
+
+        /// <summary>A GUI element at a spot of the GUI camera's view, with its collider.</summary>
+        static GameObject NavGUINode(string name, Transform parent, Vector2 at, Vector2 size)
+        {
+            GameObject o = NavNode(name, parent);
+            o.layer = NavUILayer;
+            o.transform.position = NavGUIOrigin + (Vector3)at;
+            o.AddComponent<BoxCollider2D>().size = size;
+            o.AddComponent<TooltipComponent>();
+            return o;
+        }
+
+        static void NavGUI(GUIComponent comp, GUIManager manager)
+        {
+            comp.Manager = manager;
+        }
+    }
+}
