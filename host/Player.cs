@@ -82,6 +82,8 @@ namespace Host
                     case "key": Key(rest); break;
                     case "type": Input.HostTypeText(rest); Frames(1); break;
                     case "button": GUI.HostPress(rest); Frames(2); break;
+                    case "field": Field(rest); break;
+                    case "level": UnityEngine.SceneManagement.SceneManager.LoadScene(int.Parse(rest)); Frames(3); break;
                     case "menu": Menu(rest); break;
                     case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); break;
                     case "show": Show(); break;
@@ -102,6 +104,15 @@ namespace Host
             float end = Time.unscaledTime + seconds;
             while (Time.unscaledTime < end && !Quit)
                 Frames(1);
+        }
+
+        /// <summary>Types TEXT into the N-th IMGUI text field of the next pass (counted from 0 as `show` lists them).</summary>
+        void Field(string args)
+        {
+            int space = args.IndexOf(' ');
+            string text = space < 0 ? "" : args.Substring(space + 1);
+            GUI.HostSetField(int.Parse(space < 0 ? args : args.Substring(0, space)), text);
+            Frames(2);
         }
 
         void Key(string name)

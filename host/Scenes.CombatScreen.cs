@@ -74,6 +74,29 @@ namespace Host
                 gui.CommandZOrders.Add(order);
             }
 
+            // The debug key that starts a test combat against the static data's custom enemy
+            // (a sperm whale unless the debug settings name another).
+            CombatGUITest test = guiObject.AddComponent<CombatGUITest>();
+            test.ShowHideKey = KeyCode.F8;
+            test.NewCombat = true;
+            test.NavCombatManager = navCombat;
+            test.MusicManager = UnityEngine.Object.FindObjectOfType<NavigationMusicManager>();
+            test.CombatSpecs2 = specs;
+            test.CombatUtils = utils;
+            GameStaticDB staticDB = UnityEngine.Object.FindObjectOfType<GameStaticDB>();
+            if (staticDB != null && staticDB.Debug != null && staticDB.Debug.CustomCombatEnemyType2 == NewCombatActorSpec.ActorType.Captain)
+            {
+                staticDB.Debug.CustomCombatEnemyType2 = NewCombatActorSpec.ActorType.SpermWhale;
+                staticDB.Debug.CustomCombatSingleEnemy = true;
+                staticDB.Debug.CustomCombatEnemyAge = EnemiesDB.EnemyAge.Adult;
+            }
+
+            // Auto assign: any crew member, the highest level first, in any whaleboat place or on deck.
+            var anyCrew = new AutoassignChoiceRule { Abilities = new List<NewCombatAbilitySpec.AbilityType>(), HighestFirst = true,
+                Classes = new List<NewCombatDice.FaceType>((NewCombatDice.FaceType[])Enum.GetValues(typeof(NewCombatDice.FaceType))) };
+            gui.AutoassignHelper.WhaleboatChoiceRules.Add(new AutoassignWhaleboatChoiceRule { PlaceIndex = -1, Rule = anyCrew, Priority = 0 });
+            gui.AutoassignHelper.DeckChoiceRules.Add(new AutoassignDeckChoiceRule { Rule = anyCrew, Priority = 0 });
+
             GameObject screen = CsChild(guiObject, "CombatScreen");
             screen.SetActive(false);
 
@@ -158,13 +181,13 @@ namespace Host
             CsBuildCommandCard(gui, gui.DiceTooltip, "TooltipCommand", gui.CommandTooltipGUIIndex);
             gui.DiceTooltip.SetActive(false);
 
-            // The end popup.
-            GameObject popup = CsSprite(gui, screen, "EndPopup", Combat2GUIManager.CombatGUIType.EndPopupBack, 0, new Vector3(0, 0, -1f), false).gameObject;
-            CsText(gui, popup, "EndPopupName", Combat2GUIManager.CombatGUIType.EndPopupName, 0, new Vector3(0, 1.2f, 0));
-            CsText(gui, popup, "EndPopupTitle", Combat2GUIManager.CombatGUIType.EndPopupTitle, 0, new Vector3(0, 0.6f, 0));
-            CsText(gui, popup, "EndPopupDescription", Combat2GUIManager.CombatGUIType.EndPopupDescription, 0, Vector3.zero);
+            // The end popup: its name's object holds the popup, shown once the combat has a result.
+            GameObject popup = CsText(gui, screen, "EndPopupName", Combat2GUIManager.CombatGUIType.EndPopupName, 0, new Vector3(0, 1.2f, -1f)).gameObject;
+            CsSprite(gui, popup, "EndPopupBack", Combat2GUIManager.CombatGUIType.EndPopupBack, 0, new Vector3(0, -1.2f, 0), false);
+            CsText(gui, popup, "EndPopupTitle", Combat2GUIManager.CombatGUIType.EndPopupTitle, 0, new Vector3(0, -0.6f, 0));
+            CsText(gui, popup, "EndPopupDescription", Combat2GUIManager.CombatGUIType.EndPopupDescription, 0, new Vector3(0, -1.2f, 0));
             CsAddButton(gui, popup, "EndPopupClose", Combat2GUIManager.CombatGUIType.EndPopupCloseButton, Combat2GUIManager.CombatGUIType.EndPopupCloseBack,
-                Combat2GUIManager.CombatGUIType.EndPopupCloseText, new Vector3(0, -1.2f, 0));
+                Combat2GUIManager.CombatGUIType.EndPopupCloseText, new Vector3(0, -2.4f, 0));
 
             // The arrow from a command to its target.
             GameObject arrowObject = CsChild(screen, "Arrow");
@@ -304,6 +327,18 @@ namespace Host
             foreach (NewCombatManager.CombatRound round in Enum.GetValues(typeof(NewCombatManager.CombatRound)))
                 rounds.Add(new CombatRoundGUIElements { Round = round, ExecuteText = "Continue", ExecuteTooltipID = "COMBATCONTINUE_00" });
             single.PhaseElements = rounds.ToArray();
+            // The end popup's texts: one for each result of a fight against any enemy.
+            var results = new List<CombatResultsSpec>();
+            foreach (NewCombatManager.CombatResult result in new[] { NewCombatManager.CombatResult.Win, NewCombatManager.CombatResult.Lose,
+                NewCombatManager.CombatResult.Escape, NewCombatManager.CombatResult.Fail })
+                results.Add(new CombatResultsSpec {
+                    Results = new[] { result },
+                    Victories = (NewCombatOutcomeSpec.VictoryType[])Enum.GetValues(typeof(NewCombatOutcomeSpec.VictoryType)),
+                    EnemyCategories = (NewCombatActorSpec.ActorCategory[])Enum.GetValues(typeof(NewCombatActorSpec.ActorCategory)),
+                    EnemyActors = new NewCombatActorSpec.ActorType[0],
+                    EndPopupName = result.ToString(), EndPopupTitle = result == NewCombatManager.CombatResult.Win ? "Victory" : "Defeat",
+                    EndPopupDescription = string.Empty });
+            single.CombatResultsSpecs = results.ToArray();
             single.DefaultExecuteText = "Continue";
             single.RetreatSeaText = "Retreat";
             single.RetreatDeckText = "Retreat";
@@ -323,6 +358,10 @@ namespace Host
             GameObject card = CsChild(parent, name);
             card.layer = CsLayer;
             card.AddComponent<SpriteRenderer>();
+            // The card itself takes clicks only while it is a whaleboat's deployment slot.
+            BoxCollider2D cardCollider = card.AddComponent<BoxCollider2D>();
+            cardCollider.size = new Vector2(2f, 2.4f);
+            cardCollider.enabled = false;
             CombatSpriteGUIComponent back = card.AddComponent<CombatSpriteGUIComponent>();
             back.Manager = gui;
             back.UISpriteObject = card;

@@ -48,6 +48,14 @@ namespace Host
                 new ColliderManager.MaskItem { Mask = 1 << HarborBuildingLayer, BlocksLowerLayers = false },
             };
 
+            // The sea's graph, for the routes of the jobs (days to a quest's destination).
+            VisibilityGraphData graph = NavGraphData();
+            DBUtils dbUtils = UnityEngine.Object.FindObjectOfType<DBUtils>();
+            if (dbUtils != null)
+                dbUtils.GraphData = graph;
+            VisibilityGraphPathfinding pathfinding = Node("Pathfinding", r).AddComponent<VisibilityGraphPathfinding>();
+            pathfinding.GraphData = graph;
+
             BuildHarborSingletons(r);
             coordinator.HarborBack = BuildHarborBackground(r, game);
             game.HarborBack = coordinator.HarborBack;
@@ -56,9 +64,10 @@ namespace Host
             coordinator.MerchantGUI = BuildMerchant(r, camera);
             coordinator.NewspaperGUI = BuildNewspaper(r, camera);
             coordinator.JobsGUI = BuildJobs(r, camera);
+            coordinator.JobsGUI.Pathfinding = pathfinding;
             coordinator.ShipwrightGUI = BuildShipwright(r, camera);
             coordinator.ShipUpgradesGUI = BuildShipUpgrades(r, camera, coordinator.ShipwrightGUI);
-            BuildHarborQuests(r);
+            BuildHarborQuests(r).Pathfinding = pathfinding;
             BuildHarborTooltips(r, camera);
 
             root.SetActive(true);
@@ -208,7 +217,41 @@ namespace Host
             Node("TavernCrewSlotSingleton", s).AddComponent<TavernCrewSlotSingleton>();
             Node("TraitGUISingleton", s).AddComponent<TraitGUISingleton>();
             Node("StateGUISingleton", s).AddComponent<StateGUISingleton>();
-            Node("SkillsGUISingleton", s).AddComponent<SkillsGUISingleton>();
+            SkillsGUISingleton skills = Node("SkillsGUISingleton", s).AddComponent<SkillsGUISingleton>();
+            foreach (SkillsDB.SkillType skill in Enum.GetValues(typeof(SkillsDB.SkillType)))
+            {
+                skills.UnselectedBranchIcons.Add(Art("Skills/" + skill));
+                skills.SelectedBranchIcons.Add(Art("Skills/" + skill + "Selected"));
+                skills.SmallUnselectedBranchIcons.Add(Art("Skills/" + skill + "Small"));
+                skills.SmallSelectedBranchIcons.Add(Art("Skills/" + skill + "SmallSelected"));
+            }
+            foreach (SkillsDB.SkillLevelType level in Enum.GetValues(typeof(SkillsDB.SkillLevelType)))
+            {
+                Sprite icon = Art("Skills/" + level);
+                skills.InactiveUnselectedSkillLevelIcons.Add(icon);
+                skills.InactiveSelectedSkillLevelIcons.Add(icon);
+                skills.ActiveUnselectedSkillLevelIcons.Add(icon);
+                skills.ActiveSelectedSkillLevelIcons.Add(icon);
+                skills.SmallUnselectedSkillLevelIcons.Add(icon);
+                skills.SmallSelectedSkillLevelIcons.Add(icon);
+            }
+            foreach (CrewClassDB.WorkingSkillType working in Enum.GetValues(typeof(CrewClassDB.WorkingSkillType)))
+            {
+                skills.SelectedWorkingSkillIcons.Add(Art("Skills/" + working + "Selected"));
+                skills.UnselectedWorkingSkillIcons.Add(Art("Skills/" + working));
+            }
+
+            // The dice looks that the tavern's dice read (the combat screen holds the same object).
+            CombatGUISingleton combat = Node("CombatGUISingleton", s).AddComponent<CombatGUISingleton>();
+            var dice = new List<DiceGUIElements>();
+            var switchers = new List<DiceSwitcherInfo>();
+            foreach (NewCombatDice.FaceType face in Enum.GetValues(typeof(NewCombatDice.FaceType)))
+            {
+                dice.Add(new DiceGUIElements { FaceType2 = face, SmallDiceSide = Art("Dice/" + face) });
+                switchers.Add(new DiceSwitcherInfo { Side = face, SideParamName = "_" + face });
+            }
+            combat.DiceElements = dice.ToArray();
+            combat.DiceSwitchers = switchers.ToArray();
             Node("ResourcesGUISingleton", s).AddComponent<ResourcesGUISingleton>();
             Node("InventoryGUISingleton", s).AddComponent<InventoryGUISingleton>();
             Node("JournalGUISingleton", s).AddComponent<JournalGUISingleton>();
@@ -282,8 +325,10 @@ namespace Host
             Comp<TavernPauseMenuGUIComponent>(t, "MenuButton", m, TavernGUIManager.TavernGUIType.MainMenuButton, 0, true);
             Comp<TavernHelpGUIComponent>(t, "HarborHelp", m, TavernGUIManager.TavernGUIType.HelpButton, 0, true);
 
-            // The tavern's window, hidden until the tavern opens.
+            // The tavern's window, hidden until the tavern opens (its components join the manager
+            // when it first shows).
             GameObject window = Node("TavernWindow", t);
+            window.SetActive(false);
             m.GUIObjects = new[] { window };
             Transform w = window.transform;
             Comp<TavernHelpGUIComponent>(w, "TavernHelp", m, TavernGUIManager.TavernGUIType.HelpButton, 1, true);
@@ -414,6 +459,18 @@ namespace Host
         {
             NewspaperGUIManager m = Manager<NewspaperGUIManager>(r, "NewspaperGUIManager", camera);
             NewspaperHarborManager news = m.gameObject.AddComponent<NewspaperHarborManager>();
+            // Each news category calls the manager's method that writes its stories.
+            foreach (NewsDB.NewsCategory category in Enum.GetValues(typeof(NewsDB.NewsCategory)))
+            {
+                var callback = new NewsCallback { NewsType = category, Callback = new UnityEngine.Events.UnityEvent() };
+                string method = category == NewsDB.NewsCategory.DefeatedPirate ? "OnKilledPirateNews"
+                    : category == NewsDB.NewsCategory.NewPirate ? "OnNewPirateNews"
+                    : category == NewsDB.NewsCategory.CapturedPirate ? "OnCapturedPirateNews"
+                    : category == NewsDB.NewsCategory.GenericPirate ? "OnGenericPirateNews"
+                    : category == NewsDB.NewsCategory.WhalingStations ? "OnWhalingStationsNews" : "OnStoryNews";
+                Wire(callback.Callback, news, method);
+                news.NewsCallbacks.Add(callback);
+            }
             GameObject window = Node("NewspaperWindow", m.transform);
             window.SetActive(false);
             m.GUIObjects = new[] { window };
@@ -422,7 +479,7 @@ namespace Host
             Comp<NewspaperGUITextGUIComponent>(w, "NewsTitle", m, NewspaperGUIManager.NewspaperGUIType.MainTitle, 0, false);
             Comp<NewspaperGUISpriteGUIComponent>(w, "NewsImage", m, NewspaperGUIManager.NewspaperGUIType.MainImage, 0, false);
             Comp<NewspaperGUITextGUIComponent>(w, "NewsSubtitle", m, NewspaperGUIManager.NewspaperGUIType.MainSubtitle, 0, false);
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 2; i++)
                 Comp<NewspaperGUITextGUIComponent>(w, "NewsMinor" + i, m, NewspaperGUIManager.NewspaperGUIType.MinorTitle, i, false);
             Comp<NewspaperGUIButtonGUIComponent>(w, "NewsUpdateMap", m, NewspaperGUIManager.NewspaperGUIType.UpdateMapButton, 0, true);
             Comp<NewspaperGUIButtonGUIComponent>(w, "NewsClose", m, NewspaperGUIManager.NewspaperGUIType.CloseButton, 0, true);
@@ -444,12 +501,21 @@ namespace Host
             Comp<JobsTextGUIComponent>(w, "JobsDate", m, JobsGUIManager.JobsGUIType.Date, 0, false);
             Comp<JobsTextGUIComponent>(w, "JobsSubtitle", m, JobsGUIManager.JobsGUIType.Subtitle, 0, false);
             Comp<JobsTextGUIComponent>(w, "PrerequisiteTitle", m, JobsGUIManager.JobsGUIType.PrerequisiteTitle, 0, false);
-            // Two quest slots on the board.
+            // Two quest slots on the board, each with three rewards and three prerequisites
+            // (UIIndex / 3 is the slot, UIIndex % 3 the item).
             for (int i = 0; i < 2; i++)
             {
                 Comp<JobsSpriteGUIComponent>(w, "QuestIcon" + i, m, JobsGUIManager.JobsGUIType.QuestIcon, i, false);
                 Comp<JobsTextGUIComponent>(w, "QuestTitle" + i, m, JobsGUIManager.JobsGUIType.QuestTitle, i, false);
                 Comp<JobsTextGUIComponent>(w, "QuestDescription" + i, m, JobsGUIManager.JobsGUIType.QuestDescription, i, false);
+                Comp<JobsSpriteGUIComponent>(w, "QuestStatus" + i, m, JobsGUIManager.JobsGUIType.QuestStatusIcon, i, false);
+                Comp<JobsSpriteGUIComponent>(w, "QuestAcceptOverlay" + i, m, JobsGUIManager.JobsGUIType.QuestAcceptOverlay, i, false);
+                Comp<JobsTextGUIComponent>(w, "QuestDuration" + i, m, JobsGUIManager.JobsGUIType.QuestDuration, i, false);
+                Comp<JobsButtonGUIComponent>(w, "Accept" + i, m, JobsGUIManager.JobsGUIType.QuestAcceptButton, i, true);
+                Comp<JobsButtonGUIComponent>(w, "Abandon" + i, m, JobsGUIManager.JobsGUIType.AbandonButton, i, true);
+            }
+            for (int i = 0; i < 6; i++)
+            {
                 Comp<JobsSpriteGUIComponent>(w, "QuestRewardIcon" + i, m, JobsGUIManager.JobsGUIType.QuestRewardIcon, i, false);
                 Comp<JobsSpriteGUIComponent>(w, "QuestRewardBack" + i, m, JobsGUIManager.JobsGUIType.QuestRewardValueBack, i, false);
                 Comp<JobsTextGUIComponent>(w, "QuestReward" + i, m, JobsGUIManager.JobsGUIType.QuestRewardValue, i, false);
@@ -457,12 +523,8 @@ namespace Host
                 Comp<JobsSpriteGUIComponent>(w, "QuestPrerequisiteBack" + i, m, JobsGUIManager.JobsGUIType.QuestPrerequisiteValueBack, i, false);
                 Comp<JobsTextGUIComponent>(w, "QuestPrerequisite" + i, m, JobsGUIManager.JobsGUIType.QuestPrerequisiteValue, i, false);
                 Comp<JobsSpriteGUIComponent>(w, "QuestPrerequisiteStatus" + i, m, JobsGUIManager.JobsGUIType.QuestPrerequisiteStatusIcon, i, false);
-                Comp<JobsSpriteGUIComponent>(w, "QuestStatus" + i, m, JobsGUIManager.JobsGUIType.QuestStatusIcon, i, false);
-                Comp<JobsSpriteGUIComponent>(w, "QuestAcceptOverlay" + i, m, JobsGUIManager.JobsGUIType.QuestAcceptOverlay, i, false);
-                Comp<JobsTextGUIComponent>(w, "QuestRewardEffect" + i, m, JobsGUIManager.JobsGUIType.QuestRewardTextEffect, i, false);
-                Comp<JobsTextGUIComponent>(w, "QuestDuration" + i, m, JobsGUIManager.JobsGUIType.QuestDuration, i, false);
-                Comp<JobsButtonGUIComponent>(w, "Accept" + i, m, JobsGUIManager.JobsGUIType.QuestAcceptButton, i, true);
-                Comp<JobsButtonGUIComponent>(w, "Abandon" + i, m, JobsGUIManager.JobsGUIType.AbandonButton, i, true);
+                JobsTextGUIComponent effect = Comp<JobsTextGUIComponent>(w, "QuestRewardEffect" + i, m, JobsGUIManager.JobsGUIType.QuestRewardTextEffect, i, false);
+                effect.UITextObject.AddComponent<TextOutline>();
             }
             Comp<JobsButtonGUIComponent>(w, "JobsNews", m, JobsGUIManager.JobsGUIType.NewsButton, 0, true);
             Comp<JobsButtonGUIComponent>(w, "JobsJobs", m, JobsGUIManager.JobsGUIType.JobsButton, 0, true);
@@ -472,6 +534,11 @@ namespace Host
         }
 
         // ---------------------------------------------------------------- shipwright and upgrades
+
+        // The shipwright's and the upgrades screen's GUI types that are texts (the rest are
+        // sprites, and the buttons).
+        static readonly string[] ShipwrightTexts = { "PopupOkText", "PopupResourceAmount", "PopupResourceCash", "PopupResourceOkText", "PopupResourceCancelText", "PopupNameText", "PopupNameOkText", "PopupNameCancelText", "SelectedShipName", "CompartmentLevel", "RequirementsTitle", "RequirementLevel", "AvailableShipType", "AvailableShipSize", "AvailableShipWhaleboats", "AvailableShipMaxCrew", "AvailableShipSpeed", "AvailableShipHP", "AvailableShipCargo", "BuyShipPrice", "BuyButtonText", "CurrentShipName", "CurrentShipType", "CurrentShipSize", "CurrentShipWhaleboats", "CurrentShipMaxCrew", "CurrentShipSpeed", "CurrentShipHP", "CurrentShipCargo", "CurrentShipRepairPrice", "CurrentShipRepairButtonText", "Cash", "UpgradeLevel", "CurrentCompartmentLevelText", "CurrentCompartmentTitle", "CurrentCompartmentSupported", "CurrentCompartmentName", "CurrentCompartmentDescription", "CurrentCompartmentCostDuration", "CurrentCompartmentResearchButtonText", "UpgradeRequirementsText", "ConfirmButtonText", "CancelButtonText", "SelectedShipTitle", "AvailableShipDetailObject", "UnselectedShipObject", "CurrentShipTitle", "CurrentCompartmentUpgradable", "PopupCrewText", "PopupUpgradeText" };
+        static readonly string[] ShipUpgradesTexts = { "CompartmentLevel", "Cash", "CurrentCompartmentTitle", "CurrentCompartmentDescription", "CurrentCompartmentCostDuration", "UpgradeLevel", "CurrentCompartmentLevelText", "CurrentCompartmentName", "RequirementsText", "CurrentCompartmentResearchText", "CurrentCompartmentDaysText" };
 
         static ShipwrightGUIManager BuildShipwright(Transform r, Camera camera)
         {
@@ -483,13 +550,13 @@ namespace Host
             m.PopupNameTextMesh = TextNode("PopupName", m.transform).GetComponent<TextMesh>();
             m.ResearchingUpgradeHighlight = SpriteNode("ResearchingHighlight", m.transform);
             m.TabUpgradeHighlight = SpriteNode("TabHighlight", m.transform);
-            m.AvailableShipObject = Node("AvailableShip", m.transform);
-            m.CurrentShipObject = Node("CurrentShip", m.transform);
 
             // One window per shipwright level (1 to 3), each with its close button's anchor; the
             // components are shared between them.
             var levels = new List<ShipwrightGUIObject>();
             GameObject shared = Node("ShipwrightWindow", m.transform);
+            m.AvailableShipObject = Node("AvailableShip", shared.transform);
+            m.CurrentShipObject = Node("CurrentShip", shared.transform);
             for (int level = 1; level <= 3; level++)
             {
                 GameObject frame = Node("ShipwrightLevel" + level, m.transform);
@@ -500,23 +567,35 @@ namespace Host
             Transform w = shared.transform;
 
             // Every element of the screen by its GUI type: buttons are clickable, texts and
-            // sprites show what the manager writes.
+            // sprites show what the manager writes. Slots repeat by UIIndex: three available
+            // ships, one compartment or upgrade tab per upgrade type, four requirements.
+            int upgrades = Enum.GetValues(typeof(ShipsDB.ShipUpgradeType)).Length;
             foreach (ShipwrightGUIManager.ShipwrightGUIType type in Enum.GetValues(typeof(ShipwrightGUIManager.ShipwrightGUIType)))
             {
                 string name = type.ToString();
-                int count = name.StartsWith("AvailableShip") ? 3 : name.Contains("Requirement") || name.Contains("Compartment") ? 4 : 1;
+                int count = 1;
+                Transform under = w;
+                if (name == "AvailableShipButton" || name == "AvailableShipImage" || name == "AvailableShipQuality" || name == "AvailableShipBackground")
+                    count = 3;
+                else if (name.StartsWith("Compartment"))
+                {
+                    count = upgrades;
+                    under = m.CurrentShipObject.transform;
+                }
+                else if (name.StartsWith("Upgrade") && !name.StartsWith("UpgradeRequirement"))
+                    count = upgrades;
+                else if (name.StartsWith("Requirement") && name != "RequirementsTitle" || name.StartsWith("UpgradeRequirement") && name != "UpgradeRequirementsText"
+                    || name.StartsWith("AvailableShipGained") || name.StartsWith("AvailableShipLost"))
+                    count = 4;
                 for (int i = 0; i < count; i++)
                 {
                     string objName = "Shipwright" + name + (count > 1 ? i.ToString() : "");
-                    if (name.EndsWith("Button"))
-                        Comp<ShipwrightButtonGUIComponent>(w, objName, m, type, i, true);
-                    else if (name.EndsWith("Text") || name.EndsWith("Title") || name.EndsWith("Name") || name.EndsWith("Level") || name.EndsWith("Price")
-                        || name.EndsWith("Cost") || name.EndsWith("Duration") || name.EndsWith("CostDuration") || name.EndsWith("Type") || name.EndsWith("Size")
-                        || name.EndsWith("Whaleboats") || name.EndsWith("MaxCrew") || name.EndsWith("Speed") || name.EndsWith("Hp") || name.EndsWith("Cargo")
-                        || name.EndsWith("Cash") || name.EndsWith("Effect") || name.EndsWith("Description"))
-                        Comp<ShipwrightTextGUIComponent>(w, objName, m, type, i, false);
+                    if (name.EndsWith("Button") || name.EndsWith("ClickShield"))
+                        Comp<ShipwrightButtonGUIComponent>(under, objName, m, type, i, true);
+                    else if (Array.IndexOf(ShipwrightTexts, name) >= 0)
+                        Comp<ShipwrightTextGUIComponent>(under, objName, m, type, i, false);
                     else
-                        Comp<ShipwrightSpriteGUIComponent>(w, objName, m, type, i, false);
+                        Comp<ShipwrightSpriteGUIComponent>(under, objName, m, type, i, false);
                 }
             }
             shared.SetActive(false);
@@ -532,17 +611,21 @@ namespace Host
             m.ShipObject = Node("ShipUpgradesShip", window.transform);
             m.ResearchingUpgradeHighlight = SpriteNode("UpgradesResearchingHighlight", window.transform);
             Transform w = window.transform;
+            int upgradeCount = Enum.GetValues(typeof(ShipsDB.ShipUpgradeType)).Length;
             foreach (ShipUpgradesGUIManager.ShipUpgradesGUIType type in Enum.GetValues(typeof(ShipUpgradesGUIManager.ShipUpgradesGUIType)))
             {
                 string name = type.ToString();
-                string objName = "Upgrades" + name;
-                if (name.EndsWith("Button") || name.EndsWith("Tab"))
-                    Comp<ShipUpgradesButtonGUIComponent>(w, objName, m, type, 0, true);
-                else if (name.EndsWith("Text") || name.EndsWith("Title") || name.EndsWith("Name") || name.EndsWith("Level") || name.EndsWith("Cost")
-                    || name.EndsWith("Duration") || name.EndsWith("Description") || name.EndsWith("Effect"))
-                    Comp<ShipUpgradesTextGUIComponent>(w, objName, m, type, 0, false);
-                else
-                    Comp<ShipUpgradesSpriteGUIComponent>(w, objName, m, type, 0, false);
+                int count = name.StartsWith("Compartment") || name.StartsWith("Upgrade") ? upgradeCount : name.StartsWith("Requirement") && name != "RequirementsText" ? 4 : name.StartsWith("Tab") ? 2 : 1;
+                for (int i = 0; i < count; i++)
+                {
+                    string objName = "Upgrades" + name + (count > 1 ? i.ToString() : "");
+                    if (name.EndsWith("Button"))
+                        Comp<ShipUpgradesButtonGUIComponent>(w, objName, m, type, i, true);
+                    else if (Array.IndexOf(ShipUpgradesTexts, name) >= 0)
+                        Comp<ShipUpgradesTextGUIComponent>(w, objName, m, type, i, false);
+                    else
+                        Comp<ShipUpgradesSpriteGUIComponent>(w, objName, m, type, i, false);
+                }
             }
             window.SetActive(false);
             return m;
@@ -587,12 +670,14 @@ namespace Host
             return quests;
         }
 
-        static void BuildHarborQuests(Transform r)
+        static QuestManager BuildHarborQuests(Transform r)
         {
-            harborLevelLoaded.Add(BuildQuests(r));
+            GameObject quests = BuildQuests(r);
+            harborLevelLoaded.Add(quests);
             GameObject minor = Node("QuestMinorCreation", r);
             minor.AddComponent<QuestMinorCreation>();
             harborLevelLoaded.Add(minor);
+            return quests.GetComponent<QuestManager>();
         }
 
         static void Wire(UnityEngine.Events.UnityEvent callback, object target, string method)

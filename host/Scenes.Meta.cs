@@ -313,7 +313,10 @@ namespace Host
             var registered = new List<GameObject>();
             MetaBuildMenus(root, level, registered);
             if (level == Scenes.Navigation)
+            {
                 MetaBuildGameOver(root, registered);
+                MetaBuildNavigationStory(root, registered);
+            }
             root.SetActive(true);
 
             LevelBehaviour levelBehaviour = UnityEngine.Object.FindObjectOfType<LevelBehaviour>();
@@ -369,6 +372,12 @@ namespace Host
             bugLook.ActiveButtonTextColor = Color.red;
             bugLook.InactiveButtonTextColor = Color.white;
             looks.AddComponent<TutorialPopupGUISingleton>();
+            if (inMainMenu)
+            {
+                TraitGUISingleton traitLook = looks.AddComponent<TraitGUISingleton>();
+                foreach (CrewTraitSpecsDB.CrewTraitType trait in Enum.GetValues(typeof(CrewTraitSpecsDB.CrewTraitType)))
+                    traitLook.Elements.Add(new TraitGUIElements { Type = trait });
+            }
             MainMenuOptionsGUISingleton optLook = looks.AddComponent<MainMenuOptionsGUISingleton>();
             optLook.AutosaveActiveTexts = new[] { "[Yearly]", "[Monthly]", "[None]" };
             optLook.AutosaveInactiveTexts = new[] { "Yearly", "Monthly", "None" };
@@ -384,6 +393,7 @@ namespace Host
             keyboard.SpecialKeys = new List<KeyCode> { KeyCode.Backspace, KeyCode.Delete, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.Return, KeyCode.KeypadEnter };
             keyboard.SpecialKeysPause = 0.1f;
             TextSizeHelper sizeHelper = keyboardGo.AddComponent<TextSizeHelper>();
+            sizeHelper.Font = new Font("Arial");
             sizeHelper.LineWidth = 1000f;
             sizeHelper.Scale = Vector3.one;
             EditableTextManager editable = keyboardGo.AddComponent<EditableTextManager>();
@@ -582,9 +592,9 @@ namespace Host
             MetaGui<BugReportButtonGUIComponent>(bugPanel, "FeedbackCheck", bug, BugReportGUIManager.BugReportGUIType.BugFeedbackButton, 1, 1f, 3f, null);
             MetaGui<BugReportSpriteGUIComponent>(bugPanel, "FeedbackCheckBox", bug, BugReportGUIManager.BugReportGUIType.BugFeedbackCheckBox, 1, 1f, 3f, null);
             MetaText(bugPanel, "FeedbackLabel", 2f, 3f, "Feedback");
-            GameObject descBox = MetaGui<BugReportButtonGUIComponent>(bugPanel, "DescriptionBox", bug, BugReportGUIManager.BugReportGUIType.DescriptionTextBox, 0, 0, 0.5f, null).gameObject;
-            descBox.GetComponent<BoxCollider2D>().size = new Vector2(8f, 3f);
-            BugReportTextGUIComponent desc = MetaGui<BugReportTextGUIComponent>(bugPanel, "Description", bug, BugReportGUIManager.BugReportGUIType.Description, 0, -3.5f, 1.5f, "");
+            // The description's box sits on the manager's own object, which receives the typed keys.
+            MetaGuiOn<BugReportButtonGUIComponent>(bugGo, bug, BugReportGUIManager.BugReportGUIType.DescriptionTextBox, 0, new Vector2(-4.5f, 4.7f), new Vector2(6f, 0.6f));
+            BugReportTextGUIComponent desc = MetaGui<BugReportTextGUIComponent>(bugPanel, "Description", bug, BugReportGUIManager.BugReportGUIType.Description, 0, -4.5f, 4.7f, "");
             MetaGui<BugReportButtonGUIComponent>(bugPanel, "AnonymousCheck", bug, BugReportGUIManager.BugReportGUIType.AnonymousButton, 0, -3f, -2f, null);
             MetaGui<BugReportSpriteGUIComponent>(bugPanel, "AnonymousCheckBox", bug, BugReportGUIManager.BugReportGUIType.AnonymousCheckBox, 0, -3f, -2f, null);
             MetaText(bugPanel, "AnonymousLabel", -2f, -2f, "Anonymous");
@@ -663,14 +673,15 @@ namespace Host
 
         static void MetaQuickSave(GameObject go)
         {
-            go.AddComponent<QuickSaveManager>();
+            go.AddComponent<QuickSaveManager>().SaveManager = UnityEngine.Object.FindObjectOfType<SwitchPhaseManager>();
         }
 
         static void MetaCharacterCreation(GameObject panel, CharacterCreationGUIManager cc)
         {
-            MetaGui<CharacterCreationTextGUIComponent>(panel, "CaptainName", cc, CharacterCreationGUIManager.CharacterCreationGUIType.CaptainName, 0, 0f, 4f, "");
-            MetaGui<CharacterCreationButtonGUIComponent>(panel, "CaptainNameButton", cc, CharacterCreationGUIManager.CharacterCreationGUIType.CaptainNameButton, 0, 0f, 4f, null)
-                .GetComponent<BoxCollider2D>().size = new Vector2(5f, 0.8f);
+            // The name's button sits on the manager's own object: the keyboard sends the typed keys
+            // (OnKeyStroke) to the object being edited.
+            MetaGui<CharacterCreationTextGUIComponent>(panel, "CaptainName", cc, CharacterCreationGUIManager.CharacterCreationGUIType.CaptainName, 0, 3f, 4.8f, "");
+            MetaGuiOn<CharacterCreationButtonGUIComponent>(cc.gameObject, cc, CharacterCreationGUIManager.CharacterCreationGUIType.CaptainNameButton, 0, new Vector2(3f, 4.8f), new Vector2(4f, 0.6f));
             string[] skills = Enum.GetNames(typeof(CrewClassDB.WorkingSkillType));
             for (int i = 0; i < skills.Length && i < 4; i++)
             {
@@ -711,14 +722,14 @@ namespace Host
             {
                 if (!CrewTraitSpecsDB.IsTraitInCharacterCreation(trait))
                     continue;
-                float x = -6f + (index % 6) * 2.4f, y = 2f - (index / 6) * 1.2f;
+                float x = -6f + (index % 6) * 2.4f, y = 3.2f - (index / 6) * 1f;
                 MetaGui<CharacterCreationSpriteGUIComponent>(traitPopup, "TraitIcon" + index, cc, CharacterCreationGUIManager.CharacterCreationGUIType.TraitsPopupTraitIcon, index, x, y, null);
                 MetaGui<CharacterCreationButtonGUIComponent>(traitPopup, "Trait" + index, cc, CharacterCreationGUIManager.CharacterCreationGUIType.TraitsPopupTraitButton, index, x, y, null)
-                    .GetComponent<BoxCollider2D>().size = new Vector2(2f, 1f);
+                    .GetComponent<BoxCollider2D>().size = new Vector2(2f, 0.8f);
                 index++;
             }
-            MetaGui<CharacterCreationTextGUIComponent>(traitPopup, "TraitTitle", cc, CharacterCreationGUIManager.CharacterCreationGUIType.TraitsPopupTraitTitle, 0, 0, -1.5f, "");
-            MetaGui<CharacterCreationTextGUIComponent>(traitPopup, "TraitDescription", cc, CharacterCreationGUIManager.CharacterCreationGUIType.TraitsPopupTraitDescription, 0, 0, -2.2f, "");
+            MetaGui<CharacterCreationTextGUIComponent>(traitPopup, "TraitTitle", cc, CharacterCreationGUIManager.CharacterCreationGUIType.TraitsPopupTraitTitle, 0, 0, -1.8f, "");
+            MetaGui<CharacterCreationTextGUIComponent>(traitPopup, "TraitDescription", cc, CharacterCreationGUIManager.CharacterCreationGUIType.TraitsPopupTraitDescription, 0, 0, -2.4f, "");
             MetaGui<CharacterCreationSpriteGUIComponent>(traitPopup, "AssignTraitBack", cc, CharacterCreationGUIManager.CharacterCreationGUIType.TraitsPopupAssignBack, 0, -2f, -3.2f, null);
             MetaGui<CharacterCreationButtonGUIComponent>(traitPopup, "AssignTrait", cc, CharacterCreationGUIManager.CharacterCreationGUIType.TraitsPopupAssignButton, 0, -2f, -3.2f, null);
             MetaGui<CharacterCreationTextGUIComponent>(traitPopup, "AssignTraitText", cc, CharacterCreationGUIManager.CharacterCreationGUIType.TraitsPopupAssignText, 0, -2f, -3.7f, "Assign");
@@ -814,7 +825,6 @@ namespace Host
             GameObject loadBack = MetaChild(goGo, "GameOverLoadBackground", 0, 0);
             loadBack.AddComponent<SpriteRenderer>();
             GameObject win = MetaChild(goGo, "GameOverWindow", 0, 0);
-            MetaGui<GameOverSpriteGUIComponent>(win, "GameOverImage", gameOver, GameOverGUIManager.GameOverGUIType.Image, 0, 0, 2f, null);
             MetaGui<GameOverTextGUIComponent>(win, "GameOverDescription", gameOver, GameOverGUIManager.GameOverGUIType.Description, 0, 0, 0f, "");
             MetaGui<GameOverTextGUIComponent>(win, "GameOverCaptainName", gameOver, GameOverGUIManager.GameOverGUIType.CaptainName, 0, 0, 3.5f, "");
             MetaGui<GameOverTextGUIComponent>(win, "GameOverCaptainTitle", gameOver, GameOverGUIManager.GameOverGUIType.CaptainNickName, 0, 0, 3f, "");
@@ -822,17 +832,86 @@ namespace Host
             MetaGui<GameOverTextGUIComponent>(win, "GameOverLoadText", gameOver, GameOverGUIManager.GameOverGUIType.LoadText, 0, -2f, -3.5f, "Load");
             MetaGui<GameOverButtonGUIComponent>(win, "GameOverQuit", gameOver, GameOverGUIManager.GameOverGUIType.QuitButton, 0, 2f, -3f, null);
             MetaGui<GameOverTextGUIComponent>(win, "GameOverQuitText", gameOver, GameOverGUIManager.GameOverGUIType.QuitText, 0, 2f, -3.5f, "Main Menu");
+            MetaGui<GameOverSpriteGUIComponent>(win, "GameOverImage", gameOver, GameOverGUIManager.GameOverGUIType.Image, 0, 0, 2f, null);
             gameOver.GUIObject = win;
             gameOver.GUIBackgroundObject = back;
             gameOver.GUILoadBackgroundObject = loadBack;
-            gameOver.StringsHandler = goGo.AddComponent<GameOverStringsHandler>();
-            gameOver.TitlesHandler = goGo.AddComponent<GameOverCaptainNameHandler>();
+            GameOverStringsHandler strings = goGo.AddComponent<GameOverStringsHandler>();
+            strings.CombatSpecs = UnityEngine.Object.FindObjectOfType<NewCombatSpecs>();
+            foreach (string tag in new[] { "CaptainName", "CurrentDate", "CaptainTitle", "VIPName", "EnemyType", "SeaName" })
+            {
+                var parameter = new GameOverParameters { Tag = "%" + tag + "%", ResolveTagCallback = new UnityEvent() };
+                parameter.ResolveTagCallback.AddPersistentCall(strings, tag);
+                strings.Parameters.Add(parameter);
+            }
+            LevelManager levelManager = UnityEngine.Object.FindObjectOfType<LevelManager>();
+            if (levelManager != null && levelManager.gameStaticDB != null && levelManager.gameStaticDB.GameOverSpecs != null)
+                foreach (GameOverType type in levelManager.gameStaticDB.GameOverSpecs.GameOverTypes)
+                    strings.Descriptions.Add(new GameOverDescription { Condition = type.Type, Description = type.Description });
+            gameOver.StringsHandler = strings;
+            GameOverCaptainNameHandler titles = goGo.AddComponent<GameOverCaptainNameHandler>();
+            titles.GameOverGui = gameOver;
+            foreach (GameOverSpecsDB.GameOverCaptainTitleType title in Enum.GetValues(typeof(GameOverSpecsDB.GameOverCaptainTitleType)))
+            {
+                if (title == GameOverSpecsDB.GameOverCaptainTitleType.Default)
+                    continue;
+                var entry = new GameOverCaptainNames { Type = title, ConditionCallback = new UnityEvent() };
+                entry.ConditionCallback.AddPersistentCall(titles, title.ToString());
+                titles.CaptainNames.Add(entry);
+            }
+            gameOver.TitlesHandler = titles;
             gameOver.LoadGUI = root.transform.Find("LoadSave").GetComponent<LoadSaveGUIManager>();
             gameOver.LoadGUI.GameOverGUI = gameOver;
+            // The editor's helper that fires a game over from its context menu.
+            GameOverTest fire = goGo.AddComponent<GameOverTest>();
+            fire.GameOverGUI = gameOver;
+            fire.GameOverType = GameOverSpecsDB.GameOverCondition.CaptainDies;
             win.SetActive(false);
             back.SetActive(false);
             loadBack.SetActive(false);
             registered.Add(goGo);
+        }
+
+        /// <summary>
+        /// The Navigation level's story pieces: the quest cutscenes, the final credits that follow
+        /// the last one, and the autosave on dates.
+        /// </summary>
+        static void MetaBuildNavigationStory(GameObject root, List<GameObject> registered)
+        {
+            SimulationEventManager sim = UnityEngine.Object.FindObjectOfType<SimulationEventManager>();
+
+            GameObject cutGo = MetaChild(root, "Cutscenes", 0, 0);
+            CutsceneManager cutscenes = cutGo.AddComponent<CutsceneManager>();
+            GameObject movie = MetaChild(cutGo, "CutsceneMovie", 0, 0);
+            cutscenes.MovieRenderer = movie.AddComponent<SpriteRenderer>();
+            cutscenes.MovieRenderer.material = new Material(Shader.Find("Sprites/Default"));
+            movie.SetActive(false);
+            cutscenes.MovieObject = movie;
+            cutscenes.MovieAudioSource = cutGo.AddComponent<AudioSource>();
+            cutscenes.SimEventManager = sim;
+            cutscenes.NavCombatManager = UnityEngine.Object.FindObjectOfType<NavigationCombatManager>();
+            cutscenes.PostQuestManager = UnityEngine.Object.FindObjectOfType<PostQuestGUIManager>();
+            for (int number = 1; number <= 10; number++)
+                cutscenes.Cutscenes.Add(new QuestCutscene { QuestType = QuestsSpecsDB.QuestType.Story, QuestNumber = number, Movie = new MovieTexture { name = "Story" + number, duration = 8f } });
+            registered.Add(cutGo);
+
+            GameObject creditsGo = MetaChild(root, "FinalCredits", 0, 0);
+            FinalCreditsManager finalCredits = creditsGo.AddComponent<FinalCreditsManager>();
+            finalCredits.SimEventManager = sim;
+            var controller = new RuntimeAnimatorController();
+            controller.AddState(0, "Idle", null);
+            controller.AddState(0, "Credits", MetaClip("FinalCredits", 30f, "OnCreditsFinished"));
+            controller.AddTransition(0, null, "StartCredits2", "Credits");
+            finalCredits.CreditsAnimation = creditsGo.AddComponent<Animator>();
+            finalCredits.CreditsAnimation.runtimeAnimatorController = controller;
+            creditsGo.AddComponent<FinalCreditsAnimationTriggers>().CreditsManager = finalCredits;
+            GameObject creditsText = MetaText(creditsGo, "FinalCreditsText", 0, 0, "The End");
+            creditsText.SetActive(false);
+            finalCredits.CreditsObjects.Add(creditsText);
+
+            GameObject autosaveGo = MetaChild(root, "Autosave", 0, 0);
+            autosaveGo.AddComponent<AutosaveManager>().SimEventManager = sim;
+            registered.Add(autosaveGo);
         }
 
         // ------------------------------------------------------------ Loading level
@@ -849,7 +928,8 @@ namespace Host
             GameObject tip = MetaText(screen, "LoadingTip", 0, -4f, "");
             tip.AddComponent<TextMeshExtra>().lineWidth = 30f;
             loading.TipText = tip.GetComponent<TextMesh>();
-            loading.FontRef = loading.TipText.font;
+            loading.FontRef = new Font("Arial");
+            loading.TipText.font = loading.FontRef;
             loading.MaxLines = 2;
             loading.Screens = new List<TipAndBackground>
             {
@@ -887,6 +967,20 @@ namespace Host
             return manager;
         }
 
+        /// <summary>A GUI component (a button) on an object that already exists, its collider at a point of the screen.</summary>
+        static T MetaGuiOn<T>(GameObject go, GUIManager manager, object guiType, int index, Vector2 at, Vector2 size) where T : GUIComponent
+        {
+            BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+            box.size = size;
+            box.offset = at - (Vector2)go.transform.position;
+            T comp = go.AddComponent<T>();
+            comp.Manager = manager;
+            FieldInfo f = typeof(T).GetField("GUIType");
+            f.SetValue(comp, Enum.ToObject(f.FieldType, guiType));
+            typeof(T).GetField("UIIndex").SetValue(comp, index);
+            return comp;
+        }
+
         /// <summary>
         /// A GUI component on its own object: its manager, type and index, and the text mesh, sprite
         /// or bar it changes on that same object; buttons get a collider to be clicked.
@@ -899,6 +993,8 @@ namespace Host
                 go.AddComponent<TextMesh>().text = text ?? "";
             if (type.GetField("UISpriteObject") != null || type.GetField("UIHealthBarObject") != null)
                 go.AddComponent<SpriteRenderer>();
+            if (type.GetField("UIHealthBarObject") != null)
+                go.AddComponent<HorizScaleSliceController>();
             if (type.Name.Contains("Button"))
                 go.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.6f);
             T comp = go.AddComponent<T>();

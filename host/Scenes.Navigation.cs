@@ -18,12 +18,12 @@ namespace Host
     public static partial class Scenes
     {
         const int NavUILayer = 5;        // the GUI components, seen by the GUI camera only
-        const int NavCityLayer = 9;      // the harbours on the map
-        const int NavMapLayer = 10;      // the sea map
-        const int NavObstacleLayer = 11; // the land
-        const int NavQuestMapLayer = 12; // the quest marks
-        const int NavModifierLayer = 13; // the modifiers' areas
-        const int NavMapGUILayer = 14;   // the GUI components that stand on the map (route flag, popups)
+        const int NavCityLayer = 11;     // the harbours on the map
+        const int NavMapLayer = 10;     // the sea map
+        const int NavObstacleLayer = 12; // the land
+        const int NavQuestMapLayer = 13; // the quest marks
+        const int NavModifierLayer = 14; // the modifiers' areas
+        const int NavMapGUILayer = 15;   // the GUI components that stand on the map (route flag, popups)
 
         // The GUI camera looks at this spot, far from the map, so its components never overlap it.
         static readonly Vector3 NavGUIOrigin = new Vector3(1000f, 0f, 0f);
@@ -141,6 +141,9 @@ namespace Host
             // The sounds of the map.
             NavigationSoundController sound = NavNode("NavigationSound", r).AddComponent<NavigationSoundController>();
             sound.SimEventManager = sim;
+            navLevelLoaded.Add(sound.gameObject);
+            foreach (var field in typeof(NavigationSoundController).GetFields().Where(f => f.FieldType == typeof(AudioSource)))
+                field.SetValue(sound, NavNode(field.Name, sound.transform).AddComponent<AudioSource>());
 
             // The player's ship.
             GameObject shipObject = NavNode("Ship", r);
@@ -187,16 +190,33 @@ namespace Host
             fog.TilesContainerColumns = 2;
             navLevelLoaded.Add(fog.gameObject);
 
+            // The quest marks on the map.
+            QuestMapManager questMap = NavNode("QuestMapManager", r).AddComponent<QuestMapManager>();
+            questMap.EventManager = sim;
+            questMap.QuestMapLayer = 1 << NavQuestMapLayer;
+            GameObject questMark = NavNode("QuestMark", questMap.transform);
+            questMark.layer = NavQuestMapLayer;
+            questMark.AddComponent<SpriteRenderer>();
+            questMark.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            questMark.AddComponent<QuestMapObject>();
+            questMark.SetActive(false);
+            questMap.QuestMapObjectFactory = questMap.gameObject.AddComponent<GameObjectFactory>();
+            questMap.QuestMapObjectFactory.Base = questMark;
+            questMap.QuestMapObjectFactory.PoolRange = 4;
+            ship.QuestMapManager = questMap;
+
             // The route preview that follows the pointer.
             ShipGhostRouteComponent ghost = NavNode("ShipGhostRoute", r).AddComponent<ShipGhostRouteComponent>();
             ghost.Ship = ship;
             ghost.CameraController = cameraController;
             ghost.EventManager = sim;
             ghost.Pathfinding = ghostPathfinding;
+            ghost.QuestMapManager = questMap;
             GameObject routeLine = NavNode("RouteLine", ghost.transform);
-            routeLine.AddComponent<SpriteRenderer>().enabled = false;
+            SpriteRenderer routeLineRenderer = routeLine.AddComponent<SpriteRenderer>();
+            routeLineRenderer.sprite = Resources.Load<Sprite>("RouteLine");
+            routeLineRenderer.enabled = false;
             routeLine.AddComponent<SpriteRepeatingController>();
-            routeLine.SetActive(false);
             ghost.RouteLineObject = routeLine;
 
             // The winds and the arrows of the prevailing ones.
@@ -205,6 +225,7 @@ namespace Host
             winds.MaxDistanceForWindward = 2;
             winds.SimEventManager = sim;
             winds.Ship = ship;
+            sound.WindManager = winds;
             GameObject windRoot = NavNode("Winds", r);
             GameObject windTemplate = NavNode("WindTemplate", r);
             windTemplate.AddComponent<SpriteRenderer>();
@@ -227,13 +248,6 @@ namespace Host
             modifiers.AreaBaseZOrder = 10;
             modifiers.IconBaseZOrder = 20;
             navLevelLoaded.Add(modifiers.gameObject);
-            SimulationManager simulation = NavNode("SimulationManager", r).AddComponent<SimulationManager>();
-            simulation.simEventManager = sim;
-            simulation.modManager = modifiers;
-            simulation.Sound = sound;
-            simulation.Ship = ship;
-            simulation.ShipNotConsideredDestroyedLeeway = 5f;
-            navLevelLoaded.Add(simulation.gameObject);
 
             // The oil price, the pirates and the game over watch.
             OilPriceManager oil = NavNode("OilPriceManager", r).AddComponent<OilPriceManager>();
@@ -242,7 +256,26 @@ namespace Host
             NavNode("NavigationGameOverManager", r).AddComponent<NavigationGameOverManager>().SimEventManager = sim;
 
             // The calendar bar and the map's popups.
-            BuildNavigationGUI(r, sim, ship, cameraController, winds, sound, mapCamera, guiCamera);
+            NavigationGUIManager gui = BuildNavigationGUI(r, sim, ship, cameraController, winds, sound, mapCamera, guiCamera);
+
+            // The coordinator of the map's panels; the captain, crew, ship, skills, inventory and
+            // journal panels join it from their parts.
+            NavigationGUICoordinator coordinator = NavNode("NavigationGUICoordinator", r).AddComponent<NavigationGUICoordinator>();
+            coordinator.NavigationGUI = gui;
+            coordinator.EventManager = sim;
+            coordinator.QuestMapManager = questMap;
+            coordinator.Ship = ship;
+            AddNavigationPanels(r, coordinator);
+            navLevelLoaded.Add(NavNode("Hourglass", r).AddComponent<HourglassManager>().gameObject);
+
+            // The day's simulation last, so the other listeners of the day hear it first.
+            SimulationManager simulation = NavNode("SimulationManager", r).AddComponent<SimulationManager>();
+            simulation.simEventManager = sim;
+            simulation.modManager = modifiers;
+            simulation.Sound = sound;
+            simulation.Ship = ship;
+            simulation.ShipNotConsideredDestroyedLeeway = 5f;
+            navLevelLoaded.Add(simulation.gameObject);
 
             root.SetActive(true);
 
@@ -259,7 +292,11 @@ namespace Host
 
         // ---------------------------------------------------------------- the calendar bar
 
-        static void BuildNavigationGUI(Transform r, SimulationEventManager sim, ShipNavigation ship, NavigationCameraController cameraController,
+        // Harbour part: the captain, crew, ship, skills and inventory panels of the map, set on the
+        // coordinator (CaptainGUI2, CrewGUI2, ShipGUI2, Skills*GUI, *InventoryGUI, JournalGUI ...).
+        static partial void AddNavigationPanels(Transform root, NavigationGUICoordinator coordinator);
+
+        static NavigationGUIManager BuildNavigationGUI(Transform r, SimulationEventManager sim, ShipNavigation ship, NavigationCameraController cameraController,
             WindsManager winds, NavigationSoundController sound, Camera mapCamera, Camera guiCamera)
         {
             GameObject singletons = NavNode("NavigationSingletons", r);
@@ -415,8 +452,8 @@ namespace Host
             TooltipObject popupTooltip = popup.AddComponent<TooltipObject>();
             popupTooltip.LineNumber = -1;
             popupTooltip.ArrowDirection = TooltipObject.TooltipDirection.ArrowDown;
-            NavText("Text", popup.transform);
-            NavNode("Back", popup.transform).AddComponent<SpriteRenderer>();
+            NavText("Text", popup.transform).AddComponent<TextMeshExtra>().lineWidth = 3f;
+            NavNode("Back", popup.transform).AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("PopupBack");
             NavigationPopupOptionsGUIComponent options = popup.AddComponent<NavigationPopupOptionsGUIComponent>();
             options.GUIType = NavigationGUIManager.NavigationGUIType.PopupOptionGroup;
             NavGUI(options, gui);
@@ -426,6 +463,7 @@ namespace Host
             gui.PopupOptionsManager = popupManager;
             gui.PopupOptionHighlightObject = NavInactive("PopupOptionHighlight", g);
             gui.DaysLeftPopupManager = popupManager;
+            return gui;
         }
 
         static GameObject NavPopupOption(Transform popup, string name, NavigationPopupOptionsGUIComponent.Selection option, Vector2 offset, GUIManager gui)

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Smooth.Slinq.Test;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -96,11 +97,6 @@ namespace Host
             filler.MaxHiredCrew = 12;
             filler.StartModifiers.Add(new ModifierEntry { Type = ModifierInfo.ModifierType.Storm, Position = new Vector2(1, 1) });
             filler.StartModifiers.Add(new ModifierEntry { Type = ModifierInfo.ModifierType.Pirates, Position = new Vector2(2, 1) });
-
-            // The city pathfinding test finds the scene's pathfinder when its menu runs.
-            CityPathfindingTest cityPath = new GameObject("CityPathfindingTest").AddComponent<CityPathfindingTest>();
-            cityPath.SrcCity = CityDB.CityID.Nantucket;
-            cityPath.DestCity = CityDB.CityID.Horta;
         }
 
         /// <summary>The debug panels and editor tools that each level held.</summary>
@@ -135,6 +131,15 @@ namespace Host
             {
                 new GameObject("NavigationDebugTab").AddComponent<NavigationDebugTab>().ShowHideKey = NavigationDebugKey;
                 new GameObject("DebugShowModifiers").AddComponent<DebugShowModifiers>().ShowHideKey = ShowModifiersKey;
+
+                // The city pathfinding test finds the level's pathfinder and cities when its menu runs.
+                CityPathfindingTest cityPath = new GameObject("CityPathfindingTest").AddComponent<CityPathfindingTest>();
+                cityPath.SrcCity = CityDB.CityID.Nantucket;
+                cityPath.DestCity = CityDB.CityID.Horta;
+
+                GameOverGUIManager gameOver = Object.FindObjectOfType<GameOverGUIManager>();
+                if (gameOver != null)
+                    new GameObject("GameOverTest").AddComponent<GameOverTest>().GameOverGUI = gameOver;
 
                 VisibilityGraphPathfinding pathfinding = Object.FindObjectOfType<VisibilityGraphPathfinding>();
                 if (pathfinding != null)
@@ -199,6 +204,24 @@ namespace Host
                 };
                 EventsImporter importer = events.gameObject.AddComponent<EventsImporter>();
                 importer.Manager = events;
+                // It reads back the files that the exporter's default specs write.
+                importer.CsvFiles = events.Events.Select(e => e.SubCategory + "Events.csv").Distinct().ToArray();
+                importer.RegexSpecs = new[]
+                {
+                    EventsRegex(EventsExporter.EventsStringType.EventTitle, "^Title$"),
+                    EventsRegex(EventsExporter.EventsStringType.EventOptionText, "^Option(\\d+)$", EventsStringRegexSpec.EventStringParamType.Option),
+                    EventsRegex(EventsExporter.EventsStringType.EventOptionTooltipActive, "^Option(\\d+)TooltipActive$", EventsStringRegexSpec.EventStringParamType.Option),
+                    EventsRegex(EventsExporter.EventsStringType.EventOptionTooltipInactive, "^Option(\\d+)TooltipInactive$", EventsStringRegexSpec.EventStringParamType.Option),
+                    EventsRegex(EventsExporter.EventsStringType.EventOptionEffect, "^Option(\\d+)Effect(\\d+)$", EventsStringRegexSpec.EventStringParamType.Option, EventsStringRegexSpec.EventStringParamType.Effect),
+                };
+                importer.Processor = new[]
+                {
+                    EventsProcessor(EventsExporter.EventsStringType.EventTitle, importer.Process_EventTitle),
+                    EventsProcessor(EventsExporter.EventsStringType.EventOptionText, importer.Process_EventOptionText),
+                    EventsProcessor(EventsExporter.EventsStringType.EventOptionTooltipActive, importer.Process_EventOptionTooltipActive),
+                    EventsProcessor(EventsExporter.EventsStringType.EventOptionTooltipInactive, importer.Process_EventOptionTooltipInactive),
+                    EventsProcessor(EventsExporter.EventsStringType.EventOptionEffect, importer.Process_EventOptionEffect),
+                };
                 events.gameObject.AddComponent<EventsCSVSync>();
             }
 
@@ -250,6 +273,21 @@ namespace Host
                 editorTools.AddComponent<ChangeSpriteSettingsEditor>();
                 editorTools.AddComponent<ExtractCurveTool>();
             }
+        }
+
+        static EventsStringRegexSpec EventsRegex(EventsExporter.EventsStringType type, string regex, params EventsStringRegexSpec.EventStringParamType[] groups)
+        {
+            var spec = new EventsStringRegexSpec { StringType = type, Regex = regex, Parameters = new EventStringRegexParam[groups.Length] };
+            for (int i = 0; i < groups.Length; i++)
+                spec.Parameters[i] = new EventStringRegexParam { ParamType = groups[i], RegexGroup = i + 1 };
+            return spec;
+        }
+
+        static EventStringTypeProcessor EventsProcessor(EventsExporter.EventsStringType type, UnityEngine.Events.UnityAction process)
+        {
+            var processor = new EventStringTypeProcessor { StringType = type, Processor = new UnityEngine.Events.UnityEvent() };
+            processor.Processor.AddListener(process);
+            return processor;
         }
 
         /// <summary>The panel's overlay: a screen-wide blocker, shown while the panel is open.</summary>

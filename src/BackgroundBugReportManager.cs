@@ -17,8 +17,8 @@ public class BackgroundBugReportManager : MonoBehaviour {
     public string RedmineApiKey;
     public CustomLogger Logger;
 
-    public static readonly string BugsRelativePath = ".\\Reports\\";
-    public static readonly string BugsTempRelativePathFormat = ".\\ReportsTemp_{0}\\";
+    public static readonly string BugsRelativePath = "./Reports/";
+    public static readonly string BugsTempRelativePathFormat = "./ReportsTemp_{0}/";
     public static readonly string BugsTempRelativeSearchPattern = "ReportsTemp_*";
     public static readonly string BugAttachmentFilter = "*.zip";
     public static readonly string BugTempFileNameRegex = @"(.*)(ReportsTemp_)(\w+)(\\?)";

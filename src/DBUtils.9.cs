@@ -385,7 +385,7 @@ public partial class DBUtils : Singleton<DBUtils>
         {
             // First throws if no such trait exists. The unassigned-points check above guards this
             // call.
-            var trait = gameDB.Captain.Traits.First(t => (t.Trait == CrewTraitSpecsDB.CrewTraitType.None || t.Trait == CrewTraitSpecsDB.CrewTraitType.Diligent) && t.Parameters.Count == 0);
+            var trait = gameDB.Captain.Traits.First(t => (t.Trait == CrewTraitSpecsDB.CrewTraitType.Smart || t.Trait == CrewTraitSpecsDB.CrewTraitType.Diligent) && t.Parameters.Count == 0);
             trait.Parameters.Add((int)skill);
         }
     }

@@ -341,7 +341,7 @@ public class DebugControlPanel : MonoBehaviour
         hotkeyEvents = new string[10];
         // The grid's row count sets the loop bound, so more than ten rows would overflow
         // hotkeyEvents.
-        for (int i = 0; i <= csvGrid.GetUpperBound(0); ++i)
+        for (int i = 0; i < csvGrid.GetUpperBound(0); ++i)
         {
             hotkeyEvents[i] = csvGrid[i, 0];
         }

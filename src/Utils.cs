@@ -518,11 +518,12 @@ public static class Utils
 	}
 
 	/// <summary>
-	/// The date and time usable in a file or folder name: "2024-05-01_13-05-09".
+	/// The date and time usable in a file or folder name, in word characters only (the bug
+	/// reports find it back with \w+): "20240501_130509".
 	/// </summary>
 	public static string GetStringifiedDate(DateTime date)
 	{
-		return date.ToString("yyyy-MM-dd_HH-mm-ss", CultureInfo.InvariantCulture);
+		return date.ToString("yyyyMMdd_HHmmss", CultureInfo.InvariantCulture);
 	}
 
 	#endregion
@@ -774,7 +775,7 @@ public static class Utils
 
 	public static UnityAction GetActionFromEnum<E>(E value, object target, string prefix)
 	{
-		return GetAction(target, prefix + value.ToString());
+		return GetAction(target, prefix + value.ToString()) ?? (() => { });
 	}
 
 	/// <summary>
