@@ -80,7 +80,7 @@ namespace Host
                     case "rclick": Click(rest, 1); break;
                     case "drag": Drag(rest); break;
                     case "key": Key(rest); break;
-                    case "type": Input.HostTypeText(rest); Frames(1); break;
+                    case "type": Type(rest); break;
                     case "button": GUI.HostPress(rest); Frames(2); break;
                     case "field": Field(rest); break;
                     case "level": UnityEngine.SceneManagement.SceneManager.LoadScene(int.Parse(rest)); Frames(3); break;
@@ -104,6 +104,16 @@ namespace Host
             float end = Time.unscaledTime + seconds;
             while (Time.unscaledTime < end && !Quit)
                 Frames(1);
+        }
+
+        /// <summary>Types the text one character a frame, as a person types.</summary>
+        void Type(string text)
+        {
+            foreach (char c in text)
+            {
+                Input.HostTypeText(c.ToString());
+                Frames(1);
+            }
         }
 
         /// <summary>Types TEXT into the N-th IMGUI text field of the next pass (counted from 0 as `show` lists them).</summary>

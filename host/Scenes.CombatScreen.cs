@@ -336,7 +336,7 @@ namespace Host
                     Victories = (NewCombatOutcomeSpec.VictoryType[])Enum.GetValues(typeof(NewCombatOutcomeSpec.VictoryType)),
                     EnemyCategories = (NewCombatActorSpec.ActorCategory[])Enum.GetValues(typeof(NewCombatActorSpec.ActorCategory)),
                     EnemyActors = new NewCombatActorSpec.ActorType[0],
-                    EndPopupName = result.ToString(), EndPopupTitle = result == NewCombatManager.CombatResult.Win ? "Victory" : "Defeat",
+                    EndPopupName = result.ToString(), EndPopupTitle = result == NewCombatManager.CombatResult.Win ? "Victory" : result == NewCombatManager.CombatResult.Escape ? "Escaped" : "Defeat",
                     EndPopupDescription = string.Empty });
             single.CombatResultsSpecs = results.ToArray();
             single.DefaultExecuteText = "Continue";

@@ -192,55 +192,10 @@ namespace Host
                 new BuildingInfo { Building = HarborBackgroundController.HarborItem.Shipwright, Name = "Shipwright", Description = "Buy, repair and upgrade ships." },
             };
 
-            CrewGUISingleton crew = Node("CrewGUISingleton", s).AddComponent<CrewGUISingleton>();
-            foreach (NationDB.NationType nation in Enum.GetValues(typeof(NationDB.NationType)))
-                crew.NationIcons.Add(new NationalityGUIElements { Nation = nation, IconActive = Art("Nations/" + nation), IconInactive = Art("Nations/" + nation) });
-            crew.NationIcons.Add(new NationalityGUIElements { Nation = Utils.Nationality.NoNation, IconActive = Art("Nations/None"), IconInactive = Art("Nations/None") });
-            foreach (CrewClassDB.ClassType cls in Enum.GetValues(typeof(CrewClassDB.ClassType)))
-                crew.ClassIcons.Add(new ClassGUIElements { Class = cls, TooltipImage = Art("Classes/" + cls), BigImage = Art("Classes/" + cls + "Big"),
-                    SelectedTabUp = Art("Classes/" + cls + "TabSelected"), UnselectedTabUp = Art("Classes/" + cls + "Tab") });
-
-            CaptainGUISingleton captain = Node("CaptainGUISingleton", s).AddComponent<CaptainGUISingleton>();
-            captain.HPText = "{0}/{1}";
-            captain.XPText = "{0}/{1}";
-            captain.NavigationPortraits = new Sprite[4];
-            captain.HarborPortraits = new Sprite[4];
-            captain.CombatPortraits = new Sprite[4];
-            for (int age = 0; age < 4; age++)
-            {
-                captain.NavigationPortraits[age] = Art("Captain/Navigation" + age);
-                captain.HarborPortraits[age] = Art("Captain/Harbor" + age);
-                captain.CombatPortraits[age] = Art("Captain/Combat" + age);
-            }
-
+            BuildCrewSingletons(s);
             Node("TavernClassTabSingleton", s).AddComponent<TavernClassTabSingleton>();
             Node("TavernCrewSlotSingleton", s).AddComponent<TavernCrewSlotSingleton>();
             Node("TraitGUISingleton", s).AddComponent<TraitGUISingleton>();
-            Node("StateGUISingleton", s).AddComponent<StateGUISingleton>();
-            SkillsGUISingleton skills = Node("SkillsGUISingleton", s).AddComponent<SkillsGUISingleton>();
-            foreach (SkillsDB.SkillType skill in Enum.GetValues(typeof(SkillsDB.SkillType)))
-            {
-                skills.UnselectedBranchIcons.Add(Art("Skills/" + skill));
-                skills.SelectedBranchIcons.Add(Art("Skills/" + skill + "Selected"));
-                skills.SmallUnselectedBranchIcons.Add(Art("Skills/" + skill + "Small"));
-                skills.SmallSelectedBranchIcons.Add(Art("Skills/" + skill + "SmallSelected"));
-            }
-            foreach (SkillsDB.SkillLevelType level in Enum.GetValues(typeof(SkillsDB.SkillLevelType)))
-            {
-                Sprite icon = Art("Skills/" + level);
-                skills.InactiveUnselectedSkillLevelIcons.Add(icon);
-                skills.InactiveSelectedSkillLevelIcons.Add(icon);
-                skills.ActiveUnselectedSkillLevelIcons.Add(icon);
-                skills.ActiveSelectedSkillLevelIcons.Add(icon);
-                skills.SmallUnselectedSkillLevelIcons.Add(icon);
-                skills.SmallSelectedSkillLevelIcons.Add(icon);
-            }
-            foreach (CrewClassDB.WorkingSkillType working in Enum.GetValues(typeof(CrewClassDB.WorkingSkillType)))
-            {
-                skills.SelectedWorkingSkillIcons.Add(Art("Skills/" + working + "Selected"));
-                skills.UnselectedWorkingSkillIcons.Add(Art("Skills/" + working));
-            }
-
             // The dice looks that the tavern's dice read (the combat screen holds the same object).
             CombatGUISingleton combat = Node("CombatGUISingleton", s).AddComponent<CombatGUISingleton>();
             var dice = new List<DiceGUIElements>();
@@ -252,8 +207,6 @@ namespace Host
             }
             combat.DiceElements = dice.ToArray();
             combat.DiceSwitchers = switchers.ToArray();
-            Node("ResourcesGUISingleton", s).AddComponent<ResourcesGUISingleton>();
-            Node("InventoryGUISingleton", s).AddComponent<InventoryGUISingleton>();
             Node("JournalGUISingleton", s).AddComponent<JournalGUISingleton>();
             Node("JobsGUISingleton", s).AddComponent<JobsGUISingleton>();
             Node("PostQuestGUISingleton", s).AddComponent<PostQuestGUISingleton>();
@@ -304,6 +257,59 @@ namespace Host
                 prefabs.Add(model.transform);
             }
             upgrades.ShipPrefabs = prefabs.ToArray();
+        }
+
+        /// <summary>The crew's, captain's, skills' and inventory's art, which the tavern and the sea map's panels read.</summary>
+        static void BuildCrewSingletons(Transform s)
+        {
+            CrewGUISingleton crew = Node("CrewGUISingleton", s).AddComponent<CrewGUISingleton>();
+            foreach (NationDB.NationType nation in Enum.GetValues(typeof(NationDB.NationType)))
+                crew.NationIcons.Add(new NationalityGUIElements { Nation = nation, IconActive = Art("Nations/" + nation), IconInactive = Art("Nations/" + nation) });
+            crew.NationIcons.Add(new NationalityGUIElements { Nation = Utils.Nationality.NoNation, IconActive = Art("Nations/None"), IconInactive = Art("Nations/None") });
+            foreach (CrewClassDB.ClassType cls in Enum.GetValues(typeof(CrewClassDB.ClassType)))
+                crew.ClassIcons.Add(new ClassGUIElements { Class = cls, TooltipImage = Art("Classes/" + cls), BigImage = Art("Classes/" + cls + "Big"),
+                    SelectedTabUp = Art("Classes/" + cls + "TabSelected"), UnselectedTabUp = Art("Classes/" + cls + "Tab") });
+
+            CaptainGUISingleton captain = Node("CaptainGUISingleton", s).AddComponent<CaptainGUISingleton>();
+            captain.HPText = "{0}/{1}";
+            captain.XPText = "{0}/{1}";
+            captain.NavigationPortraits = new Sprite[4];
+            captain.HarborPortraits = new Sprite[4];
+            captain.CombatPortraits = new Sprite[4];
+            for (int age = 0; age < 4; age++)
+            {
+                captain.NavigationPortraits[age] = Art("Captain/Navigation" + age);
+                captain.HarborPortraits[age] = Art("Captain/Harbor" + age);
+                captain.CombatPortraits[age] = Art("Captain/Combat" + age);
+            }
+
+            Node("StateGUISingleton", s).AddComponent<StateGUISingleton>();
+            SkillsGUISingleton skills = Node("SkillsGUISingleton", s).AddComponent<SkillsGUISingleton>();
+            foreach (SkillsDB.SkillType skill in Enum.GetValues(typeof(SkillsDB.SkillType)))
+            {
+                skills.UnselectedBranchIcons.Add(Art("Skills/" + skill));
+                skills.SelectedBranchIcons.Add(Art("Skills/" + skill + "Selected"));
+                skills.SmallUnselectedBranchIcons.Add(Art("Skills/" + skill + "Small"));
+                skills.SmallSelectedBranchIcons.Add(Art("Skills/" + skill + "SmallSelected"));
+            }
+            foreach (SkillsDB.SkillLevelType level in Enum.GetValues(typeof(SkillsDB.SkillLevelType)))
+            {
+                Sprite icon = Art("Skills/" + level);
+                skills.InactiveUnselectedSkillLevelIcons.Add(icon);
+                skills.InactiveSelectedSkillLevelIcons.Add(icon);
+                skills.ActiveUnselectedSkillLevelIcons.Add(icon);
+                skills.ActiveSelectedSkillLevelIcons.Add(icon);
+                skills.SmallUnselectedSkillLevelIcons.Add(icon);
+                skills.SmallSelectedSkillLevelIcons.Add(icon);
+            }
+            foreach (CrewClassDB.WorkingSkillType working in Enum.GetValues(typeof(CrewClassDB.WorkingSkillType)))
+            {
+                skills.SelectedWorkingSkillIcons.Add(Art("Skills/" + working + "Selected"));
+                skills.UnselectedWorkingSkillIcons.Add(Art("Skills/" + working));
+            }
+
+            Node("ResourcesGUISingleton", s).AddComponent<ResourcesGUISingleton>();
+            Node("InventoryGUISingleton", s).AddComponent<InventoryGUISingleton>();
         }
 
         // ---------------------------------------------------------------- tavern

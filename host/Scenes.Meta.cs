@@ -165,6 +165,26 @@ namespace Host
             }
         }
 
+        /// <summary>The help popups' pages, each type's title and its pages, from src/Data/Tutorial.</summary>
+        static void MetaFillHelp(TutorialPopupManager help)
+        {
+            string[,] grid = Resources.Load<TextAsset>("Tutorial/TutorialPopups").text.SplitCsvGrid();
+            var titles = new List<TutorialPopupTitle>();
+            var items = new List<TutorialPopupItem>();
+            for (int i = 1; i < grid.GetUpperBound(1); i++)
+            {
+                if (string.IsNullOrEmpty(grid[0, i]))
+                    continue;
+                var type = (TutorialPopupManager.TutorialPopupType)Enum.Parse(typeof(TutorialPopupManager.TutorialPopupType), grid[0, i]);
+                int index = int.Parse(grid[1, i]);
+                if (index == 0)
+                    titles.Add(new TutorialPopupTitle { PopupType = type, Title = grid[2, i] });
+                items.Add(new TutorialPopupItem { PopupType = type, PopupIndex = index, Subtitle = grid[3, i], Description = grid[4, i] });
+            }
+            help.Titles = titles.ToArray();
+            help.Items = items.ToArray();
+        }
+
         /// <summary>The test behaviours that the bug reporter's quick report path uses (tools part).</summary>
         static void MetaAddBugReporterTools(BugReporter reporter)
         {
@@ -226,8 +246,32 @@ namespace Host
             return go;
         }
 
-        /// <summary>The tutorial's steps, as the scene held them (added where the tutorial data is filled).</summary>
-        static partial void MetaFillTutorial(TutorialManager tutorial);
+        /// <summary>
+        /// The tutorial's steps, in order, as the scene held them: their names (which pick their
+        /// handlers in TutorialItem), titles, descriptions and goals, from src/Data/Tutorial.
+        /// </summary>
+        static void MetaFillTutorial(TutorialManager tutorial)
+        {
+            TextAsset table = Resources.Load<TextAsset>("Tutorial/TutorialItems");
+            string[,] grid = table.text.SplitCsvGrid();
+            var items = new List<TutorialItem>();
+            for (int i = 1; i < grid.GetUpperBound(1); i++)
+            {
+                if (string.IsNullOrEmpty(grid[0, i]))
+                    continue;
+                string goals = grid[3, i] ?? "";
+                items.Add(new TutorialItem
+                {
+                    Name = grid[0, i],
+                    Title = grid[1, i],
+                    Description = grid[2, i],
+                    GoalTexts = goals.Length == 0 ? new string[0] : goals.Split('|'),
+                    Manager = tutorial,
+                    UIPosition = new Vector2(6f, 2f),
+                });
+            }
+            tutorial.Items = items.ToArray();
+        }
 
         static HotkeyEntry MetaHotkey(OptionsDB.HotkeyEvent ev, KeyCode key)
         {
@@ -312,6 +356,7 @@ namespace Host
             root.SetActive(false);
             var registered = new List<GameObject>();
             MetaBuildMenus(root, level, registered);
+            MetaBuildTutorialGUI(root, registered);
             if (level == Scenes.Navigation)
             {
                 MetaBuildGameOver(root, registered);
@@ -424,12 +469,7 @@ namespace Host
             // Help popups.
             GameObject helpGo = MetaChild(root, "TutorialPopup", 0, 0);
             TutorialPopupManager help = helpGo.AddComponent<TutorialPopupManager>();
-            help.Titles = new[] { new TutorialPopupTitle { PopupType = TutorialPopupManager.TutorialPopupType.BugReport, Title = "Bug reports" } };
-            help.Items = new[]
-            {
-                new TutorialPopupItem { PopupType = TutorialPopupManager.TutorialPopupType.BugReport, PopupIndex = 0, Subtitle = "Reporting a bug", Description = "Click the bug report button to tell us what went wrong." },
-                new TutorialPopupItem { PopupType = TutorialPopupManager.TutorialPopupType.BugReport, PopupIndex = 1, Subtitle = "What is sent", Description = "The report carries the game's log and your last save." },
-            };
+            MetaFillHelp(help);
             TutorialPopupGUIManager helpGUI = MetaManager<TutorialPopupGUIManager>(helpGo);
             GameObject helpWin = MetaChild(helpGo, "HelpWindow", 0, 0);
             MetaGui<TutorialPopupTextGUIComponent>(helpWin, "HelpTitle", helpGUI, TutorialPopupGUIManager.TutorialPopupGUIType.Title, 0, 0, 3f, "");
@@ -870,6 +910,39 @@ namespace Host
             back.SetActive(false);
             loadBack.SetActive(false);
             registered.Add(goGo);
+        }
+
+        /// <summary>The tutorial's box: the step's title, text and goals, its Next and End buttons.</summary>
+        static void MetaBuildTutorialGUI(GameObject root, List<GameObject> registered)
+        {
+            TutorialGUISingleton look = root.transform.Find("GUISingletons").gameObject.AddComponent<TutorialGUISingleton>();
+            look.GoalTextColorActive = Color.white;
+            look.GoalTextColorInactive = Color.gray;
+            look.ButtonTextColorIdle = Color.white;
+            look.ButtonTextColorSelected = Color.red;
+            look.ButtonTextColorInactive = Color.gray;
+
+            GameObject tutGo = MetaChild(root, "TutorialBox", 0, 0);
+            TutorialGUIManager gui = MetaManager<TutorialGUIManager>(tutGo);
+            GameObject panel = MetaChild(tutGo, "TutorialPanel", 0, 0);
+            for (int goals = 0; goals <= 4; goals++)
+                MetaGui<TutorialSpriteGUIComponent>(panel, "TutorialBackground" + goals, gui, TutorialGUIManager.TutorialGUIType.Background, goals, 6f, 2f, null);
+            MetaGui<TutorialTextGUIComponent>(panel, "TutorialTitle", gui, TutorialGUIManager.TutorialGUIType.Title, 0, 6f, 4.2f, "");
+            MetaGui<TutorialTextGUIComponent>(panel, "TutorialDescription", gui, TutorialGUIManager.TutorialGUIType.Description, 0, 6f, 3.6f, "");
+            for (int goal = 0; goal < 4; goal++)
+            {
+                MetaGui<TutorialSpriteGUIComponent>(panel, "TutorialGoalCheck" + goal, gui, TutorialGUIManager.TutorialGUIType.GoalCheckBox, goal, 4.5f, 2.8f - goal * 0.5f, null);
+                MetaGui<TutorialTextGUIComponent>(panel, "TutorialGoal" + goal, gui, TutorialGUIManager.TutorialGUIType.GoalTitle, goal, 6f, 2.8f - goal * 0.5f, "");
+            }
+            MetaGui<TutorialButtonGUIComponent>(panel, "TutorialNext", gui, TutorialGUIManager.TutorialGUIType.NextButton, 0, 7.5f, 0.5f, null);
+            MetaGui<TutorialSpriteGUIComponent>(panel, "TutorialNextBack", gui, TutorialGUIManager.TutorialGUIType.NextBack, 0, 7.5f, 0.5f, null);
+            MetaGui<TutorialTextGUIComponent>(panel, "TutorialNextText", gui, TutorialGUIManager.TutorialGUIType.NextText, 0, 7.5f, 0.1f, "Next");
+            MetaGui<TutorialSpriteGUIComponent>(panel, "TutorialNextOverlay", gui, TutorialGUIManager.TutorialGUIType.NextOverlay, 0, 7.5f, 0.5f, null);
+            MetaGui<TutorialButtonGUIComponent>(panel, "TutorialEnd", gui, TutorialGUIManager.TutorialGUIType.EndTutorialButton, 0, 4.5f, 0.5f, null);
+            MetaGui<TutorialSpriteGUIComponent>(panel, "TutorialEndBack", gui, TutorialGUIManager.TutorialGUIType.EndTutorialBack, 0, 4.5f, 0.5f, null);
+            MetaGui<TutorialTextGUIComponent>(panel, "TutorialEndText", gui, TutorialGUIManager.TutorialGUIType.EndTutorialText, 0, 4.5f, 0.1f, "End tutorial");
+            gui.GUIObjects = new[] { panel };
+            registered.Add(tutGo);
         }
 
         /// <summary>

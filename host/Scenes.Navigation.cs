@@ -248,8 +248,29 @@ namespace Host
             modifiers.AreaBaseZOrder = 10;
             modifiers.IconBaseZOrder = 20;
             navLevelLoaded.Add(modifiers.gameObject);
+            // The sea cells the modifiers may take, as the "Update All Map Cells" menu left them.
+            modifiers.AllMapCells = graphData.Grid.Cells.Where(c => c.CellType == GridCell.GridCellType.Sea).Select(c => c.ToMapTileDB()).ToList();
+            modifiers.gameObject.AddComponent<TooltipCache>();
+            ModifierTooltipManager modifierTooltips = modifiers.gameObject.AddComponent<ModifierTooltipManager>();
+            modifierTooltips.Tooltips = NavModifierTooltips(modifierTooltips);
+            GameObjectFactory modifierFactory = modifiersParent.AddComponent<GameObjectFactory>();
+            modifierFactory.Base = NavModifierTemplate(r, graphData);
+            modifierFactory.PoolRange = 8;
+            NavModifierArt(r);
 
-            // The oil price, the pirates and the game over watch.
+            // The pirates' ships.
+            PiratesManager pirates = NavNode("PiratesManager", r).AddComponent<PiratesManager>();
+            pirates.gameObject.AddComponent<TooltipCache>();
+            GameObjectFactory pirateFactory = pirates.gameObject.AddComponent<GameObjectFactory>();
+            pirateFactory.Base = NavPirateTemplate(r, graphData, sound);
+            pirateFactory.PoolRange = 4;
+            pirates.PiratesFactory = pirateFactory;
+            navLevelLoaded.Add(pirates.gameObject);
+
+            // The notifications: their conditions, texts, click and trigger handlers and the bar.
+            BuildNotifications(r, sim, cameraController, cities, guiCamera);
+
+            // The oil price and the game over watch.
             OilPriceManager oil = NavNode("OilPriceManager", r).AddComponent<OilPriceManager>();
             oil.eventManager = sim;
             navLevelLoaded.Add(oil.gameObject);
@@ -258,14 +279,14 @@ namespace Host
             // The calendar bar and the map's popups.
             NavigationGUIManager gui = BuildNavigationGUI(r, sim, ship, cameraController, winds, sound, mapCamera, guiCamera);
 
-            // The coordinator of the map's panels; the captain, crew, ship, skills, inventory and
-            // journal panels join it from their parts.
+            // The coordinator of the map's panels; the captain, crew, ship, skills and inventory
+            // panels join it from their part (AddCrewScreens).
             NavigationGUICoordinator coordinator = NavNode("NavigationGUICoordinator", r).AddComponent<NavigationGUICoordinator>();
             coordinator.NavigationGUI = gui;
             coordinator.EventManager = sim;
             coordinator.QuestMapManager = questMap;
             coordinator.Ship = ship;
-            AddNavigationPanels(r, coordinator);
+            coordinator.NonCityHarborGUI = BuildNonCityHarborGUI(r, ship, cameraController, mapCamera);
             navLevelLoaded.Add(NavNode("Hourglass", r).AddComponent<HourglassManager>().gameObject);
 
             // The day's simulation last, so the other listeners of the day hear it first.
@@ -291,10 +312,6 @@ namespace Host
         }
 
         // ---------------------------------------------------------------- the calendar bar
-
-        // Harbour part: the captain, crew, ship, skills and inventory panels of the map, set on the
-        // coordinator (CaptainGUI2, CrewGUI2, ShipGUI2, Skills*GUI, *InventoryGUI, JournalGUI ...).
-        static partial void AddNavigationPanels(Transform root, NavigationGUICoordinator coordinator);
 
         static NavigationGUIManager BuildNavigationGUI(Transform r, SimulationEventManager sim, ShipNavigation ship, NavigationCameraController cameraController,
             WindsManager winds, NavigationSoundController sound, Camera mapCamera, Camera guiCamera)
@@ -478,6 +495,302 @@ namespace Host
             comp.UIIndex = (int)option;
             NavGUI(comp, gui);
             return o;
+        }
+
+        // ---------------------------------------------------------------- non-city harbours
+
+        /// <summary>
+        /// The popup of a whaling station or safe dock, over the ship: its header, its four work
+        /// options, the close and help buttons.
+        /// </summary>
+        static NonCityHarborGUIManager BuildNonCityHarborGUI(Transform r, ShipNavigation ship, NavigationCameraController cameraController, Camera mapCamera)
+        {
+            NonCityHarborGUISingleton art = NavNode("NonCityHarborGUISingleton", r).AddComponent<NonCityHarborGUISingleton>();
+            art.EnabledOptionTextColor = Color.white;
+            art.DisabledOptionTextColor = Color.grey;
+            art.GetOilDescription = "Treat blubber";
+            art.HuntFoodDescription = "Hunt food";
+            art.FindWaterDescription = "Find water";
+            art.ChopWoodDescription = "Chop wood";
+            art.ResourceObtainedDescription = "Obtained";
+
+            GameObject popup = NavNode("NonCityHarbor", r);
+            popup.layer = NavMapGUILayer;
+            popup.AddComponent<BoxCollider2D>().size = new Vector2(3f, 2.5f);
+            popup.AddComponent<GUISoundComponent>();
+            NonCityHarborGUIManager gui = popup.AddComponent<NonCityHarborGUIManager>();
+            gui.GUILayer = 1 << NavMapGUILayer;
+            gui.Cameras.Add(mapCamera);
+            gui.Ship = ship;
+            gui.CameraController = cameraController;
+            gui.OptionHighlightObject = NavInactive("OptionHighlight", popup.transform);
+            navLevelLoaded.Add(popup);
+
+            GameObject header = NavNode("NonCityHarborHeader", popup.transform);
+            header.layer = NavMapGUILayer;
+            header.transform.localPosition = new Vector3(0f, 1f, 0f);
+            NonCityHarborHeaderGUIComponent headerComp = header.AddComponent<NonCityHarborHeaderGUIComponent>();
+            headerComp.GUIType = NonCityHarborGUIManager.HarborGUIType.HarborHeader;
+            headerComp.UISpriteImage = NavNode("Image", header.transform);
+            headerComp.UISpriteImage.AddComponent<SpriteRenderer>();
+            NavGUI(headerComp, gui);
+
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject option = NavNode("NonCityHarborOption" + i, header.transform);
+                option.layer = NavMapGUILayer;
+                option.transform.localPosition = new Vector3(0f, -0.4f - 0.45f * i, 0f);
+                option.AddComponent<BoxCollider2D>().size = new Vector2(2.8f, 0.4f);
+                option.AddComponent<TooltipComponent>();
+                NonCityHarborOptionGUIComponent comp = option.AddComponent<NonCityHarborOptionGUIComponent>();
+                comp.GUIType = NonCityHarborGUIManager.HarborGUIType.HarborOption;
+                comp.UIIndex = i;
+                comp.UITextDescription = NavText("Description", option.transform);
+                comp.UISpriteLeft = NavNode("LeftIcon", option.transform);
+                comp.UISpriteLeft.AddComponent<SpriteRenderer>();
+                comp.UISpriteRight = NavNode("RightIcon", option.transform);
+                comp.UISpriteRight.AddComponent<SpriteRenderer>();
+                comp.UITextBoxRight = NavNode("RightBox", option.transform);
+                comp.UITextRight = NavText("Obtained", comp.UITextBoxRight.transform);
+                comp.UISpritePrice = NavNode("PriceIcon", option.transform);
+                comp.UISpritePrice.AddComponent<SpriteRenderer>();
+                comp.UITextPrice = NavText("Price", option.transform);
+                NavGUI(comp, gui);
+            }
+
+            GameObject close = NavNode("NonCityHarborClose", header.transform);
+            close.layer = NavMapGUILayer;
+            close.transform.localPosition = new Vector3(1.3f, 0.3f, 0f);
+            close.AddComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
+            NonCityHarborCloseGUIComponent closeComp = close.AddComponent<NonCityHarborCloseGUIComponent>();
+            closeComp.GUIType = NonCityHarborGUIManager.HarborGUIType.HarborCloseButton;
+            closeComp.UIHighlightObject = NavInactive("Highlight", close.transform);
+            NavGUI(closeComp, gui);
+
+            GameObject help = NavNode("NonCityHarborHelp", header.transform);
+            help.layer = NavMapGUILayer;
+            help.transform.localPosition = new Vector3(0.9f, 0.3f, 0f);
+            help.AddComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
+            NonCityHarborHelpGUIComponent helpComp = help.AddComponent<NonCityHarborHelpGUIComponent>();
+            helpComp.GUIType = NonCityHarborGUIManager.HarborGUIType.HelpButton;
+            helpComp.UIHighlightObject = NavNode("Highlight", help.transform);
+            helpComp.UIHighlightObject.AddComponent<SpriteRenderer>();
+            NavGUI(helpComp, gui);
+            return gui;
+        }
+
+        // ---------------------------------------------------------------- notifications
+
+        static readonly NotificationsDB.NotificationType[] NavNotificationsHandled = {
+            NotificationsDB.NotificationType.States, NotificationsDB.NotificationType.LowHP, NotificationsDB.NotificationType.LowMorale,
+            NotificationsDB.NotificationType.ShipLowHP, NotificationsDB.NotificationType.LowResource, NotificationsDB.NotificationType.UpgradeReady,
+            NotificationsDB.NotificationType.LevelUp, NotificationsDB.NotificationType.CrewUpgrade, NotificationsDB.NotificationType.Quarterdeck,
+            NotificationsDB.NotificationType.Quests,
+        };
+
+        /// <summary>
+        /// The notifications manager with its four handlers (each kind's condition, strings and
+        /// click wired to the handler's methods of that kind) and the bar of icons on the GUI
+        /// camera, one button per icon.
+        /// </summary>
+        static void BuildNotifications(Transform r, SimulationEventManager sim, NavigationCameraController cameraController, GameObject cities, Camera guiCamera)
+        {
+            GameObject holder = NavNode("Notifications", r);
+            NotificationsManager manager = holder.AddComponent<NotificationsManager>();
+            manager.SimEventManager = sim;
+            manager.ConditionHandler = holder.AddComponent<NotificationConditionsHandler>();
+            manager.StringsHandler = holder.AddComponent<NotificationStringsHandler>();
+            manager.ClickHandler = holder.AddComponent<NotificationOnClickHandler>();
+            manager.TriggerHandler = holder.AddComponent<NotificationTriggerHandler>();
+            manager.ClickHandler.CameraController = cameraController;
+            manager.ClickHandler.CitiesParentObject = cities;
+            foreach (NotificationsDB.NotificationType type in NavNotificationsHandled)
+            {
+                var condition = new ConditionCallback { NotificationType = type, Callback = new UnityEngine.Events.UnityEvent() };
+                condition.Callback.AddPersistentCall(manager.ConditionHandler, "Get" + type + "Notifications");
+                manager.ConditionHandler.Callbacks.Add(condition);
+                var strings = new StringCallback { NotificationType = type, Callback = new UnityEngine.Events.UnityEvent() };
+                strings.Callback.AddPersistentCall(manager.StringsHandler, "Get" + type + "Strings");
+                manager.StringsHandler.Callbacks.Add(strings);
+                var click = new ClickCallback { NotificationType = type, Callback = new UnityEngine.Events.UnityEvent() };
+                click.Callback.AddPersistentCall(manager.ClickHandler, "On" + type + "Click");
+                manager.ClickHandler.Callbacks.Add(click);
+            }
+            var levelUp = new TriggerCallback { NotificationType = NotificationsDB.NotificationType.LevelUp,
+                OnAddCallback = new UnityEngine.Events.UnityEvent(), OnRemoveCallback = new UnityEngine.Events.UnityEvent() };
+            levelUp.OnAddCallback.AddPersistentCall(manager.TriggerHandler, "OnAddLevelUp");
+            manager.TriggerHandler.TriggerCallbacks.Add(levelUp);
+            navLevelLoaded.Add(holder);
+
+            NotificationsGUISingleton art = holder.AddComponent<NotificationsGUISingleton>();
+            foreach (NotificationsDB.NotificationType type in Enum.GetValues(typeof(NotificationsDB.NotificationType)))
+                art.GUIElements.Add(new NotificationGUIElements { Notification = type,
+                    ActiveBackground = Resources.Load<Sprite>("Notification" + type + "Active"), InactiveBackground = Resources.Load<Sprite>("Notification" + type) });
+            art.IssueNewIcon = Resources.Load<Sprite>("NotificationIssueNew");
+            art.NewsNewIcon = Resources.Load<Sprite>("NotificationNewsNew");
+            art.NewIssuesNotificationHeader = "{0}: {1} new";
+            art.NoIssuesNotificationHeader = "{0}";
+            art.NewNewsNotificationHeader = "{0}: {1} new";
+            art.NoNewsNotificationHeader = "{0}";
+
+            GameObject bar = NavNode("NotificationsGUI", r);
+            bar.AddComponent<TooltipCache>();
+            NotificationsGUIManager gui = bar.AddComponent<NotificationsGUIManager>();
+            gui.GUILayer = 1 << NavUILayer;
+            gui.Cameras.Add(guiCamera);
+            gui.notificationsManager = manager;
+            gui.MaxTooltipRows = 8;
+            gui.Blink = NavInactive("Blink", bar.transform);
+            manager.GUIManager = gui;
+            navLevelLoaded.Add(bar);
+            for (int i = 0; i < 6; i++)
+            {
+                GameObject icon = NavNode("NotificationIcon" + i, bar.transform);
+                icon.layer = NavUILayer;
+                icon.transform.position = NavGUIOrigin + new Vector3(8.8f, 3.5f - 0.9f * i, 0f);
+                icon.AddComponent<SpriteRenderer>();
+                icon.AddComponent<TooltipComponent>();
+                NotificationsSpriteGUIComponent iconComp = icon.AddComponent<NotificationsSpriteGUIComponent>();
+                iconComp.GUIType = NotificationsGUIManager.NotificationsGUIType.NotificationIcon;
+                iconComp.UIIndex = i;
+                iconComp.UISpriteObject = icon;
+                NavGUI(iconComp, gui);
+
+                GameObject isNew = NavNode("NotificationNew" + i, icon.transform);
+                isNew.layer = NavUILayer;
+                isNew.AddComponent<SpriteRenderer>();
+                NotificationsSpriteGUIComponent newComp = isNew.AddComponent<NotificationsSpriteGUIComponent>();
+                newComp.GUIType = NotificationsGUIManager.NotificationsGUIType.NotificationNewIcon;
+                newComp.UIIndex = i;
+                newComp.UISpriteObject = isNew;
+                NavGUI(newComp, gui);
+
+                GameObject button = NavNode("NotificationButton" + i, icon.transform);
+                button.layer = NavUILayer;
+                button.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+                NotificationsButtonGUIComponent buttonComp = button.AddComponent<NotificationsButtonGUIComponent>();
+                buttonComp.GUIType = NotificationsGUIManager.NotificationsGUIType.NotificationButton;
+                buttonComp.UIIndex = i;
+                NavGUI(buttonComp, gui);
+            }
+        }
+
+        // ---------------------------------------------------------------- pirates
+
+        /// <summary>
+        /// A pirate ship: its own pathfinder, its sprite (first child) and animator, its state
+        /// machine's callbacks for each status, its fog of war rules and its tooltip.
+        /// </summary>
+        static GameObject NavPirateTemplate(Transform r, VisibilityGraphData graphData, NavigationSoundController sound)
+        {
+            GameObject pathfinder = NavNode("PiratePathfinding", r);
+            VisibilityGraphPathfinding pathfinding = pathfinder.AddComponent<VisibilityGraphPathfinding>();
+            pathfinding.GraphData = graphData;
+
+            GameObject pirate = NavNode("Pirate", r);
+            pirate.SetActive(false);
+            GameObject sprite = NavNode("PirateSprite", pirate.transform);
+            sprite.AddComponent<SpriteRenderer>();
+            Animator animator = sprite.AddComponent<Animator>();
+            pirate.AddComponent<Rigidbody2D>();
+            pirate.AddComponent<TooltipComponent>();
+            PirateBehaviour behaviour = pirate.AddComponent<PirateBehaviour>();
+            behaviour.Pathfinding = pathfinding;
+            behaviour.AnimatorController = animator;
+            behaviour.Blink = NavInactive("Blink", pirate.transform);
+            behaviour.Sound = sound;
+            foreach (PirateBehaviour.PirateStatus status in Enum.GetValues(typeof(PirateBehaviour.PirateStatus)))
+            {
+                var callback = new PirateStatusCallback {
+                    Status = status,
+                    StartCallback = new UnityEngine.Events.UnityEvent(),
+                    UpdateCallback = new UnityEngine.Events.UnityEvent(),
+                    DayChangedCallback = new UnityEngine.Events.UnityEvent()
+                };
+                callback.StartCallback.AddPersistentCall(behaviour, status + "_Start");
+                callback.UpdateCallback.AddPersistentCall(behaviour, status + "_Update");
+                callback.DayChangedCallback.AddPersistentCall(behaviour, status + "_DateChanged");
+                behaviour.StatusCallbacks.Add(callback);
+            }
+            FogOfWarComponent fog = pirate.AddComponent<FogOfWarComponent>();
+            fog.PositionCallback.AddPersistentCall(fog, "Position_CurrentTransform");
+            fog.SetVisibilityCallback.AddPersistentCall(fog, "SetVisibility_Pirate");
+            fog.GetTilesCallback.AddPersistentCall(fog, "GetTiles_CurrentTile");
+            fog.IsSpottedCallback.AddPersistentCall(fog, "IsSpotted_Pirate");
+            fog.SetSpottedCallback.AddPersistentCall(fog, "SetSpotted_Pirate");
+            fog.IsActiveCallback.AddPersistentCall(fog, "IsActive_GameObject");
+            return pirate;
+        }
+
+        // ---------------------------------------------------------------- the modifiers
+
+        /// <summary>A modifier on the map: its icon and area, its pin and label, its collider,
+        /// its fog of war rules and its tooltip.</summary>
+        static GameObject NavModifierTemplate(Transform r, VisibilityGraphData graphData)
+        {
+            GameObject mod = NavNode("Modifier", r);
+            mod.layer = NavModifierLayer;
+            mod.AddComponent<BoxCollider2D>();
+            mod.AddComponent<Rigidbody2D>();
+            NavigationModifierComponent comp = mod.AddComponent<NavigationModifierComponent>();
+            comp.GraphData = graphData;
+            comp.MainImageObject = NavNode("Icon", mod.transform);
+            comp.MainImageObject.AddComponent<SpriteRenderer>();
+            GameObject area = NavNode("Area", mod.transform);
+            area.AddComponent<SpriteRenderer>();
+            comp.AreaObjects.Add(area);
+            GameObject pin = NavNode("Pin", mod.transform);
+            pin.AddComponent<SpriteRenderer>();
+            GameObject label = NavText("Label", mod.transform);
+            comp.Attachments = new[] { new ModifierAttachment { AttachmentObject = pin }, new ModifierAttachment { AttachmentObject = label } };
+            comp.Blink = NavInactive("Blink", mod.transform);
+            FogOfWarComponent fog = mod.AddComponent<FogOfWarComponent>();
+            fog.PositionCallback.AddPersistentCall(fog, "Position_CurrentTransform");
+            fog.SetVisibilityCallback.AddPersistentCall(fog, "SetVisibility_Modifier");
+            fog.GetTilesCallback.AddPersistentCall(fog, "GetTiles_BoxCollider");
+            fog.IsSpottedCallback.AddPersistentCall(fog, "IsSpotted_Modifier");
+            fog.SetSpottedCallback.AddPersistentCall(fog, "SetSpotted_Modifier");
+            fog.IsActiveCallback.AddPersistentCall(fog, "IsActive_Modifier");
+            mod.AddComponent<ModifierTooltipComponent>();
+            mod.SetActive(false);
+            return mod;
+        }
+
+        /// <summary>The art of each kind of modifier: its icons and one area.</summary>
+        static void NavModifierArt(Transform r)
+        {
+            ModifierGUISingleton art = NavNode("ModifierGUI", r).AddComponent<ModifierGUISingleton>();
+            foreach (ModifierInfo.ModifierType type in Enum.GetValues(typeof(ModifierInfo.ModifierType)))
+            {
+                art.Elements.Add(new ModifierGUIElements {
+                    Type = type,
+                    Icon = Resources.Load<Sprite>("Modifier" + type),
+                    SelectedIcon = Resources.Load<Sprite>("Modifier" + type + "Selected"),
+                    AreaInfos = new[] { new ModifierAreaInfo { AreaSprite = Resources.Load<Sprite>("Modifier" + type + "Area"), Attachments = new Transform[0] } }
+                });
+            }
+            foreach (WhaleRouteInfo.RoutePieceSize size in Enum.GetValues(typeof(WhaleRouteInfo.RoutePieceSize)))
+                art.WhaleRouteElements.Add(new WhaleRoutePiece { Size = size, ColliderSize = new Vector2(1f + (int)size, 0.5f) });
+            art.WhaleAreaActiveAlpha = 1f;
+            art.WhaleAreaInactiveAlpha = 0.4f;
+        }
+
+        /// <summary>The tooltip of each kind of modifier: its tooltip keys and the way it is built.</summary>
+        static ModifierTooltip[] NavModifierTooltips(ModifierTooltipManager manager)
+        {
+            var tooltips = new List<ModifierTooltip>();
+            foreach (ModifierInfo.ModifierType type in Enum.GetValues(typeof(ModifierInfo.ModifierType)))
+            {
+                bool whales = type == ModifierInfo.ModifierType.WhaleFeedingArea || type == ModifierInfo.ModifierType.WhaleMatingArea
+                    || type == ModifierInfo.ModifierType.WhaleMigrationRoute;
+                var tooltip = new ModifierTooltip { Modifier = type, GetTooltipFunc = new UnityEngine.Events.UnityEvent() };
+                tooltip.TooltipKeys = whales
+                    ? new[] { "MODIFIER_00", "MODIFIER_01", "MODIFIER_02", "MODIFIER_03", "MODIFIER_04" }
+                    : new[] { "MODIFIER_" + type.ToString().ToUpperInvariant() };
+                tooltip.GetTooltipFunc.AddPersistentCall(manager, whales ? "GetTooltip_WhaleArea" : "GetTooltip_Basic");
+                tooltips.Add(tooltip);
+            }
+            return tooltips.ToArray();
         }
 
         // ---------------------------------------------------------------- the map's data

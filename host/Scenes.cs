@@ -36,6 +36,7 @@ namespace Host
         static void AddOverlays(int level)
         {
             AddMetaOverlays(level);
+            AddCrewScreens(level);
             AddEventsOverlay(level);
             AddCombatRules(level);
             AddCombatScreen(level);
@@ -62,6 +63,7 @@ namespace Host
         static partial void BuildHarbor();                // harbor
         static partial void BuildTestLevel();             // tools
         static partial void AddMetaOverlays(int level);   // meta: popups, options, load/save, tutorial ...
+        static partial void AddCrewScreens(int level);    // harbour: crew, captain, skills, inventory, ship panels
         static partial void AddEventsOverlay(int level);  // events
         static partial void AddCombatRules(int level);    // combat rules
         static partial void AddCombatScreen(int level);   // combat screen

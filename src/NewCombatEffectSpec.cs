@@ -838,9 +838,9 @@ public class NewCombatEffectSpec {
 
   public void Effect_ResolveCommands() {
     foreach (NewCombatCommand command in Manager.Commands) {
-      // Only Inactive enemy commands with no activation prerequisite are queued here; player
+      // Only Unresolved enemy commands with no activation prerequisite are queued here; player
       // commands are resolved elsewhere.
-      if (command.Phase != NewCombatManager.CombatPhase.Inactive)
+      if (command.Phase != NewCombatManager.CombatPhase.Unresolved)
         continue;
       NewCombatCommandSpec newCombatCommandSpec = Manager.Specs.CommandSpecs.First((NewCombatCommandSpec c) => c.Command == command.CommandType);
       if (newCombatCommandSpec.ActivationPrerequisite != 0)
@@ -860,9 +860,9 @@ public class NewCombatEffectSpec {
   public void Effect_ResolveCommand() {
     foreach (int curTargetID in in_Effect.IDTargets) {
       NewCombatCommand newCombatCommand = Manager.Commands.FirstOrDefault((NewCombatCommand c) => c.ID == curTargetID);
-      // Missing commands and commands not in the Inactive phase are skipped, so a command is
+      // Missing commands and commands not in the Unresolved phase are skipped, so a command is
       // resolved at most once from this path.
-      if (newCombatCommand != null && newCombatCommand.Phase == NewCombatManager.CombatPhase.Inactive)
+      if (newCombatCommand != null && newCombatCommand.Phase == NewCombatManager.CombatPhase.Unresolved)
         Manager.ResolveCommand(newCombatCommand);
     }
   }

@@ -748,7 +748,7 @@ public static class Utils
 
 	/// <summary>
 	/// The target's parameterless method of that name (any visibility) as an action; logs an
-	/// error and returns null when there is none.
+	/// error and returns an action that does nothing when there is none.
 	/// </summary>
 	public static UnityAction GetAction(object target, string methodName)
 	{
@@ -756,6 +756,7 @@ public static class Utils
 		if (action == null)
 		{
 			Debug.LogError("Method not found: " + methodName);
+			action = () => { };
 		}
 		return action;
 	}

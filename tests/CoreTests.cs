@@ -94,7 +94,7 @@ public class CoreTests
         Player player = Start(output);
         SwitchPhaseManager saves = LevelManager.Instance.LoadSaveManager;
         GameDB db = LevelManager.Instance.gameDB;
-        db.Crew.Members.Add(new CrewMember { ID = 7, Name = "Queequeg" });
+        db.Crew.Members.Add(new CrewMember { ID = 900, Name = "Queequeg" });
         db.CurrentTime = new TimeStamp(12, 5, 1847);
         db.CurrentCity = CityDB.CityID.NoCity;
 
@@ -109,7 +109,7 @@ public class CoreTests
         player.Execute("show");
 
         db = LevelManager.Instance.gameDB;
-        Assert.Equal("Queequeg", db.Crew.Members.Find(m => m.ID == 7).Name);
+        Assert.Equal("Queequeg", db.Crew.Members.Find(m => m.ID == 900).Name);
         Assert.Equal("12/05/1847", db.CurrentTime.ToString());
         Assert.Equal(CityDB.CityID.NoCity, db.CurrentCity);
         Assert.True(db.FromSaveGame);
@@ -121,7 +121,7 @@ public class CoreTests
         File.WriteAllText("Corrupt.save", "{ not json");
         Assert.True(saves.LoadGameFromFile("Corrupt.save"));
         player.Frames(10);
-        Assert.Equal("Queequeg", LevelManager.Instance.gameDB.Crew.Members.Find(m => m.ID == 7).Name);
+        Assert.Equal("Queequeg", LevelManager.Instance.gameDB.Crew.Members.Find(m => m.ID == 900).Name);
     }
 
     [Fact]

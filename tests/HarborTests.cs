@@ -10,18 +10,22 @@ using Xunit;
 public class HarborTests
 {
     /// <summary>
-    /// The start, then the ship docking in Nantucket a year after its last visit (so the taverns
-    /// get their rosters, as DBUtils.OnEnterHarbor does), and the Harbor level.
+    /// As a player starts: past the splash and the release notes, a new game (a captain named Ah
+    /// with a trait and his points, the tutorial unchecked), Play and the intro, into Nantucket.
     /// </summary>
+    static readonly string[] NewGame =
+    {
+        "wait 4", "click CloseReleaseNotes", "wait 0.5",
+        "click NewGame", "wait 0.5", "click CharacterCreation", "type A", "type h",
+        "click SelectedTrait", "click Trait0", "click AssignTrait", "click SkillHuntingUp", "click SkillSailingUp",
+        "click Tutorial", "click Play", "wait 14",
+    };
+
     static Player InHarbor(StringWriter output)
     {
         Player player = Play.Start(output);
-        GameDB db = LevelManager.Instance.gameDB;
-        db.LastCityVisitedTime = new TimeStamp(1, 1, db.CurrentTime.Year - 1);
-        db.CurrentCity = CityDB.CityID.Nantucket;
-        DBUtils.Instance.OnEnterHarbor();
-        LevelManager.Instance.LoadSaveManager.SwitchLevel(LevelManager.LevelType.Harbor);
-        player.Frames(10);
+        foreach (string c in NewGame)
+            player.Execute(c);
         return player;
     }
 

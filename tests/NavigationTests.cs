@@ -14,9 +14,9 @@ public class NavigationTests
     /// The start, then the ship at sea off Nantucket (where the sea map puts that harbour) with
     /// the captain at the quarterdeck, and the Navigation level.
     /// </summary>
-    static Player AtSea(StringWriter output)
+    static Player AtSea(StringWriter output, Player started = null)
     {
-        Player player = Play.Start(output);
+        Player player = started ?? Play.Start(output);
         GameDB db = LevelManager.Instance.gameDB;
         // The state a voyage keeps of the harbours and the winds, one entry each.
         foreach (CityDB.CityID c in System.Enum.GetValues(typeof(CityDB.CityID)))
@@ -116,9 +116,112 @@ public class NavigationTests
         string fast = Run(player, output, "click Peterhead", "wait 5.5", "show");
         Assert.Contains("text Date: March 2nd, 1846", fast);
 
-        // The watch stops the time, and the date with it.
+        // The watch stops the time, and the date with it; the pause key lets it run again.
         string paused = Run(player, output, "click Watch", "wait 6", "show");
         Assert.Contains("text PausedText: Time paused", paused);
         Assert.Contains("text Date: March 2nd, 1846", paused);
+        string resumed = Run(player, output, "key Space", "wait 5", "show");
+        Assert.DoesNotContain("Time paused", resumed);
+        Assert.Contains("text Date: March 3rd, 1846", resumed);
+    }
+
+    [Fact]
+    public void AStormOnTheRouteSlowsTheShipWhileItIsInsideAndTellsWhatItIs()
+    {
+        var output = new StringWriter();
+        Player player = Play.Start(output);
+        LevelManager.Instance.gameDB.Modifiers.Modifiers.Add(new Modifier { ID = 1, Type = ModifierInfo.ModifierType.Storm, Position = new Vector2(0f, 3f), Visible = true });
+        player = AtSea(output, player);
+        NavigationModifiersManager modifiers = Object.FindObjectOfType<NavigationModifiersManager>();
+        ShipNavigation ship = DBUtils.Instance.ShipNavigation;
+
+        string map = Run(player, output, "show");
+        Assert.Contains("Modifier(Clone)", map);
+        Assert.Contains("Storm", modifiers.GetGameObjectFromModifier(1).GetComponent<ModifierTooltipComponent>().TooltipText);
+
+        Run(player, output, "click Peterhead", "wait 1");
+        float openSeaSpeed = DBUtils.Instance.GetShipSpeed();
+        for (int i = 0; i < 600 && System.Math.Abs(ship.transform.position.x) > 0.5f; i++)
+            player.Frames(1);
+        Assert.Contains(modifiers.GetModifiersOnShip(), m => m.Type == ModifierInfo.ModifierType.Storm);
+        Assert.True(DBUtils.Instance.GetShipSpeed() < openSeaSpeed);
+    }
+
+    [Fact]
+    public void OilPricesMoveByTheirTrendEachDayAndTurnAtTheMonthOutsideTheirBand()
+    {
+        var output = new StringWriter();
+        Player player = Play.Start(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        GameStaticDB staticDB = LevelManager.Instance.gameStaticDB;
+        db.CurrentTime = new TimeStamp(31, 3, 1846);
+        player = AtSea(output, player);
+
+        // A new voyage starts every harbour's price inside the starting band.
+        Assert.All(db.CityHarbors.Cities, c => Assert.InRange(c.OilPrice, staticDB.Ships.StartOilPriceMin, staticDB.Ships.StartOilPriceMax));
+        CityHarbor nantucket = db.CityHarbors.Cities.First(c => c.City == CityDB.CityID.Nantucket);
+        CityHarbor horta = db.CityHarbors.Cities.First(c => c.City == CityDB.CityID.Horta);
+        horta.OilPrice = staticDB.Ships.OilPriceMax + 10;
+        nantucket.OilPrice = staticDB.Ships.OilPriceMin - 1;
+
+        // The first of the month turns the trends: a price above the band falls, one below rises.
+        Run(player, output, "wait 10.5");
+        Assert.Equal(1, db.CurrentTime.Day);
+        Assert.Equal(CityHarbor.OilPriceTrend.Decreasing, horta.PricesTrend);
+        Assert.Equal(CityHarbor.OilPriceTrend.Increasing, nantucket.PricesTrend);
+        Assert.Equal(staticDB.Ships.OilPriceMin - 1 + staticDB.Ships.DailyOilPriceChangeIncreasing, nantucket.OilPrice, 3);
+    }
+
+    [Fact]
+    public void AWhalingStationOffersItsWorkAndTreatsTheBlubberForCash()
+    {
+        var output = new StringWriter();
+        Player player = Play.Start(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        db.Ship.Blubber = 6f;
+        player = AtSea(output, player);
+        int cash = db.Captain.Cash;
+        float food = db.Ship.Food;
+
+        string station = Run(player, output, "click RedBay", "wait 8", "show");
+        Assert.Contains("text Description: Treat blubber", station);
+        Assert.Contains("text Price: 18$", station);
+        Assert.Contains("text Description: Hunt food", station);
+
+        // Treating costs 3 a barrel of blubber; hunting needs a hunter aboard, so it does nothing.
+        string treated = Run(player, output, "click NonCityHarborOption0", "click NonCityHarborOption1", "wait 0.5", "show");
+        Assert.Contains("text Description: Obtained", treated);
+        Assert.Equal(0f, db.Ship.Blubber);
+        Assert.True(db.Ship.Oil > 0f);
+        Assert.Equal(cash - 18, db.Captain.Cash);
+        Assert.True(db.Ship.Food <= food);
+
+        string closed = Run(player, output, "click NonCityHarborClose", "wait 0.5", "show");
+        Assert.DoesNotContain("NonCityHarborOption0", closed);
+    }
+
+    [Fact]
+    public void APirateThatSeesTheShipChasesItUntilContact()
+    {
+        var output = new StringWriter();
+        Player player = Play.Start(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        db.Modifiers.Modifiers.Add(new Modifier { ID = 2, Type = ModifierInfo.ModifierType.Pirates, Position = new Vector2(3f, 3.5f), Visible = true });
+        var pirate = new ActivePirate { ID = 1, IDRef = 2, Name = "Black Bart", Status = PiratesDB.PirateStatus.Active, Position = new Vector2(3f, 3.5f) };
+        db.Pirates.Pirates.Add(pirate);
+        player = AtSea(output, player);
+
+        // Out of sight it keeps to its waters.
+        Run(player, output, "wait 1");
+        Assert.NotEqual(PirateBehaviour.PirateStatus.Chasing, pirate.CurrentStatus);
+        Assert.Equal(new Vector2(3f, 3.5f), pirate.Position);
+
+        // Once the ship sails within its view it gives chase and reaches it.
+        Run(player, output, "click Peterhead");
+        for (int i = 0; i < 900 && !pirate.CollidedInLastChase; i++)
+            player.Frames(1);
+        Assert.Equal(PirateBehaviour.PirateStatus.Chasing, pirate.CurrentStatus);
+        Assert.True(pirate.CollidedInLastChase);
+        Assert.True(Vector2.Distance(pirate.Position, DBUtils.Instance.ShipNavigation.transform.position) < 1f);
     }
 }
