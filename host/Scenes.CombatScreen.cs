@@ -42,6 +42,9 @@ namespace Host
             guiObject.layer = CsLayer;
             guiObject.transform.position = camera.transform.position + new Vector3(0, 0, 10);
             Combat2GUIManager gui = guiObject.AddComponent<Combat2GUIManager>();
+            NavigationGUICoordinator coordinator = UnityEngine.Object.FindObjectOfType<NavigationGUICoordinator>();
+            if (coordinator != null)
+                coordinator.CombatGUI = gui;
             gui.Cameras.Add(camera);
             gui.GUILayer = 1 << CsLayer;
             gui.AllowDuplicateComponents = true;
@@ -495,6 +498,9 @@ namespace Host
             postObject.layer = CsLayer;
             postObject.transform.position = camera.transform.position + new Vector3(0, 0, 9);
             PostCombatGUIManager post = postObject.AddComponent<PostCombatGUIManager>();
+            NavigationGUICoordinator coordinator = UnityEngine.Object.FindObjectOfType<NavigationGUICoordinator>();
+            if (coordinator != null)
+                coordinator.PostCombatGUI = post;
             post.Cameras.Add(camera);
             post.GUILayer = 1 << CsLayer;
             post.NavCombatManager = navCombat;

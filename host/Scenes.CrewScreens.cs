@@ -66,12 +66,18 @@ namespace Host
 
             var root = new GameObject("CrewScreens");
             root.SetActive(false);
+            // Under the level's objects, so that the panels awake before the level's
+            // LevelBehaviour announces the level to them.
+            GameObject navigationRoot = GameObject.Find("Navigation");
+            if (navigationRoot != null)
+                root.transform.SetParent(navigationRoot.transform, false);
             Transform r = root.transform;
             var registered = new List<GameObject>();
 
             GameObject singletons = CrewNode("CrewSingletons", r);
             BuildCrewSingletons(singletons.transform);
             BuildShipGUISingleton(singletons.transform);
+            CrewNode("TraitGUISingleton", singletons.transform).AddComponent<TraitGUISingleton>();
             // The ship's upgrades that the ship panel names (the shipwright's art).
             ShipwrightGUISingleton shipwrightArt = CrewNode("ShipwrightGUISingleton", singletons.transform).AddComponent<ShipwrightGUISingleton>();
             shipwrightArt.ShipQualityIcons = Enum.GetNames(typeof(ShipsDB.ShipQualityType)).Select(q => Art("Ships/Quality" + q)).ToArray();
@@ -101,7 +107,8 @@ namespace Host
             ship.ShipUI.transform.position = NavGUIOrigin + new Vector3(-4f, -3f, 0f);
             CrewPanel(ship, "Ship", typeof(ShipGUIManager.ShipGUIType), n => n == "Compartment" || n == "Slot" || n == "DraggingSlot" || n == "Ship" ? null
                 : Array.IndexOf(ShipCompact, n) >= 0 ? ship.ClosedGUI.transform : ship.ExpandedGUI.transform);
-            ship.DragSlot = CrewShipSlot(ship.transform, "DragSlot", ShipGUIManager.ShipGUIType.DraggingSlot, 0, false);
+            // The dragged slot's collider is the area that it is dropped on.
+            ship.DragSlot = CrewShipSlot(ship.transform, "DragSlot", ShipGUIManager.ShipGUIType.DraggingSlot, 0, true);
             ship.DragSlot.GetComponent<ShipSlotGUIComponent>().Manager = ship;
             ship.DragSlot.SetActive(false);
             CrewWireFields(ship);
@@ -147,6 +154,38 @@ namespace Host
             // The hourglass shows when a panel that pauses the time is open.
             if (coordinator.GetComponent<HourglassManager>() == null)
                 coordinator.gameObject.AddComponent<HourglassManager>();
+
+            // The harbours' tooltip art and texts that CityComponent reads.
+            CityGUISingleton cityArt = CrewNode("CityGUISingleton", singletons.transform).AddComponent<CityGUISingleton>();
+            foreach (var f in typeof(CityGUISingleton).GetFields().Where(f => f.FieldType == typeof(Sprite)))
+                f.SetValue(cityArt, Art("City/" + f.Name));
+            cityArt.UpgradeReady = "Upgrade ready";
+            cityArt.UpgradeInProgress = "Upgrade in {0} days";
+            cityArt.NoUpgradeInProgress = "No upgrade in progress";
+            cityArt.NoUpgradePossible = "No upgrade possible";
+            cityArt.CityNotVisited = "Not visited yet";
+            cityArt.CityNotVisitedOverText = "?";
+            foreach (ShipsDB.ShipUpgradeType upgrade in Enum.GetValues(typeof(ShipsDB.ShipUpgradeType)))
+                cityArt.UpgradeElements.Add(new UpgradeGUIElements { Upgrade = upgrade, Icon = Art("Upgrades/" + upgrade) });
+            for (int stars = 0; stars <= 3; stars++)
+                cityArt.BuildingLevelElements.Add(new BuildingLevelGUIElements { Level = stars, Stars = Art("Harbor/Level" + stars + "Stars") });
+
+            // The tooltips of the crew, the compartments, the harbours and the routes.
+            GameObject tooltips = CrewNode("Tooltips", r);
+            TooltipObjectsManager tooltipObjects = tooltips.AddComponent<TooltipObjectsManager>();
+            tooltipObjects.DefaultTextMesh = TextNode("DefaultTooltipText", tooltips.transform).GetComponent<TextMesh>();
+            TooltipManager tooltipManager = tooltips.AddComponent<TooltipManager>();
+            tooltipManager.TargetCamera = guiCamera;
+            tooltipManager.TimeBeforeShowTooltip = 0.5f;
+            tooltipManager.PreferredDirection = TooltipObject.TooltipDirection.ArrowUp;
+            tooltipManager.TooltipLayers.Add(new TooltipLayer { LayerMask = 1 << NavUILayer, Camera = guiCamera });
+            tooltipManager.TooltipLayers.Add(new TooltipLayer { LayerMask = (1 << NavCityLayer) | (1 << NavMapGUILayer) | (1 << NavMapLayer), Camera = Camera.main });
+            WireTooltipCallbacks(tooltipManager);
+            BuildTooltipPanels(tooltips.transform);
+            // Each harbour of the map carries its tooltip (CityComponent fills it).
+            foreach (CityComponent city in UnityEngine.Object.FindObjectsOfType<CityComponent>())
+                if (city.GetComponent<TooltipCityComponent>() == null)
+                    city.gameObject.AddComponent<TooltipCityComponent>();
 
             root.SetActive(true);
             crew.gameObject.SetActive(false);
@@ -323,7 +362,7 @@ namespace Host
             }
         }
 
-        /// <summary>The manager's own GameObject fields (blinks, highlights): inactive holders.</summary>
+        /// <summary>The manager's own GameObject fields (blinks, highlights): inactive holders with their animator.</summary>
         static void CrewWireFields(GUIManager m)
         {
             foreach (var f in m.GetType().GetFields().Where(f => f.FieldType == typeof(GameObject)))
@@ -331,6 +370,7 @@ namespace Host
                 {
                     GameObject g = CrewNode(f.Name, m.transform);
                     g.AddComponent<SpriteRenderer>();
+                    g.AddComponent<Animator>();
                     g.SetActive(false);
                     f.SetValue(m, g);
                 }

@@ -47,8 +47,24 @@ namespace Host
             };
             WireEventsCallbacks(manager, prerequisites, chances, effects);
 
-            managerObject.AddComponent<EventsNavigation>().Manager = manager;
+            // The day listener follows the simulation's calendar, which only the Navigation level holds.
+            if (level == Navigation)
+                managerObject.AddComponent<EventsNavigation>().Manager = manager;
             managerObject.AddComponent<EventsHotkeysController>().EventsManager = manager;
+
+            // The scene's other objects that hold the events manager and its GUI.
+            NavigationGUICoordinator coordinator = UnityEngine.Object.FindObjectOfType<NavigationGUICoordinator>();
+            if (coordinator != null)
+            {
+                coordinator.EventsManager = manager;
+                coordinator.EventsGUI = gui;
+            }
+            NavigationModifiersManager modifiers = UnityEngine.Object.FindObjectOfType<NavigationModifiersManager>();
+            if (modifiers != null)
+                modifiers.EventsManager = manager;
+            MainMenuGUIManager menu = UnityEngine.Object.FindObjectOfType<MainMenuGUIManager>();
+            if (menu != null)
+                menu.EventsManager = manager;
 
             // The hotkeys force the events the static data's debug settings list; with none set,
             // they force the events shipped in src/Data/Events.

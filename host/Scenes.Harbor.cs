@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -48,6 +49,9 @@ namespace Host
                 new ColliderManager.MaskItem { Mask = 1 << HarborBuildingLayer, BlocksLowerLayers = false },
             };
 
+            // The static winds table (the jobs board's days to a destination read its speed
+            // bonuses), filled once whichever level comes first.
+            NavFillWinds();
             // The sea's graph, for the routes of the jobs (days to a quest's destination).
             VisibilityGraphData graph = NavGraphData();
             DBUtils dbUtils = UnityEngine.Object.FindObjectOfType<DBUtils>();
@@ -208,7 +212,29 @@ namespace Host
             combat.DiceElements = dice.ToArray();
             combat.DiceSwitchers = switchers.ToArray();
             Node("JournalGUISingleton", s).AddComponent<JournalGUISingleton>();
-            Node("JobsGUISingleton", s).AddComponent<JobsGUISingleton>();
+            JobsGUISingleton jobs = Node("JobsGUISingleton", s).AddComponent<JobsGUISingleton>();
+            foreach (var f in typeof(JobsGUISingleton).GetFields().Where(f => f.FieldType == typeof(Sprite)))
+                f.SetValue(jobs, Art("Jobs/" + f.Name));
+            foreach (QuestsSpecsDB.QuestType type in Enum.GetValues(typeof(QuestsSpecsDB.QuestType)))
+                jobs.QuestElements.Add(new QuestGUIElements { Quest = type, Icon = Art("Jobs/Quest" + type), DurationStringPattern = "{0} days" });
+            foreach (QuestsSpecsDB.QuestPrerequisiteType type in Enum.GetValues(typeof(QuestsSpecsDB.QuestPrerequisiteType)))
+                jobs.PrerequisiteElements.Add(new PrerequisiteGUIElements { Prerequisite = type, Icon = Art("Jobs/Prerequisite" + type) });
+            foreach (QuestsSpecsDB.QuestRewardType type in Enum.GetValues(typeof(QuestsSpecsDB.QuestRewardType)))
+                jobs.RewardElements.Add(new RewardGUIElements { Reward = type, Icon = Art("Jobs/Reward" + type), IconCompleted = Art("Jobs/Reward" + type + "Completed"), TextEffectFormat = "+{0}" });
+            jobs.MinRewardDigitsForBigNumberBack = 4;
+            jobs.NumberActive = Color.white;
+            jobs.NumberInactive = Color.gray;
+            jobs.ActiveButtonColor = Color.white;
+            jobs.InactiveButtonColor = Color.gray;
+            jobs.DisabledButtonColor = Color.gray;
+            jobs.AcceptButtonText = "Accept";
+            jobs.AcceptedButtonText = "Accepted";
+            jobs.OngoingButtonText = "Ongoing";
+            jobs.RewardButtonText = "Reward";
+            jobs.RewardedButtonText = "Rewarded";
+            jobs.FailButtonText = "Failed";
+            jobs.PrerequisitesTitle = "Requirements";
+            jobs.AbandonText = "Abandon";
             Node("PostQuestGUISingleton", s).AddComponent<PostQuestGUISingleton>();
             Node("TutorialPopupGUISingleton", s).AddComponent<TutorialPopupGUISingleton>();
 
@@ -232,7 +258,7 @@ namespace Host
             shipwright.ResearchingText = "Researching";
             shipwright.NotResearchableText = "Not researchable";
             shipwright.ShortDateString = "{0}/{1}/{2}";
-            shipwright.UpgradeCostDurationText = "{0}$ {1} days";
+            shipwright.UpgradeCostDurationText = "{0} days, {1}$";
             shipwright.ShipQualityIcons = new Sprite[Enum.GetValues(typeof(ShipsDB.ShipQualityType)).Length];
             var shipElements = new List<ShipGUIElements>();
             foreach (ShipsDB.ShipType ship in Enum.GetValues(typeof(ShipsDB.ShipType)))
@@ -241,7 +267,7 @@ namespace Host
 
             ShipUpgradesGUISingleton upgrades = Node("ShipUpgradesGUISingleton", s).AddComponent<ShipUpgradesGUISingleton>();
             upgrades.ResearchText = "Research";
-            upgrades.ResearchingText = "Researching";
+            upgrades.ResearchingText = "Researching until ";
             upgrades.NotResearchableText = "Not researchable";
             upgrades.MetRequirementIconAlpha = 1f;
             upgrades.UnmetRequirementIconAlpha = 0.5f;
@@ -681,9 +707,28 @@ namespace Host
             GameObject quests = BuildQuests(r);
             harborLevelLoaded.Add(quests);
             GameObject minor = Node("QuestMinorCreation", r);
-            minor.AddComponent<QuestMinorCreation>();
+            QuestMinorCreation creation = minor.AddComponent<QuestMinorCreation>();
+            // Each quest type that the month's roll may draw calls its Create{Type}Quest.
+            foreach (QuestsSpecsDB.QuestType type in Enum.GetValues(typeof(QuestsSpecsDB.QuestType)))
+            {
+                var callback = new QuestCreationCallback { QuestType = type, Callback = new UnityEngine.Events.UnityEvent() };
+                Wire(callback.Callback, creation, "Create" + type + "Quest");
+                if (typeof(QuestMinorCreation).GetMethod("Create" + type + "Quest") != null)
+                    creation.QuestCreationCallbacks.Add(callback);
+            }
             harborLevelLoaded.Add(minor);
             return quests.GetComponent<QuestManager>();
+        }
+
+        /// <summary>Each tooltip type calls the manager's Show{Type}Tooltip (ShowCrewTooltip, ...), as the scene's callbacks did.</summary>
+        public static void WireTooltipCallbacks(TooltipManager manager)
+        {
+            foreach (TooltipComponent.TooltipType type in Enum.GetValues(typeof(TooltipComponent.TooltipType)))
+            {
+                var callback = new ShowTooltipCallback { TooltipType = type, Callback = new UnityEngine.Events.UnityEvent() };
+                Wire(callback.Callback, manager, "Show" + type + "Tooltip");
+                manager.ShowTooltipCallbacks.Add(callback);
+            }
         }
 
         static void Wire(UnityEngine.Events.UnityEvent callback, object target, string method)
@@ -703,6 +748,7 @@ namespace Host
             manager.PreferredDirection = TooltipObject.TooltipDirection.ArrowUp;
             manager.TooltipLayers.Add(new TooltipLayer { LayerMask = 1 << HarborUILayer, Camera = camera });
             manager.TooltipLayers.Add(new TooltipLayer { LayerMask = 1 << HarborBuildingLayer, Camera = camera });
+            WireTooltipCallbacks(manager);
             objects.DefaultTextMesh = TextNode("DefaultTooltipText", tooltips.transform).GetComponent<TextMesh>();
 
             // The tooltip that fits its text.
@@ -724,11 +770,49 @@ namespace Host
             }
             variable.SetActive(false);
 
-            // The crew and compartment tooltips.
-            GameObject crew = Node("TooltipCrew", tooltips.transform);
-            TextNode("Text", crew.transform).AddComponent<TextMeshExtra>().lineWidth = 4;
-            WireChildren(crew.AddComponent<TooltipCrewObject>());
-            crew.SetActive(false);
+            BuildTooltipPanels(tooltips.transform);
+        }
+
+        /// <summary>
+        /// The tooltip panels that the objects manager picks from, as the prefabs held them: a
+        /// back sprite first, the text, and a holder per field the panel writes. One crew panel per
+        /// count of bonus lines (the crew tooltip matches its LineNumber to the bonuses).
+        /// </summary>
+        public static void BuildTooltipPanels(Transform parent)
+        {
+            TooltipPanel<TooltipObject>(parent, "TooltipStandard", -1);
+            for (int lines = 0; lines <= 4; lines++)
+                TooltipPanel<TooltipCrewObject>(parent, "TooltipCrew" + lines, lines);
+            TooltipPanel<TooltipShipCompartmentObject>(parent, "TooltipCompartment", -1);
+            TooltipPanel<TooltipCityObject>(parent, "TooltipCity", -1);
+        }
+
+        static T TooltipPanel<T>(Transform parent, string name, int lines) where T : TooltipObject
+        {
+            GameObject panel = Node(name, parent);
+            SpriteNode("Back", panel.transform).GetComponent<SpriteRenderer>().sprite = Art("Tooltips/" + name);
+            TextNode("Text", panel.transform).AddComponent<TextMeshExtra>().lineWidth = 4;
+            T tooltip = panel.AddComponent<T>();
+            tooltip.LineNumber = lines;
+            tooltip.ArrowDirection = TooltipObject.TooltipDirection.ArrowUp;
+            foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                if (element != typeof(TextMesh) && element != typeof(SpriteRenderer))
+                    continue;
+                Func<string, Component> holder = n => element == typeof(TextMesh) ? (Component)TextNode(n, panel.transform).GetComponent<TextMesh>() : SpriteNode(n, panel.transform).GetComponent<SpriteRenderer>();
+                if (!f.FieldType.IsArray)
+                {
+                    f.SetValue(tooltip, holder(f.Name));
+                    continue;
+                }
+                Array slots = Array.CreateInstance(element, 4);
+                for (int i = 0; i < 4; i++)
+                    slots.SetValue(holder(f.Name + i), i);
+                f.SetValue(tooltip, slots);
+            }
+            panel.SetActive(false);
+            return tooltip;
         }
 
         // ---------------------------------------------------------------- helpers

@@ -616,6 +616,8 @@ namespace Host
                 click.Callback.AddPersistentCall(manager.ClickHandler, "On" + type + "Click");
                 manager.ClickHandler.Callbacks.Add(click);
             }
+            // Sick crew is told through the crew states' texts: its condition raises nothing.
+            manager.ConditionHandler.Callbacks.Add(new ConditionCallback { NotificationType = NotificationsDB.NotificationType.MemberState, Callback = new UnityEngine.Events.UnityEvent() });
             var levelUp = new TriggerCallback { NotificationType = NotificationsDB.NotificationType.LevelUp,
                 OnAddCallback = new UnityEngine.Events.UnityEvent(), OnRemoveCallback = new UnityEngine.Events.UnityEvent() };
             levelUp.OnAddCallback.AddPersistentCall(manager.TriggerHandler, "OnAddLevelUp");

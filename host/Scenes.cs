@@ -33,14 +33,21 @@ namespace Host
             BuildStartObjects();
         }
 
+        /// <summary>Each part's objects in the level; a fault in one part's builder is logged and the others are still built.</summary>
         static void AddOverlays(int level)
         {
-            AddMetaOverlays(level);
-            AddCrewScreens(level);
-            AddEventsOverlay(level);
-            AddCombatRules(level);
-            AddCombatScreen(level);
-            AddTools(level);
+            Part(() => AddMetaOverlays(level));
+            Part(() => AddCrewScreens(level));
+            Part(() => AddEventsOverlay(level));
+            Part(() => AddCombatRules(level));
+            Part(() => AddCombatScreen(level));
+            Part(() => AddTools(level));
+        }
+
+        static void Part(System.Action build)
+        {
+            try { build(); }
+            catch (System.Exception e) { Debug.LogException(e); }
         }
 
         /// <summary>The camera that each scene holds.</summary>

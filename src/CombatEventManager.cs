@@ -10,17 +10,6 @@ public class CombatEventManager : EventManager
         Finish
     }
 
-    // The same events under the names that the combat GUI registers with.
-    public static class Type
-    {
-        public const int CombatReady = (int)CombatEvent.CombatReady, Play = (int)CombatEvent.Play, Pause = (int)CombatEvent.Pause;
-    }
-
-    public static class CombatCycleEvent
-    {
-        public const int EventPause = (int)CombatEvent.Pause, EventPreCSS = (int)CombatEvent.Scroll;
-    }
-
     public CombatEventManager() { }
 
     protected override void Awake()

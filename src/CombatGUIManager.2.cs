@@ -48,17 +48,17 @@ public class CombatGUIManager : GUIManager
         // Each Register here is undone by an Unregister in OnDisable with a new delegate for the
         // same method. Delegates built from the same method and target compare equal, so the
         // removal matches.
-        combatEventManager.RegisterTo(new EventManager.EventDelegate(OnPlay), CombatEventManager.Type.Play);
-        combatEventManager.RegisterTo(new EventManager.EventDelegate(OnPause), CombatEventManager.Type.Pause);
-        combatEventManager.RegisterTo(new EventManager.EventDelegate(OnCombatReady), CombatEventManager.Type.CombatReady);
+        combatEventManager.RegisterTo(new EventManager.EventDelegate(OnPlay), (int)CombatEventManager.CombatEvent.Play);
+        combatEventManager.RegisterTo(new EventManager.EventDelegate(OnPause), (int)CombatEventManager.CombatEvent.Pause);
+        combatEventManager.RegisterTo(new EventManager.EventDelegate(OnCombatReady), (int)CombatEventManager.CombatEvent.CombatReady);
 
     }
 
     void OnDisable()
     {
-        combatEventManager.UnregisterTo(new EventManager.EventDelegate(OnCombatReady), CombatEventManager.Type.CombatReady);
-        combatEventManager.UnregisterTo(new EventManager.EventDelegate(OnPause), CombatEventManager.Type.Pause);
-        combatEventManager.UnregisterTo(new EventManager.EventDelegate(OnPlay), CombatEventManager.Type.Play);
+        combatEventManager.UnregisterTo(new EventManager.EventDelegate(OnCombatReady), (int)CombatEventManager.CombatEvent.CombatReady);
+        combatEventManager.UnregisterTo(new EventManager.EventDelegate(OnPause), (int)CombatEventManager.CombatEvent.Pause);
+        combatEventManager.UnregisterTo(new EventManager.EventDelegate(OnPlay), (int)CombatEventManager.CombatEvent.Play);
     }
 
     void Start()

@@ -17,11 +17,11 @@ public class CombatUIGUIManager : GUIManager {
 		combatEventManger = FindObjectOfType<CombatEventManager>();
 		// Registered on enable and removed on disable so a disabled manager gets no pause
 		// callbacks.
-		combatEventManger.RegisterTo(OnPause,CombatEventManager.CombatCycleEvent.EventPause );
+		combatEventManger.RegisterTo(OnPause,(int)CombatEventManager.CombatEvent.Pause );
 	}
 
 	void OnDisable() {
-		combatEventManger.UnregisterTo(OnPause,CombatEventManager.CombatCycleEvent.EventPause);
+		combatEventManger.UnregisterTo(OnPause,(int)CombatEventManager.CombatEvent.Pause);
 	}
 	// Use this for initialization
 	void Start () {

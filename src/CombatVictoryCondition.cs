@@ -9,7 +9,7 @@ public class CombatVictoryCondition {
 	public CombatVictoryCondition(CombatManager m){
 		Manager = m;
 		EventManager = m.GetComponent<CombatEventManager>();
-		EventManager.RegisterTo(OnTurnFinished, CombatEventManager.CombatCycleEvent.EventPause);
+		EventManager.RegisterTo(OnTurnFinished, (int)CombatEventManager.CombatEvent.Pause);
 	}
 
 	/// <summary>
@@ -17,7 +17,7 @@ public class CombatVictoryCondition {
 	/// runs.
 	/// </summary>
 	~CombatVictoryCondition(){
-		EventManager.UnregisterTo(OnTurnFinished, CombatEventManager.CombatCycleEvent.EventPause);
+		EventManager.UnregisterTo(OnTurnFinished, (int)CombatEventManager.CombatEvent.Pause);
 	}
 
 

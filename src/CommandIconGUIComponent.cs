@@ -29,13 +29,13 @@ public abstract class CommandIconGUIComponent : GUIComponent {
 
 		// Pre-CSS events re-place the icon from its stored world position, so it tracks the camera
 		// when the view scrolls.
-		combatEventManager.RegisterTo(OnScroll, CombatEventManager.CombatCycleEvent.EventPreCSS);
+		combatEventManager.RegisterTo(OnScroll, (int)CombatEventManager.CombatEvent.Scroll);
 
 	}
 
 	protected override void OnDisable(){
 		
-		combatEventManager.UnregisterTo(OnScroll, CombatEventManager.CombatCycleEvent.EventPreCSS);
+		combatEventManager.UnregisterTo(OnScroll, (int)CombatEventManager.CombatEvent.Scroll);
 
 		base.OnDisable();
 	}

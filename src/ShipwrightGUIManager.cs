@@ -447,7 +447,8 @@ public class ShipwrightGUIManager : GUIManager {
         }
 
         // Init must run before base.ShowGUI because it resets selection and takes the backup
-        // snapshot that Cancel restores.
+        // snapshot that Cancel restores. The stock is renewed first (once a month).
+        DBUtils.Instance.RefreshShipwrightShips();
         Init();
         
         base.ShowGUI();

@@ -426,7 +426,7 @@ public class SimulationEventManager : BaseSimulationEventManager
 
 	public bool CanShowTutorialPopup()
 	{
-		return !Busy() && !eventActive;
+		return !Busy();
 	}
 
 	public bool CanStartCutscene()

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -139,5 +141,135 @@ public class HarborTests
         Assert.Contains("ShipwrightBuyButton", shipwright);
         Run(player, output, "click ShipwrightConfirmButton", "wait 0.5");
         Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
+    }
+
+    [Fact]
+    public void TheShipwrightRepairsBuysAShipAndResearchesAnUpgrade()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        int cash = db.Captain.Cash;
+        float health = db.Ship.Health;
+
+        // A repair pays the shipwright per HP up to full health; Cancel puts the ship and the cash back.
+        UnityEngine.Random.InitState(4);   // a stock whose first ship (a sloop) leaves the price of a research
+        Run(player, output, "click Shipwright", "wait 0.5");
+        int repairCost = DBUtils.Instance.GetRepairCost();
+        Assert.True(repairCost > 0);
+        Run(player, output, "click ShipwrightCurrentShipRepairButton");
+        Assert.Equal(cash - repairCost, db.Captain.Cash);
+        Assert.Equal(DBUtils.Instance.GetShipMaxHealth(), (int)db.Ship.Health);
+        string cancelled = Run(player, output, "click ShipwrightCancelButton", "wait 0.5");
+        Assert.DoesNotContain("error", cancelled);
+        db = LevelManager.Instance.gameDB;
+        Assert.Equal(cash, db.Captain.Cash);
+        Assert.Equal(health, db.Ship.Health);
+
+        // The month's stock: the ship bought (the old one traded in) replaces the captain's at full health.
+        Run(player, output, "click Shipwright", "wait 0.5");
+        db = LevelManager.Instance.gameDB;
+        Assert.NotEmpty(db.Shipwright.Ships);
+        int pick = Enumerable.Range(0, Math.Min(3, db.Shipwright.Ships.Count)).First(i => DBUtils.Instance.CanBuyShip(i));
+        AvailableShip bought = db.Shipwright.Ships[pick];
+        int price = DBUtils.Instance.GetAvailableShipCost(pick);
+        string named = Run(player, output, "click ShipwrightAvailableShipButton" + pick, "click ShipwrightBuyButton", "click ShipwrightPopupNameOkButton", "show");
+        db = LevelManager.Instance.gameDB;
+        Assert.Equal(bought.Ship, db.Ship.Ship);
+        Assert.Equal(bought.Name, db.Ship.Name);
+        Assert.Equal(cash - price, db.Captain.Cash);
+        Assert.Equal(DBUtils.Instance.GetShipMaxHealth(), (int)db.Ship.Health);
+        Assert.DoesNotContain(bought, db.Shipwright.Ships);
+        Assert.Contains("text UITextObject: " + bought.Name, named);
+
+        // Researching the caboose (not yet installed) pays its next level's price and runs for
+        // that level's days in this city; the level rises only when the research ends.
+        const ShipsDB.ShipUpgradeType caboose = ShipsDB.ShipUpgradeType.Caboose;
+        ShipUpgradeLevelDB next = LevelManager.Instance.gameStaticDB.Ships.GetShipUpgradeLevel(db.Ship.UpgradeLevels[(int)caboose] + 1);
+        int before = db.Captain.Cash;
+        Run(player, output, "click ShipwrightUpgradeTabButton" + (int)caboose, "click ShipwrightCurrentCompartmentResearchButton",
+            "click ShipwrightConfirmButton", "wait 0.5");
+        db = LevelManager.Instance.gameDB;
+        Assert.Equal(before - next.Price, db.Captain.Cash);
+        ResearchingUpgrade research = Assert.Single(db.Ship.CurrentResearches);
+        Assert.Equal(caboose, research.Upgrade);
+        Assert.Equal(CityDB.CityID.Nantucket, research.City);
+        Assert.Equal(0, db.Ship.UpgradeLevels[(int)caboose]);
+        Assert.Equal(db.CurrentTime.GetDateTime().Date.AddDays(next.BuildDays), DBUtils.Instance.GetResearchEndDate(caboose).GetDateTime().Date);
+    }
+
+    [Fact]
+    public void HoveringACrewMemberOrAHarbourShowsItsTooltip()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output);
+        GameDB db = LevelManager.Instance.gameDB;
+
+        // A member for hire in the tavern: his name and level once the pointer rests on him.
+        Run(player, output, "click Tavern", "wait 0.5");
+        var forHire = db.Crew.Members.Where(m => m.City == CityDB.CityID.Nantucket && m.Ownership == CrewMember.OwnershipType.Available).Select(m => m.Name);
+        string crew = Run(player, output, "click ForHire0", "wait 1", "show");
+        Assert.Contains(forHire, name => crew.Contains("text Name: " + name + Environment.NewLine));
+        Assert.Contains("text Level: ", crew);
+        Run(player, output, "click TavernCancel", "wait 0.5");
+
+        // At sea, a harbour not yet visited: its name and prices, its buildings hidden.
+        string sea = Run(player, output, "click SailAway", "wait 1", "click Peterhead", "wait 1", "show");
+        Assert.Contains("text City: Peterhead", sea);
+        Assert.Contains("text OilPrice: $", sea);
+        Assert.Contains("text UpgradeText: Not visited yet", sea);
+    }
+
+    [Fact]
+    public void CrewAreDraggedBetweenTheShipsRooms()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output);
+        Run(player, output, "click Tavern", "wait 0.5", "click ForHire0", "click HireButton", "click TavernOK", "wait 0.5",
+            "click SailAway", "wait 1", "click ShipExpandButton", "wait 1");
+        ShipDB ship = LevelManager.Instance.gameDB.Ship;
+        int member = LevelManager.Instance.gameDB.HiredCrew[0];
+        Func<int, CrewRoomAssignment> room = id => ship.Assignments.Single(a => a.CrewIndex == id);
+        Assert.Equal(ShipsDB.ShipCompartmentType.Forecastle, room(member).Compartment);
+
+        // A member dragged into an empty room moves there.
+        string moved = Run(player, output, "drag ForecastleSlot0 QuarterdeckSlot0", "wait 1");
+        Assert.DoesNotContain("error", moved);
+        Assert.Equal(ShipsDB.ShipCompartmentType.Quarterdeck, room(member).Compartment);
+
+        // Dragged onto the captain's cabin, the two change places.
+        Run(player, output, "drag QuarterdeckSlot0 CaptainsCabinSlot0", "wait 1");
+        Assert.Equal(ShipsDB.ShipCompartmentType.CaptainsCabin, room(member).Compartment);
+        Assert.Equal(ShipsDB.ShipCompartmentType.Quarterdeck, room(-1).Compartment);
+
+        // An empty slot cannot be dragged: nobody moves.
+        Run(player, output, "drag ForecastleSlot1 ForecastleSlot0", "wait 1");
+        Assert.Equal(ShipsDB.ShipCompartmentType.CaptainsCabin, room(member).Compartment);
+        Assert.Equal(2, ship.Assignments.Count);
+    }
+
+    [Fact]
+    public void TheJobsBoardListsTheCitysDeliveryAndAcceptingItLoadsTheCargo()
+    {
+        var output = new StringWriter();
+        UnityEngine.Random.InitState(3);   // a month whose roll offers a delivery in Nantucket
+        Player player = InHarbor(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        Quest quest = Assert.Single(db.ActiveQuests.Quests, q => q.City == CityDB.CityID.Nantucket);
+        Assert.Equal(QuestsSpecsDB.QuestType.Delivery, quest.Type);
+        Delivery delivery = db.ActiveQuests.Deliveries.Single(d => d.ID == quest.IDRef);
+
+        string board = Run(player, output, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "show");
+        Assert.Contains("text UITextObject: " + quest.Title, board);
+
+        // Accepting hands the quest to the quest manager (it goes on at sea) and loads the cargo.
+        float cargo = db.Ship.Delivery;
+        Run(player, output, "click Accept0", "wait 0.5");
+        Assert.Contains(quest.ID, db.ActiveQuests.AcceptedQuests);
+        Assert.Equal(cargo + delivery.Amount, db.Ship.Delivery);
+        // A second click does not accept it twice.
+        Run(player, output, "click Accept0", "wait 0.5");
+        Assert.Single(db.ActiveQuests.AcceptedQuests);
+        Assert.Equal(cargo + delivery.Amount, db.Ship.Delivery);
     }
 }

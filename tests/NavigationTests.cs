@@ -31,6 +31,9 @@ public class NavigationTests
             db.Winds.Winds.Add(new Wind { IDWind = 1, Direction = WindsManager.Direction.N, Intensity = WindsManager.Intensity.NormalWind });
         }
         db.Ship.MapPosition = new Vector2(-4f, 1f);
+        // A quarterdeck fitted out, and the captain at it.
+        db.Ship.UpgradeLevels[(int)ShipsDB.ShipUpgradeType.Quarterdeck] = Mathf.Max(1, db.Ship.UpgradeLevels[(int)ShipsDB.ShipUpgradeType.Quarterdeck]);
+        db.Ship.Assignments.RemoveAll(a => a.CrewIndex == -1 || a.Compartment == ShipsDB.ShipCompartmentType.Quarterdeck);
         db.Ship.Assignments.Add(new CrewRoomAssignment { Compartment = ShipsDB.ShipCompartmentType.Quarterdeck, CrewIndex = -1, Slot = 0 });
         db.CurrentCity = CityDB.CityID.NoCity;
         LevelManager.Instance.LoadSaveManager.SwitchLevel(LevelManager.LevelType.Navigation);
@@ -223,5 +226,29 @@ public class NavigationTests
         Assert.Equal(PirateBehaviour.PirateStatus.Chasing, pirate.CurrentStatus);
         Assert.True(pirate.CollidedInLastChase);
         Assert.True(Vector2.Distance(pirate.Position, DBUtils.Instance.ShipNavigation.transform.position) < 1f);
+    }
+
+    [Fact]
+    public void ADamagedShipRaisesANotificationThatARepairRemovesAndAClickMarksSeen()
+    {
+        var output = new StringWriter();
+        Player player = Play.Start(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        float health = db.Ship.Health;
+        db.Ship.Health = 5f;
+        player = AtSea(output, player);
+
+        string raised = Run(player, output, "wait 0.5", "show");
+        Assert.Contains("NotificationButton0", raised);
+        Assert.Equal(ActiveNotification.StatusType.New, db.Notifications.Notifications.Single(n => n.Notification == NotificationsDB.NotificationType.ShipLowHP).Status);
+
+        db.Ship.Health = health;
+        string repaired = Run(player, output, "wait 0.5", "show");
+        Assert.DoesNotContain(db.Notifications.Notifications, n => n.Notification == NotificationsDB.NotificationType.ShipLowHP);
+        Assert.DoesNotContain("NotificationButton0", repaired);
+
+        db.Ship.Health = 5f;
+        Run(player, output, "wait 0.5", "click NotificationButton0");
+        Assert.Equal(ActiveNotification.StatusType.Standard, db.Notifications.Notifications.Single(n => n.Notification == NotificationsDB.NotificationType.ShipLowHP).Status);
     }
 }
