@@ -151,9 +151,6 @@ namespace Host
             coordinator.InactiveCrewCaptainButton = Art("Crew/InactiveButton");
             if (coordinator.NavigationGUI != null)
                 coordinator.NavigationGUI.ShipGui = ship;
-            // The hourglass shows when a panel that pauses the time is open.
-            if (coordinator.GetComponent<HourglassManager>() == null)
-                coordinator.gameObject.AddComponent<HourglassManager>();
 
             // The harbours' tooltip art and texts that CityComponent reads.
             CityGUISingleton cityArt = CrewNode("CityGUISingleton", singletons.transform).AddComponent<CityGUISingleton>();

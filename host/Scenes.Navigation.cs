@@ -287,7 +287,15 @@ namespace Host
             coordinator.QuestMapManager = questMap;
             coordinator.Ship = ship;
             coordinator.NonCityHarborGUI = BuildNonCityHarborGUI(r, ship, cameraController, mapCamera);
-            navLevelLoaded.Add(NavNode("Hourglass", r).AddComponent<HourglassManager>().gameObject);
+
+            // The quests (their handlers and states, the harbour part's builder) and the journal.
+            GameObject quests = BuildQuests(r);
+            quests.GetComponent<QuestManager>().Pathfinding = NavNode("QuestPathfinding", r).AddComponent<VisibilityGraphPathfinding>();
+            quests.GetComponent<QuestManager>().Pathfinding.GraphData = graphData;
+            navLevelLoaded.Add(quests);
+            NavQuestIcons(questMap);
+            coordinator.JournalGUI = BuildJournalGUI(r, sim, questMap, winds, guiCamera);
+            navLevelLoaded.Add(coordinator.gameObject.AddComponent<HourglassManager>().gameObject);   // the coordinator calls its own GetComponent<HourglassManager>()
 
             // The day's simulation last, so the other listeners of the day hear it first.
             SimulationManager simulation = NavNode("SimulationManager", r).AddComponent<SimulationManager>();
@@ -493,6 +501,174 @@ namespace Host
             comp.Option = option;
             comp.GUIType = NavigationGUIManager.NavigationGUIType.PopupOption;
             comp.UIIndex = (int)option;
+            NavGUI(comp, gui);
+            return o;
+        }
+
+        // ---------------------------------------------------------------- the journal
+
+        // The journal's rows: the main quest, then the side and the minor ones, each category
+        // with its up and down scroll buttons.
+        static readonly QuestsSpecsDB.QuestCategoryType[] NavJournalCategories = {
+            QuestsSpecsDB.QuestCategoryType.Main, QuestsSpecsDB.QuestCategoryType.Side, QuestsSpecsDB.QuestCategoryType.Minor };
+        static readonly int[] NavJournalSpaces = { 1, 3, 3 };
+
+        /// <summary>Each quest type's icons in the journal and on the map.</summary>
+        static void NavQuestIcons(QuestMapManager questMap)
+        {
+            foreach (QuestsSpecsDB.QuestType type in Enum.GetValues(typeof(QuestsSpecsDB.QuestType)).Cast<QuestsSpecsDB.QuestType>().Distinct())
+                questMap.QuestIcons.Add(new QuestCategoryIcons { Quest = type, Number = -1,
+                    ActiveIcon = Resources.Load<Sprite>("Quest" + type + "Active"), InactiveIcon = Resources.Load<Sprite>("Quest" + type),
+                    ActiveMapIcon = Resources.Load<Sprite>("QuestMap" + type + "Active"), InactiveMapIcon = Resources.Load<Sprite>("QuestMap" + type),
+                    PostQuestIcon = Resources.Load<Sprite>("PostQuest" + type) });
+        }
+
+        /// <summary>
+        /// The journal: its widget in the calendar bar with the whales and winds filters, the
+        /// expanded list of quests by category (icon, status, title, back, overlay, button per
+        /// row, scroll buttons), the close, hourglass and help buttons, and the popup of the
+        /// selected quest (title, description, go-to button, rewards, close).
+        /// </summary>
+        static JournalGUIManager BuildJournalGUI(Transform r, SimulationEventManager sim, QuestMapManager questMap, WindsManager winds, Camera guiCamera)
+        {
+            JournalGUISingleton art = NavNode("JournalGUISingleton", r).AddComponent<JournalGUISingleton>();
+            foreach (var f in typeof(JournalGUISingleton).GetFields().Where(f => f.FieldType == typeof(Sprite)))
+                f.SetValue(art, Resources.Load<Sprite>("Journal" + f.Name));
+            foreach (QuestsSpecsDB.QuestType type in Enum.GetValues(typeof(QuestsSpecsDB.QuestType)).Cast<QuestsSpecsDB.QuestType>().Distinct())
+                art.SideQuestsGUIElements.Add(new SideQuestCategoryGUIElements { Class = type, UnselectedBack = Resources.Load<Sprite>("JournalSideBack" + type) });
+            art.RewardElements = Enum.GetValues(typeof(QuestsSpecsDB.QuestRewardType)).Cast<QuestsSpecsDB.QuestRewardType>()
+                .Select(t => new JournalRewardGUIElements { Reward = t, Icon = Resources.Load<Sprite>("JournalReward" + t) }).ToArray();
+            art.SelectedTextColor = Color.yellow;
+            art.UnselectedTextColor = Color.white;
+            art.InactiveTextColor = Color.grey;
+            art.MinRewardDigitsForBigNumberBack = 4;
+
+            GameObject holder = NavNode("JournalGUI", r);
+            holder.layer = NavUILayer;
+            holder.AddComponent<TooltipCache>();
+            JournalGUIManager gui = holder.AddComponent<JournalGUIManager>();
+            gui.GUILayer = 1 << NavUILayer;
+            gui.Cameras.Add(guiCamera);
+            gui.QuestMapManager = questMap;
+            gui.EventManager = sim;
+            gui.WindManager = winds;
+            gui.BlinkQuest = -1;
+            gui.FiltersBlink = NavInactive("FiltersBlink", holder.transform);
+            gui.MainBlink = NavInactive("MainBlink", holder.transform);
+            gui.MinorBlink = NavInactive("MinorBlink", holder.transform);
+            gui.SideBlink = NavInactive("SideBlink", holder.transform);
+            gui.DetailBlink = NavInactive("DetailBlink", holder.transform);
+            navLevelLoaded.Add(holder);
+            Transform h = holder.transform;
+
+            // The widget and the filters, in the calendar bar.
+            GameObject widget = NavJournalButton("JournalWidget", h, JournalGUIManager.JournalGUIType.WidgetButton, 0, new Vector2(4f, 4.8f), new Vector2(1.2f, 0.6f), gui);
+            NavJournalSprite("JournalWidgetSprite", widget.transform, JournalGUIManager.JournalGUIType.WidgetSprite, 0, gui);
+            NavJournalSprite("JournalWidgetOverlay", widget.transform, JournalGUIManager.JournalGUIType.WidgetOverlay, 0, gui).SetActive(false);
+            NavText("JournalWidgetText", widget.transform).GetComponent<TextMesh>().text = "Journal";
+            GameObject whales = NavJournalButton("WhalesFilter", h, JournalGUIManager.JournalGUIType.FilterButton, 0, new Vector2(5.2f, 4.8f), new Vector2(0.8f, 0.6f), gui);
+            NavJournalSprite("WhalesFilterSprite", whales.transform, JournalGUIManager.JournalGUIType.FilterSprite, 0, gui);
+            NavJournalSprite("WhalesFilterOverlay", whales.transform, JournalGUIManager.JournalGUIType.FilterOverlay, 0, gui).SetActive(false);
+            GameObject windsFilter = NavJournalButton("WindsFilter", h, JournalGUIManager.JournalGUIType.WindsButton, 0, new Vector2(6.1f, 4.8f), new Vector2(0.8f, 0.6f), gui);
+            NavJournalSprite("WindsFilterOverlay", windsFilter.transform, JournalGUIManager.JournalGUIType.WindsOverlay, 0, gui).SetActive(false);
+
+            // The expanded journal.
+            GameObject expanded = NavNode("JournalExpanded", h);
+            expanded.layer = NavUILayer;
+            gui.ExpandedGUI = expanded;
+            Transform e = expanded.transform;
+            NavNode("JournalBack", e).AddComponent<SpriteRenderer>();
+            GameObject close = NavJournalButton("JournalClose", e, JournalGUIManager.JournalGUIType.CloseButton, 0, new Vector2(-2.4f, 4f), new Vector2(0.35f, 0.35f), gui);
+            NavJournalSprite("JournalCloseIcon", close.transform, JournalGUIManager.JournalGUIType.CloseIcon, 0, gui);
+            GameObject hourglass = NavJournalButton("JournalHourglass", e, JournalGUIManager.JournalGUIType.HourglassButton, 0, new Vector2(-2.9f, 4f), new Vector2(0.35f, 0.35f), gui);
+            NavJournalSprite("JournalHourglassIcon", hourglass.transform, JournalGUIManager.JournalGUIType.HourglassIcon, 0, gui);
+            NavJournalButton("JournalHelp", e, JournalGUIManager.JournalGUIType.HelpButton, 0, new Vector2(-3.4f, 4f), new Vector2(0.35f, 0.35f), gui);
+
+            int slot = 0;
+            float y = 3.5f;
+            for (int c = 0; c < NavJournalCategories.Length; c++)
+            {
+                gui.CategoryGUIParams.Add(new QuestCategoryGUIParameters { Category = NavJournalCategories[c], Spaces = NavJournalSpaces[c],
+                    UpScrollUIIndex = 2 * c, DownScrollUIIndex = 2 * c + 1 });
+                NavJournalButton("JournalScrollUp" + NavJournalCategories[c], e, JournalGUIManager.JournalGUIType.ScrollButton, 2 * c, new Vector2(-2.4f, y), new Vector2(0.3f, 0.3f), gui);
+                for (int i = 0; i < NavJournalSpaces[c]; i++, slot++, y -= 0.45f)
+                {
+                    GameObject row = NavJournalButton("JournalQuest" + slot, e, JournalGUIManager.JournalGUIType.QuestButton, slot, new Vector2(-6f, y), new Vector2(3.6f, 0.4f), gui);
+                    NavJournalSprite("JournalQuestBack" + slot, row.transform, JournalGUIManager.JournalGUIType.QuestBack, slot, gui);
+                    NavJournalSprite("JournalQuestOverlay" + slot, row.transform, JournalGUIManager.JournalGUIType.QuestOverlay, slot, gui).SetActive(false);
+                    NavJournalSprite("JournalQuestIcon" + slot, row.transform, JournalGUIManager.JournalGUIType.QuestIcon, slot, gui);
+                    NavJournalSprite("JournalQuestStatus" + slot, row.transform, JournalGUIManager.JournalGUIType.QuestStatusIcon, slot, gui);
+                    NavJournalText("JournalQuestTitle" + slot, row.transform, JournalGUIManager.JournalGUIType.QuestTitle, slot, gui);
+                }
+                NavJournalButton("JournalScrollDown" + NavJournalCategories[c], e, JournalGUIManager.JournalGUIType.ScrollButton, 2 * c + 1, new Vector2(-2.4f, y + 0.45f), new Vector2(0.3f, 0.3f), gui);
+                y -= 0.2f;
+            }
+
+            // The selected quest's popup, placed at its row when it opens; its parts stand to
+            // the right of the list.
+            GameObject popup = NavNode("JournalPopup", e);
+            popup.layer = NavUILayer;
+            gui.PopupObject = popup;
+            Transform p = popup.transform;
+            NavNode("JournalPopupBack", p).AddComponent<SpriteRenderer>();
+            NavJournalText("JournalPopupTitle", p, JournalGUIManager.JournalGUIType.PopupQuestTitle, 0, gui).transform.localPosition = new Vector3(4.5f, 0f, 0f);
+            GameObject description = NavJournalText("JournalQuestDescription", p, JournalGUIManager.JournalGUIType.QuestDescription, 0, gui);
+            description.transform.localPosition = new Vector3(4.5f, -0.5f, 0f);
+            description.GetComponent<JournalTextGUIComponent>().UITextObject.AddComponent<TextMeshExtra>().lineWidth = 4f;
+            GameObject goTo = NavJournalButton("JournalGoToQuest", p, JournalGUIManager.JournalGUIType.GoToQuestButton, 0, Vector2.zero, new Vector2(1.5f, 0.35f), gui);
+            goTo.transform.localPosition = new Vector3(4.5f, -1.6f, 0f);
+            NavJournalText("JournalGoToQuestText", goTo.transform, JournalGUIManager.JournalGUIType.GoToQuestText, 0, gui).GetComponent<TextMesh>().text = "Go to quest";
+            NavJournalSprite("JournalGoToQuestOverlay", goTo.transform, JournalGUIManager.JournalGUIType.GoToQuestOverlay, 0, gui).SetActive(false);
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject reward = NavJournalSprite("JournalReward" + i, p, JournalGUIManager.JournalGUIType.RewardIcon, i, gui);
+                reward.transform.localPosition = new Vector3(3.8f + 0.7f * i, -2.1f, 0f);
+                NavJournalSprite("JournalRewardBack" + i, reward.transform, JournalGUIManager.JournalGUIType.RewardTextBack, i, gui);
+                NavJournalText("JournalRewardText" + i, reward.transform, JournalGUIManager.JournalGUIType.RewardText, i, gui);
+            }
+            GameObject popupClose = NavJournalButton("JournalPopupClose", p, JournalGUIManager.JournalGUIType.PopupCloseButton, 0, Vector2.zero, new Vector2(0.35f, 0.35f), gui);
+            popupClose.transform.localPosition = new Vector3(6.5f, 0f, 0f);
+            popup.SetActive(false);
+            expanded.SetActive(false);
+            return gui;
+        }
+
+        /// <summary>A clickable part of the journal: its collider and its own sprite.</summary>
+        static GameObject NavJournalButton(string name, Transform parent, JournalGUIManager.JournalGUIType type, int index, Vector2 at, Vector2 size, GUIManager gui)
+        {
+            GameObject o = NavGUINode(name, parent, at, size);
+            JournalButtonGUIComponent comp = o.AddComponent<JournalButtonGUIComponent>();
+            comp.GUIType = type;
+            comp.UIIndex = index;
+            comp.UISpriteObject = NavNode("Sprite", o.transform);
+            comp.UISpriteObject.AddComponent<SpriteRenderer>();
+            NavGUI(comp, gui);
+            return o;
+        }
+
+        static GameObject NavJournalSprite(string name, Transform parent, JournalGUIManager.JournalGUIType type, int index, GUIManager gui)
+        {
+            GameObject o = NavNode(name, parent);
+            o.layer = NavUILayer;
+            o.AddComponent<SpriteRenderer>();
+            o.AddComponent<TooltipComponent>();
+            JournalSpriteGUIComponent comp = o.AddComponent<JournalSpriteGUIComponent>();
+            comp.GUIType = type;
+            comp.UIIndex = index;
+            comp.UISpriteObject = o;
+            NavGUI(comp, gui);
+            return o;
+        }
+
+        static GameObject NavJournalText(string name, Transform parent, JournalGUIManager.JournalGUIType type, int index, GUIManager gui)
+        {
+            GameObject o = NavText(name, parent);
+            o.layer = NavUILayer;
+            o.AddComponent<TooltipComponent>();
+            JournalTextGUIComponent comp = o.AddComponent<JournalTextGUIComponent>();
+            comp.GUIType = type;
+            comp.UIIndex = index;
+            comp.UITextObject = o;
             NavGUI(comp, gui);
             return o;
         }

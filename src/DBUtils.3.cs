@@ -773,7 +773,7 @@ public partial class DBUtils : Singleton<DBUtils>
         }
         else if (LevelManager.Instance.CurrentLevelType == LevelManager.LevelType.Harbor)
         {
-            HarborGUICoordinator.Instance.EventManager.Fire(HarborEventManager.HarborEvent.UpdateCaptainCash);
+            HarborGUICoordinator.Instance.EventManager.Fire(HarborEventManager.HarborEvent.MoneyChanged);
         }
     }
 

@@ -61,6 +61,7 @@ public partial class DBUtils : Singleton<DBUtils>
 			UpdateCrewInHarbor();
 		}
 		gameDB.LastCityVisitedTime = new TimeStamp(gameDB.CurrentTime);
+		SetCityAsVisited(gameDB.CurrentCity);
 		gameDB.Crew.ResetMoraleModifiers();
 	}
 

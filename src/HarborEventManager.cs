@@ -46,11 +46,11 @@ public class HarborEventManager : EventManager
 	{
 		OpenQuests = (int)Slot.OpenQuests,
 		CloseQuests = (int)Slot.CloseQuests,
-		RewardFromQuest = (int)Slot.RewardFromQuest,
+		QuestRewarded = (int)Slot.RewardFromQuest,
 		OpenNewspaper = (int)Slot.OpenNewspaper,
 		ShowMerchantGUI = (int)Slot.ShowMerchantGUI,
 		ContinueGame = (int)Slot.ContinueGame,
-		UpdateCaptainCash = (int)Slot.UpdateCaptainCash,
+		MoneyChanged = (int)Slot.UpdateCaptainCash,
 		StatChanged = (int)Slot.StatChanged,
 	}
 

@@ -1027,7 +1027,7 @@ public class JobsGUIManager : GUIManager
 				TriggerTextAnimation(rewardComponents[i].component, anim_StartText, RewardTextAnimationDelay * i);
 			}
 			
-			harborEventManager.Fire(HarborEventManager.HarborEvent.RewardFromQuest);
+			harborEventManager.Fire(HarborEventManager.HarborEvent.QuestRewarded);
 		}
 		
 		return false;

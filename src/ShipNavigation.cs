@@ -416,6 +416,7 @@ public class ShipNavigation : MonoBehaviour
 				SetVelocity(toDest.normalized * unitsPerSecond);
 			}
 			StartAnimation(unitsPerSecond > 0f ? AnimType.SetSail : AnimType.Explore);
+			eventManager.Fire((int)BaseSimulationEventManager.Slot.AfterDistance);
 		}
 
 		gameDB.Ship.MapPosition = transform.localPosition;

@@ -51,6 +51,13 @@ public class SimulationEventManager : BaseSimulationEventManager
 		EventSpawned = (int)Slot.EventSpawned,
 		MemberDead = (int)Slot.MemberDead,
 		ObjectGot = (int)Slot.ObjectGot,
+		EventHappened = (int)Slot.EventClosed,
+		CaptainLevelUp = (int)Slot.SailingCaptainLevelUp,
+		MemberLevelUp = (int)Slot.SailingCrewMemberLevelUp,
+		MoneyChanged = (int)Slot.ShowTopBar,
+		ShipMoved = (int)Slot.AfterDistance,
+		SafeDockCreated = (int)Slot.SafeDockCreated,
+		CombatEventAdded = (int)Slot.CombatHistoryChanged,
 	}
 
 	public enum SimulationEventType

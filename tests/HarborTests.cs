@@ -230,21 +230,24 @@ public class HarborTests
         ShipDB ship = LevelManager.Instance.gameDB.Ship;
         int member = LevelManager.Instance.gameDB.HiredCrew[0];
         Func<int, CrewRoomAssignment> room = id => ship.Assignments.Single(a => a.CrewIndex == id);
-        Assert.Equal(ShipsDB.ShipCompartmentType.Forecastle, room(member).Compartment);
+        Func<int, string> slot = id => room(id).Compartment + "Slot" + room(id).Slot;
 
-        // A member dragged into an empty room moves there.
-        string moved = Run(player, output, "drag ForecastleSlot0 QuarterdeckSlot0", "wait 1");
+        // A member dragged into an empty slot of a room moves there.
+        string moved = Run(player, output, "drag " + slot(member) + " ForecastleSlot3", "wait 1");
         Assert.DoesNotContain("error", moved);
-        Assert.Equal(ShipsDB.ShipCompartmentType.Quarterdeck, room(member).Compartment);
+        Assert.Equal(ShipsDB.ShipCompartmentType.Forecastle, room(member).Compartment);
+        Assert.Equal(3, room(member).Slot);
 
-        // Dragged onto the captain's cabin, the two change places.
-        Run(player, output, "drag QuarterdeckSlot0 CaptainsCabinSlot0", "wait 1");
-        Assert.Equal(ShipsDB.ShipCompartmentType.CaptainsCabin, room(member).Compartment);
-        Assert.Equal(ShipsDB.ShipCompartmentType.Quarterdeck, room(-1).Compartment);
+        // Dragged onto the captain's slot, the two change places.
+        ShipsDB.ShipCompartmentType captainRoom = room(-1).Compartment;
+        Run(player, output, "drag ForecastleSlot3 " + slot(-1), "wait 1");
+        Assert.Equal(captainRoom, room(member).Compartment);
+        Assert.Equal(ShipsDB.ShipCompartmentType.Forecastle, room(-1).Compartment);
 
         // An empty slot cannot be dragged: nobody moves.
-        Run(player, output, "drag ForecastleSlot1 ForecastleSlot0", "wait 1");
-        Assert.Equal(ShipsDB.ShipCompartmentType.CaptainsCabin, room(member).Compartment);
+        Run(player, output, "drag ForecastleSlot1 ForecastleSlot2", "wait 1");
+        Assert.Equal(captainRoom, room(member).Compartment);
+        Assert.Equal(ShipsDB.ShipCompartmentType.Forecastle, room(-1).Compartment);
         Assert.Equal(2, ship.Assignments.Count);
     }
 

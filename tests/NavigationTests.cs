@@ -11,33 +11,23 @@ using Xunit;
 public class NavigationTests
 {
     /// <summary>
-    /// The start, then the ship at sea off Nantucket (where the sea map puts that harbour) with
-    /// the captain at the quarterdeck, and the Navigation level.
+    /// A new game from the main menu as a player starts it: the captain named, a trait and two
+    /// skill points given, no tutorial, the intro, Nantucket's harbour, then out to sea, where
+    /// the new game puts the ship off Nantucket with the captain at the quarterdeck.
     /// </summary>
-    static Player AtSea(StringWriter output, Player started = null)
+    static readonly string[] NewGameAtSea =
+    {
+        "wait 4", "click CloseReleaseNotes", "wait 0.5",
+        "click NewGame", "wait 0.5", "click CharacterCreation", "type Ahab",
+        "click SelectedTrait", "click Trait0", "click AssignTrait", "click SkillHuntingUp", "click SkillSailingUp",
+        "click Tutorial", "click Play", "wait 14",
+    };
+
+    static Player AtSea(StringWriter output, Player started = null, params string[] inHarbour)
     {
         Player player = started ?? Play.Start(output);
-        GameDB db = LevelManager.Instance.gameDB;
-        // The state a voyage keeps of the harbours and the winds, one entry each.
-        foreach (CityDB.CityID c in System.Enum.GetValues(typeof(CityDB.CityID)))
-        {
-            if (c == CityDB.CityID.NoCity || c == CityDB.CityID.CustomSafeDock) continue;
-            if (!db.CityHarbors.Cities.Exists(h => h.City == c)) db.CityHarbors.Cities.Add(new CityHarbor { City = c });
-            if (!db.NonCityHarbors.Harbors.Exists(h => h.City == c)) db.NonCityHarbors.Harbors.Add(new NonCityHarbor { City = c, Name = c.ToString() });
-        }
-        if (db.Winds.Winds.Count == 0)
-        {
-            db.Winds.Winds.Add(new Wind { IDWind = 0, Direction = WindsManager.Direction.E, Intensity = WindsManager.Intensity.NormalWind });
-            db.Winds.Winds.Add(new Wind { IDWind = 1, Direction = WindsManager.Direction.N, Intensity = WindsManager.Intensity.NormalWind });
-        }
-        db.Ship.MapPosition = new Vector2(-4f, 1f);
-        // A quarterdeck fitted out, and the captain at it.
-        db.Ship.UpgradeLevels[(int)ShipsDB.ShipUpgradeType.Quarterdeck] = Mathf.Max(1, db.Ship.UpgradeLevels[(int)ShipsDB.ShipUpgradeType.Quarterdeck]);
-        db.Ship.Assignments.RemoveAll(a => a.CrewIndex == -1 || a.Compartment == ShipsDB.ShipCompartmentType.Quarterdeck);
-        db.Ship.Assignments.Add(new CrewRoomAssignment { Compartment = ShipsDB.ShipCompartmentType.Quarterdeck, CrewIndex = -1, Slot = 0 });
-        db.CurrentCity = CityDB.CityID.NoCity;
-        LevelManager.Instance.LoadSaveManager.SwitchLevel(LevelManager.LevelType.Navigation);
-        player.Frames(10);
+        foreach (string c in NewGameAtSea.Concat(inHarbour).Concat(new[] { "click SailAway", "wait 1" }))
+            player.Execute(c);
         return player;
     }
 
@@ -163,14 +153,14 @@ public class NavigationTests
         // A new voyage starts every harbour's price inside the starting band.
         Assert.All(db.CityHarbors.Cities, c => Assert.InRange(c.OilPrice, staticDB.Ships.StartOilPriceMin, staticDB.Ships.StartOilPriceMax));
         CityHarbor nantucket = db.CityHarbors.Cities.First(c => c.City == CityDB.CityID.Nantucket);
-        CityHarbor horta = db.CityHarbors.Cities.First(c => c.City == CityDB.CityID.Horta);
-        horta.OilPrice = staticDB.Ships.OilPriceMax + 10;
+        CityHarbor peterhead = db.CityHarbors.Cities.First(c => c.City == CityDB.CityID.Peterhead);
+        peterhead.OilPrice = staticDB.Ships.OilPriceMax + 10;
         nantucket.OilPrice = staticDB.Ships.OilPriceMin - 1;
 
         // The first of the month turns the trends: a price above the band falls, one below rises.
         Run(player, output, "wait 10.5");
         Assert.Equal(1, db.CurrentTime.Day);
-        Assert.Equal(CityHarbor.OilPriceTrend.Decreasing, horta.PricesTrend);
+        Assert.Equal(CityHarbor.OilPriceTrend.Decreasing, peterhead.PricesTrend);
         Assert.Equal(CityHarbor.OilPriceTrend.Increasing, nantucket.PricesTrend);
         Assert.Equal(staticDB.Ships.OilPriceMin - 1 + staticDB.Ships.DailyOilPriceChangeIncreasing, nantucket.OilPrice, 3);
     }
@@ -250,5 +240,34 @@ public class NavigationTests
         db.Ship.Health = 5f;
         Run(player, output, "wait 0.5", "click NotificationButton0");
         Assert.Equal(ActiveNotification.StatusType.Standard, db.Notifications.Notifications.Single(n => n.Notification == NotificationsDB.NotificationType.ShipLowHP).Status);
+    }
+
+    [Fact]
+    public void TheJournalListsTheAcceptedQuestAndOpensItsDetails()
+    {
+        var output = new StringWriter();
+        UnityEngine.Random.InitState(3);   // a month whose roll offers a delivery in Nantucket
+        Player player = Play.Start(output);
+        player = AtSea(output, player, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept0", "wait 0.5", "click JobsClose", "wait 0.5");
+        GameDB db = LevelManager.Instance.gameDB;
+        Quest quest = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket);
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
+
+        // The widget opens the journal: the delivery stands first among the minor quests, in bold
+        // while unread.
+        string journal = Run(player, output, "click JournalWidget", "wait 0.5", "show");
+        Assert.Contains("JournalClose", journal);
+        Assert.Contains("text JournalQuestTitle4: <b>" + quest.Title + "</b>", journal);
+        Assert.DoesNotContain("text JournalPopupTitle", journal);
+
+        // Its row opens the popup with its description and rewards; the close button shuts the journal.
+        string details = Run(player, output, "click JournalQuest4", "wait 0.5", "show");
+        Assert.Contains("text JournalPopupTitle: " + quest.Title, details);
+        Assert.Contains("text JournalQuestTitle4: " + quest.Title, details);
+        Assert.Equal(QuestsSpecsDB.QuestReadType.Read, quest.ReadStatus);
+        Assert.Contains("text JournalQuestDescription: ", details);
+        Assert.Contains("JournalPopupClose", details);
+        string closed = Run(player, output, "click JournalClose", "wait 0.5", "show");
+        Assert.DoesNotContain("JournalQuest4", closed);
     }
 }
