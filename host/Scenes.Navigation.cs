@@ -614,7 +614,6 @@ namespace Host
             NavJournalText("JournalPopupTitle", p, JournalGUIManager.JournalGUIType.PopupQuestTitle, 0, gui).transform.localPosition = new Vector3(4.5f, 0f, 0f);
             GameObject description = NavJournalText("JournalQuestDescription", p, JournalGUIManager.JournalGUIType.QuestDescription, 0, gui);
             description.transform.localPosition = new Vector3(4.5f, -0.5f, 0f);
-            description.GetComponent<JournalTextGUIComponent>().UITextObject.AddComponent<TextMeshExtra>().lineWidth = 4f;
             GameObject goTo = NavJournalButton("JournalGoToQuest", p, JournalGUIManager.JournalGUIType.GoToQuestButton, 0, Vector2.zero, new Vector2(1.5f, 0.35f), gui);
             goTo.transform.localPosition = new Vector3(4.5f, -1.6f, 0f);
             NavJournalText("JournalGoToQuestText", goTo.transform, JournalGUIManager.JournalGUIType.GoToQuestText, 0, gui).GetComponent<TextMesh>().text = "Go to quest";

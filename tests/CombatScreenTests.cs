@@ -1,0 +1,171 @@
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The combat screen part: on the sea map the combat screen's test key (F8, CombatGUITest on the
+/// Combat2GUIManager) starts a combat against the static data's custom enemy (a sperm whale); the
+/// screen shows the actors' cards with their names, health and dice, the player deploys the
+/// captain into a whaleboat and plays the rounds with the command cards, the target cards and the
+/// Continue button; the end popup hands the outcome to the post-combat screen, whose button returns
+/// to the map.
+/// </summary>
+public class CombatScreenTests
+{
+    static Player StartCombatAtSea(StringWriter output)
+    {
+        Player player = Play.Start(output);
+        Assert.True(LevelManager.Instance.LoadSaveManager.SwitchLevel(LevelManager.LevelType.Navigation));
+        player.Frames(10);
+        player.Execute("key F8");
+        // The screen takes clicks a moment after it opens.
+        player.Execute("wait 0.5");
+        return player;
+    }
+
+    /// <summary>Puts the captain into the first whaleboat and ends the deployment.</summary>
+    static void DeployCaptain(Player player)
+    {
+        player.Execute("click DeployActor0");
+        player.Execute("click Assign");
+        player.Execute("click Continue");
+        player.Execute("wait 1");
+    }
+
+    static string Shown(Player player, StringWriter output)
+    {
+        output.GetStringBuilder().Clear();
+        player.Execute("show");
+        return output.ToString();
+    }
+
+    [Fact]
+    public void TheScreenOpensOnTheActorsWithTheirHealthAndDice()
+    {
+        var output = new StringWriter();
+        Player player = StartCombatAtSea(output);
+        NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
+
+        // Deployment: the hired crew waits to be placed into the ship's whaleboats.
+        string shown = Shown(player, output);
+        Assert.Contains("text Phase: Deployment", shown);
+        Assert.Contains("text DeployName0: Captain", shown);
+        Assert.Contains("text BoatCard0Name: Whaleboat", shown);
+        Assert.Contains("AutoAssign", shown);
+
+        DeployCaptain(player);
+        shown = Shown(player, output);
+        NewCombatActor whale = manager.Actors.Single(a => a.Side == NewCombatManager.CombatSide.Enemy);
+        NewCombatActor captain = manager.Actors.Single(a => a.Actor == NewCombatActorSpec.ActorType.Captain);
+        Assert.Contains("text SeaCreatureCard0Name: Sperm Whale", shown);
+        Assert.Contains("text SeaCreatureCard0Health: " + Mathf.CeilToInt(whale.HP), shown);
+        Assert.Contains("text CrewMemberCard0Name: Captain", shown);
+        Assert.Contains("text CrewMemberCard0Health: " + Mathf.CeilToInt(captain.HP), shown);
+        Assert.Contains("text Round: Round 1", shown);
+        // Each card shows its actor's die, a button per side.
+        Assert.Contains("CrewMemberCard0DiceSide5", shown);
+        Assert.Contains("SeaCreatureCard0DiceSide0", shown);
+        // Cards without an actor are hidden.
+        Assert.DoesNotContain("SeaCreatureCard1Button", shown);
+    }
+
+    [Fact]
+    public void ARoundSetsTheCommandsTargetResolvesItAndShowsTheResults()
+    {
+        var output = new StringWriter();
+        Player player = StartCombatAtSea(output);
+        NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
+        Combat2GUIManager gui = Object.FindObjectOfType<Combat2GUIManager>();
+        // The captain's roll lands on his die's first side, as the tutorial forces it.
+        manager.ForcedDiceRolls.Add(new ForcedDiceRoll { ActorIDRef = -1, RollIndex = 0 });
+        DeployCaptain(player);
+        NewCombatActor whale = manager.Actors.Single(a => a.Side == NewCombatManager.CombatSide.Enemy);
+        NewCombatActor captain = manager.Actors.Single(a => a.Actor == NewCombatActorSpec.ActorType.Captain);
+
+        // The whale planned its attack; its card is not the player's to aim.
+        NewCombatCommand attack = manager.Commands.Single(c => c.IDIssuer == whale.ID);
+        player.Execute("click Continue");
+        player.Execute("wait 1");
+        Assert.Equal(NewCombatManager.CombatRound.PlayerTurn, manager.Round);
+        NewCombatCommand own = manager.Commands.Single(c => c.IDIssuer == captain.ID);
+        Assert.Equal(NewCombatManager.CombatPhase.Inactive, own.Phase);
+
+        // The command card, then a target: the captain's own card is refused, the whale's taken.
+        player.Execute("click " + gui.GetCommandGameObjectFromCommand(own).name + "Button");
+        Assert.Same(own, gui.CommandBeingAssigned);
+        player.Execute("click CrewMemberCard0Button");
+        Assert.Empty(own.IDTargets);
+        Assert.Same(own, gui.CommandBeingAssigned);
+        player.Execute("click SeaCreatureCard0Button");
+        player.Execute("wait 1");
+        Assert.Contains(whale.ID, own.IDTargets);
+        Assert.Null(gui.CommandBeingAssigned);
+
+        // Ending the round resolves the commands through the rules; the screen shows the results.
+        while (manager.Turn == 1)
+        {
+            player.Execute("click Continue");
+            player.Execute("wait 1");
+        }
+        string shown = Shown(player, output);
+        Assert.Contains("text Round: Round 2", shown);
+        Assert.Contains("text SeaCreatureCard0Health: " + Mathf.CeilToInt(whale.HP), shown);
+        Assert.Contains("text CrewMemberCard0Health: " + Mathf.CeilToInt(captain.HP), shown);
+        Assert.Contains(manager.History.Items, i => i.Item == NewCombatHistory.ItemType.CommandAssigned && i.IDIssuer == captain.ID);
+        Assert.Contains(manager.History.Items, i => i.Item == NewCombatHistory.ItemType.DamageDealt && i.IDIssuer == whale.ID);
+        // Every animation the round started has reached its end.
+        Assert.False(gui.IsAnimationBusy());
+        Assert.DoesNotContain(attack, manager.Commands);
+    }
+
+    [Fact]
+    public void ThePostCombatScreenShowsTheOutcomeAndItsButtonReturnsToTheMap()
+    {
+        var output = new StringWriter();
+        Player player = StartCombatAtSea(output);
+        NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
+        DeployCaptain(player);
+
+        // The crew retreats (confirmed in the popup) and gets away at the end of the turn.
+        player.Execute("click Retreat");
+        player.Execute("wait 0.5");
+        player.Execute("click PopupButton1");
+        for (int i = 0; i < 5 && manager.Result == NewCombatManager.CombatResult.Going; i++)
+        {
+            player.Execute("click Continue");
+            player.Execute("wait 1");
+        }
+        Assert.Equal(NewCombatManager.CombatResult.Escape, manager.Result);
+        string shown = Shown(player, output);
+        Assert.Contains("text EndPopupName: Escape", shown);
+        Assert.Contains("text EndPopupTitle: Escaped", shown);
+
+        player.Execute("wait 0.5");
+        player.Execute("click EndPopupClose");
+        player.Execute("wait 0.5");
+        shown = Shown(player, output);
+        GameDB gameDB = LevelManager.Instance.gameDB;
+        Assert.Contains("text CaptainLevel: " + DBUtils.Instance.GetCaptainLevel(), shown);
+        Assert.Contains("text Hold: ", shown);
+        Assert.Contains("text ResourceYours" + (int)ShipDB.ResourceType.Oil + ": " + Mathf.CeilToInt(gameDB.Ship.GetResource(ShipDB.ResourceType.Oil)), shown);
+        Assert.Contains("PostCombatClose", shown);
+        PostCombatHealthGUIComponent captainHealth = Object.FindObjectsOfType<PostCombatHealthGUIComponent>()
+            .Single(h => h.GUIType == PostCombatGUIManager.PostCombatGUIType.CaptainHealth);
+        // The bar shows the captain's health after the combat; GameDB takes it when the screen closes.
+        NewCombatActor captain = manager.Actors.Single(a => a.Actor == NewCombatActorSpec.ActorType.Captain);
+        Assert.Equal((float)captain.HP / DBUtils.Instance.GetCaptainMaxHealth(),
+            captainHealth.UIHealthBarObject.GetComponent<HorizScaleSliceController>().SliceFactor, 3);
+
+        int combats = gameDB.CombatHistory.Combats.Count;
+        player.Execute("click PostCombatClose");
+        shown = Shown(player, output);
+        Assert.Contains("level: Navigation", shown);
+        Assert.DoesNotContain("PostCombatClose", shown);
+        Assert.DoesNotContain("text Round:", shown);
+        Assert.Equal(combats + 1, gameDB.CombatHistory.Combats.Count);
+        Assert.Equal(NewCombatManager.CombatResult.Escape, gameDB.CombatHistory.Combats.Last().Outcome2);
+        Assert.Equal(captain.HP, gameDB.Captain.HP);
+    }
+}

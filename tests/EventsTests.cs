@@ -1,0 +1,94 @@
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The events part, from the start as a player goes: a new game from the main menu, Nantucket,
+/// sailing away, then days pass at sea. An event of src/Data/Events fires (Events2Manager, its
+/// prerequisite and chance handlers), a choice applies its effects and the popup closes, the
+/// help button opens the events help and the hotkeys force an event. The shipped event 14001
+/// (RandomEncounter, chance 100) has three options: one needing 50$ (Money -50, crew morale +5),
+/// one needing 100000$, one with no prerequisite.
+/// </summary>
+public class EventsTests
+{
+    static readonly string[] NewGameAtSea =
+    {
+        "wait 4", "click CloseReleaseNotes", "wait 0.5",
+        "click NewGame", "wait 0.5", "click CharacterCreation", "type A", "type h",
+        "click SelectedTrait", "click Trait0", "click AssignTrait", "click SkillHuntingUp", "click SkillSailingUp",
+        "click Tutorial", "click Play", "wait 14", "click SailAway", "wait 1",
+    };
+
+    static Player StartAtSea(StringWriter output)
+    {
+        Player player = Play.Start(output);
+        foreach (string c in NewGameAtSea)
+            player.Execute(c);
+        output.GetStringBuilder().Clear();
+        return player;
+    }
+
+    [Fact]
+    public void AnEventFiresAsDaysPassAndItsPopupShowsTitleAndOptions()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        player.Execute("wait 11");
+        player.Execute("show");
+
+        string shown = output.ToString();
+        Assert.Contains("text EventTitle: A merchant brig hails you and offers to trade.", shown);
+        Assert.Contains("text EventOption0Text: Buy their spare provisions", shown);
+        Assert.Contains("text EventOption1Text: Buy their whole cargo", shown);
+        Assert.Contains("text EventOption2Text: Sail on", shown);
+    }
+
+    [Fact]
+    public void AChoiceAppliesItsEffectsShowsThemAndClosesWithItsButton()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        player.Execute("wait 11");
+        // The option whose prerequisite fails (100000$) takes no click: popup 1 stays.
+        player.Execute("click EventOption1");
+        player.Execute("show");
+        Assert.DoesNotContain("text EventOutcome:", output.ToString());
+
+        player.Execute("click EventOption0");
+        player.Execute("show");
+        string shown = output.ToString();
+        Assert.Contains("text EventOutcome: You buy fresh food and the crew cheers.", shown);
+        Assert.Contains("text EventEffect0Text: -50$", shown);
+        Assert.Contains("text EventEffect1Text: Crew morale +5", shown);
+
+        // The close button hides popup 2.
+        output.GetStringBuilder().Clear();
+        player.Execute("click EventClose");
+        player.Execute("show");
+        Assert.DoesNotContain("text EventOutcome:", output.ToString());
+        Assert.DoesNotContain("text EventTitle:", output.ToString());
+    }
+
+    [Fact]
+    public void AHotkeyForcesItsEventForTheNextDay()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        player.Execute("key Alpha1");
+        player.Execute("wait 11");
+        player.Execute("show");
+
+        // 14002 is only ever forced (OnlyInChains): the hotkey's event, not the day's random one.
+        Assert.Contains("text EventTitle: A bottle drifts by with a message inside.", output.ToString());
+        Assert.Contains("text EventOption0Text: Read it", output.ToString());
+
+        // The popup's help button opens the events help at its first page.
+        output.GetStringBuilder().Clear();
+        player.Execute("click EventHelp");
+        player.Execute("wait 0.3");
+        player.Execute("show");
+        Assert.Contains("text HelpSubtitle: Events (1 of 2)", output.ToString());
+    }
+}

@@ -1,0 +1,416 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using Redmine.Net.Api;
+using Xunit;
+
+/// <summary>
+/// The meta part, through the start: main menu, new game, load and save screens, options, credits,
+/// bug reports, generic popups and the version string.
+/// </summary>
+public class MetaTests
+{
+    /// <summary>Past the splash (3 s) and the release notes of a first run.</summary>
+    static readonly string[] ToMenu = { "wait 4", "click CloseReleaseNotes", "wait 0.5" };
+
+    /// <summary>A captain named Ahab with a trait and his points, tutorial unchecked, then Play and the intro.</summary>
+    static readonly string[] NewGame =
+    {
+        "click NewGame", "wait 0.5", "click CharacterCreation", "type A", "type h", "type a", "type b",
+        "click SelectedTrait", "click Trait0", "click AssignTrait", "click SkillHuntingUp", "click SkillSailingUp",
+        "click Tutorial", "click Play", "wait 11", "wait 3",
+    };
+
+    static string NewFolder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "meta-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    static string RunIn(string dir, out Player player, params string[][] parts)
+    {
+        var output = new StringWriter();
+        player = new Player(output);
+        player.Start(dir);
+        foreach (string[] part in parts)
+            foreach (string c in part)
+                player.Execute(c);
+        return output.ToString();
+    }
+
+    static string RunIn(string dir, params string[][] parts)
+    {
+        Player player;
+        return RunIn(dir, out player, parts);
+    }
+
+    /// <summary>The text printed by the last `show`.</summary>
+    static string LastShow(string output)
+    {
+        int i = output.LastIndexOf("level: ", StringComparison.Ordinal);
+        return i < 0 ? "" : output.Substring(i);
+    }
+
+    // ---- 1. main menu and 10. generic popups
+
+    [Fact]
+    public void QuitAsksThroughThePopupAndEndsTheProgram()
+    {
+        Player player;
+        string output = RunIn(NewFolder(), out player, ToMenu, new[] { "click Quit", "wait 0.5", "show", "click PopupButton2", "wait 0.5", "show" });
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
+        Assert.Contains("PopupTitle: QuitGame", shows[shows.Length - 2]);
+        Assert.Contains("PopupButton1Text: OK", shows[shows.Length - 2]);
+        Assert.DoesNotContain("PopupTitle", shows[shows.Length - 1]);
+        Assert.False(player.Quit);
+
+        foreach (string c in new[] { "click Quit", "wait 0.5", "click PopupButton1", "wait 3" })
+            player.Execute(c);
+        Assert.True(player.Quit);
+    }
+
+    [Fact]
+    public void MenuItemsWaitForTheSplashAndTheReleaseNotes()
+    {
+        string output = RunIn(NewFolder(), new[] { "wait 1", "click NewGame", "wait 0.5", "show", "wait 3", "click NewGame", "wait 0.5", "show" });
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
+        // During the splash, and then behind the release notes, the menu takes no click.
+        Assert.DoesNotContain("PlayText", shows[shows.Length - 2]);
+        Assert.DoesNotContain("PlayText", shows[shows.Length - 1]);
+        Assert.Contains("ReleaseNotes: 1.0XX", shows[shows.Length - 1]);
+    }
+
+    [Fact]
+    public void HelpShowsItsPagesOneByOne()
+    {
+        string output = RunIn(NewFolder(), ToMenu, new[] { "click HelpButton", "wait 0.5", "show", "click HelpNext", "wait 0.3", "show", "click HelpClose", "wait 0.3", "show" });
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
+        Assert.Contains("HelpSubtitle: Reporting a bug", shows[shows.Length - 3]);
+        Assert.Contains("HelpSubtitle: The report window", shows[shows.Length - 2]);
+        Assert.DoesNotContain("HelpTitle", shows[shows.Length - 1]);
+    }
+
+    [Fact]
+    public void DeletingASaveAsksAndCallsTheLoadScreenBack()
+    {
+        string dir = NewFolder();
+        RunIn(dir, ToMenu, NewGame, new[] { "key Escape", "wait 0.5", "click SaveGame", "wait 0.5", "click NewSaveButton", "wait 0.5" });
+        string output = RunIn(dir, new[]
+        {
+            "wait 4", "click LoadGame", "wait 0.5", "click Delete0", "wait 0.5", "show",
+            "click PopupButton2", "wait 0.5", "show", "click Delete0", "wait 0.5", "click PopupButton1", "wait 0.5", "show",
+        });
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
+        Assert.Contains("PopupTitle: DeleteSaveGame", shows[shows.Length - 3]);
+        Assert.Contains("Slot0Name: Captain Ahab", shows[shows.Length - 2]);
+        Assert.DoesNotContain("Slot0Name", shows[shows.Length - 1]);
+        Assert.False(File.Exists(Path.Combine(dir, "Save_000.save")));
+    }
+
+    // ---- 2. new game
+
+    [Fact]
+    public void NewGameStartsInNantucketHarborAfterTheIntro()
+    {
+        string output = RunIn(NewFolder(), ToMenu, NewGame, new[] { "show" });
+        string last = LastShow(output);
+        Assert.StartsWith("level: Harbor", last);
+        Assert.Contains("Nantucket", last);
+    }
+
+    [Fact]
+    public void PlayIsRefusedWithoutAName()
+    {
+        string output = RunIn(NewFolder(), ToMenu, new[]
+        {
+            "click NewGame", "wait 0.5", "click SelectedTrait", "click Trait0", "click AssignTrait",
+            "click SkillHuntingUp", "click SkillSailingUp", "click Tutorial", "click Play", "wait 11", "show",
+        });
+        string last = LastShow(output);
+        Assert.StartsWith("level: MainMenu", last);
+        Assert.Contains("PlayText: Play", last);
+    }
+
+    // ---- 3. load and save
+
+    [Fact]
+    public void SavedGameIsListedWithItsMetaAndLoadsBack()
+    {
+        string dir = NewFolder();
+        string output = RunIn(dir, ToMenu, NewGame, new[]
+        {
+            "key Escape", "wait 0.5", "click SaveGame", "wait 0.5", "click NewSaveButton", "wait 0.5",
+            "click LoadGame", "wait 0.5", "show",
+        });
+        Assert.True(File.Exists(Path.Combine(dir, "Save_000.save")));
+        string list = LastShow(output);
+        Assert.Contains("Slot0Name: Captain Ahab", list);
+        Assert.Contains("Slot0Level: 1", list);
+        Assert.Contains("Slot0Place: Nantucket, 01/03/1846", list);
+
+        output = RunIn(dir, new[] { "wait 4", "click LoadGame", "wait 0.5", "click Slot0", "click LoadButton", "wait 3", "show" });
+        Assert.StartsWith("level: Harbor", LastShow(output));
+    }
+
+    [Fact]
+    public void OverwritingASaveAsksFirst()
+    {
+        string dir = NewFolder();
+        string output = RunIn(dir, ToMenu, NewGame, new[]
+        {
+            "key Escape", "wait 0.5", "click SaveGame", "wait 0.5", "click NewSaveButton", "wait 0.5",
+            "click SaveGame", "wait 0.5", "click Slot0", "click SaveButton", "wait 0.5", "show",
+        });
+        Assert.Contains("PopupTitle: OverwriteSaveGame", LastShow(output));
+        DateTime before = File.GetLastWriteTime(Path.Combine(dir, "Save_000.save"));
+
+        output = RunIn(dir, new[] { "wait 4", "click LoadGame", "wait 0.5", "show" });
+        Assert.DoesNotContain("Slot1Name", LastShow(output));
+        Assert.Equal(before, File.GetLastWriteTime(Path.Combine(dir, "Save_000.save")));
+    }
+
+    // ---- 4. options
+
+    [Fact]
+    public void ConfirmedOptionsAreKeptAcrossARestart()
+    {
+        string dir = NewFolder();
+        RunIn(dir, ToMenu, new[] { "click Options", "wait 0.5", "click MasterUp", "click VSyncOff", "click ConfirmOptions", "wait 0.5" });
+        Assert.Contains("\"MasterVolume\": 8", File.ReadAllText(Path.Combine(dir, "Config.txt")));
+
+        string output = RunIn(dir, new[] { "wait 4", "click Options", "wait 0.5", "show" });
+        string last = LastShow(output);
+        Assert.Contains("MasterValue: 8", last);
+        Assert.Contains("VSyncOffText: [Off]", last);
+    }
+
+    [Fact]
+    public void ClosedOptionsAreDropped()
+    {
+        string dir = NewFolder();
+        string output = RunIn(dir, ToMenu, new[]
+        {
+            "click Options", "wait 0.5", "click ConfirmOptions", "wait 0.5",
+            "click Options", "wait 0.5", "click MasterDown", "click CloseOptions", "wait 0.5",
+            "click Options", "wait 0.5", "show",
+        });
+        Assert.Contains("MasterValue: 7", LastShow(output));
+    }
+
+    // ---- 5. credits
+
+    [Fact]
+    public void CreditsShowAndGoBackToTheMenu()
+    {
+        string output = RunIn(NewFolder(), ToMenu, new[] { "click Credits", "wait 0.5", "show", "click CreditsBack", "wait 0.5", "show" });
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
+        Assert.Contains("CreditsBackText: Back", shows[shows.Length - 2]);
+        Assert.DoesNotContain("CreditsBack", shows[shows.Length - 1]);
+    }
+
+    // ---- 6. game over
+
+    [Fact]
+    public void GameOverShowsTheConditionAndTheCaptainThenLeadsToTheMenu()
+    {
+        string output = RunIn(NewFolder(), ToMenu, NewGame, new[]
+        {
+            "click SailAway", "wait 3", "menu GameOver Fire Game Over", "wait 1", "show",
+            "click GameOverQuit", "wait 3", "show",
+        });
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
+        string gameOver = shows[shows.Length - 2];
+        Assert.StartsWith("Navigation", gameOver);
+        Assert.Contains("GameOverDescription: The voyage ends: CaptainDies", gameOver);
+        Assert.Contains("GameOverCaptainName: Captain Ahab", gameOver);
+        Assert.Contains("GameOverCaptainTitle: The Coward Captain", gameOver);
+        Assert.StartsWith("MainMenu", shows[shows.Length - 1]);
+    }
+
+    // ---- 7. tutorial
+
+    /// <summary>As NewGame, with the tutorial left checked.</summary>
+    static readonly string[] TutorialGame =
+    {
+        "click NewGame", "wait 0.5", "click CharacterCreation", "type A", "type h", "type a", "type b",
+        "click SelectedTrait", "click Trait0", "click AssignTrait", "click SkillHuntingUp", "click SkillSailingUp",
+        "click Play", "wait 3",
+    };
+
+    [Fact]
+    public void TutorialStepsFollowWhatThePlayerDoes()
+    {
+        string output = RunIn(NewFolder(), ToMenu, TutorialGame, new[] { "show", "click TutorialNext", "wait 0.5", "show", "click Tavern", "wait 1", "show" });
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
+        Assert.Contains("TutorialTitle: Welcome to Nantucket", shows[shows.Length - 3]);
+        Assert.StartsWith("Harbor", shows[shows.Length - 3]);
+        Assert.Contains("TutorialTitle: The harbor", shows[shows.Length - 2]);
+        Assert.Contains("TutorialGoal0: Open the tavern", shows[shows.Length - 2]);
+        Assert.Contains("TutorialTitle: The tavern", shows[shows.Length - 1]);
+    }
+
+    [Fact]
+    public void EndingTheTutorialAsksThenStartsTheNewGame()
+    {
+        string dir = NewFolder();
+        string output = RunIn(dir, ToMenu, TutorialGame, new[] { "click TutorialEnd", "wait 0.5", "show", "click PopupButton1", "wait 12", "show" });
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
+        Assert.Contains("PopupTitle: EndTutorial", shows[shows.Length - 2]);
+        string last = shows[shows.Length - 1];
+        Assert.StartsWith("Harbor", last);
+        Assert.DoesNotContain("TutorialTitle", last);
+        Assert.True(File.Exists(Path.Combine(dir, "NewGame.dat")));
+    }
+
+    // ---- 8. bug report
+
+    [Fact]
+    public void BugReportIsZippedAndSentToTheTracker()
+    {
+        string store = NewFolder();
+        RedmineManager.StoreFolder = store;
+        try
+        {
+            RunIn(NewFolder(), ToMenu, new[]
+            {
+                "click BugReportButton", "wait 0.5", "click BugReport", "type S", "type i", "type n", "type k",
+                "click SendReport", "wait 2",
+            });
+            string issue = File.ReadAllText(Directory.GetFiles(Path.Combine(store, "issues")).Single());
+            Assert.Contains("[BUG] Player", issue);
+            Assert.Contains("Sink", issue);
+            Assert.Single(Directory.GetFiles(Path.Combine(store, "uploads")));
+        }
+        finally
+        {
+            RedmineManager.StoreFolder = null;
+        }
+    }
+
+    [Fact]
+    public void ReportLeftPendingIsSentWhenTheMenuLoads()
+    {
+        string store = NewFolder();
+        string dir = NewFolder();
+        // What a report cut off before its zip leaves: both folders (made when it began) and its log.
+        Directory.CreateDirectory(Path.Combine(dir, "Reports"));
+        Directory.CreateDirectory(Path.Combine(dir, "ReportsTemp_20240101_120000"));
+        File.WriteAllText(Path.Combine(dir, "ReportsTemp_20240101_120000", "LogFile.txt"), "log");
+        RedmineManager.StoreFolder = store;
+        try
+        {
+            RunIn(dir, new[] { "wait 2" });
+            string issue = File.ReadAllText(Directory.GetFiles(Path.Combine(store, "issues")).Single());
+            Assert.Contains("[BUG] Anonymous", issue);
+            Assert.False(Directory.Exists(Path.Combine(dir, "ReportsTemp_20240101_120000")));
+        }
+        finally
+        {
+            RedmineManager.StoreFolder = null;
+        }
+    }
+
+    // ---- 9. stats and version
+
+    [Fact]
+    public void PlayingTimeCountsInTheHarborButNotInTheMenu()
+    {
+        RunIn(NewFolder(), ToMenu, new[] { "wait 3" });
+        Assert.Equal(0, UnityEngine.Object.FindObjectOfType<LevelManager>().gameDB.Stats.PlayingSeconds);
+
+        RunIn(NewFolder(), ToMenu, NewGame, new[] { "wait 5" });
+        Assert.InRange(UnityEngine.Object.FindObjectOfType<LevelManager>().gameDB.Stats.PlayingSeconds, 5, 12);
+    }
+
+
+    static string[] Unlocked()
+    {
+        return Enum.GetNames(typeof(AchievementsManager.AchievementType))
+            .Where(a => { bool done; return Steamworks.SteamUserStats.GetAchievement(a, out done) && done; }).ToArray();
+    }
+
+    /// <summary>
+    /// A day at sea fires DateChanged, whose MasterOfMigrations rule (no whale area left hidden)
+    /// holds in the shipped new game; in ironman the unlock goes to Steam and its store comes back
+    /// as UserAchievementStored_t, which AchievementsManager logs. Outside ironman nothing unlocks.
+    /// </summary>
+    [Fact]
+    public void AnIronmanDayAtSeaUnlocksAndStoresAnAchievementThroughSteam()
+    {
+        string[] ironman = NewGame.SelectMany(c => c == "click Tutorial" ? new[] { c, "click Ironman" } : new[] { c }).ToArray();
+        var stored = new System.Collections.Generic.List<string>();
+        UnityEngine.Application.LogCallback onLog = (text, trace, type) => { if (text.StartsWith("Achievement '")) stored.Add(text); };
+        UnityEngine.Application.logMessageReceived += onLog;
+        Steamworks.SteamUserStats.ResetAllStats(true);
+        try
+        {
+            Player player;
+            RunIn(NewFolder(), out player, ToMenu, NewGame, new[] { "click SailAway", "wait 3", "wait 12" });
+            Assert.Equal(2, LevelManager.Instance.gameDB.CurrentTime.Day);
+            Assert.Empty(Unlocked());
+            Assert.Empty(stored);
+
+            RunIn(NewFolder(), out player, ToMenu, ironman, new[] { "click SailAway", "wait 3" });
+            GameDB db = LevelManager.Instance.gameDB;
+            Assert.Equal(LevelManager.LevelType.Navigation, LevelManager.Instance.CurrentLevelType);
+            Assert.Equal(1, db.CurrentTime.Day);
+            Assert.Empty(Unlocked());
+            Assert.DoesNotContain(db.Modifiers.Modifiers, m => !m.Visible && ModifierInfo.IsWhalingArea(m.Type));
+
+            player.Execute("wait 12");
+            Assert.Equal(2, db.CurrentTime.Day);
+            Assert.Equal(new[] { "MasterOfMigrations" }, Unlocked());
+            // Every AchievementsManager of the process's earlier runs still holds its Steam callback.
+            Assert.Equal(new[] { "Achievement 'MasterOfMigrations' unlocked!" }, stored.Distinct());
+        }
+        finally
+        {
+            UnityEngine.Application.logMessageReceived -= onLog;
+            Steamworks.SteamUserStats.ResetAllStats(true);
+        }
+    }
+
+    /// <summary>
+    /// Sailing towards Peterhead posts ShipMoved at each physics step, whose miles the day's
+    /// DateChanged adds to Steam's MilesNavigated stat; the StatChanged that follows unlocks
+    /// Circumnavigation once the stat (kept on Steam from earlier voyages) reaches MilesForWorldTour.
+    /// </summary>
+    [Fact]
+    public void SailingADayAddsItsMilesOnSteamAndCompletesTheWorldTour()
+    {
+        string[] ironman = NewGame.SelectMany(c => c == "click Tutorial" ? new[] { c, "click Ironman" } : new[] { c }).ToArray();
+        try
+        {
+            Player player;
+            RunIn(NewFolder(), out player, ToMenu);
+            Steamworks.SteamUserStats.ResetAllStats(true);
+            Steamworks.SteamUserStats.SetStat("MilesNavigated", 21599);
+
+            foreach (string c in ironman.Concat(new[] { "click SailAway", "wait 3" }))
+                player.Execute(c);
+            Assert.Equal(1, LevelManager.Instance.gameDB.CurrentTime.Day);
+            Assert.DoesNotContain("Circumnavigation", Unlocked());
+
+            player.Execute("click Peterhead");
+            player.Execute("wait 12");
+            Assert.Equal(2, LevelManager.Instance.gameDB.CurrentTime.Day);
+            int miles;
+            Steamworks.SteamUserStats.GetStat("MilesNavigated", out miles);
+            Assert.InRange(miles, 21600, 21599 + 24 * 20);
+            Assert.Contains("Circumnavigation", Unlocked());
+        }
+        finally
+        {
+            Steamworks.SteamUserStats.ResetAllStats(true);
+        }
+    }
+
+    [Fact]
+    public void VersionStringShowsInTheMenu()
+    {
+        string output = RunIn(NewFolder(), ToMenu, new[] { "show" });
+        Assert.Contains("VersionText: Nantucket 1.0XX", LastShow(output));
+    }
+}
