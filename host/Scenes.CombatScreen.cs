@@ -314,9 +314,15 @@ namespace Host
             foreach (NewCombatStatusSpec.StatusType type in Enum.GetValues(typeof(NewCombatStatusSpec.StatusType)))
                 single.StatusElements.Add(new StatusGUIElements { Status2 = type, StatusString = type.ToString(), IconColor = Color.white, OverlayColor = Color.white });
             var dice = new List<DiceGUIElements>();
+            var switchers = new List<DiceSwitcherInfo>();
             foreach (NewCombatDice.FaceType type in Enum.GetValues(typeof(NewCombatDice.FaceType)))
+            {
                 dice.Add(new DiceGUIElements { FaceType2 = type });
+                // The dice switchers' shader flag of each face, as the harbor's singleton holds them.
+                switchers.Add(new DiceSwitcherInfo { Side = type, SideParamName = "_" + type });
+            }
             single.DiceElements = dice.ToArray();
+            single.DiceSwitchers = switchers.ToArray();
             var conditions = new List<RandomConditionGUIElements>();
             foreach (NewCombatConditionSpec.ConditionType type in Enum.GetValues(typeof(NewCombatConditionSpec.ConditionType)))
                 conditions.Add(new RandomConditionGUIElements { Condition2 = type });
@@ -378,16 +384,21 @@ namespace Host
             actorName.GUIType = Combat2GUIManager.CombatGUIType.ActorName;
             actorName.UIIndex = slot;
 
-            CsText(gui, card, name + "Health", Combat2GUIManager.CombatGUIType.ActorHealth, slot, new Vector3(-0.6f, -0.9f, 0));
             CsText(gui, card, name + "Level", Combat2GUIManager.CombatGUIType.ActorLevel, slot, new Vector3(0.6f, -0.9f, 0));
-            GameObject bar = CsChild(card, name + "HealthBar", new Vector3(-0.9f, 0, 0));
-            bar.AddComponent<SpriteRenderer>();
-            bar.AddComponent<VertScaleSliceController>();
-            CombatHealthBarGUIComponent health = bar.AddComponent<CombatHealthBarGUIComponent>();
-            health.Manager = gui;
-            health.UIHealthBarObject = bar;
-            health.GUIType = Combat2GUIManager.CombatGUIType.ActorHealthBar;
-            health.UIIndex = slot;
+            // A whaleboat's card is a deployment slot: whaleboats have no health (nothing sets their
+            // HP, their tooltip shows no stats), so their card holds no health text or bar.
+            if (category != NewCombatActorSpec.ActorCategory.Boat)
+            {
+                CsText(gui, card, name + "Health", Combat2GUIManager.CombatGUIType.ActorHealth, slot, new Vector3(-0.6f, -0.9f, 0));
+                GameObject bar = CsChild(card, name + "HealthBar", new Vector3(-0.9f, 0, 0));
+                bar.AddComponent<SpriteRenderer>();
+                bar.AddComponent<VertScaleSliceController>();
+                CombatHealthBarGUIComponent health = bar.AddComponent<CombatHealthBarGUIComponent>();
+                health.Manager = gui;
+                health.UIHealthBarObject = bar;
+                health.GUIType = Combat2GUIManager.CombatGUIType.ActorHealthBar;
+                health.UIIndex = slot;
+            }
             CsSprite(gui, card, name + "Image", Combat2GUIManager.CombatGUIType.ActorImage, slot, Vector3.zero, false);
             for (int side = 0; side < 6; side++)
             {

@@ -27,6 +27,7 @@ namespace Host
             { "Crew", "MemberName:Text MemberLevel:Text MemberWorkingSkill:Sprite MemberHealth:HealthBar Class:Text HP:Text WorkingSkillName:Text WorkingSkillValue:Text Morale:Text Lay:Text Object:Sprite Trait:Sprite Modifier:Sprite Skill:Sprite SwitchUISprite:Sprite DiceSprite:Sprite PromoteSkillsSprite:Sprite PromoteSkillsText:Text DiceFace:Sprite DiceValue:Text DiceValueBack:Sprite Level:Text NationalityIcon:Sprite WorkingSkillChangeIcon:Sprite HPChangeIcon:Sprite MemberBack:Sprite ObjectSlot:Sprite SkillSlot:Sprite ObjectNotification:Sprite MemberOverlay:Sprite TraitScrollIcon:Sprite XPBar:HealthBar XPText:Text CrewNotification:Sprite PanelComplete:Sprite PanelEmpty:Sprite" },
             { "Ship", "ShipType:Text Speed:Text Hull:Text Morale:Text Crew:Text ShipName:Text CargoNumber:Text CargoLeft:Text TabSprite:Sprite HourglassIcon:Sprite CloseIcon:Sprite ExpandSprite:Sprite CargoIcon:Sprite RationingIcon:Sprite CargoCurrent:Text CargoTotal:Text HullCompact:Text ShipIcon:Sprite ShipQualityIcon:Sprite HullChangeIcon:Sprite DeliveryCargoNumber:Text ExpandText:Text ExpandOverlay:Sprite HelpIcon:Sprite StatusIcon:Sprite ResourceNotification:Sprite" },
             { "Skills", "WorkingSkillName:Text WorkingSkillIcon:Sprite ClassIcon:Sprite SkillIcon:Sprite SkillActiveBorder:Sprite SkillName:Text SkillDescription:Text UnlockBorder:Sprite UnlockText:Text CabinBoyUpgradeBorder:Sprite WorkingSkillBorder:Sprite CloseIcon:Sprite SubSkillLeftIcon:Sprite SubSkillRightIcon:Sprite BranchName:Text BranchIcon:Sprite ClassChoiceIcon:Sprite CabinBoyUpgradeText:Text PointsLeft:Text HelpIcon:Sprite" },
+            { "PostQuest", "QuestTitle:Text QuestImage:Sprite QuestDescription:Text ObjectName:Text ObjectImage:Sprite ObjectDescription:Text CloseBack:Sprite CloseText:Text" },
             { "Inventory", "ObjectIcon:Sprite ObjectSubIconLeft:Sprite ObjectSubIconRight:Sprite ObjectName:Text ObjectDescription:Text AssignBack:Sprite AssignText:Text CloseIcon:Sprite HelpIcon:Sprite" },
         };
 
@@ -184,6 +185,8 @@ namespace Host
                 if (city.GetComponent<TooltipCityComponent>() == null)
                     city.gameObject.AddComponent<TooltipCityComponent>();
 
+            BuildQuestRoutesAndPostQuest(r, singletons.transform, guiCamera, registered);
+
             root.SetActive(true);
             crew.gameObject.SetActive(false);
             // The panels hear the level's loading and unloading as the scene's objects did.
@@ -193,6 +196,37 @@ namespace Host
                 levelObject.RegisteredToLevelLoaded.AddRange(registered);
                 levelObject.RegisteredToLevelUnloaded.AddRange(registered);
             }
+        }
+
+        /// <summary>
+        /// The routes that quests draw on the sea map (a free ShipwreckRouteComponent is claimed by
+        /// a delivery, a shipwreck or the main quest), and the post-quest screen that a finished
+        /// story quest opens with its rewarded object (the quest state handlers and the cutscenes
+        /// hand it the quest).
+        /// </summary>
+        static void BuildQuestRoutesAndPostQuest(Transform r, Transform singletons, Camera guiCamera, List<GameObject> registered)
+        {
+            GameObject routes = CrewNode("QuestRoutes", r);
+            for (int i = 0; i < 4; i++)
+                CrewNode("QuestRoute" + i, routes.transform).AddComponent<ShipwreckRouteComponent>();
+
+            if (UnityEngine.Object.FindObjectOfType<PostQuestGUISingleton>() == null)
+            {
+                PostQuestGUISingleton art = CrewNode("PostQuestGUISingleton", singletons).AddComponent<PostQuestGUISingleton>();
+                art.CloseActive = Art("PostQuest/CloseActive");
+                art.CloseInactive = Art("PostQuest/CloseInactive");
+                art.CloseColorActive = Color.white;
+                art.CloseColorInactive = Color.gray;
+            }
+            PostQuestGUIManager postQuest = CrewManager<PostQuestGUIManager>(r, "PostQuestGUI", guiCamera, registered);
+            postQuest.simEventManager = UnityEngine.Object.FindObjectOfType<SimulationEventManager>();
+            postQuest.questMapManager = UnityEngine.Object.FindObjectOfType<QuestMapManager>();
+            postQuest.MainGUIObject = CrewNode("PostQuestGUIContent", postQuest.transform);
+            CrewPanel(postQuest, "PostQuest", typeof(PostQuestGUIManager.PostQuestGUIType), n => postQuest.MainGUIObject.transform);
+            postQuest.MainGUIObject.SetActive(false);
+            CutsceneManager cutscenes = UnityEngine.Object.FindObjectOfType<CutsceneManager>();
+            if (cutscenes != null)
+                cutscenes.PostQuestManager = postQuest;
         }
 
         static SkillsGUIManager CrewSkills(Transform r, string name, Camera camera, List<GameObject> registered, int person, SkillsGUIManager.SkillsGUIState state)

@@ -603,6 +603,7 @@ public class NavigationCombatManager : MonoBehaviour {
         combatItem.IDModifier = IDModifier;
         combatItem.IDQuest = IDQuest;
         LevelManager.Instance.gameDB.CombatHistory.Combats.Add(combatItem);
+        simEventManager.Fire(BaseSimulationEventManager.Slot.CombatFinished);
 
         simEventManager.Fire(SimulationEventsDB.Events.NavigationRefresh);
 

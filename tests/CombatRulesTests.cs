@@ -105,6 +105,11 @@ public class CombatRulesTests
         NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
         GameDB gameDB = LevelManager.Instance.gameDB;
         int combatsBefore = gameDB.CombatHistory.Combats.Count;
+        // The listeners of CombatFinished (achievements, pirates, music) read the last combat in
+        // the history: the event comes once, after the combat is written there.
+        var historyOnFinished = new System.Collections.Generic.List<int>();
+        Object.FindObjectOfType<SimulationEventManager>().RegisterTo(() => historyOnFinished.Add(gameDB.CombatHistory.Combats.Count),
+            BaseSimulationEventManager.Slot.CombatFinished);
 
         player.Execute("click Retreat");
         player.Execute("wait 0.5");
@@ -124,6 +129,7 @@ public class CombatRulesTests
         player.Execute("wait 0.5");
         player.Execute("click PostCombatClose");
         Assert.Equal(combatsBefore + 1, gameDB.CombatHistory.Combats.Count);
+        Assert.Equal(new[] { combatsBefore + 1 }, historyOnFinished);
         CombatItem item = gameDB.CombatHistory.Combats.Last();
         Assert.Equal(NewCombatManager.CombatResult.Escape, item.Outcome2);
         Assert.Empty(item.DeadActors2);

@@ -67,8 +67,33 @@ public class CombatScreenTests
         // Each card shows its actor's die, a button per side.
         Assert.Contains("CrewMemberCard0DiceSide5", shown);
         Assert.Contains("SeaCreatureCard0DiceSide0", shown);
-        // Cards without an actor are hidden.
+        // Cards without an actor are hidden; a whaleboat's card, a deployment slot, shows no health.
         Assert.DoesNotContain("SeaCreatureCard1Button", shown);
+        Assert.DoesNotContain("BoatCard0Health", shown);
+    }
+
+    [Fact]
+    public void TheCrewPanelAtSeaShowsTheDiceWithTheCombatScreensLooks()
+    {
+        var output = new StringWriter();
+        Player player = Play.Start(output);
+        Cheats.HireMember("Harpooner");
+        Assert.True(LevelManager.Instance.LoadSaveManager.SwitchLevel(LevelManager.LevelType.Navigation));
+        player.Frames(10);
+        EngineLoop.ScriptErrors.Clear();
+
+        // The captain's and the crew member's dice buttons take the dice switchers of each face.
+        player.Execute("click CaptainWidgetButton");
+        player.Execute("wait 0.5");
+        player.Execute("click CaptainDiceSwitcherButton0");
+        player.Execute("click CaptainSwitchUI");
+        player.Execute("wait 0.5");
+        player.Execute("click CrewMember0");
+        player.Execute("wait 0.5");
+        player.Execute("click CrewDiceButton");
+        player.Execute("wait 0.5");
+        Assert.Contains("CrewDiceButton", Shown(player, output));
+        Assert.DoesNotContain(EngineLoop.ScriptErrors, e => e.StackTrace.Contains("UpdateDiceButton") || e.StackTrace.Contains("UpdateDiceSwitcher"));
     }
 
     [Fact]

@@ -216,6 +216,16 @@ public class NavigationTests
         Assert.Equal(PirateBehaviour.PirateStatus.Chasing, pirate.CurrentStatus);
         Assert.True(pirate.CollidedInLastChase);
         Assert.True(Vector2.Distance(pirate.Position, DBUtils.Instance.ShipNavigation.transform.position) < 1f);
+
+        // The contact raises the pirates' collision event; fighting them off hands the combat on.
+        string contact = Run(player, output, "wait 0.5", "show");
+        Assert.Contains("text EventTitle: A pirate ship runs alongside and her crew readies the boarding hooks.", contact);
+        Assert.Contains("text EventOption0Text: Fight them off", contact);
+        string outcome = Run(player, output, "click EventOption0", "wait 0.5", "show");
+        Assert.Contains("text EventOutcome: The pirates board and the crew takes up arms.", outcome);
+        Assert.Contains("text EventEffect0Text: Combat with <color=red>Pirate</color>", outcome);
+        string combat = Run(player, output, "click EventClose", "wait 1", "show");
+        Assert.Contains("text Phase: Deployment", combat);
     }
 
     [Fact]
