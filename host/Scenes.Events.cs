@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -29,6 +30,8 @@ namespace Host
 
             EventsData data = BuildEventsData(root.transform);
             EventsGUIManager gui = BuildEventsGUI(root.transform);
+            if (level == Navigation)
+                EventsOnNavigationGUICamera(gui);
 
             var managerObject = EventsChild(root.transform, "Events2Manager");
             var manager = managerObject.AddComponent<Events2Manager>();
@@ -191,6 +194,23 @@ namespace Host
                 if (target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null) != null)
                     return name;
             return null;
+        }
+
+        /// <summary>
+        /// At sea the map camera follows the ship: the popups stand with the other GUI components,
+        /// on the GUI layer in front of the GUI camera.
+        /// </summary>
+        static void EventsOnNavigationGUICamera(EventsGUIManager gui)
+        {
+            Camera guiCamera = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.cullingMask == 1 << NavUILayer);
+            if (guiCamera == null)
+                return;
+            gui.transform.position = NavGUIOrigin;
+            foreach (Transform t in gui.GetComponentsInChildren<Transform>(true))
+                t.gameObject.layer = NavUILayer;
+            gui.GUILayer = 1 << NavUILayer;
+            gui.Cameras.Clear();
+            gui.Cameras.Add(guiCamera);
         }
 
         static EventsGUIManager BuildEventsGUI(Transform parent)

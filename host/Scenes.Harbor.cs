@@ -73,6 +73,7 @@ namespace Host
             coordinator.ShipUpgradesGUI = BuildShipUpgrades(r, camera, coordinator.ShipwrightGUI);
             BuildHarborQuests(r).Pathfinding = pathfinding;
             BuildHarborTooltips(r, camera);
+            AddNavReport(r, camera);
 
             root.SetActive(true);
 

@@ -30,6 +30,8 @@ namespace Host
 
         static readonly List<GameObject> navLevelLoaded = new List<GameObject>();
 
+        static partial void AddNavReport(Transform r, Camera camera);
+
         static partial void BuildNavigation()
         {
             navLevelLoaded.Clear();
@@ -1121,6 +1123,80 @@ namespace Host
         static void NavGUI(GUIComponent comp, GUIManager manager)
         {
             comp.Manager = manager;
+        }
+
+        /// <summary>
+        /// The navigation report of the Harbor level (called from BuildHarbor): its singleton, the
+        /// oil price manager it hands the sold barrels to, and NavReportGUIManager with its window:
+        /// the captain's portrait, name, level, health, traits (with their scroll buttons) and
+        /// states, a row per crew slot, the cargo sold and the lays, the news, and the close and
+        /// help buttons.
+        /// </summary>
+        static partial void AddNavReport(Transform r, Camera camera)
+        {
+            NavReportGUISingleton look = Node("NavReportGUISingleton", r).AddComponent<NavReportGUISingleton>();
+            look.CloseActiveColor = Color.white;
+            look.CloseInactiveColor = Color.gray;
+            look.NotificationGUIElements = new List<HarborNotificationGUIElements> {
+                new HarborNotificationGUIElements { Type = HarborNotification.HarborNotificationType.UpgradeReadyToInstall, BaseText = "An upgrade is ready to be installed at the shipwright.", HighPriority = true },
+            };
+            Node("OilPriceManagerHarbor", r).AddComponent<OilPriceManagerHarbor>();
+
+            NavReportGUIManager m = Manager<NavReportGUIManager>(r, "NavReportGUIManager", camera);
+            m.TraitSlots = 3;
+            GameObject window = Node("NavReportWindow", m.transform);
+            window.SetActive(false);
+            m.GUIObjects = new[] { window };
+            Transform w = window.transform;
+            ReportComp<NavReportSpriteGUIComponent>(w, "ReportCaptainPortrait", m, NavReportGUIManager.NavReportGUIType.CaptainPortrait, 0);
+            ReportComp<NavReportTextGUIComponent>(w, "ReportCaptainName", m, NavReportGUIManager.NavReportGUIType.CaptainName, 0);
+            ReportComp<NavReportTextGUIComponent>(w, "ReportCaptainLevel", m, NavReportGUIManager.NavReportGUIType.CaptainLevel, 0);
+            ReportComp<NavReportHealthBarGUIComponent>(w, "ReportCaptainHealth", m, NavReportGUIManager.NavReportGUIType.CaptainHealthBar, 0);
+            for (int i = 0; i < m.TraitSlots; i++)
+                ReportComp<NavReportSpriteGUIComponent>(w, "ReportCaptainTrait" + i, m, NavReportGUIManager.NavReportGUIType.CaptainTrait, i);
+            for (int i = 0; i < 3; i++)
+                ReportComp<NavReportSpriteGUIComponent>(w, "ReportCaptainState" + i, m, NavReportGUIManager.NavReportGUIType.CaptainModifier, i);
+            for (int i = 0; i < 2; i++)
+            {
+                Comp<NavReportButtonGUIComponent>(w, "ReportTraitScroll" + i, m, NavReportGUIManager.NavReportGUIType.TraitScrollButton, i, true);
+                ReportComp<NavReportSpriteGUIComponent>(w, "ReportTraitScrollIcon" + i, m, NavReportGUIManager.NavReportGUIType.TraitScrollIcon, i);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                Comp<NavReportSpriteGUIComponent>(w, "ReportCrewSkill" + i, m, NavReportGUIManager.NavReportGUIType.CrewSkillIcon, i, false, typeof(TooltipCrewComponent));
+                ReportComp<NavReportTextGUIComponent>(w, "ReportCrewName" + i, m, NavReportGUIManager.NavReportGUIType.CrewName, i);
+                ReportComp<NavReportTextGUIComponent>(w, "ReportCrewLevel" + i, m, NavReportGUIManager.NavReportGUIType.CrewLevel, i);
+                ReportComp<NavReportSpriteGUIComponent>(w, "ReportCrewLevelBack" + i, m, NavReportGUIManager.NavReportGUIType.CrewLevelBack, i);
+                ReportComp<NavReportHealthBarGUIComponent>(w, "ReportCrewHealth" + i, m, NavReportGUIManager.NavReportGUIType.CrewHealthBar, i);
+                ReportComp<NavReportTextGUIComponent>(w, "ReportCrewNews" + i, m, NavReportGUIManager.NavReportGUIType.CrewNewsText, i);
+                ReportComp<NavReportSpriteGUIComponent>(w, "ReportCrewNewsBack" + i, m, NavReportGUIManager.NavReportGUIType.CrewNewsPriorityImage, i);
+            }
+            ReportComp<NavReportTextGUIComponent>(w, "ReportBlubber", m, NavReportGUIManager.NavReportGUIType.BlubberAmount, 0);
+            ReportComp<NavReportTextGUIComponent>(w, "ReportBlubberCash", m, NavReportGUIManager.NavReportGUIType.BlubberCash, 0);
+            ReportComp<NavReportTextGUIComponent>(w, "ReportOil", m, NavReportGUIManager.NavReportGUIType.OilAmount, 0);
+            ReportComp<NavReportTextGUIComponent>(w, "ReportOilCash", m, NavReportGUIManager.NavReportGUIType.OilCash, 0);
+            ReportComp<NavReportTextGUIComponent>(w, "ReportTotalCash", m, NavReportGUIManager.NavReportGUIType.TotalCash, 0);
+            ReportComp<NavReportTextGUIComponent>(w, "ReportCaptainLay", m, NavReportGUIManager.NavReportGUIType.CaptainLay, 0);
+            ReportComp<NavReportTextGUIComponent>(w, "ReportCrewLay", m, NavReportGUIManager.NavReportGUIType.CrewLay, 0);
+            for (int i = 0; i < 4; i++)
+            {
+                ReportComp<NavReportTextGUIComponent>(w, "ReportNews" + i, m, NavReportGUIManager.NavReportGUIType.NewsText, i);
+                ReportComp<NavReportSpriteGUIComponent>(w, "ReportNewsBack" + i, m, NavReportGUIManager.NavReportGUIType.NewsPriorityImage, i);
+            }
+            Comp<NavReportButtonGUIComponent>(w, "ReportClose", m, NavReportGUIManager.NavReportGUIType.CloseButton, 0, true);
+            ReportComp<NavReportSpriteGUIComponent>(w, "ReportCloseBack", m, NavReportGUIManager.NavReportGUIType.CloseSprite, 0);
+            ReportComp<NavReportTextGUIComponent>(w, "ReportCloseText", m, NavReportGUIManager.NavReportGUIType.CloseText, 0).Change("Continue");
+            Comp<NavReportButtonGUIComponent>(w, "ReportHelp", m, NavReportGUIManager.NavReportGUIType.HelpButton, 0, true);
+            ReportComp<NavReportSpriteGUIComponent>(w, "ReportHelpIcon", m, NavReportGUIManager.NavReportGUIType.HelpSprite, 0);
+        }
+
+        /// <summary>A component of the report that only shows; its text or sprite holder carries its name.</summary>
+        static T ReportComp<T>(Transform parent, string name, GUIManager manager, NavReportGUIManager.NavReportGUIType type, int index) where T : GUIComponent
+        {
+            T c = Comp<T>(parent, name, manager, type, index, false);
+            foreach (var f in typeof(T).GetFields().Where(f => f.FieldType == typeof(GameObject)))
+                ((GameObject)f.GetValue(c)).name = name;
+            return c;
         }
     }
 }

@@ -13,6 +13,12 @@ public class HarborNotificationsHandler : MonoBehaviour
 
 	private readonly int tp_HARBORNOTIFICATION_00 = "HARBORNOTIFICATION_00".GetHashCode();
 
+	/// <summary>
+	/// Set when the ship enters a harbour from the sea: the Harbor level that loads next opens the
+	/// navigation report (a new game's or a loaded game's harbour does not).
+	/// </summary>
+	public static bool ArrivedFromSea;
+
 	void OnLevelLoaded()
 	{
 		notifications.Clear();
@@ -22,6 +28,11 @@ public class HarborNotificationsHandler : MonoBehaviour
 			n.Type = HarborNotification.HarborNotificationType.UpgradeReadyToInstall;
 			n.Building = HarborBackgroundController.HarborItem.Shipwright;
 			notifications.Add(n);
+		}
+		if (ArrivedFromSea)
+		{
+			ArrivedFromSea = false;
+			FindObjectOfType<HarborEventManager>().Fire(HarborEventManager.HarborGUIType.DEF_NAV_REPORT);
 		}
 	}
 

@@ -380,6 +380,7 @@ public class ShipNavigation : MonoBehaviour
 		}
 		gameDB.CurrentCity = CurrentCity.City;
 		Singleton<DBUtils>.Instance.OnEnterHarbor();
+		HarborNotificationsHandler.ArrivedFromSea = true;
 		Singleton<LevelManager>.Instance.SwitchLevel(LevelManager.LevelType.Harbor);
 	}
 

@@ -252,7 +252,7 @@ public class HarborTests
     }
 
     [Fact]
-    public void TheJobsBoardListsTheCitysDeliveryAndAcceptingItLoadsTheCargo()
+    public void TheJobsBoardListsTheCitysDeliveryAndDockingAtItsDestinationSucceedsIt()
     {
         var output = new StringWriter();
         UnityEngine.Random.InitState(3);   // a month whose roll offers a delivery in Nantucket
@@ -274,5 +274,24 @@ public class HarborTests
         Run(player, output, "click Accept0", "wait 0.5");
         Assert.Single(db.ActiveQuests.AcceptedQuests);
         Assert.Equal(cargo + delivery.Amount, db.Ship.Delivery);
+
+        // At sea the quest goes on; docking in the destination's harbour succeeds it, takes the
+        // cargo off the ship and frees the route drawn for it.
+        Assert.Equal(CityDB.CityID.Peterhead, delivery.Destination);
+        string sea = Run(player, output, "click JobsClose", "wait 0.5", "click SailAway", "wait 1", "show");
+        Assert.DoesNotContain("error", sea);
+        db = LevelManager.Instance.gameDB;
+        quest = db.ActiveQuests.Quests.Single(q => q.ID == quest.ID);
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ShipwreckRouteComponent>(), r => r.OwnerID == quest.ID);
+        string docked = Run(player, output, "click Peterhead", "wait 4", "show");
+        Assert.Contains("text Option1: Enter the harbor", docked);
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, quest.Status);
+        Assert.True(db.ActiveQuests.Deliveries.Single(d => d.ID == quest.IDRef).Redeemed);
+        Assert.Equal(cargo, db.Ship.Delivery);
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ShipwreckRouteComponent>(), r => r.OwnerID == quest.ID);
+        string harbour = Run(player, output, "click Option1", "wait 3", "show");
+        Assert.Contains("text UITextCity: Peterhead", harbour);
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, LevelManager.Instance.gameDB.ActiveQuests.Quests.Single(q => q.ID == quest.ID).Status);
     }
 }

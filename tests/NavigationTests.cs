@@ -229,6 +229,30 @@ public class NavigationTests
     }
 
     [Fact]
+    public void ArrivalInAHarbourOpensTheNavReportWhoseCloseInstallsTheUpgradeResearchedThere()
+    {
+        var output = new StringWriter();
+        Player player = AtSea(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        int hold = db.Ship.UpgradeLevels[(int)ShipsDB.ShipUpgradeType.Hold];
+        db.Ship.CurrentResearches.Add(new ResearchingUpgrade { Upgrade = ShipsDB.ShipUpgradeType.Hold, City = CityDB.CityID.Peterhead, StartDate = new TimeStamp(1, 1, 1845) });
+
+        // Entering the harbour from the sea opens the report on the harbour's news.
+        Run(player, output, "click Peterhead", "wait 12");
+        string report = Run(player, output, "click Option1", "wait 1", "show");
+        Assert.Contains("level: Harbor", report);
+        Assert.Contains("text ReportCaptainName: Ahab", report);
+        Assert.Contains("text ReportNews0: An upgrade is ready to be installed at the shipwright.", report);
+        Assert.Contains("ReportClose", report);
+
+        // Closing it installs the upgrade researched in this harbour.
+        string closed = Run(player, output, "click ReportClose", "wait 0.5", "show");
+        Assert.DoesNotContain("text ReportCaptainName", closed);
+        Assert.Equal(hold + 1, db.Ship.UpgradeLevels[(int)ShipsDB.ShipUpgradeType.Hold]);
+        Assert.Empty(db.Ship.CurrentResearches);
+    }
+
+    [Fact]
     public void ADamagedShipRaisesANotificationThatARepairRemovesAndAClickMarksSeen()
     {
         var output = new StringWriter();
