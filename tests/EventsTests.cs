@@ -1,3 +1,4 @@
+using System.Linq;
 using System.IO;
 using Host;
 using UnityEngine;
@@ -14,12 +15,7 @@ using Xunit;
 public class EventsTests
 {
     static readonly string[] NewGameAtSea =
-    {
-        "wait 4", "click CloseReleaseNotes", "wait 0.5",
-        "click NewGame", "wait 0.5", "click CharacterCreation", "type A", "type h",
-        "click SelectedTrait", "click Trait0", "click AssignTrait", "click SkillHuntingUp", "click SkillSailingUp",
-        "click Tutorial", "click Play", "wait 14", "click SailAway", "wait 1",
-    };
+        Play.ToMenu.Concat(Play.NewGame).Concat(new[] { "click SailAway", "wait 1" }).ToArray();
 
     static Player StartAtSea(StringWriter output)
     {

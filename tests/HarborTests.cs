@@ -15,13 +15,7 @@ public class HarborTests
     /// As a player starts: past the splash and the release notes, a new game (a captain named Ah
     /// with a trait and his points, the tutorial unchecked), Play and the intro, into Nantucket.
     /// </summary>
-    static readonly string[] NewGame =
-    {
-        "wait 4", "click CloseReleaseNotes", "wait 0.5",
-        "click NewGame", "wait 0.5", "click CharacterCreation", "type A", "type h",
-        "click SelectedTrait", "click Trait0", "click AssignTrait", "click SkillHuntingUp", "click SkillSailingUp",
-        "click Tutorial", "click Play", "wait 14",
-    };
+    static readonly string[] NewGame = Play.ToMenu.Concat(Play.NewGame).ToArray();
 
     static Player InHarbor(StringWriter output)
     {

@@ -11,16 +11,8 @@ using Xunit;
 /// </summary>
 public class MetaTests
 {
-    /// <summary>Past the splash (3 s) and the release notes of a first run.</summary>
-    static readonly string[] ToMenu = { "wait 4", "click CloseReleaseNotes", "wait 0.5" };
-
-    /// <summary>A captain named Ahab with a trait and his points, tutorial unchecked, then Play and the intro.</summary>
-    static readonly string[] NewGame =
-    {
-        "click NewGame", "wait 0.5", "click CharacterCreation", "type A", "type h", "type a", "type b",
-        "click SelectedTrait", "click Trait0", "click AssignTrait", "click SkillHuntingUp", "click SkillSailingUp",
-        "click Tutorial", "click Play", "wait 11", "wait 3",
-    };
+    static readonly string[] ToMenu = Play.ToMenu;
+    static readonly string[] NewGame = Play.NewGame;
 
     static string NewFolder()
     {

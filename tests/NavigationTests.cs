@@ -15,13 +15,7 @@ public class NavigationTests
     /// skill points given, no tutorial, the intro, Nantucket's harbour, then out to sea, where
     /// the new game puts the ship off Nantucket with the captain at the quarterdeck.
     /// </summary>
-    static readonly string[] NewGameAtSea =
-    {
-        "wait 4", "click CloseReleaseNotes", "wait 0.5",
-        "click NewGame", "wait 0.5", "click CharacterCreation", "type Ahab",
-        "click SelectedTrait", "click Trait0", "click AssignTrait", "click SkillHuntingUp", "click SkillSailingUp",
-        "click Tutorial", "click Play", "wait 14",
-    };
+    static readonly string[] NewGameAtSea = Play.ToMenu.Concat(Play.NewGame).ToArray();
 
     static Player AtSea(StringWriter output, Player started = null, params string[] inHarbour)
     {

@@ -5,6 +5,20 @@ using Host;
 /// <summary>Runs the start with typed commands, as a player would, and returns what it printed.</summary>
 public static class Play
 {
+    /// <summary>Past the splash (3 s) and the release notes of a first run.</summary>
+    public static readonly string[] ToMenu = { "wait 4", "click CloseReleaseNotes", "wait 0.5" };
+
+    /// <summary>
+    /// From the main menu: a captain named Ahab with a trait and his points, the tutorial
+    /// unchecked, Play and the intro, into Nantucket's harbour.
+    /// </summary>
+    public static readonly string[] NewGame =
+    {
+        "click NewGame", "wait 0.5", "click CharacterCreation", "type Ahab",
+        "click SelectedTrait", "click Trait0", "click AssignTrait", "click SkillHuntingUp", "click SkillSailingUp",
+        "click Tutorial", "click Play", "wait 14",
+    };
+
     public static Player Start(StringWriter output)
     {
         var player = new Player(output);
