@@ -276,7 +276,8 @@ namespace Host
             art.NoBonusAvailableText = "No bonus";
             art.NoUpgradesInProgress = "No upgrades in progress";
             art.UpgradingInCity = "Upgrading in {0}";
-            // One status icon per status, and per modifier type for the ones a modifier sets.
+            // One status icon per status, per modifier type for the ones a modifier sets, and per
+            // wind intensity and sailing status for the winds.
             var status = new List<ShipStatusGUIElements>();
             foreach (ShipGUIManager.ShipStatusType st in Enum.GetValues(typeof(ShipGUIManager.ShipStatusType)))
             {
@@ -285,7 +286,8 @@ namespace Host
                         status.Add(new ShipStatusGUIElements { Status = st, Index1 = (int)mod, Icon = Art("Ship/Status" + mod), TooltipKey = "SHIPSTATUS_" + st });
                 else if (st == ShipGUIManager.ShipStatusType.WindsAndSailing)
                     foreach (WindsManager.Intensity wind in Enum.GetValues(typeof(WindsManager.Intensity)))
-                        status.Add(new ShipStatusGUIElements { Status = st, Index1 = (int)wind, Icon = Art("Ship/Wind" + wind), TooltipKey = "SHIPSTATUS_" + st });
+                        foreach (WindsManager.SailingStatus sailing in Enum.GetValues(typeof(WindsManager.SailingStatus)))
+                            status.Add(new ShipStatusGUIElements { Status = st, Index1 = (int)wind, Index2 = (int)sailing, Icon = Art("Ship/Wind" + wind + sailing), TooltipKey = "SHIPSTATUS_" + st });
                 else
                     status.Add(new ShipStatusGUIElements { Status = st, Icon = Art("Ship/Status" + st), TooltipKey = "SHIPSTATUS_" + st });
             }
