@@ -25,36 +25,28 @@ public class HarborTests
         return player;
     }
 
-    static string Run(Player player, StringWriter output, params string[] commands)
-    {
-        output.GetStringBuilder().Clear();
-        foreach (string c in commands)
-            player.Execute(c);
-        return output.ToString();
-    }
-
     [Fact]
     public void TheHarbourOpensItsBuildingsAndSailingAwayReturnsToSea()
     {
         var output = new StringWriter();
         Player player = InHarbor(output);
 
-        string city = Run(player, output, "show");
+        string city = Play.Run(player, output, "show");
         Assert.Contains("level: Harbor", city);
         Assert.Contains("clickable: Tavern, Newspaper, Merchant, Shipwright, SailAway", city);
         Assert.Contains("text UITextCity: Nantucket", city);
 
         // A building opens its screen; while it is open the others do not react.
-        string tavern = Run(player, output, "click Tavern", "wait 0.5", "click Merchant", "show");
+        string tavern = Play.Run(player, output, "click Tavern", "wait 0.5", "click Merchant", "show");
         Assert.Contains("TavernOK", tavern);
         Assert.DoesNotContain("MerchantOK", tavern);
         Assert.Equal(HarborGameManager.HarborGameState.GUIOpened, HarborGUICoordinator.Instance.HarborManager.gameState);
 
         // Closing it returns to the city view, and sailing away to the sea map.
-        string back = Run(player, output, "click TavernCancel", "wait 0.5", "show");
+        string back = Play.Run(player, output, "click TavernCancel", "wait 0.5", "show");
         Assert.DoesNotContain("TavernOK", back);
         Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
-        string sea = Run(player, output, "click SailAway", "wait 1", "show");
+        string sea = Play.Run(player, output, "click SailAway", "wait 1", "show");
         Assert.Contains("level: Navigation", sea);
         Assert.Equal(CityDB.CityID.NoCity, LevelManager.Instance.gameDB.CurrentCity);
     }
@@ -66,23 +58,23 @@ public class HarborTests
         Player player = InHarbor(output);
         GameDB db = LevelManager.Instance.gameDB;
 
-        string tavern = Run(player, output, "click Tavern", "wait 0.5", "show");
+        string tavern = Play.Run(player, output, "click Tavern", "wait 0.5", "show");
         Assert.Contains("text UITextClassName: Harpooner", tavern);
         Assert.Contains("text UITextPrestige: 0/1", tavern);
 
         // The captain's prestige of 1 pays for one level-1 member: the second hire is refused.
-        Run(player, output, "click ForHire0", "click HireButton", "click ForHire0", "click HireButton");
+        Play.Run(player, output, "click ForHire0", "click HireButton", "click ForHire0", "click HireButton");
         // Nothing reaches the game until the changes are confirmed.
         Assert.Empty(db.HiredCrew);
-        Run(player, output, "click TavernOK", "wait 0.5");
+        Play.Run(player, output, "click TavernOK", "wait 0.5");
         db = LevelManager.Instance.gameDB;
         Assert.Single(db.HiredCrew);
         string hiredName = db.Crew.GetCrewMemberFromID(db.HiredCrew[0]).Name;
 
         // The hired member is fired again and leaves the crew when confirmed.
-        string again = Run(player, output, "click Tavern", "wait 0.5", "show");
+        string again = Play.Run(player, output, "click Tavern", "wait 0.5", "show");
         Assert.Contains("text UITextName: " + hiredName, again);
-        Run(player, output, "click Hired0", "click FireButton", "click TavernOK", "wait 0.5");
+        Play.Run(player, output, "click Hired0", "click FireButton", "click TavernOK", "wait 0.5");
         Assert.Empty(LevelManager.Instance.gameDB.HiredCrew);
     }
 
@@ -95,13 +87,13 @@ public class HarborTests
         int cash = db.Captain.Cash;
         float water = db.Ship.GetResource(ShipDB.ResourceType.Water);
 
-        string merchant = Run(player, output, "click Merchant", "wait 0.5", "click BuyWater", "click BuyWater", "show");
+        string merchant = Play.Run(player, output, "click Merchant", "wait 0.5", "click BuyWater", "click BuyWater", "show");
         Assert.Contains("text UITextObject: Return", merchant);
         // Cancelling drops the purchase.
-        Run(player, output, "click MerchantCancel", "wait 0.5");
+        Play.Run(player, output, "click MerchantCancel", "wait 0.5");
         Assert.Equal(cash, db.Captain.Cash);
 
-        Run(player, output, "click Merchant", "wait 0.5", "click BuyWater", "click BuyWater", "click MerchantOK", "wait 0.5");
+        Play.Run(player, output, "click Merchant", "wait 0.5", "click BuyWater", "click BuyWater", "click MerchantOK", "wait 0.5");
         Assert.Equal(water + 2, db.Ship.GetResource(ShipDB.ResourceType.Water));
         Assert.True(db.Captain.Cash < cash);
     }
@@ -112,15 +104,15 @@ public class HarborTests
         var output = new StringWriter();
         Player player = InHarbor(output);
 
-        string news = Run(player, output, "click Newspaper", "wait 0.5", "show");
+        string news = Play.Run(player, output, "click Newspaper", "wait 0.5", "show");
         Assert.Contains("text UITextObject: March, 1846", news);
         Assert.Contains("text UITextObject: News of March 1846", news);
         Assert.Equal(3, LevelManager.Instance.gameDB.Newspaper.Month);
 
-        string jobs = Run(player, output, "click JobsTab", "wait 0.5", "show");
+        string jobs = Play.Run(player, output, "click JobsTab", "wait 0.5", "show");
         Assert.Contains("JobsClose", jobs);
         Assert.DoesNotContain("NewsClose", jobs);
-        Run(player, output, "click JobsClose", "wait 0.5");
+        Play.Run(player, output, "click JobsClose", "wait 0.5");
         Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
     }
 
@@ -130,10 +122,10 @@ public class HarborTests
         var output = new StringWriter();
         Player player = InHarbor(output);
 
-        string shipwright = Run(player, output, "click Shipwright", "wait 0.5", "show");
+        string shipwright = Play.Run(player, output, "click Shipwright", "wait 0.5", "show");
         Assert.Contains("text UITextObject: " + LevelManager.Instance.gameDB.Ship.Name, shipwright);
         Assert.Contains("ShipwrightBuyButton", shipwright);
-        Run(player, output, "click ShipwrightConfirmButton", "wait 0.5");
+        Play.Run(player, output, "click ShipwrightConfirmButton", "wait 0.5");
         Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
     }
 
@@ -148,26 +140,26 @@ public class HarborTests
 
         // A repair pays the shipwright per HP up to full health; Cancel puts the ship and the cash back.
         UnityEngine.Random.InitState(4);   // a stock whose first ship (a sloop) leaves the price of a research
-        Run(player, output, "click Shipwright", "wait 0.5");
+        Play.Run(player, output, "click Shipwright", "wait 0.5");
         int repairCost = DBUtils.Instance.GetRepairCost();
         Assert.True(repairCost > 0);
-        Run(player, output, "click ShipwrightCurrentShipRepairButton");
+        Play.Run(player, output, "click ShipwrightCurrentShipRepairButton");
         Assert.Equal(cash - repairCost, db.Captain.Cash);
         Assert.Equal(DBUtils.Instance.GetShipMaxHealth(), (int)db.Ship.Health);
-        string cancelled = Run(player, output, "click ShipwrightCancelButton", "wait 0.5");
+        string cancelled = Play.Run(player, output, "click ShipwrightCancelButton", "wait 0.5");
         Assert.DoesNotContain("error", cancelled);
         db = LevelManager.Instance.gameDB;
         Assert.Equal(cash, db.Captain.Cash);
         Assert.Equal(health, db.Ship.Health);
 
         // The month's stock: the ship bought (the old one traded in) replaces the captain's at full health.
-        Run(player, output, "click Shipwright", "wait 0.5");
+        Play.Run(player, output, "click Shipwright", "wait 0.5");
         db = LevelManager.Instance.gameDB;
         Assert.NotEmpty(db.Shipwright.Ships);
         int pick = Enumerable.Range(0, Math.Min(3, db.Shipwright.Ships.Count)).First(i => DBUtils.Instance.CanBuyShip(i));
         AvailableShip bought = db.Shipwright.Ships[pick];
         int price = DBUtils.Instance.GetAvailableShipCost(pick);
-        string named = Run(player, output, "click ShipwrightAvailableShipButton" + pick, "click ShipwrightBuyButton", "click ShipwrightPopupNameOkButton", "show");
+        string named = Play.Run(player, output, "click ShipwrightAvailableShipButton" + pick, "click ShipwrightBuyButton", "click ShipwrightPopupNameOkButton", "show");
         db = LevelManager.Instance.gameDB;
         Assert.Equal(bought.Ship, db.Ship.Ship);
         Assert.Equal(bought.Name, db.Ship.Name);
@@ -181,7 +173,7 @@ public class HarborTests
         const ShipsDB.ShipUpgradeType caboose = ShipsDB.ShipUpgradeType.Caboose;
         ShipUpgradeLevelDB next = LevelManager.Instance.gameStaticDB.Ships.GetShipUpgradeLevel(db.Ship.UpgradeLevels[(int)caboose] + 1);
         int before = db.Captain.Cash;
-        Run(player, output, "click ShipwrightUpgradeTabButton" + (int)caboose, "click ShipwrightCurrentCompartmentResearchButton",
+        Play.Run(player, output, "click ShipwrightUpgradeTabButton" + (int)caboose, "click ShipwrightCurrentCompartmentResearchButton",
             "click ShipwrightConfirmButton", "wait 0.5");
         db = LevelManager.Instance.gameDB;
         Assert.Equal(before - next.Price, db.Captain.Cash);
@@ -200,15 +192,15 @@ public class HarborTests
         GameDB db = LevelManager.Instance.gameDB;
 
         // A member for hire in the tavern: his name and level once the pointer rests on him.
-        Run(player, output, "click Tavern", "wait 0.5");
+        Play.Run(player, output, "click Tavern", "wait 0.5");
         var forHire = db.Crew.Members.Where(m => m.City == CityDB.CityID.Nantucket && m.Ownership == CrewMember.OwnershipType.Available).Select(m => m.Name);
-        string crew = Run(player, output, "click ForHire0", "wait 1", "show");
+        string crew = Play.Run(player, output, "click ForHire0", "wait 1", "show");
         Assert.Contains(forHire, name => crew.Contains("text Name: " + name + Environment.NewLine));
         Assert.Contains("text Level: ", crew);
-        Run(player, output, "click TavernCancel", "wait 0.5");
+        Play.Run(player, output, "click TavernCancel", "wait 0.5");
 
         // At sea, a harbour not yet visited: its name and prices, its buildings hidden.
-        string sea = Run(player, output, "click SailAway", "wait 1", "click Peterhead", "wait 1", "show");
+        string sea = Play.Run(player, output, "click SailAway", "wait 1", "click Peterhead", "wait 1", "show");
         Assert.Contains("text City: Peterhead", sea);
         Assert.Contains("text OilPrice: $", sea);
         Assert.Contains("text UpgradeText: Not visited yet", sea);
@@ -219,7 +211,7 @@ public class HarborTests
     {
         var output = new StringWriter();
         Player player = InHarbor(output);
-        Run(player, output, "click Tavern", "wait 0.5", "click ForHire0", "click HireButton", "click TavernOK", "wait 0.5",
+        Play.Run(player, output, "click Tavern", "wait 0.5", "click ForHire0", "click HireButton", "click TavernOK", "wait 0.5",
             "click SailAway", "wait 1", "click ShipExpandButton", "wait 1");
         ShipDB ship = LevelManager.Instance.gameDB.Ship;
         int member = LevelManager.Instance.gameDB.HiredCrew[0];
@@ -227,19 +219,19 @@ public class HarborTests
         Func<int, string> slot = id => room(id).Compartment + "Slot" + room(id).Slot;
 
         // A member dragged into an empty slot of a room moves there.
-        string moved = Run(player, output, "drag " + slot(member) + " ForecastleSlot3", "wait 1");
+        string moved = Play.Run(player, output, "drag " + slot(member) + " ForecastleSlot3", "wait 1");
         Assert.DoesNotContain("error", moved);
         Assert.Equal(ShipsDB.ShipCompartmentType.Forecastle, room(member).Compartment);
         Assert.Equal(3, room(member).Slot);
 
         // Dragged onto the captain's slot, the two change places.
         ShipsDB.ShipCompartmentType captainRoom = room(-1).Compartment;
-        Run(player, output, "drag ForecastleSlot3 " + slot(-1), "wait 1");
+        Play.Run(player, output, "drag ForecastleSlot3 " + slot(-1), "wait 1");
         Assert.Equal(captainRoom, room(member).Compartment);
         Assert.Equal(ShipsDB.ShipCompartmentType.Forecastle, room(-1).Compartment);
 
         // An empty slot cannot be dragged: nobody moves.
-        Run(player, output, "drag ForecastleSlot1 ForecastleSlot2", "wait 1");
+        Play.Run(player, output, "drag ForecastleSlot1 ForecastleSlot2", "wait 1");
         Assert.Equal(captainRoom, room(member).Compartment);
         Assert.Equal(ShipsDB.ShipCompartmentType.Forecastle, room(-1).Compartment);
         Assert.Equal(2, ship.Assignments.Count);
@@ -256,35 +248,35 @@ public class HarborTests
         Assert.Equal(QuestsSpecsDB.QuestType.Delivery, quest.Type);
         Delivery delivery = db.ActiveQuests.Deliveries.Single(d => d.ID == quest.IDRef);
 
-        string board = Run(player, output, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "show");
+        string board = Play.Run(player, output, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "show");
         Assert.Contains("text UITextObject: " + quest.Title, board);
 
         // Accepting hands the quest to the quest manager (it goes on at sea) and loads the cargo.
         float cargo = db.Ship.Delivery;
-        Run(player, output, "click Accept0", "wait 0.5");
+        Play.Run(player, output, "click Accept0", "wait 0.5");
         Assert.Contains(quest.ID, db.ActiveQuests.AcceptedQuests);
         Assert.Equal(cargo + delivery.Amount, db.Ship.Delivery);
         // A second click does not accept it twice.
-        Run(player, output, "click Accept0", "wait 0.5");
+        Play.Run(player, output, "click Accept0", "wait 0.5");
         Assert.Single(db.ActiveQuests.AcceptedQuests);
         Assert.Equal(cargo + delivery.Amount, db.Ship.Delivery);
 
         // At sea the quest goes on; docking in the destination's harbour succeeds it, takes the
         // cargo off the ship and frees the route drawn for it.
         Assert.Equal(CityDB.CityID.Peterhead, delivery.Destination);
-        string sea = Run(player, output, "click JobsClose", "wait 0.5", "click SailAway", "wait 1", "show");
+        string sea = Play.Run(player, output, "click JobsClose", "wait 0.5", "click SailAway", "wait 1", "show");
         Assert.DoesNotContain("error", sea);
         db = LevelManager.Instance.gameDB;
         quest = db.ActiveQuests.Quests.Single(q => q.ID == quest.ID);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<ShipwreckRouteComponent>(), r => r.OwnerID == quest.ID);
-        string docked = Run(player, output, "click Peterhead", "wait 4", "show");
+        string docked = Play.Run(player, output, "click Peterhead", "wait 4", "show");
         Assert.Contains("text Option1: Enter the harbor", docked);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, quest.Status);
         Assert.True(db.ActiveQuests.Deliveries.Single(d => d.ID == quest.IDRef).Redeemed);
         Assert.Equal(cargo, db.Ship.Delivery);
         Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ShipwreckRouteComponent>(), r => r.OwnerID == quest.ID);
-        string harbour = Run(player, output, "click Option1", "wait 3", "show");
+        string harbour = Play.Run(player, output, "click Option1", "wait 3", "show");
         Assert.Contains("text UITextCity: Peterhead", harbour);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, LevelManager.Instance.gameDB.ActiveQuests.Quests.Single(q => q.ID == quest.ID).Status);
     }

@@ -25,21 +25,13 @@ public class NavigationTests
         return player;
     }
 
-    static string Run(Player player, StringWriter output, params string[] commands)
-    {
-        output.GetStringBuilder().Clear();
-        foreach (string c in commands)
-            player.Execute(c);
-        return output.ToString();
-    }
-
     [Fact]
     public void TheMapOpensWithTheShipTheHarboursAndTheCalendar()
     {
         var output = new StringWriter();
         Player player = AtSea(output);
 
-        string map = Run(player, output, "show");
+        string map = Play.Run(player, output, "show");
         Assert.Contains("level: Navigation", map);
         Assert.Contains("Nantucket, Peterhead", map);
         Assert.Contains("text Date: March 1st, 1846", map);
@@ -62,18 +54,18 @@ public class NavigationTests
         float water = db.Ship.Water;
 
         // The island between the two coasts is sailed round, not through.
-        string sailing = Run(player, output, "click Peterhead", "wait 1", "show");
+        string sailing = Play.Run(player, output, "click Peterhead", "wait 1", "show");
         Assert.Contains("RouteTarget", sailing);
         Assert.Contains("text SeaArea: North Atlantic", sailing);
         ShipSubPath leg = DBUtils.Instance.ShipNavigation.GetSubPaths()[0];
         Assert.True(leg.GetStepsCount() > 1);
 
-        string arrived = Run(player, output, "wait 11", "show");
+        string arrived = Play.Run(player, output, "wait 11", "show");
         Assert.Contains("text Date: March 2nd, 1846", arrived);
         Assert.Contains("text Option1: Enter the harbor", arrived);
         Assert.True(db.Ship.Water < water);
 
-        string harbor = Run(player, output, "click Option1", "wait 1", "show");
+        string harbor = Play.Run(player, output, "click Option1", "wait 1", "show");
         Assert.Contains("level: Harbor", harbor);
         Assert.Contains("text UITextCity: Peterhead", harbor);
         Assert.Equal(CityDB.CityID.Peterhead, db.CurrentCity);
@@ -85,7 +77,7 @@ public class NavigationTests
         var output = new StringWriter();
         Player player = AtSea(output);
 
-        string map = Run(player, output, "click Land1", "wait 1", "show");
+        string map = Play.Run(player, output, "click Land1", "wait 1", "show");
         Assert.DoesNotContain("RouteTarget", map);
         Assert.Empty(DBUtils.Instance.ShipNavigation.GetSubPaths());
     }
@@ -98,16 +90,16 @@ public class NavigationTests
         GameStaticDB staticDB = LevelManager.Instance.gameStaticDB;
 
         // Twice as fast: a day lasts half the seconds.
-        Run(player, output, "click GameSpeedx2");
+        Play.Run(player, output, "click GameSpeedx2");
         Assert.Equal(5, staticDB.CalendarInfo.GameSecondsPerDay);
-        string fast = Run(player, output, "click Peterhead", "wait 5.5", "show");
+        string fast = Play.Run(player, output, "click Peterhead", "wait 5.5", "show");
         Assert.Contains("text Date: March 2nd, 1846", fast);
 
         // The watch stops the time, and the date with it; the pause key lets it run again.
-        string paused = Run(player, output, "click Watch", "wait 6", "show");
+        string paused = Play.Run(player, output, "click Watch", "wait 6", "show");
         Assert.Contains("text PausedText: Time paused", paused);
         Assert.Contains("text Date: March 2nd, 1846", paused);
-        string resumed = Run(player, output, "key Space", "wait 5", "show");
+        string resumed = Play.Run(player, output, "key Space", "wait 5", "show");
         Assert.DoesNotContain("Time paused", resumed);
         Assert.Contains("text Date: March 3rd, 1846", resumed);
     }
@@ -122,11 +114,11 @@ public class NavigationTests
         NavigationModifiersManager modifiers = Object.FindObjectOfType<NavigationModifiersManager>();
         ShipNavigation ship = DBUtils.Instance.ShipNavigation;
 
-        string map = Run(player, output, "show");
+        string map = Play.Run(player, output, "show");
         Assert.Contains("Modifier(Clone)", map);
         Assert.Contains("Storm", modifiers.GetGameObjectFromModifier(1).GetComponent<ModifierTooltipComponent>().TooltipText);
 
-        Run(player, output, "click Peterhead", "wait 1");
+        Play.Run(player, output, "click Peterhead", "wait 1");
         float openSeaSpeed = DBUtils.Instance.GetShipSpeed();
         for (int i = 0; i < 600 && System.Math.Abs(ship.transform.position.x) > 0.5f; i++)
             player.Frames(1);
@@ -152,7 +144,7 @@ public class NavigationTests
         nantucket.OilPrice = staticDB.Ships.OilPriceMin - 1;
 
         // The first of the month turns the trends: a price above the band falls, one below rises.
-        Run(player, output, "wait 10.5");
+        Play.Run(player, output, "wait 10.5");
         Assert.Equal(1, db.CurrentTime.Day);
         Assert.Equal(CityHarbor.OilPriceTrend.Decreasing, peterhead.PricesTrend);
         Assert.Equal(CityHarbor.OilPriceTrend.Increasing, nantucket.PricesTrend);
@@ -170,20 +162,20 @@ public class NavigationTests
         int cash = db.Captain.Cash;
         float food = db.Ship.Food;
 
-        string station = Run(player, output, "click RedBay", "wait 8", "show");
+        string station = Play.Run(player, output, "click RedBay", "wait 8", "show");
         Assert.Contains("text Description: Treat blubber", station);
         Assert.Contains("text Price: 18$", station);
         Assert.Contains("text Description: Hunt food", station);
 
         // Treating costs 3 a barrel of blubber; hunting needs a hunter aboard, so it does nothing.
-        string treated = Run(player, output, "click NonCityHarborOption0", "click NonCityHarborOption1", "wait 0.5", "show");
+        string treated = Play.Run(player, output, "click NonCityHarborOption0", "click NonCityHarborOption1", "wait 0.5", "show");
         Assert.Contains("text Description: Obtained", treated);
         Assert.Equal(0f, db.Ship.Blubber);
         Assert.True(db.Ship.Oil > 0f);
         Assert.Equal(cash - 18, db.Captain.Cash);
         Assert.True(db.Ship.Food <= food);
 
-        string closed = Run(player, output, "click NonCityHarborClose", "wait 0.5", "show");
+        string closed = Play.Run(player, output, "click NonCityHarborClose", "wait 0.5", "show");
         Assert.DoesNotContain("NonCityHarborOption0", closed);
     }
 
@@ -199,12 +191,12 @@ public class NavigationTests
         player = AtSea(output, player);
 
         // Out of sight it keeps to its waters.
-        Run(player, output, "wait 1");
+        Play.Run(player, output, "wait 1");
         Assert.NotEqual(PirateBehaviour.PirateStatus.Chasing, pirate.CurrentStatus);
         Assert.Equal(new Vector2(3f, 3.5f), pirate.Position);
 
         // Once the ship sails within its view it gives chase and reaches it.
-        Run(player, output, "click Peterhead");
+        Play.Run(player, output, "click Peterhead");
         for (int i = 0; i < 900 && !pirate.CollidedInLastChase; i++)
             player.Frames(1);
         Assert.Equal(PirateBehaviour.PirateStatus.Chasing, pirate.CurrentStatus);
@@ -212,13 +204,13 @@ public class NavigationTests
         Assert.True(Vector2.Distance(pirate.Position, DBUtils.Instance.ShipNavigation.transform.position) < 1f);
 
         // The contact raises the pirates' collision event; fighting them off hands the combat on.
-        string contact = Run(player, output, "wait 0.5", "show");
+        string contact = Play.Run(player, output, "wait 0.5", "show");
         Assert.Contains("text EventTitle: A pirate ship runs alongside and her crew readies the boarding hooks.", contact);
         Assert.Contains("text EventOption0Text: Fight them off", contact);
-        string outcome = Run(player, output, "click EventOption0", "wait 0.5", "show");
+        string outcome = Play.Run(player, output, "click EventOption0", "wait 0.5", "show");
         Assert.Contains("text EventOutcome: The pirates board and the crew takes up arms.", outcome);
         Assert.Contains("text EventEffect0Text: Combat with <color=red>Pirate</color>", outcome);
-        string combat = Run(player, output, "click EventClose", "wait 1", "show");
+        string combat = Play.Run(player, output, "click EventClose", "wait 1", "show");
         Assert.Contains("text Phase: Deployment", combat);
     }
 
@@ -232,15 +224,15 @@ public class NavigationTests
         db.Ship.CurrentResearches.Add(new ResearchingUpgrade { Upgrade = ShipsDB.ShipUpgradeType.Hold, City = CityDB.CityID.Peterhead, StartDate = new TimeStamp(1, 1, 1845) });
 
         // Entering the harbour from the sea opens the report on the harbour's news.
-        Run(player, output, "click Peterhead", "wait 12");
-        string report = Run(player, output, "click Option1", "wait 1", "show");
+        Play.Run(player, output, "click Peterhead", "wait 12");
+        string report = Play.Run(player, output, "click Option1", "wait 1", "show");
         Assert.Contains("level: Harbor", report);
         Assert.Contains("text ReportCaptainName: Ahab", report);
         Assert.Contains("text ReportNews0: An upgrade is ready to be installed at the shipwright.", report);
         Assert.Contains("ReportClose", report);
 
         // Closing it installs the upgrade researched in this harbour.
-        string closed = Run(player, output, "click ReportClose", "wait 0.5", "show");
+        string closed = Play.Run(player, output, "click ReportClose", "wait 0.5", "show");
         Assert.DoesNotContain("text ReportCaptainName", closed);
         Assert.Equal(hold + 1, db.Ship.UpgradeLevels[(int)ShipsDB.ShipUpgradeType.Hold]);
         Assert.Empty(db.Ship.CurrentResearches);
@@ -256,17 +248,17 @@ public class NavigationTests
         db.Ship.Health = 5f;
         player = AtSea(output, player);
 
-        string raised = Run(player, output, "wait 0.5", "show");
+        string raised = Play.Run(player, output, "wait 0.5", "show");
         Assert.Contains("NotificationButton0", raised);
         Assert.Equal(ActiveNotification.StatusType.New, db.Notifications.Notifications.Single(n => n.Notification == NotificationsDB.NotificationType.ShipLowHP).Status);
 
         db.Ship.Health = health;
-        string repaired = Run(player, output, "wait 0.5", "show");
+        string repaired = Play.Run(player, output, "wait 0.5", "show");
         Assert.DoesNotContain(db.Notifications.Notifications, n => n.Notification == NotificationsDB.NotificationType.ShipLowHP);
         Assert.DoesNotContain("NotificationButton0", repaired);
 
         db.Ship.Health = 5f;
-        Run(player, output, "wait 0.5", "click NotificationButton0");
+        Play.Run(player, output, "wait 0.5", "click NotificationButton0");
         Assert.Equal(ActiveNotification.StatusType.Standard, db.Notifications.Notifications.Single(n => n.Notification == NotificationsDB.NotificationType.ShipLowHP).Status);
     }
 
@@ -283,19 +275,19 @@ public class NavigationTests
 
         // The widget opens the journal: the delivery stands first among the minor quests, in bold
         // while unread.
-        string journal = Run(player, output, "click JournalWidget", "wait 0.5", "show");
+        string journal = Play.Run(player, output, "click JournalWidget", "wait 0.5", "show");
         Assert.Contains("JournalClose", journal);
         Assert.Contains("text JournalQuestTitle4: <b>" + quest.Title + "</b>", journal);
         Assert.DoesNotContain("text JournalPopupTitle", journal);
 
         // Its row opens the popup with its description and rewards; the close button shuts the journal.
-        string details = Run(player, output, "click JournalQuest4", "wait 0.5", "show");
+        string details = Play.Run(player, output, "click JournalQuest4", "wait 0.5", "show");
         Assert.Contains("text JournalPopupTitle: " + quest.Title, details);
         Assert.Contains("text JournalQuestTitle4: " + quest.Title, details);
         Assert.Equal(QuestsSpecsDB.QuestReadType.Read, quest.ReadStatus);
         Assert.Contains("text JournalQuestDescription: ", details);
         Assert.Contains("JournalPopupClose", details);
-        string closed = Run(player, output, "click JournalClose", "wait 0.5", "show");
+        string closed = Play.Run(player, output, "click JournalClose", "wait 0.5", "show");
         Assert.DoesNotContain("JournalQuest4", closed);
     }
 }

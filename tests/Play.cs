@@ -34,4 +34,13 @@ public static class Play
             player.Execute(c);
         return output.ToString();
     }
+
+    /// <summary>Runs more commands on a started player and returns only what they printed.</summary>
+    public static string Run(Player player, StringWriter output, params string[] commands)
+    {
+        output.GetStringBuilder().Clear();
+        foreach (string c in commands)
+            player.Execute(c);
+        return output.ToString();
+    }
 }
