@@ -97,6 +97,19 @@ namespace Host
             CrewPanel(captain, "Captain", typeof(CaptainGUIManager.CaptainGUIType), n => Array.IndexOf(CaptainCompact, n) >= 0 ? captain.transform : captain.ExpandedGUI.transform);
             CrewWireFields(captain);
             captain.ExpandedGUI.SetActive(false);
+            // The combat engine that the captain's dice read is built by the combat rules after
+            // these panels: linked before the level's first frame.
+            Action linkSpecs = null;
+            linkSpecs = () =>
+            {
+                EngineLoop.BeforeUpdate -= linkSpecs;
+                if (captain == null)
+                    return;
+                captain.CombatSpecs = UnityEngine.Object.FindObjectOfType<NewCombatSpecs>();
+                captain.CombatUtils = UnityEngine.Object.FindObjectOfType<NewCombatUtils>();
+                captain.CombatManager = UnityEngine.Object.FindObjectOfType<NewCombatManager>();
+            };
+            EngineLoop.BeforeUpdate += linkSpecs;
 
             // The ship: the compact bar, the expanded deck with the ship model, the dragged slot.
             ShipGUIManager ship = CrewManager<ShipGUIManager>(r, "ShipGUI", guiCamera, registered);
@@ -171,19 +184,23 @@ namespace Host
             // The tooltips of the crew, the compartments, the harbours and the routes.
             GameObject tooltips = CrewNode("Tooltips", r);
             TooltipObjectsManager tooltipObjects = tooltips.AddComponent<TooltipObjectsManager>();
-            tooltipObjects.DefaultTextMesh = TextNode("DefaultTooltipText", tooltips.transform).GetComponent<TextMesh>();
+            tooltipObjects.DefaultTextMesh = TooltipTextNode("DefaultTooltipText", tooltips.transform).GetComponent<TextMesh>();
             TooltipManager tooltipManager = tooltips.AddComponent<TooltipManager>();
             tooltipManager.TargetCamera = guiCamera;
             tooltipManager.TimeBeforeShowTooltip = 0.5f;
             tooltipManager.PreferredDirection = TooltipObject.TooltipDirection.ArrowUp;
             tooltipManager.TooltipLayers.Add(new TooltipLayer { LayerMask = 1 << NavUILayer, Camera = guiCamera });
-            tooltipManager.TooltipLayers.Add(new TooltipLayer { LayerMask = (1 << NavCityLayer) | (1 << NavMapGUILayer) | (1 << NavMapLayer), Camera = Camera.main });
+            tooltipManager.TooltipLayers.Add(new TooltipLayer { LayerMask = (1 << NavCityLayer) | (1 << NavMapGUILayer) | (1 << NavMapLayer) | (1 << NavModifierLayer), Camera = Camera.main });
             WireTooltipCallbacks(tooltipManager);
             BuildTooltipPanels(tooltips.transform);
             // Each harbour of the map carries its tooltip (CityComponent fills it).
             foreach (CityComponent city in UnityEngine.Object.FindObjectsOfType<CityComponent>())
                 if (city.GetComponent<TooltipCityComponent>() == null)
                     city.gameObject.AddComponent<TooltipCityComponent>();
+            // The route's target flag carries the route tooltip (the navigation GUI fills its text).
+            foreach (NavigationRouteTargetGUIComponent target in UnityEngine.Object.FindObjectsOfType<NavigationRouteTargetGUIComponent>())
+                if (target.GetComponent<TooltipComponent>() == null)
+                    target.gameObject.AddComponent<TooltipRouteComponent>();
 
             BuildQuestRoutesAndPostQuest(r, singletons.transform, guiCamera, registered);
 

@@ -334,6 +334,13 @@ namespace Host
                 skills.SelectedWorkingSkillIcons.Add(Art("Skills/" + working + "Selected"));
                 skills.UnselectedWorkingSkillIcons.Add(Art("Skills/" + working));
             }
+            skills.UnlockSkillButtonText = "Unlock";
+            skills.ActivateSkillButtonText = "Activate";
+            skills.UnlockBranchButtonText = "Choose";
+            skills.UnlockedSkillNamePostfix = " (at level %LEVEL%)";
+            skills.SkillCostPostfix = " (%COST% points)";
+            skills.SkillRequiredPostfix = " (needs %PREVSKILL%)";
+            skills.PointsLeft = "{0} skill points left";
 
             Node("ResourcesGUISingleton", s).AddComponent<ResourcesGUISingleton>();
             Node("InventoryGUISingleton", s).AddComponent<InventoryGUISingleton>();
@@ -750,11 +757,11 @@ namespace Host
             manager.TooltipLayers.Add(new TooltipLayer { LayerMask = 1 << HarborUILayer, Camera = camera });
             manager.TooltipLayers.Add(new TooltipLayer { LayerMask = 1 << HarborBuildingLayer, Camera = camera });
             WireTooltipCallbacks(manager);
-            objects.DefaultTextMesh = TextNode("DefaultTooltipText", tooltips.transform).GetComponent<TextMesh>();
+            objects.DefaultTextMesh = TooltipTextNode("DefaultTooltipText", tooltips.transform).GetComponent<TextMesh>();
 
             // The tooltip that fits its text.
             GameObject variable = Node("TooltipVariable", tooltips.transform);
-            TextNode("Text", variable.transform).AddComponent<TextMeshExtra>().lineWidth = 4;
+            TooltipTextNode("Text", variable.transform).AddComponent<TextMeshExtra>().lineWidth = 4;
             TooltipVariableObject v = variable.AddComponent<TooltipVariableObject>();
             v.LineNumber = -1;
             v.VariableSize = true;
@@ -792,7 +799,7 @@ namespace Host
         {
             GameObject panel = Node(name, parent);
             SpriteNode("Back", panel.transform).GetComponent<SpriteRenderer>().sprite = Art("Tooltips/" + name);
-            TextNode("Text", panel.transform).AddComponent<TextMeshExtra>().lineWidth = 4;
+            TooltipTextNode("Text", panel.transform).AddComponent<TextMeshExtra>().lineWidth = 4;
             T tooltip = panel.AddComponent<T>();
             tooltip.LineNumber = lines;
             tooltip.ArrowDirection = TooltipObject.TooltipDirection.ArrowUp;
@@ -838,6 +845,14 @@ namespace Host
             GameObject g = Node(name, parent);
             g.AddComponent<TextMesh>();
             g.AddComponent<MeshRenderer>();
+            return g;
+        }
+
+        /// <summary>A tooltip's text, in the small characters that fit a line of its panel's width.</summary>
+        static GameObject TooltipTextNode(string name, Transform parent)
+        {
+            GameObject g = TextNode(name, parent);
+            g.GetComponent<TextMesh>().characterSize = 0.1f;
             return g;
         }
 

@@ -632,9 +632,14 @@ namespace Host
             MetaGui<BugReportButtonGUIComponent>(bugPanel, "FeedbackCheck", bug, BugReportGUIManager.BugReportGUIType.BugFeedbackButton, 1, 1f, 3f, null);
             MetaGui<BugReportSpriteGUIComponent>(bugPanel, "FeedbackCheckBox", bug, BugReportGUIManager.BugReportGUIType.BugFeedbackCheckBox, 1, 1f, 3f, null);
             MetaText(bugPanel, "FeedbackLabel", 2f, 3f, "Feedback");
-            // The description's box sits on the manager's own object, which receives the typed keys.
-            MetaGuiOn<BugReportButtonGUIComponent>(bugGo, bug, BugReportGUIManager.BugReportGUIType.DescriptionTextBox, 0, new Vector2(-4.5f, 4.7f), new Vector2(6f, 0.6f));
-            BugReportTextGUIComponent desc = MetaGui<BugReportTextGUIComponent>(bugPanel, "Description", bug, BugReportGUIManager.BugReportGUIType.Description, 0, -4.5f, 4.7f, "");
+            // The description's box comes first on its text's object, which is hidden with the panel
+            // and passes the typed keys (OnKeyStroke) on to the manager.
+            BugReportButtonGUIComponent box = MetaGui<BugReportButtonGUIComponent>(bugPanel, "Description", bug, BugReportGUIManager.BugReportGUIType.DescriptionTextBox, 0, -4.5f, 4.7f, "");
+            box.GetComponent<BoxCollider2D>().size = new Vector2(6f, 0.6f);
+            BugReportTextGUIComponent desc = box.gameObject.AddComponent<BugReportTextGUIComponent>();
+            desc.Manager = bug;
+            desc.GUIType = BugReportGUIManager.BugReportGUIType.Description;
+            desc.UITextObject = box.gameObject;
             MetaGui<BugReportButtonGUIComponent>(bugPanel, "AnonymousCheck", bug, BugReportGUIManager.BugReportGUIType.AnonymousButton, 0, -3f, -2f, null);
             MetaGui<BugReportSpriteGUIComponent>(bugPanel, "AnonymousCheckBox", bug, BugReportGUIManager.BugReportGUIType.AnonymousCheckBox, 0, -3f, -2f, null);
             MetaText(bugPanel, "AnonymousLabel", -2f, -2f, "Anonymous");

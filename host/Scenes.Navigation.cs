@@ -281,6 +281,9 @@ namespace Host
             // The calendar bar and the map's popups.
             NavigationGUIManager gui = BuildNavigationGUI(r, sim, ship, cameraController, winds, sound, mapCamera, guiCamera);
 
+            // The panel that tells what lies under the pointer.
+            BuildMapInfoGUI(r, sim, fog, modifiers, graphData, cameraController, guiCamera);
+
             // The coordinator of the map's panels; the captain, crew, ship, skills and inventory
             // panels join it from their part (AddCrewScreens).
             NavigationGUICoordinator coordinator = NavNode("NavigationGUICoordinator", r).AddComponent<NavigationGUICoordinator>();
@@ -507,6 +510,95 @@ namespace Host
             return o;
         }
 
+        // ---------------------------------------------------------------- the map info panel
+
+        /// <summary>
+        /// The panel in the corner that tells what lies under the pointer: the sea area or land,
+        /// the fog, the prevailing wind, the whale area (whales there now or not) and the warnings
+        /// (the hazards' names), each a text with its warning icon, over one of two backgrounds
+        /// (sea or land) that stand at one of two anchors (with or without the map header).
+        /// </summary>
+        static void BuildMapInfoGUI(Transform r, SimulationEventManager sim, FogOfWarManager fog, NavigationModifiersManager modifiers,
+            VisibilityGraphData graphData, NavigationCameraController cameraController, Camera guiCamera)
+        {
+            MapInfoGUISingleton art = NavNode("MapInfoGUISingleton", r).AddComponent<MapInfoGUISingleton>();
+            art.WarningIcon = Resources.Load<Sprite>("MapInfoWarning");
+            var items = new List<MapInfoItem>();
+            foreach (GridCell.GridCellType cell in Enum.GetValues(typeof(GridCell.GridCellType)))
+                items.Add(new MapInfoItem { EntrySlot = 0, EntryIndex = (int)cell, Text = cell == GridCell.GridCellType.Land ? "Land" : "{0}", TextColor = Color.white });
+            foreach (FogOfWarManager.FogOfWarLevel level in Enum.GetValues(typeof(FogOfWarManager.FogOfWarLevel)))
+                items.Add(new MapInfoItem { EntrySlot = 1, EntryIndex = (int)level, Text = level == FogOfWarManager.FogOfWarLevel.Sailing ? "In sight"
+                    : level == FogOfWarManager.FogOfWarLevel.Explored ? "Explored" : "Unexplored", TextColor = Color.white });
+            items.Add(new MapInfoItem { EntrySlot = 2, EntryActive = false, Text = "No prevailing wind", TextColor = Color.white });
+            foreach (WindsManager.Direction direction in Enum.GetValues(typeof(WindsManager.Direction)))
+                items.Add(new MapInfoItem { EntrySlot = 2, EntryActive = true, EntryIndex = (int)direction, Text = "Prevailing wind: " + direction, TextColor = Color.white });
+            items.Add(new MapInfoItem { EntrySlot = 3, EntryActive = false, EntryIndex = 0, Text = "No whales known", TextColor = Color.white });
+            foreach (ModifierInfo.ModifierType whales in new[] { ModifierInfo.ModifierType.WhaleFeedingArea, ModifierInfo.ModifierType.WhaleMatingArea, ModifierInfo.ModifierType.WhaleMigrationRoute })
+            {
+                string name = whales == ModifierInfo.ModifierType.WhaleFeedingArea ? "Whale feeding area"
+                    : whales == ModifierInfo.ModifierType.WhaleMatingArea ? "Whale mating area" : "Whale migration route";
+                items.Add(new MapInfoItem { EntrySlot = 3, EntryActive = true, EntryIndex = (int)whales, Text = name + ": whales now", TextColor = Color.white });
+                items.Add(new MapInfoItem { EntrySlot = 3, EntryActive = false, EntryIndex = (int)whales, Text = name + ": no whales now", TextColor = Color.grey });
+            }
+            items.Add(new MapInfoItem { EntrySlot = 4, EntryActive = false, Text = "No warnings", TextColor = Color.white });
+            items.Add(new MapInfoItem { EntrySlot = 4, EntryActive = true, EntryIndex = 1, Text = "Warning: {0}", TextColor = Color.red, HasWarning = true });
+            items.Add(new MapInfoItem { EntrySlot = 4, EntryActive = true, EntryIndex = 2, Text = "Warnings: {0} and {1}", TextColor = Color.red, HasWarning = true });
+            items.Add(new MapInfoItem { EntrySlot = 4, EntryActive = true, EntryIndex = 3, Text = "Warnings: {0}, {1} and {2}", TextColor = Color.red, HasWarning = true });
+            art.Items = items.ToArray();
+
+            GameObject holder = NavNode("MapInfoGUI", r);
+            holder.layer = NavUILayer;
+            MapInfoGUIManager gui = holder.AddComponent<MapInfoGUIManager>();
+            gui.GUILayer = 1 << NavUILayer;
+            gui.Cameras.Add(guiCamera);
+            gui.SimEventManager = sim;
+            gui.FogOfWar = fog;
+            gui.ModifierManager = modifiers;
+            gui.GraphData = graphData;
+            gui.CameraController = cameraController;
+            navLevelLoaded.Add(holder);
+
+            GameObject panel = NavNode("MapInfo", holder.transform);
+            panel.layer = NavUILayer;
+            panel.transform.position = NavGUIOrigin + new Vector3(-7.5f, -3f, 0f);
+            panel.SetActive(false);
+            gui.GUIObjects = new[] { panel };
+            gui.WithHeaderAnchor = NavNode("MapInfoAnchorWithHeader", panel.transform);
+            gui.WithHeaderAnchor.transform.localPosition = new Vector3(0f, -0.6f, 0f);
+            gui.WithoutHeaderAnchor = NavNode("MapInfoAnchor", panel.transform);
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject back = NavNode(i == 0 ? "MapInfoSeaBack" : "MapInfoLandBack", gui.WithoutHeaderAnchor.transform);
+                back.layer = NavUILayer;
+                MapInfoSpriteGUIComponent backComp = back.AddComponent<MapInfoSpriteGUIComponent>();
+                backComp.GUIType = MapInfoGUIManager.MapInfoGUIType.Background;
+                backComp.UIIndex = i;
+                backComp.UISpriteObject = back;
+                back.AddComponent<SpriteRenderer>();
+                NavGUI(backComp, gui);
+            }
+            string[] slots = { "MapInfoArea", "MapInfoFog", "MapInfoWind", "MapInfoWhales", "MapInfoWarnings" };
+            for (int i = 0; i < slots.Length; i++)
+            {
+                GameObject text = NavText(slots[i], panel.transform);
+                text.transform.localPosition = new Vector3(0.3f, 1.6f - 0.4f * i, 0f);
+                MapInfoTextGUIComponent textComp = text.AddComponent<MapInfoTextGUIComponent>();
+                textComp.GUIType = MapInfoGUIManager.MapInfoGUIType.TextItem;
+                textComp.UIIndex = i;
+                textComp.UITextObject = text;
+                NavGUI(textComp, gui);
+                GameObject icon = NavNode(slots[i] + "Icon", panel.transform);
+                icon.layer = NavUILayer;
+                icon.transform.localPosition = new Vector3(0f, 1.6f - 0.4f * i, 0f);
+                icon.AddComponent<SpriteRenderer>();
+                MapInfoSpriteGUIComponent iconComp = icon.AddComponent<MapInfoSpriteGUIComponent>();
+                iconComp.GUIType = MapInfoGUIManager.MapInfoGUIType.IconItem;
+                iconComp.UIIndex = i;
+                iconComp.UISpriteObject = icon;
+                NavGUI(iconComp, gui);
+            }
+        }
+
         // ---------------------------------------------------------------- the journal
 
         // The journal's rows: the main quest, then the side and the minor ones, each category
@@ -691,8 +783,10 @@ namespace Host
             art.ChopWoodDescription = "Chop wood";
             art.ResourceObtainedDescription = "Obtained";
 
+            // The popup's own box, which only measures whether it fits on screen, stays on the
+            // default layer: on the map's GUI layer it would block the clicks on the map where the
+            // hidden popup stands.
             GameObject popup = NavNode("NonCityHarbor", r);
-            popup.layer = NavMapGUILayer;
             popup.AddComponent<BoxCollider2D>().size = new Vector2(3f, 2.5f);
             popup.AddComponent<GUISoundComponent>();
             NonCityHarborGUIManager gui = popup.AddComponent<NonCityHarborGUIManager>();
@@ -954,7 +1048,8 @@ namespace Host
             art.WhaleAreaInactiveAlpha = 0.4f;
         }
 
-        /// <summary>The tooltip of each kind of modifier: its tooltip keys and the way it is built.</summary>
+        /// <summary>The tooltip of each kind of modifier: its tooltip keys (a whale area's: name,
+        /// whales there now or not, its season, its whales) and the way it is built.</summary>
         static ModifierTooltip[] NavModifierTooltips(ModifierTooltipManager manager)
         {
             var tooltips = new List<ModifierTooltip>();
@@ -964,7 +1059,7 @@ namespace Host
                     || type == ModifierInfo.ModifierType.WhaleMigrationRoute;
                 var tooltip = new ModifierTooltip { Modifier = type, GetTooltipFunc = new UnityEngine.Events.UnityEvent() };
                 tooltip.TooltipKeys = whales
-                    ? new[] { "MODIFIER_00", "MODIFIER_01", "MODIFIER_02", "MODIFIER_03", "MODIFIER_04" }
+                    ? new[] { "MODIFIER_00", "MODIFIER_01", "MODIFIER_02", "MODIFIER_03_" + type.ToString().ToUpperInvariant(), "MODIFIER_04" }
                     : new[] { "MODIFIER_" + type.ToString().ToUpperInvariant() };
                 tooltip.GetTooltipFunc.AddPersistentCall(manager, whales ? "GetTooltip_WhaleArea" : "GetTooltip_Basic");
                 tooltips.Add(tooltip);

@@ -97,6 +97,7 @@ namespace Host
             filler.MaxHiredCrew = 12;
             filler.StartModifiers.Add(new ModifierEntry { Type = ModifierInfo.ModifierType.Storm, Position = new Vector2(1, 1) });
             filler.StartModifiers.Add(new ModifierEntry { Type = ModifierInfo.ModifierType.Pirates, Position = new Vector2(2, 1) });
+            BuildRealTimeCombat();
         }
 
         /// <summary>The debug panels and editor tools that each level held.</summary>

@@ -400,13 +400,13 @@ public class CombatFactory : MonoBehaviour {
     {
         // The command enum value indexes CommandClasses, so both must stay in the same order. The
         // chosen type needs a constructor that takes a CombatEntity, or CreateInstance throws.
-        return (CombatCommand)Activator.CreateInstance(CommandClasses[(int) commandType], entity);
+        return (CombatCommand)Activator.CreateInstance(CommandClasses[(int) commandType], new object[] { entity });
     }
 
     public CombatEffect CreateEffect(CombatEntity entity, CombatManager.Effect effectType)
     {
         // Same rule as for commands: the effect enum order must match EffectClasses.
-        return (CombatEffect)Activator.CreateInstance(EffectClasses[(int)effectType], entity);
+        return (CombatEffect)Activator.CreateInstance(EffectClasses[(int)effectType], new object[] { entity });
     }
 
     private GameObject CreateEntity(CombatManager.Entity entityType, int subType = 0)

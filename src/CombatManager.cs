@@ -51,6 +51,14 @@ public class CombatManager : MonoBehaviour
 		eventManager = GetComponent<CombatEventManager>();
 	}
 
+	/// <summary>The combat starts when its level loads, against the enemies the scene holds; the play button's Play event runs each turn.</summary>
+	void Start()
+	{
+		if (eventManager != null)
+			eventManager.RegisterTo(OnPlay, (int)CombatEventManager.CombatEvent.Play);
+		StartCombat(FindObjectsOfType<CombatEntity>().ToList());
+	}
+
 	/// <summary>Creates the player's entities from the game DB, adds the given enemies, and waits for commands.</summary>
 	public void StartCombat(List<CombatEntity> enemies)
 	{
@@ -149,7 +157,11 @@ public class CombatManager : MonoBehaviour
 	public void RefreshCommands(CombatEntity entity)
 	{
 		if (entity.IsAI())
+		{
+			Factory.DetachAICommandsFromEntity(entity);
+			Factory.AttachAiCommandsToEntity(entity, entity.GetAvailableCommands());
 			return;
+		}
 		Factory.DetachCommandsFromEntity(entity);
 		Factory.AttachCommandsToEntity(entity, entity.GetAvailableCommands());
 	}
@@ -159,8 +171,11 @@ public class CombatManager : MonoBehaviour
 		return HasCommandAssigned(entity, command) && entity.CurrentCommand.CanChangeTargetEntity(target, ref pos);
 	}
 
+	/// <summary>A command given by a click (quick turn, cut rope, ...) is activated here, then aimed at pos.</summary>
 	public bool OnChangeTarget(CombatEntity entity, Command command, ref Vector3 pos)
 	{
+		if (!HasCommandAssigned(entity, command) && CanMove(entity, command))
+			ActivateCommand(entity, command);
 		if (!HasCommandAssigned(entity, command) || !entity.CurrentCommand.CanChangeTarget())
 			return false;
 		entity.CurrentCommand.SetTarget(ref pos);
@@ -191,9 +206,18 @@ public class CombatManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>Runs the turn: the entities' commands and effects are simulated until CurrentTime reaches 1.</summary>
+	/// <summary>Posts the Play event, as the play button does.</summary>
 	[ContextMenu("Play")]
 	public void Play()
+	{
+		if (eventManager != null)
+			eventManager.TriggerPlay();
+		else
+			OnPlay();
+	}
+
+	/// <summary>Runs the turn: the entities' commands and effects are simulated until CurrentTime reaches 1.</summary>
+	void OnPlay()
 	{
 		if (!CanPlay())
 			return;
@@ -203,8 +227,6 @@ public class CombatManager : MonoBehaviour
 			e.OnStartSimulation();
 		foreach (CombatEntity e in GetEntities())
 			e.OnPostStart();
-		if (eventManager != null)
-			eventManager.TriggerPlay();
 	}
 
 	void Update()
@@ -231,10 +253,9 @@ public class CombatManager : MonoBehaviour
 				CollisionRule rule = Singleton<CombatConfig>.Instance.GetCollisionRule(pair.Entity1, pair.Entity2);
 				if (rule == null)
 					continue;
-				CombatEntity first = rule.Reversed ? pair.Entity2 : pair.Entity1;
-				CombatEntity second = rule.Reversed ? pair.Entity1 : pair.Entity2;
-				first.HandleCollision(rule.Reaction1, rule.specialCondition, second);
-				second.HandleCollision(rule.Reaction2, rule.specialCondition, first);
+				// The config hands the rule back with its sides in the pair's order (Reversed tells it was swapped).
+				pair.Entity1.HandleCollision(rule.Reaction1, rule.specialCondition, pair.Entity2);
+				pair.Entity2.HandleCollision(rule.Reaction2, rule.specialCondition, pair.Entity1);
 			}
 		}
 		foreach (CombatEntity e in list)

@@ -410,7 +410,7 @@ public abstract class GUIManager : MonoBehaviour {
 						FocusedObject = null;
 					}
 				} else {
-					comp.OnClickConfirmed(btn == KeyCode.Mouse0);
+					comp.OnClickConfirmed(Input.GetMouseButtonUp(0));
 					State = GUIState.Idle;
 					PotentialDoubleClickedObject = FocusedObject;
 					FocusedObject = null;

@@ -12,6 +12,10 @@ using Xunit;
 /// table (the whale's AI plans an attack, the crew rolls, the attack resolves in the enemy's turn);
 /// a confirmed retreat ends the combat as an escape, which is written to GameDB; auto combat
 /// resolves a combat by its risk dice (src/Data/Combat/AutoCombat.json) without the screen.
+/// The older real-time combat (CombatManager) starts when the TestLevel loads, with the whale that
+/// the level holds and the whaleboats, crew and ship of the game's DB: a whaleboat is clicked, a
+/// command icon dragged onto the whale, the play button runs the turn (the whale's AI picks its
+/// own command), and the whale's death wins the combat.
 /// </summary>
 public class CombatRulesTests
 {
@@ -165,5 +169,135 @@ public class CombatRulesTests
         player.Execute("click PopupButton1");
         Assert.Equal(combatsBefore + 1, gameDB.CombatHistory.Combats.Count);
         Assert.Equal(manager.Result, gameDB.CombatHistory.Combats.Last().Outcome2);
+    }
+
+    /// <summary>
+    /// Nothing in the game fills the ship's whaleboats any more (only the editor's GameDBTestFiller)
+    /// nor seats their crews (DBUtils.SetDefaultWhaleboatArrangement has no caller), so the test
+    /// seats them as the test game did: one whaleboat, the captain (with his hunting skill) at the
+    /// bow and the hired crew at the oars and helm; then the TestLevel loads and its combat starts.
+    /// </summary>
+    static Player InRealTimeCombat(StringWriter output, int captainHunting)
+    {
+        Player player = Play.Start(output);
+        foreach (string c in Play.ToMenu)
+            player.Execute(c);
+        GameDB gameDB = LevelManager.Instance.gameDB;
+        gameDB.Captain.Hunting = captainHunting;
+        Cheats.HireMember("Sailor");
+        gameDB.Ship.Whaleboats.Add(new Whaleboat { ID = 0, HP = 30 });
+        DBUtils.Instance.SetDefaultWhaleboatArrangement();
+        player.Execute("level 5");
+        player.Execute("wait 1");
+        return player;
+    }
+
+    static T Single<T>(CombatManager manager, CombatManager.Entity type) where T : CombatEntity
+    {
+        return (T)Assert.Single(manager.GetEntities(type));
+    }
+
+    [Fact]
+    public void ARealTimeTurnResolvesTheCrewsHarpoonAndTheWhalesOwnCommand()
+    {
+        var output = new StringWriter();
+        Player player = InRealTimeCombat(output, 3);
+        CombatManager manager = Object.FindObjectOfType<CombatManager>();
+        var boat = Single<WhaleboatCombatEntity>(manager, CombatManager.Entity.WhaleBoat);
+        var whale = Single<WhaleCombatEntity>(manager, CombatManager.Entity.Whale);
+        Single<ShipCombatEntity>(manager, CombatManager.Entity.Ship);
+        Assert.Equal(-1, boat.GetManAtPosition(ManOnBoardCombatEntity.CrewType.Harpooner).IDDB);
+
+        // Selecting the boat shows the icons of the commands its crew can play.
+        player.Execute("click Whaleboat(Clone)");
+        string icons = Shown(player, output);
+        Assert.Contains("Harpoon(Clone)", icons);
+        Assert.Contains("Move(Clone)", icons);
+        player.Execute("drag Harpoon(Clone) Whale");
+        Assert.Equal(CombatManager.Command.Harpoon, boat.CurrentCommand.GetCommand());
+
+        Random.InitState(1);
+        player.Execute("click PlayButton");
+        Assert.True(manager.Running);
+        // The whale's AI chose its command as the turn started; the throw is an effect on the boat.
+        CombatCommand whaleCommand = whale.CurrentCommand;
+        Assert.True(whaleCommand.GetCommand() >= CombatManager.Command.AI_Move && whaleCommand.GetCommand() <= CombatManager.Command.AI_TailSlap);
+        Assert.True(boat.HasEffect(CombatManager.Effect.ThrowHarpoon));
+
+        player.Execute("wait 3.5");
+        Assert.False(manager.Running);
+        Assert.Equal(2, manager.CurrentTurn);
+        Assert.False(boat.HasEffect(CombatManager.Effect.ThrowHarpoon));
+        // A hit deals the base damage plus the harpooner's hunting level, and angers the whale.
+        Assert.Equal(30 - (10 + 3), whale.Health);
+        Assert.True(whale.Aggressive);
+        player.Execute("key L");
+        string log = Shown(player, output);
+        Assert.Contains("Whaleboat 0</color> uses <color=#ffcc00ff>Throw Harpoon</color> on <color=#66ccffff>Sperm Whale</color>", log);
+        Assert.Contains("Whaleboat 0</color> has an hit chance of ", log);
+        Assert.Contains("Sperm Whale</color> uses <color=#ffcc00ff>" + whaleCommand.GetCommandName() + "</color>", log);
+    }
+
+    [Fact]
+    public void AHarpoonAimsOnlyAtTheWhaleAndItsRopeTiesTheBoatThatThenBleedsTheWhale()
+    {
+        var output = new StringWriter();
+        Player player = InRealTimeCombat(output, 3);
+        CombatManager manager = Object.FindObjectOfType<CombatManager>();
+        var boat = Single<WhaleboatCombatEntity>(manager, CombatManager.Entity.WhaleBoat);
+        var whale = Single<WhaleCombatEntity>(manager, CombatManager.Entity.Whale);
+
+        // Dropped on the ship, the harpoon finds no target and the boat keeps no command.
+        player.Execute("click Whaleboat(Clone)");
+        player.Execute("drag Harpoon(Clone) Ship(Clone)");
+        Assert.Null(boat.CurrentCommand);
+
+        player.Execute("drag HarpoonWithRope(Clone) Whale");
+        Random.InitState(1);
+        player.Execute("click PlayButton");
+        player.Execute("wait 3.5");
+        Assert.True(boat.HasEffect(CombatManager.Effect.Tied));
+        Assert.Equal(17, whale.Health);
+        // Tied, the boat can neither row nor throw another rope; it can cut this one.
+        Assert.Equal(new[] { CombatManager.Command.Harpoon, CombatManager.Command.CutRope, CombatManager.Command.AbandonWhaleboat }, boat.GetAvailableCommands());
+        player.Execute("click Whaleboat(Clone)");
+        string icons = Shown(player, output);
+        Assert.Contains("CutRope(Clone)", icons);
+        Assert.DoesNotContain("Move(Clone)", icons);
+
+        // Each turn on the rope bleeds the whale by half the harpoon's base damage.
+        player.Execute("click PlayButton");
+        player.Execute("wait 3.5");
+        Assert.Equal(3, manager.CurrentTurn);
+        Assert.Equal(12, whale.Health);
+        Assert.True(boat.HasEffect(CombatManager.Effect.Tied));
+
+        // The cut-rope icon is given by a click, not a drag.
+        player.Execute("click Whaleboat(Clone)");
+        player.Execute("click CutRope(Clone)");
+        Assert.Equal(CombatManager.Command.CutRope, boat.CurrentCommand.GetCommand());
+    }
+
+    [Fact]
+    public void TheWhalesDeathWinsTheRealTimeCombatAndNoTurnPlaysAfterIt()
+    {
+        var output = new StringWriter();
+        Player player = InRealTimeCombat(output, 3);
+        CombatManager manager = Object.FindObjectOfType<CombatManager>();
+        var whale = Single<WhaleCombatEntity>(manager, CombatManager.Entity.Whale);
+        whale.Health = 10;
+
+        player.Execute("click Whaleboat(Clone)");
+        player.Execute("drag Harpoon(Clone) Whale");
+        Random.InitState(1);
+        player.Execute("click PlayButton");
+        player.Execute("wait 3.5");
+        Assert.False(whale.IsAlive);
+        Assert.Equal(CombatManager.CombatResult.Win, manager.Result);
+
+        // The combat is over: the play button starts nothing and the debug panel is gone.
+        player.Execute("click PlayButton");
+        Assert.False(manager.Running);
+        Assert.DoesNotContain("Restart Combat", Shown(player, output));
     }
 }

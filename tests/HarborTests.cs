@@ -185,7 +185,7 @@ public class HarborTests
     }
 
     [Fact]
-    public void HoveringACrewMemberOrAHarbourShowsItsTooltip()
+    public void HoveringACrewMemberAHarbourOrARouteShowsItsTooltip()
     {
         var output = new StringWriter();
         Player player = InHarbor(output);
@@ -199,11 +199,70 @@ public class HarborTests
         Assert.Contains("text Level: ", crew);
         Play.Run(player, output, "click TavernCancel", "wait 0.5");
 
-        // At sea, a harbour not yet visited: its name and prices, its buildings hidden.
-        string sea = Play.Run(player, output, "click SailAway", "wait 1", "click Peterhead", "wait 1", "show");
+        // At sea (Nantucket's popup open, so no route is set), a harbour not yet visited: its name
+        // and prices, its buildings hidden.
+        string sea = Play.Run(player, output, "click SailAway", "wait 1", "click Nantucket", "wait 0.5", "click Peterhead", "wait 1", "show");
         Assert.Contains("text City: Peterhead", sea);
         Assert.Contains("text OilPrice: $", sea);
         Assert.Contains("text UpgradeText: Not visited yet", sea);
+
+        // Sailing there, the route's target flag (over the harbour, before it): the arrival and the schedule.
+        string route = Play.Run(player, output, "click Option2", "wait 0.5", "click Peterhead", "wait 0.5", "click Map", "wait 0.2",
+            "click RouteTarget", "wait 1", "show");
+        Assert.Contains("text Text: Route / Arriving " + DBUtils.Instance.GetFullDateString(UnityEngine.Object.FindObjectOfType<ShipNavigation>().TargetDate), route);
+        Assert.Contains("days) / On schedule", route);
+    }
+
+    /// <summary>
+    /// The captain's skills and objects, set up with the game's cheats panel (F1): two objects
+    /// (only story quests unlock them) and a member hired in Nantucket; at sea 250 XP take the
+    /// captain to level 3, whose level-up pause lets him spend his 2 skill points.
+    /// </summary>
+    [Fact]
+    public void TheCaptainSpendsSkillPointsAndGivesObjectsAsTheCodeAllows()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output);
+        Play.Run(player, output, "key F1", "button UnlockObject", "field 0 KnightDiary", "button Call UnlockObject",
+            "button UnlockObject", "field 0 HaidaOars", "button Call UnlockObject", "key F1",
+            "click Tavern", "wait 0.5", "click ForHire0", "click HireButton", "click TavernOK", "wait 0.5", "click SailAway", "wait 1",
+            "key F1", "button ChangeXP", "field 0 Ahab", "field 1 250", "button Call ChangeXP", "key F1", "wait 0.5");
+        GameDB db = LevelManager.Instance.gameDB;
+        string levelUp = Play.Run(player, output, "show");
+        Assert.Contains("text PopupTitle: CaptainMustLevelUp", levelUp);
+
+        // The first skill slot opens the skills of the first tab (the harpooner's branches): the
+        // branch's second level needs its first and is refused; the first costs one point.
+        string skills = Play.Run(player, output, "click PopupButton1", "wait 0.5", "click CaptainSkillButton0", "wait 0.5",
+            "click SkillsCaptainSkillButton1", "click SkillsCaptainUnlockButton", "wait 0.2", "show");
+        Assert.Contains("text UITextObject: PainMaster (needs Fasten)", skills);
+        Assert.Contains("text UITextObject: 2 skill points left", skills);
+        Assert.Empty(db.Captain.UnlockedSkills);
+        string unlocked = Play.Run(player, output, "click SkillsCaptainSkillButton0", "click SkillsCaptainUnlockButton", "wait 0.2", "show");
+        Assert.Equal(new[] { SkillsDB.SkillLevelType.Fasten }, db.Captain.UnlockedSkills);
+        Assert.Contains("text UITextObject: 1 skill points left", unlocked);
+        // Unlocked, the same button activates it in the chosen slot; the second level (2 points)
+        // is now refused for want of points.
+        Play.Run(player, output, "click SkillsCaptainUnlockButton", "wait 0.2", "click SkillsCaptainSkillButton1", "click SkillsCaptainUnlockButton", "wait 0.2");
+        AssignedSkill active = Assert.Single(db.Captain.ActiveSkills);
+        Assert.Equal(0, active.Slot);
+        Assert.Equal(SkillsDB.SkillLevelType.Fasten, active.Skill);
+        Assert.Equal(new[] { SkillsDB.SkillLevelType.Fasten }, db.Captain.UnlockedSkills);
+
+        // The captain takes the first object; assigning it to him again changes nothing.
+        string inventory = Play.Run(player, output, "click SkillsCaptainCloseButton", "wait 0.2", "click CaptainObjectButton", "wait 0.5",
+            "click CaptainInventoryObjectIconButton0", "click CaptainInventoryAssignButton", "wait 0.2", "click CaptainInventoryAssignButton", "wait 0.2", "show");
+        Assert.Contains("text UITextObject: KnightDiary", inventory);
+        Assert.Equal(ObjectsDB.ObjectType.KnightDiary, db.Captain.OwnedObject);
+
+        // Given to the hired member from his sheet, it leaves the captain.
+        CrewMember member = db.Crew.GetCrewMemberFromID(db.HiredCrew[0]);
+        Play.Run(player, output, "click CaptainInventoryCloseButton", "wait 0.2", "click ShipExpandButton", "wait 1", "click CrewMember0", "wait 0.5",
+            "click CrewObjectButton", "wait 0.5", "click CrewInventoryObjectIconButton0", "click CrewInventoryAssignButton", "wait 0.2");
+        Assert.Equal(ObjectsDB.ObjectType.KnightDiary, member.OwnedObject);
+        Assert.Equal(ObjectsDB.ObjectType.NoObject, db.Captain.OwnedObject);
+        // The captain's sheet drew his dice throughout (their tooltips read the combat engine).
+        Assert.DoesNotContain(EngineLoop.ScriptErrors, e => e.StackTrace.Contains("CaptainGUIManager"));
     }
 
     [Fact]
@@ -279,5 +338,20 @@ public class HarborTests
         string harbour = Play.Run(player, output, "click Option1", "wait 3", "show");
         Assert.Contains("text UITextCity: Peterhead", harbour);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, LevelManager.Instance.gameDB.ActiveQuests.Quests.Single(q => q.ID == quest.ID).Status);
+
+        // The reward is paid back on the jobs board of the quest's city: the amount's money times the
+        // two cities' distance factor, and the XP factor times it to the captain; a second click pays nothing.
+        DeliveriesQuestsParams specs = LevelManager.Instance.gameStaticDB.QuestSpecs.DeliveriesParams;
+        int factor = specs.CityDistanceFactors.Single(f => f.City1 == CityDB.CityID.Nantucket && f.City2 == CityDB.CityID.Peterhead).Factor;
+        int money = specs.MoneyRewards[Array.IndexOf(specs.PossibleResourceAmounts, delivery.Amount)] * factor;
+        string home = Play.Run(player, output, "click SailAway", "wait 1", "click Nantucket", "wait 4", "click Option1", "wait 3",
+            "click ReportClose", "wait 1", "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "show");
+        Assert.Contains("text UITextObject: Reward" + Environment.NewLine, home);
+        db = LevelManager.Instance.gameDB;
+        int cash = db.Captain.Cash, xp = db.Captain.XP;
+        string paid = Play.Run(player, output, "click Accept0", "wait 0.5", "click Accept0", "wait 0.5", "show");
+        Assert.Contains("text UITextObject: Rewarded", paid);
+        Assert.Equal(cash + money, db.Captain.Cash);
+        Assert.Equal(xp + specs.ExperienceRewardFactor * factor, db.Captain.XP);
     }
 }

@@ -267,7 +267,7 @@ public class MetaTests
         {
             RunIn(NewFolder(), ToMenu, new[]
             {
-                "click BugReportButton", "wait 0.5", "click BugReport", "type S", "type i", "type n", "type k",
+                "click BugReportButton", "wait 0.5", "click Description", "type S", "type i", "type n", "type k",
                 "click SendReport", "wait 2",
             });
             string issue = File.ReadAllText(Directory.GetFiles(Path.Combine(store, "issues")).Single());

@@ -127,6 +127,54 @@ public class NavigationTests
     }
 
     [Fact]
+    public void AWhaleRouteMovesItsActivePieceByDateAndTheTooltipsAndTheMapInfoTellTheWhaleAreas()
+    {
+        var output = new StringWriter();
+        Player player = Play.Start(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        db.CurrentTime = new TimeStamp(15, 3, 1846);
+        // A feeding and a mating area of sperm whales south of the island, and the route between
+        // them in two pieces; the whales migrate to the feeding area in March.
+        db.Modifiers.Modifiers.Add(new Modifier { ID = 10, Type = ModifierInfo.ModifierType.WhaleFeedingArea, Position = new Vector2(-3.5f, -3.5f), Visible = true });
+        db.Modifiers.Modifiers.Add(new Modifier { ID = 11, Type = ModifierInfo.ModifierType.WhaleMatingArea, Position = new Vector2(3.5f, -3.5f), Visible = true });
+        db.Modifiers.Modifiers.Add(new Modifier { ID = 12, Type = ModifierInfo.ModifierType.WhaleMigrationRoute, Position = new Vector2(-1f, -3.5f), Visible = true });
+        db.Modifiers.Modifiers.Add(new Modifier { ID = 13, Type = ModifierInfo.ModifierType.WhaleMigrationRoute, Position = new Vector2(1f, -3.5f), Visible = true });
+        db.Modifiers.WhalesInAreas.Add(new WhaleTypeInArea { IDModifier = 10, WhaleType = EnemiesDB.EnemyCategory.SpermWhale });
+        db.Modifiers.WhalesInAreas.Add(new WhaleTypeInArea { IDModifier = 11, WhaleType = EnemiesDB.EnemyCategory.SpermWhale });
+        db.Modifiers.WhaleRoutes.Add(new WhaleRouteInfo { IDModifier = 12, IDFeedingModifier = 10, IDMatingModifier = 11, RouteOrder = 1, Size = WhaleRouteInfo.RoutePieceSize.Medium });
+        db.Modifiers.WhaleRoutes.Add(new WhaleRouteInfo { IDModifier = 13, IDFeedingModifier = 10, IDMatingModifier = 11, RouteOrder = 0, Size = WhaleRouteInfo.RoutePieceSize.Medium });
+        player = AtSea(output, player);
+        NavigationModifiersManager modifiers = Object.FindObjectOfType<NavigationModifiersManager>();
+        System.Func<int, string> tooltip = id => modifiers.GetGameObjectFromModifier(id).GetComponent<ModifierTooltipComponent>().TooltipText;
+        System.Func<int, bool> pinShown = id => modifiers.GetGameObjectFromModifier(id).GetComponent<NavigationModifierComponent>().Attachments[0].IsUsed();
+
+        // Halfway through March the whales are on the route's first piece; the feeding area waits for April.
+        Assert.True(pinShown(13));
+        Assert.False(pinShown(12));
+        Assert.Contains("Whale Migration Route", tooltip(13));
+        Assert.Contains("Whales are here now", tooltip(13));
+        Assert.Contains("Whales pass from March 1st to March 16th and back from October 16th to October 31st", tooltip(13));
+        Assert.Contains("Whales: Sperm Whale", tooltip(13));
+        Assert.Contains("No whales here now", tooltip(10));
+        Assert.Contains("Whales feed here from April to September", tooltip(10));
+
+        // The whales filter shows the areas; the pointer over the feeding area (a right click, which
+        // the map ignores) names it in the map info.
+        string map = Play.Run(player, output, "click WhalesFilter", "wait 0.5", "rclick Modifier(Clone)", "wait 0.5", "show");
+        Assert.Contains("text MapInfoArea: South Atlantic", map);
+        Assert.Contains("text MapInfoWhales: Whale feeding area: no whales now", map);
+        Assert.Contains("text MapInfoWarnings: No warnings", map);
+
+        // The next day the whales have passed on to the second piece.
+        Play.Run(player, output, "wait 10.5");
+        Assert.Equal(16, db.CurrentTime.Day);
+        Assert.True(pinShown(12));
+        Assert.False(pinShown(13));
+        Assert.Contains("Whales are here now", tooltip(12));
+        Assert.Contains("No whales here now", tooltip(13));
+    }
+
+    [Fact]
     public void OilPricesMoveByTheirTrendEachDayAndTurnAtTheMonthOutsideTheirBand()
     {
         var output = new StringWriter();
@@ -177,6 +225,34 @@ public class NavigationTests
 
         string closed = Play.Run(player, output, "click NonCityHarborClose", "wait 0.5", "show");
         Assert.DoesNotContain("NonCityHarborOption0", closed);
+    }
+
+    [Fact]
+    public void AStationsGatheringWaitsAWeekAfterTheLastNeedsItsSkillAndIsStampedWhenDone()
+    {
+        var output = new StringWriter();
+        Player player = AtSea(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        db.Captain.ActiveSkills.Add(new AssignedSkill { Skill = SkillsDB.SkillLevelType.Hunter });
+        db.Captain.ActiveSkills.Add(new AssignedSkill { Skill = SkillsDB.SkillLevelType.Rhabdomancy });
+        NonCityHarbor station = db.NonCityHarbors.Harbors.First(h => h.City == CityDB.CityID.RedBay);
+        station.LastHuntFoodActivation = new TimeStamp(27, 2, 1846);
+        station.LastFindWaterActivation = new TimeStamp(22, 2, 1846);
+        System.Func<int, string> tooltip = i => Object.FindObjectsOfType<NonCityHarborOptionGUIComponent>().First(c => c.UIIndex == i).GetComponent<TooltipComponent>().TooltipText;
+
+        // Hunted three days ago: it waits for the week; water last found a week ago: open again;
+        // no lumberjack aboard: no wood.
+        Play.Run(player, output, "click RedBay", "wait 8");
+        Assert.Equal("Next food hunting will be available 6th March 1846", tooltip(1));
+        Assert.Equal("Spend one day to get water", tooltip(2));
+        Assert.Equal("You need at least a crew member with <b>Lumberjack</b> skill", tooltip(3));
+
+        // Only the open option works; its day is stamped and its row tells what it obtained.
+        string worked = Play.Run(player, output, "click NonCityHarborOption1", "click NonCityHarborOption2", "click NonCityHarborOption3", "wait 0.5", "show");
+        Assert.Contains("text Description: Obtained", worked);
+        Assert.Equal("You can't find water", tooltip(2));
+        Assert.True(station.LastFindWaterActivation.IsSameDate(db.CurrentTime));
+        Assert.Equal(new TimeStamp(27, 2, 1846).GetDateTime(), station.LastHuntFoodActivation.GetDateTime());
     }
 
     [Fact]

@@ -298,7 +298,8 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour b in behaviours.ToArray())
             {
-                if (b.started || b.isDestroyed || !b.enabledCalled) continue;
+                // A behaviour destroyed before its first frame gets no Start, as in the engine.
+                if (b.started || b.isDestroyed || b.destroyPending || !b.enabledCalled) continue;
                 b.started = true;
                 CallMessage(b, "Start", null, false);
             }
