@@ -293,6 +293,10 @@ namespace Host
             coordinator.Ship = ship;
             coordinator.NonCityHarborGUI = BuildNonCityHarborGUI(r, ship, cameraController, mapCamera);
 
+            // The popup at the ship when it stops at sea, the safe dock sites and their factory.
+            NavSafeDockSlots(r, shipPathfinding);
+            BuildMapPopupGUI(r, sim, ship, cameraController, sound, mapCamera, cities);
+
             // The quests (their handlers and states, the harbour part's builder) and the journal.
             GameObject quests = BuildQuests(r);
             quests.GetComponent<QuestManager>().Pathfinding = NavNode("QuestPathfinding", r).AddComponent<VisibilityGraphPathfinding>();
@@ -344,7 +348,7 @@ namespace Host
             WindsGUISingleton windArt = singletons.AddComponent<WindsGUISingleton>();
             windArt.SpriteColorUnpaused = Color.white;
             windArt.SpriteColorPaused = Color.grey;
-            singletons.AddComponent<MapPopupGUISingleton>();
+            NavMapPopupArt(singletons.AddComponent<MapPopupGUISingleton>());
             NavigationPopupOptionsSingleton optionColors = singletons.AddComponent<NavigationPopupOptionsSingleton>();
             optionColors.SelectedColor = Color.yellow;
             optionColors.UnselectedColor = Color.white;
@@ -850,6 +854,202 @@ namespace Host
             return gui;
         }
 
+        // ---------------------------------------------------------------- the map popup and safe docks
+
+        /// <summary>The map popup's texts, colours and the icons of its prerequisites (IDs 0 to 3).</summary>
+        static void NavMapPopupArt(MapPopupGUISingleton art)
+        {
+            art.DropAnchorText = "Drop anchor";
+            art.HuntWhalesText = "Hunt whales";
+            art.ExploreAreaText = "Explore the area";
+            art.CreateSafeDockText = "Create safe dock";
+            art.SailAwayText = "Sail away";
+            art.SafeDockNameText = "Name";
+            art.BackText = "Back";
+            art.ActiveColor = Color.white;
+            art.InactiveColor = Color.grey;
+            art.AmountBackground = Resources.Load<Sprite>("AmountBackground");
+            art.HuntWhalesPrerequisiteSatisfied = Resources.Load<Sprite>("HuntWhalesOn");
+            art.HuntWhalesPrerequisiteUnsatisfied = Resources.Load<Sprite>("HuntWhalesOff");
+            for (int i = 0; i < 4; i++)
+                art.PrerequisitesGUIElements.Add(new SafeDockPrerequisiteGUIElements { ID = i, SatisfiedIcon = Resources.Load<Sprite>("PrerequisiteOn" + i), UnsatisfiedIcon = Resources.Load<Sprite>("PrerequisiteOff" + i) });
+        }
+
+        /// <summary>
+        /// The sites where a safe dock may be built, as markers under their filler; its editor menus
+        /// ("Get Safe Dock Slots from Child Objects", then "Put Quest Marks in DB") numbered them in
+        /// order and put them in the static database.
+        /// </summary>
+        static void NavSafeDockSlots(Transform r, VisibilityGraphPathfinding pathfinding)
+        {
+            SafeDockSlotDBFiller filler = NavNode("SafeDockSlots", r).AddComponent<SafeDockSlotDBFiller>();
+            filler.gameStaticDB = LevelManager.Instance.gameStaticDB;
+            filler.Pathfinding = pathfinding;
+            List<string[]> slots = NavCsv("SafeDockSlots");
+            for (int i = 0; i < slots.Count; i++)
+            {
+                GameObject slot = NavNode("SafeDockSlot" + i, filler.transform);
+                slot.transform.localPosition = new Vector3(NavFloat(slots[i][0]), NavFloat(slots[i][1]), 0f);
+                slot.AddComponent<SafeDockSlotItem>();
+            }
+            foreach (string menu in new[] { "GetSafeDockSlots", "PutSafeDockSlots" })
+                typeof(SafeDockSlotDBFiller).GetMethod(menu, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(filler, null);
+        }
+
+        /// <summary>
+        /// The popup at the ship when it stops at sea: the Basic layout (drop anchor, hunt whales
+        /// with its icon, create safe dock with its four prerequisite icons, the wood's amount, and
+        /// sail away) and the CreatingSafeDock one (the name, edited in place, create and back);
+        /// its prerequisites (each wired to the handler's methods), the name editor, and the
+        /// factory of safe docks with its prefab (a harbour with its name label).
+        /// </summary>
+        static void BuildMapPopupGUI(Transform r, SimulationEventManager sim, ShipNavigation ship, NavigationCameraController cameraController,
+            NavigationSoundController sound, Camera mapCamera, GameObject cities)
+        {
+            SafeDockPrerequisiteHandler prerequisites = NavNode("SafeDockPrerequisites", r).AddComponent<SafeDockPrerequisiteHandler>();
+            string[][] checks = {
+                new[] { "SafeDockSkill_Prerequisite", "NoAmount" }, new[] { "Wood_Prerequisite", "Wood_Amount" },
+                new[] { "SafeDockSquare_Prerequisite", "NoAmount" }, new[] { "FreeSafeDock_Prerequisite", "NoAmount" },
+            };
+            for (int i = 0; i < checks.Length; i++)
+            {
+                var prerequisite = new SafeDockPrerequisite { ID = i, PrerequisiteCallback = new UnityEngine.Events.UnityEvent(), AmountCallback = new UnityEngine.Events.UnityEvent() };
+                prerequisite.PrerequisiteCallback.AddPersistentCall(prerequisites, checks[i][0]);
+                prerequisite.AmountCallback.AddPersistentCall(prerequisites, checks[i][1]);
+                prerequisites.Prerequisites.Add(prerequisite);
+            }
+            navLevelLoaded.Add(prerequisites.gameObject);
+
+            // The safe docks: a harbour on the map like the others, with its name under it.
+            GameObject dock = NavInactive("SafeDock", r);
+            dock.layer = NavCityLayer;
+            dock.AddComponent<CityComponent>().UnselectedIcon = Resources.Load<Sprite>("SafeDockIcon");
+            dock.GetComponent<CityComponent>().SelectedIcon = Resources.Load<Sprite>("SafeDockIconSelected");
+            dock.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            NavNode("Icon", dock.transform).AddComponent<SpriteRenderer>();
+            dock.GetComponent<CityComponent>().BlinkObject = NavInactive("Blink", dock.transform);
+            NavText("SafeDockName", dock.transform).transform.localPosition = new Vector3(0f, -0.4f, 0f);
+            GameObject docks = NavNode("SafeDocks", cities.transform);
+            SafeDockFactory factory = docks.AddComponent<SafeDockFactory>();
+            factory.SimEventManager = sim;
+            factory.Factory = docks.AddComponent<GameObjectFactory>();
+            factory.Factory.Base = dock;
+            factory.Factory.PoolRange = 2;
+            navLevelLoaded.Add(docks);
+
+            // The name editor: one line, the keys that move in it.
+            GameObject keyboardObject = NavNode("MapPopupKeyboard", r);
+            KeyboardInputManager keyboard = keyboardObject.AddComponent<KeyboardInputManager>();
+            keyboard.SpecialKeys = new List<KeyCode> { KeyCode.Backspace, KeyCode.Delete, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.Return, KeyCode.KeypadEnter };
+            keyboard.SpecialKeysPause = 0.1f;
+            TextSizeHelper sizeHelper = keyboardObject.AddComponent<TextSizeHelper>();
+            sizeHelper.Font = new Font("Arial");
+            sizeHelper.LineWidth = 1000f;
+            sizeHelper.Scale = Vector3.one;
+            EditableTextManager editable = keyboardObject.AddComponent<EditableTextManager>();
+            editable.KeyboardManager = keyboard;
+            editable.TxtSizeHelper = sizeHelper;
+            editable.BlinkTime = 0.5f;
+            editable.MaxLines = 1;
+            editable.LineHeight = 0.3f;
+
+            // The popup's own box, which only measures whether it fits on screen, stays on the
+            // default layer, as the harbour popup's does.
+            GameObject popup = NavNode("MapPopup", r);
+            popup.AddComponent<BoxCollider2D>().size = new Vector2(3f, 2.5f);
+            popup.AddComponent<GUISoundComponent>();
+            popup.AddComponent<TooltipCache>();
+            MapPopupGUIManager gui = popup.AddComponent<MapPopupGUIManager>();
+            gui.GUILayer = 1 << NavMapGUILayer;
+            gui.Cameras.Add(mapCamera);
+            gui.simEventManager = sim;
+            gui.prerequisitesHandler = prerequisites;
+            gui.factory = factory;
+            gui.CameraController = cameraController;
+            gui.Ship = ship;
+            gui.Sound = sound;
+            gui.EditableText = editable;
+            gui.HighlightObject = NavInactive("MapPopupHighlight", popup.transform);
+            navLevelLoaded.Add(popup);
+
+            GameObject basic = NavInactive("MapPopupBasic", popup.transform);
+            GameObject creating = NavInactive("MapPopupCreateSafeDock", popup.transform);
+            gui.GUIObjects.Add(new PopupGUIObject { Type = MapPopupGUIManager.PopupType.Basic, GUIObject = basic });
+            gui.GUIObjects.Add(new PopupGUIObject { Type = MapPopupGUIManager.PopupType.CreatingSafeDock, GUIObject = creating });
+            for (int i = 0; i < 4; i++)
+                NavMapPopupOption(basic.transform, "MapPopupOption" + i, i, new Vector2(0f, 1.9f - 0.4f * i), gui);
+            GameObject hunt = NavMapPopupSprite(basic.transform, "HuntWhalesIcon", MapPopupGUIManager.MapPopupGUIType.HuntWhalesIcon, 0, new Vector2(1.3f, 1.5f), gui);
+            hunt.AddComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject icon = NavMapPopupSprite(basic.transform, "SafeDockPrerequisite" + i, MapPopupGUIManager.MapPopupGUIType.PrerequisiteIcon, i, new Vector2(-0.6f + 0.4f * i, 0.8f), gui);
+                icon.AddComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
+                NavMapPopupSprite(icon.transform, "SafeDockPrerequisiteAmountBack" + i, MapPopupGUIManager.MapPopupGUIType.PrerequisiteNumberBack, i, new Vector2(0.15f, -0.15f), gui);
+                GameObject amount = NavText("SafeDockPrerequisiteAmount" + i, icon.transform);
+                amount.transform.localPosition = new Vector3(0.15f, -0.15f, 0f);
+                MapPopupTextGUIComponent amountComp = amount.AddComponent<MapPopupTextGUIComponent>();
+                amountComp.UnregisterOnDisable = true;
+                amountComp.GUIType = MapPopupGUIManager.MapPopupGUIType.PrerequisiteNumber;
+                amountComp.UIIndex = i;
+                amountComp.UITextObject = amount;
+                NavGUI(amountComp, gui);
+            }
+            for (int i = 0; i < 3; i++)
+                NavMapPopupOption(creating.transform, "SafeDockOption" + i, i, new Vector2(0f, 1.9f - 0.4f * i), gui);
+            GameObject name = NavText("SafeDockNameEdit", creating.transform);
+            name.layer = NavMapGUILayer;
+            name.transform.localPosition = new Vector3(0.6f, 1.9f, 0f);
+            MapPopupTextGUIComponent nameComp = name.AddComponent<MapPopupTextGUIComponent>();
+            nameComp.UnregisterOnDisable = true;
+            nameComp.GUIType = MapPopupGUIManager.MapPopupGUIType.EditableText;
+            nameComp.UITextObject = name;
+            NavGUI(nameComp, gui);
+            gui.SafeDockNameTextMesh = name.GetComponent<TextMesh>();
+        }
+
+        /// <summary>
+        /// An option of the map popup: its button and its text (with its tooltip). The two layouts
+        /// give the same indexes to their options, so each component leaves the manager while its
+        /// layout is hidden.
+        /// </summary>
+        static void NavMapPopupOption(Transform layout, string name, int index, Vector2 at, MapPopupGUIManager gui)
+        {
+            GameObject button = NavNode(name, layout);
+            button.layer = NavMapGUILayer;
+            button.transform.localPosition = at;
+            button.AddComponent<BoxCollider2D>().size = new Vector2(2.4f, 0.35f);
+            MapPopupButtonGUIComponent buttonComp = button.AddComponent<MapPopupButtonGUIComponent>();
+            buttonComp.UnregisterOnDisable = true;
+            buttonComp.GUIType = MapPopupGUIManager.MapPopupGUIType.OptionButton;
+            buttonComp.UIIndex = index;
+            NavGUI(buttonComp, gui);
+            GameObject text = NavText(name + "Text", button.transform);
+            text.AddComponent<TooltipComponent>();
+            MapPopupTextGUIComponent textComp = text.AddComponent<MapPopupTextGUIComponent>();
+            textComp.UnregisterOnDisable = true;
+            textComp.GUIType = MapPopupGUIManager.MapPopupGUIType.OptionText;
+            textComp.UIIndex = index;
+            textComp.UITextObject = text;
+            NavGUI(textComp, gui);
+            buttonComp.UITextObject = text;
+        }
+
+        static GameObject NavMapPopupSprite(Transform parent, string name, MapPopupGUIManager.MapPopupGUIType type, int index, Vector2 at, MapPopupGUIManager gui)
+        {
+            GameObject o = NavNode(name, parent);
+            o.layer = NavMapGUILayer;
+            o.transform.localPosition = at;
+            o.AddComponent<SpriteRenderer>();
+            o.AddComponent<TooltipComponent>();
+            MapPopupSpriteGUIComponent comp = o.AddComponent<MapPopupSpriteGUIComponent>();
+            comp.UnregisterOnDisable = true;
+            comp.GUIType = type;
+            comp.UIIndex = index;
+            comp.UISpriteObject = o;
+            NavGUI(comp, gui);
+            return o;
+        }
+
         // ---------------------------------------------------------------- notifications
 
         static readonly NotificationsDB.NotificationType[] NavNotificationsHandled = {
@@ -1114,6 +1314,14 @@ namespace Host
                     IDSafeDock = int.Parse(row[1]),
                     VertexIndex = index
                 });
+            }
+            // The safe dock slots stand on coast corners too, each a node of the custom safe dock
+            // with the slot's ID (the slots are numbered in order, see NavSafeDockSlots).
+            List<string[]> slots = NavCsv("SafeDockSlots");
+            for (int i = 0; i < slots.Count; i++)
+            {
+                var at = new Vector2(NavFloat(slots[i][0]), NavFloat(slots[i][1]));
+                cityNodes.Add(new CityNode { City = CityDB.CityID.CustomSafeDock, IDSafeDock = i, VertexIndex = Array.FindIndex(graph.Nodes, n => n.Vertex == at) });
             }
             graph.CityNodes = cityNodes.ToArray();
             data.GraphData = graph;

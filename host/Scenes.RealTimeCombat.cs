@@ -324,7 +324,7 @@ namespace Host
             return go;
         }
 
-        /// <summary>A man in a whaleboat or in the water: his model's animator raises the throw and jump events.</summary>
+        /// <summary>A man in a whaleboat or in the water: his model's animator raises the throw, rope-cut and jump events.</summary>
         static GameObject RtMan<TEntity, TGui, TNotifier>(GameObject parent, GUIManager gui, string name, CombatGUIManager.CombatGUIType type, int subType)
             where TEntity : CombatEntity where TGui : CombatEntityGUIComponent where TNotifier : MonoBehaviour
         {
@@ -338,6 +338,12 @@ namespace Host
             controller.AddState(0, "Idle", null);
             controller.AddState(0, "Throw", RtClip("Throw", 0.6f, "OnThrowStart", "OnTossHarpoon", "OnThrowEnd"));
             controller.AddTransition(0, null, "Throw", "Throw");
+            // A man in the boat cuts the rope and jumps out at his clips' events.
+            foreach (string[] clip in new[] { new[] { "CutRope", "OnCutRopeStart" }, new[] { "JumpOut_Left", "OnJumpOutStart" }, new[] { "JumpOut_Right", "OnJumpOutStart" } })
+            {
+                controller.AddState(0, clip[0], RtClip(clip[0], 0.6f, clip[1]));
+                controller.AddTransition(0, null, clip[0], clip[0]);
+            }
             animator.runtimeAnimatorController = controller;
             man.EntityObject.AddComponent<TNotifier>();
             go.GetComponent<TGui>().entity = man;

@@ -327,7 +327,7 @@ public partial class DBUtils : Singleton<DBUtils> {
         and within range of current ship location
     */
     public SafeDockSlot GetAvailableSafeDockSlot() {
-        List<int> curSlots = gameDB.NonCityHarbors.Harbors.Select(d => d.IDSafeDock).ToList();
+        List<int> curSlots = gameDB.NonCityHarbors.Harbors.Where(d => d.City == CityDB.CityID.CustomSafeDock).Select(d => d.IDSafeDock).ToList();
         List<SafeDockSlot> freeSpots = gameStaticDB.SafeDocks.Slots.Slinq().Where(s => !curSlots.Contains(s.ID)).ToList();
         Vector2 shipPos = ShipNavigation.transform.localPosition;
         return freeSpots.Slinq().FirstOrDefault(s => Vector2.Distance(shipPos, s.Position) < gameStaticDB.SafeDocks.ShipDistanceThreshold);
@@ -340,7 +340,7 @@ public partial class DBUtils : Singleton<DBUtils> {
     }
 
     public SafeDockSlot GetClosestSafeDockSlotOccupied() {
-        List<int> curSlots = gameDB.NonCityHarbors.Harbors.Select(d => d.IDSafeDock).ToList();
+        List<int> curSlots = gameDB.NonCityHarbors.Harbors.Where(d => d.City == CityDB.CityID.CustomSafeDock).Select(d => d.IDSafeDock).ToList();
         List<SafeDockSlot> occupiedSpots = gameStaticDB.SafeDocks.Slots.Slinq().Where(s => curSlots.Contains(s.ID)).ToList();
         Vector2 shipPos = ShipNavigation.transform.localPosition;
         return occupiedSpots.Slinq().FirstOrDefault(s => Vector2.Distance(shipPos, s.Position) < gameStaticDB.SafeDocks.ShipDistanceThreshold);

@@ -10,7 +10,7 @@ public class NonCityHarbor
 	public int IDSafeDock;
 	public string Name;
 	public bool Visible;
-	public bool Discovered;
+	public bool Discovered = true;	// a safe dock the crew has just built is known; the saves set each station's
 	public TimeStamp LastChopWoodActivation = new TimeStamp();
 	public TimeStamp LastFindWaterActivation = new TimeStamp();
 	public TimeStamp LastHuntFoodActivation = new TimeStamp();

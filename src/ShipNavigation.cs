@@ -115,10 +115,12 @@ public class ShipNavigation : MonoBehaviour
 		eventManager.RegisterTo(OnPause, BaseSimulationEventManager.Slot.Paused);
 		eventManager.RegisterTo(OnDayChanged, BaseSimulationEventManager.Slot.DateChanged);
 		eventManager.RegisterTo(OnPopupMainAction, BaseSimulationEventManager.Slot.PauseMapPopupClick);
+		eventManager.RegisterTo(OnHuntWhales, BaseSimulationEventManager.Slot.ExploreArea);
 	}
 
 	void OnDisable()
 	{
+		eventManager.UnregisterTo(OnHuntWhales, BaseSimulationEventManager.Slot.ExploreArea);
 		eventManager.UnregisterTo(OnPopupMainAction, BaseSimulationEventManager.Slot.PauseMapPopupClick);
 		eventManager.UnregisterTo(OnDayChanged, BaseSimulationEventManager.Slot.DateChanged);
 		eventManager.UnregisterTo(OnPause, BaseSimulationEventManager.Slot.Paused);
@@ -349,7 +351,8 @@ public class ShipNavigation : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The route's end: in a harbour the ship docks and its popup opens.
+	/// The route's end: in a harbour the ship docks and its popup opens; at sea the map popup
+	/// opens (drop anchor, hunt whales, create a safe dock, sail away).
 	/// </summary>
 	void OnArrived()
 	{
@@ -367,7 +370,17 @@ public class ShipNavigation : MonoBehaviour
 					eventManager.ShowPopup(SimulationEventManager.PopupType.NonCityHarbor);
 				}
 			}
+		} else {
+			eventManager.ShowPopup(SimulationEventManager.PopupType.CreateSafeDock);
 		}
+	}
+
+	/// <summary>
+	/// "Hunt whales" in the map popup: the ship cruises the whale area, which raises the chance to meet them.
+	/// </summary>
+	void OnHuntWhales()
+	{
+		NavType = NavigationType.HuntWhales;
 	}
 
 	/// <summary>

@@ -97,6 +97,7 @@ public class SimulationEventManager : BaseSimulationEventManager
 		Harbor,
 		Explore,
 		NonCityHarbor,
+		CreateSafeDock,
 	}
 
 	public GameDB gameDB;
@@ -137,6 +138,7 @@ public class SimulationEventManager : BaseSimulationEventManager
 		RegisterTo(() => CurrentPopup = PopupType.Harbor, (int)Slot.PopupHarbor);
 		RegisterTo(() => CurrentPopup = PopupType.Explore, (int)Slot.PopupExplore);
 		RegisterTo(() => CurrentPopup = PopupType.NonCityHarbor, (int)Slot.NonCityHarborEntered);
+		RegisterTo(() => CurrentPopup = PopupType.CreateSafeDock, (int)Slot.ShowCreateSafeDock);
 		RegisterTo(() => CurrentPopup = PopupType.None, (int)Slot.PopupClosed);
 		RegisterTo(() => CurrentPopup = PopupType.None, (int)Slot.NonCityHarborLeft);
 	}
@@ -309,6 +311,9 @@ public class SimulationEventManager : BaseSimulationEventManager
 			case PopupType.NonCityHarbor:
 				Fire((int)Slot.NonCityHarborEntered);
 				break;
+			case PopupType.CreateSafeDock:
+				Fire((int)Slot.ShowCreateSafeDock);
+				break;
 			default:
 				HidePopup();
 				break;
@@ -319,7 +324,8 @@ public class SimulationEventManager : BaseSimulationEventManager
 	{
 		PopupType previous = CurrentPopup;
 		CurrentPopup = PopupType.None;
-		Fire(previous == PopupType.NonCityHarbor ? (int)Slot.NonCityHarborLeft : (int)Slot.PopupClosed);
+		Fire(previous == PopupType.NonCityHarbor ? (int)Slot.NonCityHarborLeft
+			: previous == PopupType.CreateSafeDock ? (int)Slot.HideCreateSafeDock : (int)Slot.PopupClosed);
 	}
 
 	/// <summary>

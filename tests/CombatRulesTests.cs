@@ -272,10 +272,13 @@ public class CombatRulesTests
         Assert.Equal(12, whale.Health);
         Assert.True(boat.HasEffect(CombatManager.Effect.Tied));
 
-        // The cut-rope icon is given by a click, not a drag.
+        // The cut-rope icon is given by a click, not a drag; the harpooner's cut frees the boat.
         player.Execute("click Whaleboat(Clone)");
         player.Execute("click CutRope(Clone)");
         Assert.Equal(CombatManager.Command.CutRope, boat.CurrentCommand.GetCommand());
+        player.Execute("click PlayButton");
+        player.Execute("wait 3.5");
+        Assert.False(boat.HasEffect(CombatManager.Effect.Tied));
     }
 
     [Fact]

@@ -126,23 +126,31 @@ public class NavigationTests
         Assert.True(DBUtils.Instance.GetShipSpeed() < openSeaSpeed);
     }
 
+    /// <summary>
+    /// On 15 March, a feeding and a mating area of sperm whales south of the island, and the route
+    /// between them in two pieces (the second at secondPiece); the whales migrate to the feeding
+    /// area in March.
+    /// </summary>
+    static void WhaleAreasSouthOfTheIsland(GameDB db, Vector2 secondPiece)
+    {
+        db.CurrentTime = new TimeStamp(15, 3, 1846);
+        db.Modifiers.Modifiers.Add(new Modifier { ID = 10, Type = ModifierInfo.ModifierType.WhaleFeedingArea, Position = new Vector2(-3.5f, -3.5f), Visible = true });
+        db.Modifiers.Modifiers.Add(new Modifier { ID = 11, Type = ModifierInfo.ModifierType.WhaleMatingArea, Position = new Vector2(3.5f, -3.5f), Visible = true });
+        db.Modifiers.Modifiers.Add(new Modifier { ID = 12, Type = ModifierInfo.ModifierType.WhaleMigrationRoute, Position = secondPiece, Visible = true });
+        db.Modifiers.Modifiers.Add(new Modifier { ID = 13, Type = ModifierInfo.ModifierType.WhaleMigrationRoute, Position = new Vector2(1f, -3.5f), Visible = true });
+        db.Modifiers.WhalesInAreas.Add(new WhaleTypeInArea { IDModifier = 10, WhaleType = EnemiesDB.EnemyCategory.SpermWhale });
+        db.Modifiers.WhalesInAreas.Add(new WhaleTypeInArea { IDModifier = 11, WhaleType = EnemiesDB.EnemyCategory.SpermWhale });
+        db.Modifiers.WhaleRoutes.Add(new WhaleRouteInfo { IDModifier = 12, IDFeedingModifier = 10, IDMatingModifier = 11, RouteOrder = 1, Size = WhaleRouteInfo.RoutePieceSize.Medium });
+        db.Modifiers.WhaleRoutes.Add(new WhaleRouteInfo { IDModifier = 13, IDFeedingModifier = 10, IDMatingModifier = 11, RouteOrder = 0, Size = WhaleRouteInfo.RoutePieceSize.Medium });
+    }
+
     [Fact]
     public void AWhaleRouteMovesItsActivePieceByDateAndTheTooltipsAndTheMapInfoTellTheWhaleAreas()
     {
         var output = new StringWriter();
         Player player = Play.Start(output);
         GameDB db = LevelManager.Instance.gameDB;
-        db.CurrentTime = new TimeStamp(15, 3, 1846);
-        // A feeding and a mating area of sperm whales south of the island, and the route between
-        // them in two pieces; the whales migrate to the feeding area in March.
-        db.Modifiers.Modifiers.Add(new Modifier { ID = 10, Type = ModifierInfo.ModifierType.WhaleFeedingArea, Position = new Vector2(-3.5f, -3.5f), Visible = true });
-        db.Modifiers.Modifiers.Add(new Modifier { ID = 11, Type = ModifierInfo.ModifierType.WhaleMatingArea, Position = new Vector2(3.5f, -3.5f), Visible = true });
-        db.Modifiers.Modifiers.Add(new Modifier { ID = 12, Type = ModifierInfo.ModifierType.WhaleMigrationRoute, Position = new Vector2(-1f, -3.5f), Visible = true });
-        db.Modifiers.Modifiers.Add(new Modifier { ID = 13, Type = ModifierInfo.ModifierType.WhaleMigrationRoute, Position = new Vector2(1f, -3.5f), Visible = true });
-        db.Modifiers.WhalesInAreas.Add(new WhaleTypeInArea { IDModifier = 10, WhaleType = EnemiesDB.EnemyCategory.SpermWhale });
-        db.Modifiers.WhalesInAreas.Add(new WhaleTypeInArea { IDModifier = 11, WhaleType = EnemiesDB.EnemyCategory.SpermWhale });
-        db.Modifiers.WhaleRoutes.Add(new WhaleRouteInfo { IDModifier = 12, IDFeedingModifier = 10, IDMatingModifier = 11, RouteOrder = 1, Size = WhaleRouteInfo.RoutePieceSize.Medium });
-        db.Modifiers.WhaleRoutes.Add(new WhaleRouteInfo { IDModifier = 13, IDFeedingModifier = 10, IDMatingModifier = 11, RouteOrder = 0, Size = WhaleRouteInfo.RoutePieceSize.Medium });
+        WhaleAreasSouthOfTheIsland(db, new Vector2(-1f, -3.5f));
         player = AtSea(output, player);
         NavigationModifiersManager modifiers = Object.FindObjectOfType<NavigationModifiersManager>();
         System.Func<int, string> tooltip = id => modifiers.GetGameObjectFromModifier(id).GetComponent<ModifierTooltipComponent>().TooltipText;
@@ -197,6 +205,74 @@ public class NavigationTests
         Assert.Equal(CityHarbor.OilPriceTrend.Decreasing, peterhead.PricesTrend);
         Assert.Equal(CityHarbor.OilPriceTrend.Increasing, nantucket.PricesTrend);
         Assert.Equal(staticDB.Ships.OilPriceMin - 1 + staticDB.Ships.DailyOilPriceChangeIncreasing, nantucket.OilPrice, 3);
+    }
+
+    /// <summary>
+    /// Stopping at open sea opens the map popup at the ship, and no random event comes while it is
+    /// open. A new game lacks the Safe Docking skill and the wood (10 of 20) for a safe dock, so
+    /// that option is refused; drop anchor stops the time. Given both beside a site, the crew
+    /// builds a safe dock under the name typed; sail away closes the popup, and the dock on the
+    /// map opens its work when the ship sails to it. (A random event comes each day at sea
+    /// without a popup: the trips after the first day fit within the second.)
+    /// </summary>
+    [Fact]
+    public void TheMapPopupAtSeaAnchorsSailsAwayAndBuildsASafeDock()
+    {
+        var output = new StringWriter();
+        Player player = AtSea(output);
+        GameDB db = LevelManager.Instance.gameDB;
+
+        string popup = Play.Run(player, output, "click SafeDockSlot0", "wait 3", "click MapPopupOption2", "wait 0.5", "show");
+        Assert.Contains("text MapPopupOption0Text: Drop anchor", popup);
+        Assert.Contains("text MapPopupOption1Text: Hunt whales", popup);
+        Assert.Contains("text MapPopupOption2Text: Create safe dock", popup);
+        Assert.Contains("text MapPopupOption3Text: Sail away", popup);
+        Assert.DoesNotContain("SafeDockOption1", popup);
+        string nextDay = Play.Run(player, output, "wait 6", "show");
+        Assert.Contains("text Date: March 2nd, 1846", nextDay);
+        Assert.DoesNotContain("EventTitle", nextDay);
+        string anchored = Play.Run(player, output, "click MapPopupOption0", "wait 0.5", "show");
+        Assert.Contains("text PausedText: Time paused", anchored);
+        Assert.DoesNotContain("MapPopupOption0", anchored);
+
+        db.Captain.ActiveSkills.Add(new AssignedSkill { Skill = SkillsDB.SkillLevelType.SafeDocking });
+        db.Ship.Wood = 30f;
+        string built = Play.Run(player, output, "key Space", "click SafeDockSlot1", "wait 2", "click MapPopupOption2", "wait 0.5", "type Ahab", "click SafeDockOption1", "wait 0.5", "show");
+        NonCityHarbor dock = db.NonCityHarbors.Harbors.Single(h => h.City == CityDB.CityID.CustomSafeDock);
+        Assert.StartsWith("Ahab", dock.Name);
+        Assert.Contains("text SafeDockName: " + dock.Name, built);
+        Assert.Equal(10f, db.Ship.Wood);
+
+        string sailedAway = Play.Run(player, output, "click SafeDockSlot0", "wait 2", "click MapPopupOption3", "wait 0.5", "show");
+        Assert.DoesNotContain("MapPopupOption0", sailedAway);
+        string docked = Play.Run(player, output, "click SafeDock(Clone)", "wait 2", "show");
+        Assert.Contains("text Description: Chop wood", docked);
+    }
+
+    [Fact]
+    public void HuntingWhalesFromTheMapPopupRaisesTheChanceToMeetThem()
+    {
+        var output = new StringWriter();
+        Player player = Play.Start(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        // The route's second piece, where the whales pass from 16 March, covers the map cell of the second safe dock site.
+        WhaleAreasSouthOfTheIsland(db, new Vector2(1.5f, -2.5f));
+        player = AtSea(output, player);
+        ShipNavigation ship = Object.FindObjectOfType<ShipNavigation>();
+
+        // The areas the ship is in are counted at the turn of the day, which comes while the popup waits.
+        string popup = Play.Run(player, output, "click SafeDockSlot1", "wait 12", "show");
+        Assert.Equal(16, db.CurrentTime.Day);
+        Assert.Contains("text MapPopupOption1Text: Hunt whales", popup);
+        Assert.Equal(ShipNavigation.NavigationType.DropAnchor, ship.NavType);
+        int anchored = DBUtils.Instance.GetEncounterChance(ModifierInfo.ModifierType.WhaleMigrationRoute);
+        Assert.True(anchored > 0);
+
+        string hunting = Play.Run(player, output, "click MapPopupOption1", "wait 0.5", "show");
+        Assert.DoesNotContain("MapPopupOption1", hunting);
+        Assert.Equal(ShipNavigation.NavigationType.HuntWhales, ship.NavType);
+        float bonus = LevelManager.Instance.gameStaticDB.Ships.HuntWhalesBonus;
+        Assert.Equal(Mathf.RoundToInt(anchored * (1 + bonus * 0.01f)), DBUtils.Instance.GetEncounterChance(ModifierInfo.ModifierType.WhaleMigrationRoute));
     }
 
     [Fact]
