@@ -433,20 +433,9 @@ namespace Host
             optLook.HotkeyInactiveTextColor = Color.white;
 
             // Keyboard and text editing (captain's name, bug description).
-            GameObject keyboardGo = MetaChild(root, "Keyboard", 0, 0);
-            KeyboardInputManager keyboard = keyboardGo.AddComponent<KeyboardInputManager>();
-            keyboard.SpecialKeys = new List<KeyCode> { KeyCode.Backspace, KeyCode.Delete, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.Return, KeyCode.KeypadEnter };
-            keyboard.SpecialKeysPause = 0.1f;
-            TextSizeHelper sizeHelper = keyboardGo.AddComponent<TextSizeHelper>();
-            sizeHelper.Font = new Font("Arial");
-            sizeHelper.LineWidth = 1000f;
-            sizeHelper.Scale = Vector3.one;
-            EditableTextManager editable = keyboardGo.AddComponent<EditableTextManager>();
-            editable.KeyboardManager = keyboard;
-            editable.TxtSizeHelper = sizeHelper;
-            editable.BlinkTime = 0.5f;
-            editable.MaxLines = 10;
-            editable.LineHeight = 0.3f;
+            EditableTextManager editable = EditableTextOn(MetaChild(root, "Keyboard", 0, 0), 10);
+            KeyboardInputManager keyboard = editable.KeyboardManager;
+            TextSizeHelper sizeHelper = editable.TxtSizeHelper;
 
             // Generic popup.
             GameObject popupGo = MetaChild(root, "GenericPopup", 0, 0);
@@ -666,7 +655,7 @@ namespace Host
                 typeof(BugReportGUIManager).GetField(blinkName).SetValue(bug, blink);
             }
             bugPanel.SetActive(false);
-            keyboardGo.SetActive(true);
+            editable.gameObject.SetActive(true);
             registered.Add(bugGo);
 
             menu.OptionsGUI = options;

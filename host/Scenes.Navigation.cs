@@ -938,20 +938,7 @@ namespace Host
             navLevelLoaded.Add(docks);
 
             // The name editor: one line, the keys that move in it.
-            GameObject keyboardObject = NavNode("MapPopupKeyboard", r);
-            KeyboardInputManager keyboard = keyboardObject.AddComponent<KeyboardInputManager>();
-            keyboard.SpecialKeys = new List<KeyCode> { KeyCode.Backspace, KeyCode.Delete, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.Return, KeyCode.KeypadEnter };
-            keyboard.SpecialKeysPause = 0.1f;
-            TextSizeHelper sizeHelper = keyboardObject.AddComponent<TextSizeHelper>();
-            sizeHelper.Font = new Font("Arial");
-            sizeHelper.LineWidth = 1000f;
-            sizeHelper.Scale = Vector3.one;
-            EditableTextManager editable = keyboardObject.AddComponent<EditableTextManager>();
-            editable.KeyboardManager = keyboard;
-            editable.TxtSizeHelper = sizeHelper;
-            editable.BlinkTime = 0.5f;
-            editable.MaxLines = 1;
-            editable.LineHeight = 0.3f;
+            EditableTextManager editable = EditableTextOn(NavNode("MapPopupKeyboard", r), 1);
 
             // The popup's own box, which only measures whether it fits on screen, stays on the
             // default layer, as the harbour popup's does.

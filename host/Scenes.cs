@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Host
@@ -60,6 +61,28 @@ namespace Host
             camera.orthographicSize = 5.4f;
             cam.transform.position = new Vector3(0, 0, -10);
             return camera;
+        }
+
+        /// <summary>
+        /// A text editor on go, as the levels held it: the keyboard reader with the keys that move in
+        /// the text, the text measurer, and the editor of up to maxLines lines.
+        /// </summary>
+        static EditableTextManager EditableTextOn(GameObject go, int maxLines)
+        {
+            KeyboardInputManager keyboard = go.AddComponent<KeyboardInputManager>();
+            keyboard.SpecialKeys = new List<KeyCode> { KeyCode.Backspace, KeyCode.Delete, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.Return, KeyCode.KeypadEnter };
+            keyboard.SpecialKeysPause = 0.1f;
+            TextSizeHelper sizeHelper = go.AddComponent<TextSizeHelper>();
+            sizeHelper.Font = new Font("Arial");
+            sizeHelper.LineWidth = 1000f;
+            sizeHelper.Scale = Vector3.one;
+            EditableTextManager editable = go.AddComponent<EditableTextManager>();
+            editable.KeyboardManager = keyboard;
+            editable.TxtSizeHelper = sizeHelper;
+            editable.BlinkTime = 0.5f;
+            editable.MaxLines = maxLines;
+            editable.LineHeight = 0.3f;
+            return editable;
         }
 
         // Each part implements its own in host/Scenes.<Part>.cs.
