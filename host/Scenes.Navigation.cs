@@ -297,13 +297,15 @@ namespace Host
             NavSafeDockSlots(r, shipPathfinding);
             BuildMapPopupGUI(r, sim, ship, cameraController, sound, mapCamera, cities);
 
-            // The quests (their handlers and states, the harbour part's builder) and the journal.
+            // The journal, then the quests (their handlers and states, the harbour part's builder):
+            // the journal hears the level loaded first, as the quests accepted in the harbour
+            // change it as soon as they hear it.
+            coordinator.JournalGUI = BuildJournalGUI(r, sim, questMap, winds, guiCamera);
             GameObject quests = BuildQuests(r);
             quests.GetComponent<QuestManager>().Pathfinding = NavNode("QuestPathfinding", r).AddComponent<VisibilityGraphPathfinding>();
             quests.GetComponent<QuestManager>().Pathfinding.GraphData = graphData;
             navLevelLoaded.Add(quests);
             NavQuestIcons(questMap);
-            coordinator.JournalGUI = BuildJournalGUI(r, sim, questMap, winds, guiCamera);
             navLevelLoaded.Add(coordinator.gameObject.AddComponent<HourglassManager>().gameObject);   // the coordinator calls its own GetComponent<HourglassManager>()
 
             // The day's simulation last, so the other listeners of the day hear it first.

@@ -600,6 +600,15 @@ public class NavigationModifiersManager : MonoBehaviour {
         Modifier ret = Singleton<DBUtils>.Instance.CreateModifierDB(modCell, modType);
         GameObject obj = CreateModifierObject(ret);
         obj.transform.parent = ModifiersParent.transform;
+        ModifierClass class_spec = gameStaticDB.Modifiers.GetClassSpec(gameStaticDB.Modifiers.GetModifierSpec(modType).Class);
+        if (class_spec.Class == ModifierClass.ModifierClassType.WeatherCondition) {
+            // Weather is tracked in weatherModifiers as the map's own storms are (SetupStartingModifiers).
+            WeatherModifier curMod = new WeatherModifier();
+            curMod.Modifier = ret;
+            MapTileDB modTile = modCell.ToMapTileDB();
+            curMod.TilesTaken = AllMapCells.Slinq().Where(t => modTile.IsLessDistantThan(t, class_spec.BaseSize * 1.5f)).ToList();
+            weatherModifiers.Add(curMod);
+        }
         return ret;
     }
 
