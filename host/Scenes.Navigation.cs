@@ -268,6 +268,11 @@ namespace Host
             pirateFactory.PoolRange = 4;
             pirates.PiratesFactory = pirateFactory;
             navLevelLoaded.Add(pirates.gameObject);
+            // The monthly roll that brings new pirates to the map's pirate areas and captures some.
+            NewspaperNavigationManager newspaper = NavNode("NewspaperNavigationManager", r).AddComponent<NewspaperNavigationManager>();
+            newspaper.ModifierManager = modifiers;
+            newspaper.PiratesManager = pirates;
+            navLevelLoaded.Add(newspaper.gameObject);
 
             // The notifications: their conditions, texts, click and trigger handlers and the bar.
             BuildNotifications(r, sim, cameraController, cities, guiCamera);

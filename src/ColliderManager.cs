@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 /*
  * Singleton used to obtain all instances of mouse, wether if they are hovering on the screen or clicking on it
@@ -87,19 +88,37 @@ public class ColliderManager : Singleton<ColliderManager>
 	{
 		// 65535 selects layers 0 to 15, so colliders on layers 16 to 31 never match the default
 		// search.
-		return this.GetTopCollider(this.mousePosition, (LayerMask)(65535));
+		return this.GetTopCollider((LayerMask)(65535));
 	}
 	public Collider2D GetTopCollider(LayerMask mask)
 	{
-		return this.GetTopCollider(this.mousePosition, mask);
+		Collider2D[] checkedColliders = GetHighestPriorityColliders(GetCollidersUnderMouse(), mask);
+		return checkedColliders.Length != 0 ? checkedColliders[0] : null;
 	}
 	public Collider2D[] GetTopColliders()
 	{
-		return this.GetTopColliders(this.mousePosition, (LayerMask)(65535));
+		return this.GetTopColliders((LayerMask)(65535));
 	}
 	public Collider2D[] GetTopColliders(LayerMask mask)
 	{
-		return this.GetTopColliders(this.mousePosition, mask);
+		return GetHighestPriorityColliders(GetCollidersUnderMouse(), mask);
+	}
+
+	// Under the mouse, each camera shows only its own layers: a collider counts where the camera
+	// that draws it puts the mouse (the interface camera's components too), the top camera first.
+	private Collider2D[] GetCollidersUnderMouse()
+	{
+		List<Collider2D> colliders = new List<Collider2D>();
+		foreach (Camera cam in Camera.allCameras.OrderByDescending(c => c.depth))
+		{
+			Vector2 point = cam == Camera.main ? this.mousePosition : (Vector2)cam.MouseToWorldPoint();
+			foreach (Collider2D col in Physics2D.OverlapPointAll(point))
+			{
+				if (col.gameObject.IsInLayerMask(cam.cullingMask) && !colliders.Contains(col))
+					colliders.Add(col);
+			}
+		}
+		return colliders.ToArray();
 	}
 
 	//WITH A CASUAL POINT

@@ -37,7 +37,7 @@ public class NewspaperNavigationManager : MonoBehaviour
 
     private void CheckForNewPirates()
     {        
-        int pirateCount = gameDB.Pirates.Pirates.Where(p => p.Status == PiratesDB.PirateStatus.InWild && p.Special == false).Count();
+        int pirateCount = gameDB.Pirates.Pirates.Where(p => p.Status == PiratesDB.PirateStatus.Active && p.Special == false).Count();
         // The chance is in percent and grows with each active pirate. For example, a base of 5
         // plus 3 per pirate with 4 pirates gives 17%.
         int monthlyProbabilityPercentage = gameStaticDB.PirateSpecs.BaseMonthlyApperanceChance + gameStaticDB.PirateSpecs.BonusOtherPiratesMonthlyAppearanceChance * pirateCount;
@@ -53,7 +53,7 @@ public class NewspaperNavigationManager : MonoBehaviour
 
     private void CheckForCapturedPirates()
     {
-        var pirates = gameDB.Pirates.Pirates.Where(p => p.Status == PiratesDB.PirateStatus.InWild && p.Special == false).ToList();
+        var pirates = gameDB.Pirates.Pirates.Where(p => p.Status == PiratesDB.PirateStatus.Active && p.Special == false).ToList();
         // With no active non-special pirate there is nothing to capture, so no roll is made.
         if (pirates.Count > 0)
         {
