@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -66,6 +67,19 @@ namespace Host
 
             // Awakes in the order added: GameStaticDB.Init on the filled tables, LevelManager last.
             holder.SetActive(true);
+        }
+
+        /// <summary>The objects of the list that handle the message, as the scenes registered them for it.</summary>
+        static List<GameObject> ReceiversOf(List<GameObject> objects, string message)
+        {
+            return objects.FindAll(go =>
+            {
+                foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
+                    for (System.Type t = c.GetType(); t != null; t = t.BaseType)
+                        if (t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null)
+                            return true;
+                return false;
+            });
         }
 
         /// <summary>

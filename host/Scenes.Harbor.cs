@@ -83,7 +83,7 @@ namespace Host
             LevelBehaviour level = levelObject.AddComponent<LevelBehaviour>();
             level.levelType = LevelManager.LevelType.Harbor;
             level.RegisteredToLevelLoaded = new List<GameObject>(harborLevelLoaded);
-            level.RegisteredToLevelUnloaded = new List<GameObject>(harborLevelLoaded);
+            level.RegisteredToLevelUnloaded = ReceiversOf(harborLevelLoaded, "OnLevelUnloaded");
             levelObject.SetActive(true);
         }
 

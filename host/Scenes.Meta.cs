@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -362,6 +363,7 @@ namespace Host
                 MetaBuildGameOver(root, registered);
                 MetaBuildNavigationStory(root, registered);
             }
+            MetaOnGUILayer(root, level);
             root.SetActive(true);
 
             LevelBehaviour levelBehaviour = UnityEngine.Object.FindObjectOfType<LevelBehaviour>();
@@ -372,6 +374,25 @@ namespace Host
                 foreach (GameObject go in registered)
                     if (go.activeInHierarchy) go.SendMessage("OnLevelLoaded", SendMessageOptions.DontRequireReceiver);
             }
+        }
+
+        /// <summary>
+        /// The overlays stand on the layer of the level's GUI, which its ColliderManager ranks first
+        /// and lets block what lies behind; at sea that is in front of the GUI camera.
+        /// </summary>
+        static void MetaOnGUILayer(GameObject root, int level)
+        {
+            int layer = level == Scenes.Navigation ? NavUILayer : HarborUILayer;
+            foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+                t.gameObject.layer = layer;
+            if (level != Scenes.Navigation)
+                return;
+            Camera guiCamera = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.cullingMask == 1 << NavUILayer);
+            if (guiCamera == null)
+                return;
+            root.transform.position = NavGUIOrigin;
+            foreach (GUIManager manager in root.GetComponentsInChildren<GUIManager>(true))
+                manager.Cameras = new List<Camera> { guiCamera };
         }
 
         /// <summary>The menus that the MainMenu level and the in-game overlays share.</summary>

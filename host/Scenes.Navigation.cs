@@ -323,8 +323,8 @@ namespace Host
             LevelBehaviour level = levelObject.AddComponent<LevelBehaviour>();
             level.levelType = LevelManager.LevelType.Navigation;
             level.RegisteredToLevelLoaded = new List<GameObject>(navLevelLoaded);
-            level.RegisteredToLevelUnloaded = new List<GameObject>(navLevelLoaded);
-            level.RegisteredToGameSaving = new List<GameObject>(navLevelLoaded);
+            level.RegisteredToLevelUnloaded = ReceiversOf(navLevelLoaded, "OnLevelUnloaded");
+            level.RegisteredToGameSaving = ReceiversOf(navLevelLoaded, "OnBeforeGameSaving");
             levelObject.SetActive(true);
         }
 
