@@ -752,8 +752,8 @@ namespace Host
             }
             MetaGui<CharacterCreationTextGUIComponent>(panel, "PointsLeft", cc, CharacterCreationGUIManager.CharacterCreationGUIType.WorkingSkillPointsLeft, 0, -1f, -1.5f, "");
 
-            MetaGui<CharacterCreationSpriteGUIComponent>(panel, "SelectedTraitIcon", cc, CharacterCreationGUIManager.CharacterCreationGUIType.SelectedTraitIcon, 0, 5f, 2.5f, null);
-            MetaGui<CharacterCreationButtonGUIComponent>(panel, "SelectedTrait", cc, CharacterCreationGUIManager.CharacterCreationGUIType.SelectedTraitButton, 0, 5f, 2.5f, null);
+            MetaGui<CharacterCreationSpriteGUIComponent>(panel, "SelectedTraitIcon", cc, CharacterCreationGUIManager.CharacterCreationGUIType.SelectedTraitIcon, 0, 5f, 3.9f, null);
+            MetaGui<CharacterCreationButtonGUIComponent>(panel, "SelectedTrait", cc, CharacterCreationGUIManager.CharacterCreationGUIType.SelectedTraitButton, 0, 5f, 3.9f, null);
 
             MetaGui<CharacterCreationSpriteGUIComponent>(panel, "TutorialCheckBox", cc, CharacterCreationGUIManager.CharacterCreationGUIType.TutorialCheckBoxSprite, 0, -5f, -3f, null);
             MetaGui<CharacterCreationButtonGUIComponent>(panel, "Tutorial", cc, CharacterCreationGUIManager.CharacterCreationGUIType.TutorialCheckBoxButton, 0, -5f, -3f, null);

@@ -621,13 +621,12 @@ public class LoadSaveGUIManager : GUIManager
 					continue;
 				}
 			}
-			// A file missing any of the three root objects is skipped, but a new SaveFile was
-			// already added for it and stays with empty fields.
+			// A file missing any of the three root objects is listed by its name alone.
+			saveFile.FileName = curFile;
 			if (!Utils.GetRootObjectFromFile(ref captainDB, curFile, "Captain") || !Utils.GetRootObjectFromFile(ref currentTime, curFile, "CurrentTime") || !Utils.GetRootObjectFromFile(ref currentCity, curFile, "CurrentCity"))
 			{
 				continue;
 			}
-			saveFile.FileName = curFile;
 			saveFile.Level = Singleton<DBUtils>.Instance.GetCaptainLevel(captainDB);
 			saveFile.Name = captainDB.Name;
 			saveFile.SaveDate = File.GetLastWriteTime(curFile);
