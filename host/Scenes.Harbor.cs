@@ -433,6 +433,14 @@ namespace Host
                     scroll.ForHire = who == "ForHire";
                 }
 
+            // The help's highlights over the tavern's parts, hidden until a help page shows them.
+            foreach (var f in typeof(TavernGUIManager).GetFields().Where(f => f.Name.StartsWith("Blink") && f.FieldType == typeof(GameObject)))
+            {
+                GameObject blink = Node(f.Name, t);
+                blink.SetActive(false);
+                f.SetValue(m, blink);
+            }
+
             // The box that follows the pointer while a member is dragged.
             m.DraggedCrewObject = Node("DraggedCrew", t);
             var dragged = m.DraggedCrewObject.AddComponent<TavernCrewBoxGUIComponent>();
@@ -591,13 +599,13 @@ namespace Host
             m.ResearchingUpgradeHighlight = SpriteNode("ResearchingHighlight", m.transform);
             m.TabUpgradeHighlight = SpriteNode("TabHighlight", m.transform);
 
-            // One window per shipwright level (1 to 3), each with its close button's anchor; the
-            // components are shared between them.
+            // One window per shipwright level (1 to 3, and 4 that the tutorial forces), each with
+            // its close button's anchor; the components are shared between them.
             var levels = new List<ShipwrightGUIObject>();
             GameObject shared = Node("ShipwrightWindow", m.transform);
             m.AvailableShipObject = Node("AvailableShip", shared.transform);
             m.CurrentShipObject = Node("CurrentShip", shared.transform);
-            for (int level = 1; level <= 3; level++)
+            for (int level = 1; level <= 4; level++)
             {
                 GameObject frame = Node("ShipwrightLevel" + level, m.transform);
                 frame.SetActive(false);

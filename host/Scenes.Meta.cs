@@ -312,8 +312,8 @@ namespace Host
                 case GenericPopupManager.PopupType.EndTutorial:
                     popup.Button1.AddPersistentCall(handler, "ClosePopup");
                     popup.Button1.AddPersistentCall(handler, "EndTutorial");
+                    // The tutorial's end is offered in the harbour too, which has no simulation to unpause.
                     popup.Button2.AddPersistentCall(handler, "ClosePopup");
-                    popup.Button2.AddPersistentCall(handler, "Unpause");
                     break;
                 default:
                     popup.Button1.AddPersistentCall(handler, "ClosePopup");
