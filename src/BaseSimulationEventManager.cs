@@ -62,7 +62,7 @@ public abstract class BaseSimulationEventManager : EventManager
 		PlayMapPopupClick = 46,
 		ShipChangedNode = 47,
 		NewQuest = 48,
-		QuestCutsceneFinished = 49,
+		QuestCutsceneFinished = CutsceneFinished,
 		IntroCutsceneFinished = 50,
 		MeetCutsceneFinished = 51,
 		ShowTopBar = 52,

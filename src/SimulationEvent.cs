@@ -13,7 +13,7 @@ public static class SimulationEvent
 	public enum EventType
 	{
 		QuestFinished = (int)BaseSimulationEventManager.Slot.QuestFinished,
-		QuestCutsceneFinished = (int)BaseSimulationEventManager.Slot.QuestCutsceneFinished,
+		QuestCutsceneFinished = (int)BaseSimulationEventManager.Slot.CutsceneFinished,
 		IntroCutsceneFinished = (int)BaseSimulationEventManager.Slot.IntroCutsceneFinished,
 		MeetCutsceneFinished = (int)BaseSimulationEventManager.Slot.MeetCutsceneFinished,
 		PostquestGUIClosed = (int)BaseSimulationEventManager.Slot.PostQuestGUIClosed,
