@@ -85,6 +85,17 @@ public class CoreTests
         Assert.True(probe.Loaded >= 1);
         // The switch is over: a new one is accepted.
         Assert.True(levelManager.LoadSaveManager.SwitchLevel(LevelManager.LevelType.Navigation));
+
+        // Only objects that handle the level's unloading and the saving are sent them.
+        var unheard = new List<string>();
+        Application.LogCallback listen = (text, trace, type) => { if (text.Contains("has no receiver")) unheard.Add(text); };
+        Application.logMessageReceived += listen;
+        player.Frames(10);
+        levelManager.LoadSaveManager.SaveGameToFile("Probe.save");
+        Assert.True(levelManager.LoadSaveManager.SwitchLevel(LevelManager.LevelType.Harbor));
+        player.Frames(10);
+        Application.logMessageReceived -= listen;
+        Assert.Empty(unheard);
     }
 
     [Fact]

@@ -113,6 +113,13 @@ public class MetaTests
     }
 
     [Fact]
+    public void TheTraitsOfThePopupsLastRowCanBePicked()
+    {
+        string output = RunIn(NewFolder(), ToMenu, new[] { "click NewGame", "wait 0.5", "click SelectedTrait", "click Trait11", "show" });
+        Assert.Contains("TraitTitle: Solitary", LastShow(output));
+    }
+
+    [Fact]
     public void PlayIsRefusedWithoutAName()
     {
         string output = RunIn(NewFolder(), ToMenu, new[]
@@ -141,9 +148,26 @@ public class MetaTests
         Assert.Contains("Slot0Name: Captain Ahab", list);
         Assert.Contains("Slot0Level: 1", list);
         Assert.Contains("Slot0Place: Nantucket, 01/03/1846", list);
+        // The menu's clicks stayed on the menu: the tavern behind Save Game did not open.
+        Assert.DoesNotContain("TavernOK", list);
 
         output = RunIn(dir, new[] { "wait 4", "click LoadGame", "wait 0.5", "click Slot0", "click LoadButton", "wait 3", "show" });
         Assert.StartsWith("level: Harbor", LastShow(output));
+    }
+
+    [Fact]
+    public void ACutOffSaveIsListedByItsNameAndTheLoadScreenKeepsWorking()
+    {
+        string dir = NewFolder();
+        RunIn(dir, ToMenu, NewGame, new[] { "key Escape", "wait 0.5", "click SaveGame", "wait 0.5", "click NewSaveButton", "wait 0.5" });
+        string whole = File.ReadAllText(Path.Combine(dir, "Save_000.save"));
+        File.WriteAllText(Path.Combine(dir, "Save_009.save"), whole.Substring(0, whole.Length / 2));
+
+        string list = LastShow(RunIn(dir, new[] { "wait 4", "click LoadGame", "wait 0.5", "show" }));
+        Assert.Contains("Slot0Name: Captain Ahab", list);
+        Assert.Contains("Delete1", list);
+        // The screen still updates: the load screen shows no save buttons.
+        Assert.DoesNotContain("NewSaveButton: New save", list);
     }
 
     [Fact]
@@ -234,21 +258,32 @@ public class MetaTests
     [Fact]
     public void TutorialStepsFollowWhatThePlayerDoes()
     {
-        string output = RunIn(NewFolder(), ToMenu, TutorialGame, new[] { "show", "click TutorialNext", "wait 0.5", "show", "click Tavern", "wait 1", "show" });
+        string output = RunIn(NewFolder(), ToMenu, TutorialGame, new[]
+        {
+            "show", "click TutorialNext", "wait 0.5", "show", "click Tavern", "wait 1", "show", "click TabSailor", "wait 0.5", "show",
+        });
         string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
-        Assert.Contains("TutorialTitle: Welcome to Nantucket", shows[shows.Length - 3]);
-        Assert.StartsWith("Harbor", shows[shows.Length - 3]);
-        Assert.Contains("TutorialTitle: The harbor", shows[shows.Length - 2]);
-        Assert.Contains("TutorialGoal0: Open the tavern", shows[shows.Length - 2]);
-        Assert.Contains("TutorialTitle: The tavern", shows[shows.Length - 1]);
+        Assert.Contains("TutorialTitle: Welcome to Nantucket", shows[shows.Length - 4]);
+        Assert.StartsWith("Harbor", shows[shows.Length - 4]);
+        Assert.Contains("TutorialTitle: The harbor", shows[shows.Length - 3]);
+        Assert.Contains("TutorialGoal0: Open the tavern", shows[shows.Length - 3]);
+        Assert.Contains("TutorialTitle: The tavern", shows[shows.Length - 2]);
+        Assert.Contains("TutorialGoal0: Hire a crew member", shows[shows.Length - 1]);
     }
 
     [Fact]
     public void EndingTheTutorialAsksThenStartsTheNewGame()
     {
         string dir = NewFolder();
-        string output = RunIn(dir, ToMenu, TutorialGame, new[] { "click TutorialEnd", "wait 0.5", "show", "click PopupButton1", "wait 12", "show" });
+        string output = RunIn(dir, ToMenu, TutorialGame, new[]
+        {
+            "click TutorialEnd", "wait 0.5", "click PopupButton2", "wait 0.5", "show",
+            "click TutorialEnd", "wait 0.5", "show", "click PopupButton1", "wait 12", "show",
+        });
         string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
+        // Cancel keeps the tutorial going.
+        Assert.Contains("TutorialTitle: Welcome to Nantucket", shows[shows.Length - 3]);
+        Assert.DoesNotContain("PopupTitle", shows[shows.Length - 3]);
         Assert.Contains("PopupTitle: EndTutorial", shows[shows.Length - 2]);
         string last = shows[shows.Length - 1];
         Assert.StartsWith("Harbor", last);
