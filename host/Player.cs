@@ -83,11 +83,11 @@ namespace Host
                     case "type": Type(rest); break;
                     case "button": GUI.HostPress(rest); Frames(2); break;
                     case "field": Field(rest); break;
-                    case "level": UnityEngine.SceneManagement.SceneManager.LoadScene(int.Parse(rest)); Frames(3); break;
+                    case "level": OpenLevel(int.Parse(rest)); break;
                     case "menu": Menu(rest); break;
                     case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); break;
                     case "show": Show(); break;
-                    case "quit": Quit = true; break;
+                    case "quit": Application.Quit(); Frames(1); Quit = true; break;
                     default: output.WriteLine("unknown command: " + verb); break;
                 }
             }
@@ -97,6 +97,18 @@ namespace Host
                     e = e.InnerException;
                 output.WriteLine("error: " + e.GetType().Name + ": " + e.Message);
             }
+        }
+
+        /// <summary>Opens level N through LevelManager where it maps that index, so that it knows the level on screen.</summary>
+        void OpenLevel(int index)
+        {
+            LevelManager manager = UnityEngine.Object.FindObjectOfType<LevelManager>();
+            LevelManager.Level level = manager == null ? null : manager.Levels.Find(l => l.Index == index);
+            if (level != null)
+                manager.LoadLevel(level.Type, true);
+            else
+                UnityEngine.SceneManagement.SceneManager.LoadScene(index);
+            Frames(3);
         }
 
         void Wait(float seconds)

@@ -18,6 +18,9 @@ namespace Host
             {
                 player.Execute(line);
             }
+            // The end of the input closes the window: the game quits as the engine's player does.
+            if (!player.Quit)
+                player.Execute("quit");
             return 0;
         }
     }

@@ -71,6 +71,9 @@ namespace UnityEngine
         /// <summary>The key is down this frame (or the next one, if called between frames) and up the frame after.</summary>
         public static void HostPressKey(KeyCode key)
         {
+            // As the engine does, Backspace and Return also come as characters in inputString.
+            if (key == KeyCode.Backspace) HostTypeText("\b");
+            if (key == KeyCode.Return || key == KeyCode.KeypadEnter) HostTypeText("\n");
             Queue(key, true);
             Queue(key, false);
         }
