@@ -24,7 +24,7 @@ public class CombatHealthBarGUIComponent : GUIComponent {
 	}
 
 	public void ChangeColor( Color color ) {
-		SpriteRenderer renderer = GetComponentInChildren< SpriteRenderer >();
+		SpriteRenderer renderer = GetComponentInChildren< SpriteRenderer >(true);
 		renderer.color = color;
 	}
 }

@@ -981,10 +981,10 @@ public class PostCombatGUIManager : GUIManager
 	
 	private void ApplyResourceChanges()
 	{
-		// This array is in blubber, food, oil, water, grog, wood order, unlike the other lists in
-		// this class. Its order must match what Ship.ApplyResourceChanges reads.
-		gameDB.Ship.ApplyResourceChanges(new int[] { blubberBarrelsGot, foodBarrelsGot, oilBarrelsGot, waterBarrelsGot,
-			grogBarrelsGot, woodBarrelsGot } );
+		// This array is in ShipDB.ResourceType order (water, food, grog, wood, blubber, oil), the
+		// order that Ship.ApplyResourceChanges reads.
+		gameDB.Ship.ApplyResourceChanges(new int[] { waterBarrelsGot, foodBarrelsGot, grogBarrelsGot, woodBarrelsGot,
+			blubberBarrelsGot, oilBarrelsGot } );
 	}
 	
 	/// <summary>
