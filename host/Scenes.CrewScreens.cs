@@ -78,7 +78,7 @@ namespace Host
             GameObject singletons = CrewNode("CrewSingletons", r);
             BuildCrewSingletons(singletons.transform);
             BuildShipGUISingleton(singletons.transform);
-            CrewNode("TraitGUISingleton", singletons.transform).AddComponent<TraitGUISingleton>();
+            TraitLooks(CrewNode("TraitGUISingleton", singletons.transform).AddComponent<TraitGUISingleton>());
             // The ship's upgrades that the ship panel names (the shipwright's art).
             ShipwrightGUISingleton shipwrightArt = CrewNode("ShipwrightGUISingleton", singletons.transform).AddComponent<ShipwrightGUISingleton>();
             shipwrightArt.ShipQualityIcons = Enum.GetNames(typeof(ShipsDB.ShipQualityType)).Select(q => Art("Ships/Quality" + q)).ToArray();
@@ -394,9 +394,10 @@ namespace Host
                 for (int i = 0; i < count; i++)
                 {
                     GameObject g = CrewNode((names ?? prefix) + name + (count > 1 ? i.ToString() : ""), parent);
-                    g.AddComponent<TooltipComponent>();
                     if (prefix == "Crew" && name == "Member")
                         g.AddComponent<TooltipCrewComponent>();
+                    else
+                        g.AddComponent<TooltipComponent>();
                     var c = (GUIComponent)g.AddComponent(compType);
                     c.Manager = m;
                     SetField(c, "GUIType", value);

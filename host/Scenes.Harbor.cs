@@ -188,8 +188,8 @@ namespace Host
             tavern.ReHireButtonText = "Rehire";
             tavern.LetGoButtonText = "Let go";
             tavern.ConfirmPopupTitle = "Let {0} go?";
-            tavern.FirePrestigeBonusText = "+{0}";
-            tavern.RehirePrestigeBonusText = "-{0}";
+            tavern.FirePrestigeBonusText = "-1";
+            tavern.RehirePrestigeBonusText = "+1";
             tavern.BuildingElements = new[] {
                 new BuildingInfo { Building = HarborBackgroundController.HarborItem.Tavern, Name = "Tavern", Description = "Hire and fire your crew." },
                 new BuildingInfo { Building = HarborBackgroundController.HarborItem.Newspaper, Name = "Newspaper", Description = "The news and the jobs of the city." },
@@ -200,7 +200,8 @@ namespace Host
             BuildCrewSingletons(s);
             Node("TavernClassTabSingleton", s).AddComponent<TavernClassTabSingleton>();
             Node("TavernCrewSlotSingleton", s).AddComponent<TavernCrewSlotSingleton>();
-            Node("TraitGUISingleton", s).AddComponent<TraitGUISingleton>();
+            BuildShipGUISingleton(s);
+            TraitLooks(Node("TraitGUISingleton", s).AddComponent<TraitGUISingleton>());
             // The dice looks that the tavern's dice read (the combat screen holds the same object).
             CombatGUISingleton combat = Node("CombatGUISingleton", s).AddComponent<CombatGUISingleton>();
             var dice = new List<DiceGUIElements>();
@@ -244,7 +245,7 @@ namespace Host
             merchant.BuyReturnString = "Return";
             merchant.SellString = "Sell";
             merchant.SellReturnString = "Return";
-            merchant.BarrelPriceHeader = "Price";
+            merchant.BarrelPriceHeader = "Price: %PRICE%";
 
             NewspaperGUISingleton news = Node("NewspaperGUISingleton", s).AddComponent<NewspaperGUISingleton>();
             news.NewsTabText = "News";
@@ -286,6 +287,14 @@ namespace Host
             upgrades.ShipPrefabs = prefabs.ToArray();
         }
 
+        /// <summary>Each trait's icons, which the tavern's and the sea map's panels show.</summary>
+        static void TraitLooks(TraitGUISingleton traits)
+        {
+            foreach (CrewTraitSpecsDB.CrewTraitType trait in Enum.GetValues(typeof(CrewTraitSpecsDB.CrewTraitType)))
+                traits.Elements.Add(new TraitGUIElements { Type = trait, Icon = Art("Traits/" + trait), IconSelected = Art("Traits/" + trait + "Selected"),
+                    BigIcon = Art("Traits/" + trait + "Big"), BigIconSelected = Art("Traits/" + trait + "BigSelected") });
+        }
+
         /// <summary>The crew's, captain's, skills' and inventory's art, which the tavern and the sea map's panels read.</summary>
         static void BuildCrewSingletons(Transform s)
         {
@@ -296,6 +305,9 @@ namespace Host
             foreach (CrewClassDB.ClassType cls in Enum.GetValues(typeof(CrewClassDB.ClassType)))
                 crew.ClassIcons.Add(new ClassGUIElements { Class = cls, TooltipImage = Art("Classes/" + cls), BigImage = Art("Classes/" + cls + "Big"),
                     SelectedTabUp = Art("Classes/" + cls + "TabSelected"), UnselectedTabUp = Art("Classes/" + cls + "Tab") });
+            // The bonus line that each compartment gives a member's tooltip.
+            foreach (ShipsDB.ShipCompartmentType compartment in Enum.GetValues(typeof(ShipsDB.ShipCompartmentType)))
+                crew.CompartmentElements.Add(new CompartmentTooltipGUIElements { Compartment = compartment, TooltipID = "COMPARTMENTBONUS_" + compartment });
 
             CaptainGUISingleton captain = Node("CaptainGUISingleton", s).AddComponent<CaptainGUISingleton>();
             captain.HPText = "{0}/{1}";
@@ -416,6 +428,8 @@ namespace Host
             {
                 TavernCaptainLevelUpGUIComponent up = Comp<TavernCaptainLevelUpGUIComponent>(w, "LevelUp" + levelUps[i], m, TavernGUIManager.TavernGUIType.CaptainLevelUp, i, true);
                 up.Class = levelUps[i];
+                // Nothing in the tavern shows them: the scene held them hidden.
+                up.gameObject.SetActive(false);
             }
             Comp<TavernPrestigeUsedGUIComponent>(w, "PrestigeUsed", m, TavernGUIManager.TavernGUIType.PrestigeUsed, 0, false);
 
@@ -585,8 +599,8 @@ namespace Host
             ShipwrightGUIManager m = Manager<ShipwrightGUIManager>(r, "ShipwrightGUIManager", camera);
             m.ForceShipwrightLevel = -1;
             m.ResourcesSellingOrder = new List<ShipDB.ResourceType> { ShipDB.ResourceType.Water, ShipDB.ResourceType.Food, ShipDB.ResourceType.Grog, ShipDB.ResourceType.Wood };
-            m.KeyboardManager = m.gameObject.AddComponent<KeyboardInputManager>();
-            m.EditableText = m.gameObject.AddComponent<EditableTextManager>();
+            m.EditableText = EditableTextOn(m.gameObject, 1);
+            m.KeyboardManager = m.EditableText.KeyboardManager;
             m.PopupNameTextMesh = TextNode("PopupName", m.transform).GetComponent<TextMesh>();
             m.ResearchingUpgradeHighlight = SpriteNode("ResearchingHighlight", m.transform);
             m.TabUpgradeHighlight = SpriteNode("TabHighlight", m.transform);
@@ -637,6 +651,22 @@ namespace Host
                     else
                         Comp<ShipwrightSpriteGUIComponent>(under, objName, m, type, i, false);
                 }
+            }
+            // Each popup's parts under its popup object, so that they act only while it shows; the
+            // crew's and the upgrade's popups close with an OK button of their own, as the delivery's.
+            Func<string, Transform> part = n => w.Find("Shipwright" + n);
+            foreach (string popup in new[] { "PopupCrew", "PopupUpgrade" })
+            {
+                Comp<ShipwrightSpriteGUIComponent>(part(popup), "Shipwright" + popup + "OkSprite", m, ShipwrightGUIManager.ShipwrightGUIType.PopupDeliveryOkSprite, popup == "PopupCrew" ? 1 : 2, false);
+                Comp<ShipwrightTextGUIComponent>(part(popup), "Shipwright" + popup + "OkText", m, ShipwrightGUIManager.ShipwrightGUIType.PopupOkText, popup == "PopupCrew" ? 1 : 2, false);
+                Comp<ShipwrightButtonGUIComponent>(part(popup), "Shipwright" + popup + "OkButton", m, ShipwrightGUIManager.ShipwrightGUIType.PopupOkButton, popup == "PopupCrew" ? 1 : 2, true);
+            }
+            foreach (string name in Enum.GetNames(typeof(ShipwrightGUIManager.ShipwrightGUIType)))
+            {
+                string popup = name == "PopupDeliveryOkSprite" || name == "PopupOkText" || name == "PopupOkButton" ? "PopupDelivery"
+                    : new[] { "PopupResource", "PopupName", "PopupCrew", "PopupUpgrade" }.FirstOrDefault(p => name.StartsWith(p) && name != p);
+                if (popup != null)
+                    part(name).SetParent(part(popup), true);
             }
             shared.SetActive(false);
             return m;
