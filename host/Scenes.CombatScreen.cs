@@ -77,8 +77,7 @@ namespace Host
                 gui.CommandZOrders.Add(order);
             }
 
-            // The debug key that starts a test combat against the static data's custom enemy
-            // (a sperm whale unless the debug settings name another).
+            // The debug key that starts a test combat against the debug settings' custom enemy.
             CombatGUITest test = guiObject.AddComponent<CombatGUITest>();
             test.ShowHideKey = KeyCode.F8;
             test.NewCombat = true;
@@ -86,13 +85,6 @@ namespace Host
             test.MusicManager = UnityEngine.Object.FindObjectOfType<NavigationMusicManager>();
             test.CombatSpecs2 = specs;
             test.CombatUtils = utils;
-            GameStaticDB staticDB = UnityEngine.Object.FindObjectOfType<GameStaticDB>();
-            if (staticDB != null && staticDB.Debug != null && staticDB.Debug.CustomCombatEnemyType2 == NewCombatActorSpec.ActorType.Captain)
-            {
-                staticDB.Debug.CustomCombatEnemyType2 = NewCombatActorSpec.ActorType.SpermWhale;
-                staticDB.Debug.CustomCombatSingleEnemy = true;
-                staticDB.Debug.CustomCombatEnemyAge = EnemiesDB.EnemyAge.Adult;
-            }
 
             // Auto assign: any crew member, the highest level first, in any whaleboat place or on deck.
             var anyCrew = new AutoassignChoiceRule { Abilities = new List<NewCombatAbilitySpec.AbilityType>(), HighestFirst = true,
@@ -385,20 +377,15 @@ namespace Host
             actorName.UIIndex = slot;
 
             CsText(gui, card, name + "Level", Combat2GUIManager.CombatGUIType.ActorLevel, slot, new Vector3(0.6f, -0.9f, 0));
-            // A whaleboat's card is a deployment slot: whaleboats have no health (nothing sets their
-            // HP, their tooltip shows no stats), so their card holds no health text or bar.
-            if (category != NewCombatActorSpec.ActorCategory.Boat)
-            {
-                CsText(gui, card, name + "Health", Combat2GUIManager.CombatGUIType.ActorHealth, slot, new Vector3(-0.6f, -0.9f, 0));
-                GameObject bar = CsChild(card, name + "HealthBar", new Vector3(-0.9f, 0, 0));
-                bar.AddComponent<SpriteRenderer>();
-                bar.AddComponent<VertScaleSliceController>();
-                CombatHealthBarGUIComponent health = bar.AddComponent<CombatHealthBarGUIComponent>();
-                health.Manager = gui;
-                health.UIHealthBarObject = bar;
-                health.GUIType = Combat2GUIManager.CombatGUIType.ActorHealthBar;
-                health.UIIndex = slot;
-            }
+            CsText(gui, card, name + "Health", Combat2GUIManager.CombatGUIType.ActorHealth, slot, new Vector3(-0.6f, -0.9f, 0));
+            GameObject bar = CsChild(card, name + "HealthBar", new Vector3(-0.9f, 0, 0));
+            bar.AddComponent<SpriteRenderer>();
+            bar.AddComponent<VertScaleSliceController>();
+            CombatHealthBarGUIComponent health = bar.AddComponent<CombatHealthBarGUIComponent>();
+            health.Manager = gui;
+            health.UIHealthBarObject = bar;
+            health.GUIType = Combat2GUIManager.CombatGUIType.ActorHealthBar;
+            health.UIIndex = slot;
             CsSprite(gui, card, name + "Image", Combat2GUIManager.CombatGUIType.ActorImage, slot, Vector3.zero, false);
             for (int side = 0; side < 6; side++)
             {

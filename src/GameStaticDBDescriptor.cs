@@ -101,6 +101,7 @@ public class GameStaticDBDescriptor : MonoBehaviour {
   public TextAsset FogOfWarParams;
 
   public TextAsset ShipwrightLevels;
+  public TextAsset DebugSettings;
 
   public Texture2D BaseSkillSprite;
   public Texture2D BaseIconsSprite;
@@ -1922,6 +1923,7 @@ public class GameStaticDBDescriptor : MonoBehaviour {
     DB.SafeDocks = SafeDocksSpecs;
     DB.FogOfWar = FogOfWarSettings;
     DB.ShipwrightLevels = ShipwrightLevels.ToArray();
+    DB.Debug = JsonUtility.FromJson<DebugSettingsDB>(DebugSettings.text);
 
     // Sized to rows 1 through upper-1, the same rows every other table loop reads. With an upper
     // index of 5, for example, there are 4 professions from rows 1–4.

@@ -923,6 +923,7 @@ public class NewCombatUtils : MonoBehaviour
    boat.ID = GetFirstAvailableActorID(result);
    boat.Actor = NewCombatActorSpec.ActorType.Whaleboat;
    boat.Side = NewCombatManager.CombatSide.Player;
+   boat.HP = GetMaxHealth(boat);
    result.Add(boat);
   }
   return result;
