@@ -394,6 +394,24 @@ namespace Host
                 CsButton(gui, face.gameObject, name + "DiceSide" + side, Combat2GUIManager.CombatGUIType.ActorDiceSideButton, side, Vector3.zero, 0.25f);
             }
             CsButton(gui, card, name + "Button", Combat2GUIManager.CombatGUIType.ActorButton, slot, new Vector3(0, 0.3f, 0), 1.2f);
+            // The dice switchers (a cabin boy has two dice): the button and the die's icon on one
+            // object, the blinking overlay below it.
+            for (int dice = 0; dice < 2; dice++)
+            {
+                GameObject switcher = CsChild(card, name + "DiceSwitcher" + dice, new Vector3(1f, 0.4f - dice * 0.5f, 0));
+                switcher.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+                CombatButtonGUIComponent button = switcher.AddComponent<CombatButtonGUIComponent>();
+                button.Manager = gui;
+                button.GUIType = Combat2GUIManager.CombatGUIType.ActorDiceButton;
+                button.UIIndex = dice;
+                switcher.AddComponent<SpriteRenderer>();
+                CombatSpriteGUIComponent icon = switcher.AddComponent<CombatSpriteGUIComponent>();
+                icon.Manager = gui;
+                icon.UISpriteObject = switcher;
+                icon.GUIType = Combat2GUIManager.CombatGUIType.ActorDiceIcon;
+                icon.UIIndex = dice;
+                CsSprite(gui, switcher, name + "DiceSwitcherOverlay" + dice, Combat2GUIManager.CombatGUIType.ActorDiceOverlay, dice, Vector3.zero, false);
+            }
         }
 
         static void CsBuildCommandCard(Combat2GUIManager gui, GameObject parent, string name, int index)
