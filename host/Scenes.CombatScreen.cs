@@ -77,8 +77,7 @@ namespace Host
                 gui.CommandZOrders.Add(order);
             }
 
-            // The debug key that starts a test combat against the static data's custom enemy
-            // (a sperm whale unless the debug settings name another).
+            // The debug key that starts a test combat against the debug settings' custom enemy.
             CombatGUITest test = guiObject.AddComponent<CombatGUITest>();
             test.ShowHideKey = KeyCode.F8;
             test.NewCombat = true;
@@ -86,13 +85,6 @@ namespace Host
             test.MusicManager = UnityEngine.Object.FindObjectOfType<NavigationMusicManager>();
             test.CombatSpecs2 = specs;
             test.CombatUtils = utils;
-            GameStaticDB staticDB = UnityEngine.Object.FindObjectOfType<GameStaticDB>();
-            if (staticDB != null && staticDB.Debug != null && staticDB.Debug.CustomCombatEnemyType2 == NewCombatActorSpec.ActorType.Captain)
-            {
-                staticDB.Debug.CustomCombatEnemyType2 = NewCombatActorSpec.ActorType.SpermWhale;
-                staticDB.Debug.CustomCombatSingleEnemy = true;
-                staticDB.Debug.CustomCombatEnemyAge = EnemiesDB.EnemyAge.Adult;
-            }
 
             // Auto assign: any crew member, the highest level first, in any whaleboat place or on deck.
             var anyCrew = new AutoassignChoiceRule { Abilities = new List<NewCombatAbilitySpec.AbilityType>(), HighestFirst = true,
@@ -385,20 +377,15 @@ namespace Host
             actorName.UIIndex = slot;
 
             CsText(gui, card, name + "Level", Combat2GUIManager.CombatGUIType.ActorLevel, slot, new Vector3(0.6f, -0.9f, 0));
-            // A whaleboat's card is a deployment slot: whaleboats have no health (nothing sets their
-            // HP, their tooltip shows no stats), so their card holds no health text or bar.
-            if (category != NewCombatActorSpec.ActorCategory.Boat)
-            {
-                CsText(gui, card, name + "Health", Combat2GUIManager.CombatGUIType.ActorHealth, slot, new Vector3(-0.6f, -0.9f, 0));
-                GameObject bar = CsChild(card, name + "HealthBar", new Vector3(-0.9f, 0, 0));
-                bar.AddComponent<SpriteRenderer>();
-                bar.AddComponent<VertScaleSliceController>();
-                CombatHealthBarGUIComponent health = bar.AddComponent<CombatHealthBarGUIComponent>();
-                health.Manager = gui;
-                health.UIHealthBarObject = bar;
-                health.GUIType = Combat2GUIManager.CombatGUIType.ActorHealthBar;
-                health.UIIndex = slot;
-            }
+            CsText(gui, card, name + "Health", Combat2GUIManager.CombatGUIType.ActorHealth, slot, new Vector3(-0.6f, -0.9f, 0));
+            GameObject bar = CsChild(card, name + "HealthBar", new Vector3(-0.9f, 0, 0));
+            bar.AddComponent<SpriteRenderer>();
+            bar.AddComponent<VertScaleSliceController>();
+            CombatHealthBarGUIComponent health = bar.AddComponent<CombatHealthBarGUIComponent>();
+            health.Manager = gui;
+            health.UIHealthBarObject = bar;
+            health.GUIType = Combat2GUIManager.CombatGUIType.ActorHealthBar;
+            health.UIIndex = slot;
             CsSprite(gui, card, name + "Image", Combat2GUIManager.CombatGUIType.ActorImage, slot, Vector3.zero, false);
             for (int side = 0; side < 6; side++)
             {
@@ -407,6 +394,24 @@ namespace Host
                 CsButton(gui, face.gameObject, name + "DiceSide" + side, Combat2GUIManager.CombatGUIType.ActorDiceSideButton, side, Vector3.zero, 0.25f);
             }
             CsButton(gui, card, name + "Button", Combat2GUIManager.CombatGUIType.ActorButton, slot, new Vector3(0, 0.3f, 0), 1.2f);
+            // The dice switchers (a cabin boy has two dice): the button and the die's icon on one
+            // object, the blinking overlay below it.
+            for (int dice = 0; dice < 2; dice++)
+            {
+                GameObject switcher = CsChild(card, name + "DiceSwitcher" + dice, new Vector3(1f, 0.4f - dice * 0.5f, 0));
+                switcher.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+                CombatButtonGUIComponent button = switcher.AddComponent<CombatButtonGUIComponent>();
+                button.Manager = gui;
+                button.GUIType = Combat2GUIManager.CombatGUIType.ActorDiceButton;
+                button.UIIndex = dice;
+                switcher.AddComponent<SpriteRenderer>();
+                CombatSpriteGUIComponent icon = switcher.AddComponent<CombatSpriteGUIComponent>();
+                icon.Manager = gui;
+                icon.UISpriteObject = switcher;
+                icon.GUIType = Combat2GUIManager.CombatGUIType.ActorDiceIcon;
+                icon.UIIndex = dice;
+                CsSprite(gui, switcher, name + "DiceSwitcherOverlay" + dice, Combat2GUIManager.CombatGUIType.ActorDiceOverlay, dice, Vector3.zero, false);
+            }
         }
 
         static void CsBuildCommandCard(Combat2GUIManager gui, GameObject parent, string name, int index)
