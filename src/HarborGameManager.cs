@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Runs the harbour: follows the building under the mouse, opens the screen of the building that
 /// is clicked (tavern, newspaper, merchant, shipwright) and returns to the city view when that
-/// screen closes. While a screen is open the buildings do not react.
+/// screen closes. While a screen (or the arrival report) is open the buildings do not react.
 /// </summary>
 public class HarborGameManager : MonoBehaviour
 {
@@ -41,6 +41,9 @@ public class HarborGameManager : MonoBehaviour
 		harborEventManager.RegisterTo(OnGUIClosed, HarborEventManager.HarborEvent.ContinueGame);
 		harborEventManager.RegisterTo(OnGUIClosed, HarborEventManager.HarborEventType.CaptainOutOfModal);
 		harborEventManager.RegisterTo(OnGUIClosed, HarborEventManager.Slot.ShipUpgradesClosed);
+		// The arrival report is a screen too: the buildings wait until it closes.
+		harborEventManager.RegisterTo(OnReportOpened, HarborEventManager.HarborGUIType.DEF_NAV_REPORT);
+		harborEventManager.RegisterTo(OnGUIClosed, HarborEventManager.HarborGUIType.DEF_CLOSE_NAV_REPORT);
 	}
 
 	private void OnDisable()
@@ -53,6 +56,13 @@ public class HarborGameManager : MonoBehaviour
 		harborEventManager.UnregisterTo(OnGUIClosed, HarborEventManager.HarborEvent.ContinueGame);
 		harborEventManager.UnregisterTo(OnGUIClosed, HarborEventManager.HarborEventType.CaptainOutOfModal);
 		harborEventManager.UnregisterTo(OnGUIClosed, HarborEventManager.Slot.ShipUpgradesClosed);
+		harborEventManager.UnregisterTo(OnReportOpened, HarborEventManager.HarborGUIType.DEF_NAV_REPORT);
+		harborEventManager.UnregisterTo(OnGUIClosed, HarborEventManager.HarborGUIType.DEF_CLOSE_NAV_REPORT);
+	}
+
+	private void OnReportOpened()
+	{
+		gameState = HarborGameState.GUIOpened;
 	}
 
 	/// <summary>

@@ -392,8 +392,8 @@ public class ShipNavigation : MonoBehaviour
 			return;
 		}
 		gameDB.CurrentCity = CurrentCity.City;
+		HarborNotificationsHandler.OnArrivalFromSea();
 		Singleton<DBUtils>.Instance.OnEnterHarbor();
-		HarborNotificationsHandler.ArrivedFromSea = true;
 		Singleton<LevelManager>.Instance.SwitchLevel(LevelManager.LevelType.Harbor);
 	}
 
