@@ -43,8 +43,8 @@ namespace Host
             { "Ship.TabButton", 2 }, { "Ship.TabSprite", 2 }, { "Ship.CargoNumber", 7 }, { "Ship.CargoIcon", 7 }, { "Ship.RationingButton", 3 }, { "Ship.RationingIcon", 3 },
             { "Ship.CargoLeft", 7 }, { "Ship.ResourceNotification", 7 }, { "Ship.StatusIcon", 4 }, { "Ship.CrewBox", 1 },
             { "Skills.WorkingSkillButton", 4 }, { "Skills.WorkingSkillName", 4 }, { "Skills.WorkingSkillIcon", 4 }, { "Skills.WorkingSkillBorder", 4 },
-            { "Skills.SkillIcon", 6 }, { "Skills.SkillActiveBorder", 6 }, { "Skills.SkillButton", 6 }, { "Skills.SubSkillLeftIcon", 6 }, { "Skills.SubSkillRightIcon", 6 },
-            { "Skills.SubSkillRightButton", 6 }, { "Skills.SubSkillRightText", 6 }, { "Skills.TabButton", 4 }, { "Skills.TabSprite", 4 },
+            { "Skills.SkillIcon", 9 }, { "Skills.SkillActiveBorder", 9 }, { "Skills.SkillButton", 9 }, { "Skills.SubSkillLeftIcon", 9 }, { "Skills.SubSkillRightIcon", 9 },
+            { "Skills.SubSkillRightButton", 9 }, { "Skills.SubSkillRightText", 9 }, { "Skills.TabButton", 4 }, { "Skills.TabSprite", 4 },
             { "Skills.BranchName", 3 }, { "Skills.BranchIcon", 3 }, { "Skills.BranchButton", 3 }, { "Skills.ClassChoiceButton", 4 }, { "Skills.ClassChoiceIcon", 4 },
             { "Inventory.ObjectIcon", 6 }, { "Inventory.ObjectIconButton", 6 }, { "Inventory.ObjectSubIconLeft", 6 }, { "Inventory.ObjectSubIconRight", 6 },
             { "Inventory.ObjectSubIconRightButton", 6 },
@@ -246,13 +246,22 @@ namespace Host
                 cutscenes.PostQuestManager = postQuest;
         }
 
+        // The skills panels' GUI types that belong to another state's panel: the crew's branch
+        // choice, the cabin boy's class choice, the captain's points and sub-skill markers.
+        static readonly Dictionary<SkillsGUIManager.SkillsGUIState, string[]> SkillsNotInPanel = new Dictionary<SkillsGUIManager.SkillsGUIState, string[]> {
+            { SkillsGUIManager.SkillsGUIState.CaptainSkills, new[] { "BranchName", "BranchIcon", "BranchButton", "ClassChoiceButton", "ClassChoiceIcon", "CabinBoyUpgradeButton", "CabinBoyUpgradeBorder", "CabinBoyUpgradeText" } },
+            { SkillsGUIManager.SkillsGUIState.ChooseBranch, new[] { "SubSkillLeftIcon", "SubSkillRightIcon", "SubSkillRightButton", "SubSkillRightText", "PointsLeft", "ClassChoiceButton", "ClassChoiceIcon", "CabinBoyUpgradeButton", "CabinBoyUpgradeBorder", "CabinBoyUpgradeText" } },
+            { SkillsGUIManager.SkillsGUIState.ShowBranch, new[] { "SubSkillLeftIcon", "SubSkillRightIcon", "SubSkillRightButton", "SubSkillRightText", "PointsLeft", "BranchButton", "ClassChoiceButton", "ClassChoiceIcon", "CabinBoyUpgradeButton", "CabinBoyUpgradeBorder", "CabinBoyUpgradeText" } },
+            { SkillsGUIManager.SkillsGUIState.ChooseClass, new[] { "SubSkillLeftIcon", "SubSkillRightIcon", "SubSkillRightButton", "SubSkillRightText", "PointsLeft", "BranchName", "BranchIcon", "BranchButton" } },
+        };
+
         static SkillsGUIManager CrewSkills(Transform r, string name, Camera camera, List<GameObject> registered, int person, SkillsGUIManager.SkillsGUIState state)
         {
             SkillsGUIManager m = CrewManager<SkillsGUIManager>(r, name, camera, registered);
             m.PersonIndex = person;
             m.GuiState = state;
             GameObject content = CrewNode(name + "Content", m.transform);
-            CrewPanel(m, "Skills", typeof(SkillsGUIManager.SkillsGUIType), n => content.transform, name.Replace("GUI", ""));
+            CrewPanel(m, "Skills", typeof(SkillsGUIManager.SkillsGUIType), n => Array.IndexOf(SkillsNotInPanel[state], n) >= 0 ? null : content.transform, name.Replace("GUI", ""));
             CrewWireFields(m);
             content.SetActive(false);
             return m;

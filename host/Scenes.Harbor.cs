@@ -813,7 +813,7 @@ namespace Host
 
         /// <summary>
         /// The tooltip panels that the objects manager picks from, as the prefabs held them: a
-        /// back sprite first, the text, and a holder per field the panel writes. One crew panel per
+        /// back sprite first, the text, and a holder per field the panel writes (texts, sprites, bars). One crew panel per
         /// count of bonus lines (the crew tooltip matches its LineNumber to the bonuses).
         /// </summary>
         public static void BuildTooltipPanels(Transform parent)
@@ -836,9 +836,11 @@ namespace Host
             foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
                 Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-                if (element != typeof(TextMesh) && element != typeof(SpriteRenderer))
+                if (element != typeof(TextMesh) && element != typeof(SpriteRenderer) && element != typeof(HorizScaleSliceController))
                     continue;
-                Func<string, Component> holder = n => element == typeof(TextMesh) ? (Component)TextNode(n, panel.transform).GetComponent<TextMesh>() : SpriteNode(n, panel.transform).GetComponent<SpriteRenderer>();
+                Func<string, Component> holder = n => element == typeof(TextMesh) ? (Component)TextNode(n, panel.transform).GetComponent<TextMesh>()
+                    : element == typeof(SpriteRenderer) ? (Component)SpriteNode(n, panel.transform).GetComponent<SpriteRenderer>()
+                    : SpriteNode(n, panel.transform).AddComponent<HorizScaleSliceController>();
                 if (!f.FieldType.IsArray)
                 {
                     f.SetValue(tooltip, holder(f.Name));

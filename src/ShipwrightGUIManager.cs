@@ -3104,7 +3104,8 @@ public class ShipwrightGUIManager : GUIManager {
     }
 
     private bool OnPopupNameTextBoxButton(ShipwrightButtonGUIComponent guiComp) {
-        EditableText.OnStartEdit(guiComp.gameObject, PopupNameTextMesh);
+        // The keys go to this manager's OnKeyStroke and OnSpecialKeyStroke.
+        EditableText.OnStartEdit(this.gameObject, PopupNameTextMesh);
 
         SetAllComponentsDirty();
 

@@ -136,11 +136,12 @@ public class HarborTests
         Player player = InHarbor(output);
         GameDB db = LevelManager.Instance.gameDB;
         int cash = db.Captain.Cash;
-        float health = db.Ship.Health;
 
-        // A repair pays the shipwright per HP up to full health; Cancel puts the ship and the cash back.
+        // A repair (the ship damaged with the cheats panel: a new game's is whole) pays the
+        // shipwright per HP up to full health; Cancel puts the ship and the cash back.
         UnityEngine.Random.InitState(4);   // a stock whose first ship (a sloop) leaves the price of a research
-        Play.Run(player, output, "click Shipwright", "wait 0.5");
+        Play.Run(player, output, "key F1", "button SetShipHP", "field 0 40", "button Call SetShipHP", "key F1", "click Shipwright", "wait 0.5");
+        float health = db.Ship.Health;
         int repairCost = DBUtils.Instance.GetRepairCost();
         Assert.True(repairCost > 0);
         Play.Run(player, output, "click ShipwrightCurrentShipRepairButton");
@@ -159,14 +160,19 @@ public class HarborTests
         int pick = Enumerable.Range(0, Math.Min(3, db.Shipwright.Ships.Count)).First(i => DBUtils.Instance.CanBuyShip(i));
         AvailableShip bought = db.Shipwright.Ships[pick];
         int price = DBUtils.Instance.GetAvailableShipCost(pick);
-        string named = Play.Run(player, output, "click ShipwrightAvailableShipButton" + pick, "click ShipwrightBuyButton", "click ShipwrightPopupNameOkButton", "show");
+        // The name popup's OK does nothing while the popup is hidden; Buy opens it (after the
+        // cargo that the new hold cannot take is sold) and the typed name goes before the stock name.
+        Play.Run(player, output, "click ShipwrightAvailableShipButton" + pick, "click ShipwrightPopupNameOkButton");
+        Assert.Equal(cash, db.Captain.Cash);
+        string named = Play.Run(player, output, "click ShipwrightBuyButton", "click ShipwrightPopupResourceOkButton",
+            "click ShipwrightPopupNameTextBoxButton", "type Rachel", "click ShipwrightPopupNameOkButton", "show");
         db = LevelManager.Instance.gameDB;
         Assert.Equal(bought.Ship, db.Ship.Ship);
-        Assert.Equal(bought.Name, db.Ship.Name);
-        Assert.Equal(cash - price, db.Captain.Cash);
+        Assert.Equal("Rachel" + bought.Name, db.Ship.Name);
+        Assert.InRange(db.Captain.Cash, cash - price, cash);   // the price, less the cargo sold
         Assert.Equal(DBUtils.Instance.GetShipMaxHealth(), (int)db.Ship.Health);
         Assert.DoesNotContain(bought, db.Shipwright.Ships);
-        Assert.Contains("text UITextObject: " + bought.Name, named);
+        Assert.Contains("text UITextObject: Rachel" + bought.Name, named);
 
         // Researching the caboose (not yet installed) pays its next level's price and runs for
         // that level's days in this city; the level rises only when the research ends.
@@ -310,9 +316,14 @@ public class HarborTests
         string board = Play.Run(player, output, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "show");
         Assert.Contains("text UITextObject: " + quest.Title, board);
 
-        // Accepting hands the quest to the quest manager (it goes on at sea) and loads the cargo.
+        // Accepting hands the quest to the quest manager (it goes on at sea) and loads the cargo,
+        // once the hold has room for it (a new game's hold is full: water sold at the merchant).
         float cargo = db.Ship.Delivery;
         Play.Run(player, output, "click Accept0", "wait 0.5");
+        Assert.Empty(db.ActiveQuests.AcceptedQuests);
+        Play.Run(player, output, new[] { "click JobsClose", "wait 0.5", "click Merchant", "wait 0.5" }.Concat(Enumerable.Repeat("click SellWater", delivery.Amount))
+            .Concat(new[] { "click MerchantOK", "wait 0.5", "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept0", "wait 0.5" }).ToArray());
+        db = LevelManager.Instance.gameDB;
         Assert.Contains(quest.ID, db.ActiveQuests.AcceptedQuests);
         Assert.Equal(cargo + delivery.Amount, db.Ship.Delivery);
         // A second click does not accept it twice.
@@ -335,8 +346,11 @@ public class HarborTests
         Assert.True(db.ActiveQuests.Deliveries.Single(d => d.ID == quest.IDRef).Redeemed);
         Assert.Equal(cargo, db.Ship.Delivery);
         Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ShipwreckRouteComponent>(), r => r.OwnerID == quest.ID);
-        string harbour = Play.Run(player, output, "click Option1", "wait 3", "show");
+        // The arrival report holds the harbour's buildings back until it closes.
+        string harbour = Play.Run(player, output, "click Option1", "wait 3", "click Merchant", "wait 0.5", "show");
         Assert.Contains("text UITextCity: Peterhead", harbour);
+        Assert.Contains("ReportClose", harbour);
+        Assert.DoesNotContain("MerchantOK", harbour);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, LevelManager.Instance.gameDB.ActiveQuests.Quests.Single(q => q.ID == quest.ID).Status);
 
         // The reward is paid back on the jobs board of the quest's city: the amount's money times the
@@ -344,7 +358,7 @@ public class HarborTests
         DeliveriesQuestsParams specs = LevelManager.Instance.gameStaticDB.QuestSpecs.DeliveriesParams;
         int factor = specs.CityDistanceFactors.Single(f => f.City1 == CityDB.CityID.Nantucket && f.City2 == CityDB.CityID.Peterhead).Factor;
         int money = specs.MoneyRewards[Array.IndexOf(specs.PossibleResourceAmounts, delivery.Amount)] * factor;
-        string home = Play.Run(player, output, "click SailAway", "wait 1", "click Nantucket", "wait 4", "click Option1", "wait 3",
+        string home = Play.Run(player, output, "click ReportClose", "wait 1", "click SailAway", "wait 1", "click Nantucket", "wait 4", "click Option1", "wait 3",
             "click ReportClose", "wait 1", "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "show");
         Assert.Contains("text UITextObject: Reward" + Environment.NewLine, home);
         db = LevelManager.Instance.gameDB;
