@@ -394,6 +394,7 @@ public class ShipNavigation : MonoBehaviour
 		gameDB.CurrentCity = CurrentCity.City;
 		HarborNotificationsHandler.OnArrivalFromSea();
 		Singleton<DBUtils>.Instance.OnEnterHarbor();
+		Singleton<DBUtils>.Instance.RemoveStatesAtHarborVisit();
 		Singleton<LevelManager>.Instance.SwitchLevel(LevelManager.LevelType.Harbor);
 	}
 
