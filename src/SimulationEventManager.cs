@@ -128,6 +128,8 @@ public class SimulationEventManager : BaseSimulationEventManager
 		// The manager follows its own events to know what is going on.
 		RegisterTo(() => inCombat = true, (int)Slot.CombatStarted);
 		RegisterTo(() => inCombat = true, (int)Slot.BeforeCombatGUILoad);
+		// A combat closes the map popup that was open when it started.
+		RegisterTo(HidePopup, (int)Slot.BeforeCombatGUILoad);
 		RegisterTo(() => inCombat = false, (int)Slot.CombatFinished);
 		RegisterTo(() => inCombat = false, (int)Slot.AfterCombatGUIDestroyed);
 		RegisterTo(() => inCutscene = true, (int)Slot.CutsceneStarted);

@@ -67,9 +67,9 @@ public class CombatScreenTests
         // Each card shows its actor's die, a button per side.
         Assert.Contains("CrewMemberCard0DiceSide5", shown);
         Assert.Contains("SeaCreatureCard0DiceSide0", shown);
-        // Cards without an actor are hidden; a whaleboat's card, a deployment slot, shows no health.
+        // Cards without an actor are hidden; a whaleboat's card shows the boat's health.
         Assert.DoesNotContain("SeaCreatureCard1Button", shown);
-        Assert.DoesNotContain("BoatCard0Health", shown);
+        Assert.Contains("text BoatCard0Health: 10", shown);
     }
 
     [Fact]
@@ -192,5 +192,99 @@ public class CombatScreenTests
         Assert.Equal(combats + 1, gameDB.CombatHistory.Combats.Count);
         Assert.Equal(NewCombatManager.CombatResult.Escape, gameDB.CombatHistory.Combats.Last().Outcome2);
         Assert.Equal(captain.HP, gameDB.Captain.HP);
+    }
+
+    /// <summary>Clicks the button of the given type on the card of the given actor.</summary>
+    static void ClickOnCard(Player player, Combat2GUIManager gui, NewCombatActor actor, Combat2GUIManager.CombatGUIType type, int index)
+    {
+        CombatButtonGUIComponent button = Object.FindObjectsOfType<CombatButtonGUIComponent>()
+            .First(b => b.GUIType == type && b.UIIndex == index && gui.GetActorFromComponent(b) == actor);
+        player.Execute("click " + button.name);
+    }
+
+    /// <summary>Gives the issuer's rolled command to the target, then plays the round to the next one.</summary>
+    static void PlayRound(Player player, NewCombatManager manager, Combat2GUIManager gui, params NewCombatActor[] issuerAndTarget)
+    {
+        int turn = manager.Turn;
+        player.Execute("click Continue");
+        player.Execute("wait 1");
+        for (int i = 0; i < issuerAndTarget.Length; i += 2)
+        {
+            NewCombatCommand own = manager.Commands.Single(c => c.IDIssuer == issuerAndTarget[i].ID);
+            player.Execute("click " + gui.GetCommandGameObjectFromCommand(own).name + "Button");
+            ClickOnCard(player, gui, issuerAndTarget[i + 1], Combat2GUIManager.CombatGUIType.ActorButton, 0);
+            player.Execute("wait 1");
+        }
+        for (int i = 0; i < 6 && manager.Turn == turn && manager.Result == NewCombatManager.CombatResult.Going; i++)
+        {
+            player.Execute("click Continue");
+            player.Execute("wait 1");
+        }
+    }
+
+    /// <summary>
+    /// A whale met while hunting (see CombatRulesTests.HuntingUntilAWhale): lowering the boats
+    /// opens the screen on it, with the map popup closed. The harpooner's Strike (his first die's
+    /// Hunting side) and Clumsy Strike (his second, cabin boy's die, chosen with the card's dice
+    /// switcher) hurt the whale; the captain's First Aid (his die's Science side) heals the friend
+    /// the whale hit. The won fight's blubber taken on the post-combat screen goes into the
+    /// blubber barrels.
+    /// </summary>
+    [Fact]
+    public void AWhaleMetWhileHuntingIsFoughtOnTheScreenAndItsBlubberGoesIntoTheBlubberBarrels()
+    {
+        var output = new StringWriter();
+        Player player = CombatRulesTests.HuntingUntilAWhale(output);
+        GameDB gameDB = LevelManager.Instance.gameDB;
+        string shown = Play.Run(player, output, "click EventOption0", "wait 0.5", "click EventClose", "wait 1", "show");
+        NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
+        Combat2GUIManager gui = Object.FindObjectOfType<Combat2GUIManager>();
+        Assert.Contains("text Phase: Deployment", shown);
+        Assert.DoesNotContain("MapPopupOption", shown);
+        NewCombatActor whale = Assert.Single(manager.Actors, a => a.Side == NewCombatManager.CombatSide.Enemy);
+        Assert.Equal(NewCombatActorSpec.ActorType.SpermWhale, whale.Actor);
+
+        Play.Run(player, output, "click AutoAssign", "click Continue", "wait 1");
+        NewCombatActor captain = manager.Actors.Single(a => a.Actor == NewCombatActorSpec.ActorType.Captain);
+        NewCombatActor harpooner = manager.Actors.Single(a => a.Actor == NewCombatActorSpec.ActorType.Harpooner);
+        var harpoonerRoll = new ForcedDiceRoll { ActorIDRef = harpooner.IDRef, RollIndex = 0 };
+        int science = System.Array.FindIndex(captain.Dices[captain.SelectedDice].Faces, f => f.Face == NewCombatDice.FaceType.Science);
+        Assert.True(science >= 0);
+        manager.ForcedDiceRolls.Add(harpoonerRoll);
+        manager.ForcedDiceRolls.Add(new ForcedDiceRoll { ActorIDRef = captain.IDRef, RollIndex = science });
+        int whaleHP = whale.HP;
+        NewCombatCommand attack = manager.Commands.Single(c => c.IDIssuer == whale.ID);
+        PlayRound(player, manager, gui, harpooner, whale);
+        Assert.Contains(manager.History.Items, i => i.Item == NewCombatHistory.ItemType.CommandAssigned && i.IDIssuer == harpooner.ID);
+        Assert.True(whale.HP < whaleHP);
+
+        // The whale hit a friend; the harpooner takes his cabin boy's die before the roll.
+        NewCombatActor hurt = manager.Actors.First(a => attack.IDTargets.Contains(a.ID));
+        int hurtHP = hurt.HP;
+        Assert.True(hurtHP < MaxHealth(hurt));
+        ClickOnCard(player, gui, harpooner, Combat2GUIManager.CombatGUIType.ActorDiceButton, 1);
+        Assert.Equal(1, harpooner.SelectedDice);
+        whaleHP = whale.HP;
+        PlayRound(player, manager, gui, harpooner, whale, captain, hurt);
+        Assert.Contains(manager.History.Items, i => i.Item == NewCombatHistory.ItemType.Healed && i.IDIssuer == captain.ID);
+        Assert.True(whale.HP < whaleHP);
+
+        // The last blow wins the fight.
+        whale.HP = 1;
+        ClickOnCard(player, gui, harpooner, Combat2GUIManager.CombatGUIType.ActorDiceButton, 0);
+        PlayRound(player, manager, gui, harpooner, whale);
+        Assert.Equal(NewCombatManager.CombatResult.Win, manager.Result);
+        Play.Run(player, output, "wait 0.5", "click EndPopupClose", "wait 0.5");
+        float blubber = gameDB.Ship.Blubber, water = gameDB.Ship.Water;
+        int blubberIndex = (int)ShipDB.ResourceType.Blubber;
+        Play.Run(player, output, "click TakeResource" + blubberIndex, "click TakeResource" + blubberIndex, "click PostCombatClose", "wait 0.5", "click PopupButton1", "wait 0.5");
+        Assert.Equal(blubber + 2, gameDB.Ship.Blubber);
+        Assert.Equal(water, gameDB.Ship.Water);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
+    static int MaxHealth(NewCombatActor actor)
+    {
+        return Object.FindObjectOfType<NewCombatUtils>().GetMaxHealth(actor);
     }
 }
