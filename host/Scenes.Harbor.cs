@@ -447,6 +447,14 @@ namespace Host
                     scroll.ForHire = who == "ForHire";
                 }
 
+            // The help's highlights over the tavern's parts, hidden until a help page shows them.
+            foreach (var f in typeof(TavernGUIManager).GetFields().Where(f => f.Name.StartsWith("Blink") && f.FieldType == typeof(GameObject)))
+            {
+                GameObject blink = Node(f.Name, t);
+                blink.SetActive(false);
+                f.SetValue(m, blink);
+            }
+
             // The box that follows the pointer while a member is dragged.
             m.DraggedCrewObject = Node("DraggedCrew", t);
             var dragged = m.DraggedCrewObject.AddComponent<TavernCrewBoxGUIComponent>();
@@ -605,13 +613,13 @@ namespace Host
             m.ResearchingUpgradeHighlight = SpriteNode("ResearchingHighlight", m.transform);
             m.TabUpgradeHighlight = SpriteNode("TabHighlight", m.transform);
 
-            // One window per shipwright level (1 to 3), each with its close button's anchor; the
-            // components are shared between them.
+            // One window per shipwright level (1 to 3, and 4 that the tutorial forces), each with
+            // its close button's anchor; the components are shared between them.
             var levels = new List<ShipwrightGUIObject>();
             GameObject shared = Node("ShipwrightWindow", m.transform);
             m.AvailableShipObject = Node("AvailableShip", shared.transform);
             m.CurrentShipObject = Node("CurrentShip", shared.transform);
-            for (int level = 1; level <= 3; level++)
+            for (int level = 1; level <= 4; level++)
             {
                 GameObject frame = Node("ShipwrightLevel" + level, m.transform);
                 frame.SetActive(false);
@@ -813,7 +821,7 @@ namespace Host
 
         /// <summary>
         /// The tooltip panels that the objects manager picks from, as the prefabs held them: a
-        /// back sprite first, the text, and a holder per field the panel writes. One crew panel per
+        /// back sprite first, the text, and a holder per field the panel writes (texts, sprites, bars). One crew panel per
         /// count of bonus lines (the crew tooltip matches its LineNumber to the bonuses).
         /// </summary>
         public static void BuildTooltipPanels(Transform parent)
@@ -836,9 +844,11 @@ namespace Host
             foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
                 Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-                if (element != typeof(TextMesh) && element != typeof(SpriteRenderer))
+                if (element != typeof(TextMesh) && element != typeof(SpriteRenderer) && element != typeof(HorizScaleSliceController))
                     continue;
-                Func<string, Component> holder = n => element == typeof(TextMesh) ? (Component)TextNode(n, panel.transform).GetComponent<TextMesh>() : SpriteNode(n, panel.transform).GetComponent<SpriteRenderer>();
+                Func<string, Component> holder = n => element == typeof(TextMesh) ? (Component)TextNode(n, panel.transform).GetComponent<TextMesh>()
+                    : element == typeof(SpriteRenderer) ? (Component)SpriteNode(n, panel.transform).GetComponent<SpriteRenderer>()
+                    : SpriteNode(n, panel.transform).AddComponent<HorizScaleSliceController>();
                 if (!f.FieldType.IsArray)
                 {
                     f.SetValue(tooltip, holder(f.Name));

@@ -392,8 +392,9 @@ public class ShipNavigation : MonoBehaviour
 			return;
 		}
 		gameDB.CurrentCity = CurrentCity.City;
+		HarborNotificationsHandler.OnArrivalFromSea();
 		Singleton<DBUtils>.Instance.OnEnterHarbor();
-		HarborNotificationsHandler.ArrivedFromSea = true;
+		Singleton<DBUtils>.Instance.RemoveStatesAtHarborVisit();
 		Singleton<LevelManager>.Instance.SwitchLevel(LevelManager.LevelType.Harbor);
 	}
 
