@@ -36,6 +36,14 @@ namespace Host
 
             GameStaticDB gameStaticDB = holder.AddComponent<GameStaticDB>();
             GameStaticDBDescriptor descriptor = holder.AddComponent<GameStaticDBDescriptor>();
+            // The story's marks on the sea map, which the editor's fill puts among the quest specs.
+            holder.AddComponent<QuestMarkDBFiller>().marks = new List<QuestMark>
+            {
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 7, MarkNumber = 0, Position = new Vector2(3f, 3f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 0, Position = new Vector2(-3f, -3f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 1, Position = new Vector2(3f, 3f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 2, Position = new Vector2(-3f, 3f) },
+            };
             FillStaticDB(descriptor);
 
             FillCombatSpecs(holder);
@@ -67,6 +75,51 @@ namespace Host
 
             // Awakes in the order added: GameStaticDB.Init on the filled tables, LevelManager last.
             holder.SetActive(true);
+        }
+
+        /// <summary>
+        /// The main story's handlers under the quest manager, one per quest number (0 to 10): a
+        /// state handler per status and step, whose callbacks call Main{n}[_{step}]_{status}_Start,
+        /// _Update, _End, and on the simulation's combat and event ends their OnCombatFinished and
+        /// OnEventHappened; each quest's position and visibility from Main{n}_Position and
+        /// Main{n}_Visible where the quest has them.
+        /// </summary>
+        static void AddMainQuestHandlers(GameObject quests)
+        {
+            for (int number = 0; number <= 10; number++)
+            {
+                var h = new GameObject("QuestMain" + number);
+                h.transform.SetParent(quests.transform, false);
+                QuestHandler handler = h.AddComponent<QuestHandler>();
+                handler.QuestType = QuestsSpecsDB.QuestType.Main;
+                handler.QuestNumber = number;
+                Wire(handler.PositionCallback, handler, typeof(QuestHandler).GetMethod("Main" + number + "_Position") != null ? "Main" + number + "_Position" : "NoPosition");
+                Wire(handler.VisibleCallback, handler, typeof(QuestHandler).GetMethod("Main" + number + "_Visible") != null ? "Main" + number + "_Visible" : "AlwaysVisible");
+                foreach (QuestsSpecsDB.QuestStatusType status in System.Enum.GetValues(typeof(QuestsSpecsDB.QuestStatusType)))
+                    for (int step = 0; step <= 2; step++)
+                    {
+                        string prefix = "Main" + number + (step > 0 ? "_" + step : "") + "_" + status;
+                        var st = new GameObject(prefix);
+                        st.transform.SetParent(h.transform, false);
+                        QuestStateHandler state = st.AddComponent<QuestStateHandler>();
+                        state.Status = status;
+                        state.Step = step;
+                        Wire(state.OnStart, state, prefix + "_Start");
+                        Wire(state.OnUpdate, state, prefix + "_Update");
+                        Wire(state.OnEnd, state, prefix + "_End");
+                        var callbacks = new List<EventCallback>();
+                        foreach (var ev in new[] { SimulationEventManager.SimulationEvent.CombatFinished, SimulationEventManager.SimulationEvent.EventHappened })
+                        {
+                            string method = prefix + (ev == SimulationEventManager.SimulationEvent.CombatFinished ? "_OnCombatFinished" : "_OnEventHappened");
+                            if (typeof(QuestStateHandler).GetMethod(method) == null)
+                                continue;
+                            var callback = new EventCallback { Event = ev, Callback = new UnityEngine.Events.UnityEvent() };
+                            Wire(callback.Callback, state, method);
+                            callbacks.Add(callback);
+                        }
+                        state.EventCallbacks = callbacks.ToArray();
+                    }
+            }
         }
 
         /// <summary>The objects of the list that handle the message, as the scenes registered them for it.</summary>

@@ -211,7 +211,7 @@ namespace Host
             if (levelObject != null)
             {
                 levelObject.RegisteredToLevelLoaded.AddRange(registered);
-                levelObject.RegisteredToLevelUnloaded.AddRange(registered);
+                levelObject.RegisteredToLevelUnloaded.AddRange(ReceiversOf(registered, "OnLevelUnloaded"));
             }
         }
 

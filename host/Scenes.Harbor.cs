@@ -745,6 +745,7 @@ namespace Host
                     Wire(state.OnEnd, state, type + "_" + status + "_End");
                 }
             }
+            AddMainQuestHandlers(quests);
             return quests;
         }
 

@@ -199,7 +199,11 @@ namespace Host
             GameObject questMark = NavNode("QuestMark", questMap.transform);
             questMark.layer = NavQuestMapLayer;
             questMark.AddComponent<SpriteRenderer>();
-            questMark.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            questMark.AddComponent<CircleCollider2D>().radius = 0.5f;
+            // The mark's blink overlay is its first child; its tooltip's texts come from the cache on the manager.
+            NavNode("Blink", questMark.transform).SetActive(false);
+            questMark.AddComponent<TooltipComponent>();
+            questMap.gameObject.AddComponent<TooltipCache>();
             questMark.AddComponent<QuestMapObject>();
             questMark.SetActive(false);
             questMap.QuestMapObjectFactory = questMap.gameObject.AddComponent<GameObjectFactory>();
@@ -301,9 +305,10 @@ namespace Host
             GameObject quests = BuildQuests(r);
             quests.GetComponent<QuestManager>().Pathfinding = NavNode("QuestPathfinding", r).AddComponent<VisibilityGraphPathfinding>();
             quests.GetComponent<QuestManager>().Pathfinding.GraphData = graphData;
-            navLevelLoaded.Add(quests);
             NavQuestIcons(questMap);
             coordinator.JournalGUI = BuildJournalGUI(r, sim, questMap, winds, guiCamera);
+            // The quests restore their states after the journal has its tables: it hears their changes.
+            navLevelLoaded.Add(quests);
             navLevelLoaded.Add(coordinator.gameObject.AddComponent<HourglassManager>().gameObject);   // the coordinator calls its own GetComponent<HourglassManager>()
 
             // The day's simulation last, so the other listeners of the day hear it first.

@@ -9,14 +9,14 @@ using UnityEngine;
 public partial class QuestsSpecsDB
 {
 	/// <summary>
-	/// Main and MainQuest are two names of the main story's quests.
+	/// Main, MainQuest and Story are three names of the main story's quests.
 	/// </summary>
 	public enum QuestType
 	{
 		Main = 0,
 		MainQuest = 0,
-		Story,
-		Delivery,
+		Story = 0,
+		Delivery = 2,
 		Hunting,
 		Sailing,
 		Science,
