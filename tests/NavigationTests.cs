@@ -89,9 +89,10 @@ public class NavigationTests
         Player player = AtSea(output);
         GameStaticDB staticDB = LevelManager.Instance.gameStaticDB;
 
-        // Twice as fast: a day lasts half the seconds.
-        Play.Run(player, output, "click GameSpeedx2");
+        // Twice as fast: a day lasts half the seconds. The interface takes its clicks from the map.
+        Play.Run(player, output, "click GameSpeedx2", "click CaptainWidgetButton", "wait 0.5", "click CaptainCloseButton", "wait 0.5");
         Assert.Equal(5, staticDB.CalendarInfo.GameSecondsPerDay);
+        Assert.Empty(DBUtils.Instance.ShipNavigation.GetSubPaths());
         string fast = Play.Run(player, output, "click Peterhead", "wait 5.5", "show");
         Assert.Contains("text Date: March 2nd, 1846", fast);
 
@@ -109,14 +110,14 @@ public class NavigationTests
     {
         var output = new StringWriter();
         Player player = Play.Start(output);
-        LevelManager.Instance.gameDB.Modifiers.Modifiers.Add(new Modifier { ID = 1, Type = ModifierInfo.ModifierType.Storm, Position = new Vector2(0f, 3f), Visible = true });
+        LevelManager.Instance.gameDB.Modifiers.Modifiers.Add(new Modifier { ID = 9, Type = ModifierInfo.ModifierType.Storm, Position = new Vector2(0f, 3f), Visible = true });
         player = AtSea(output, player);
         NavigationModifiersManager modifiers = Object.FindObjectOfType<NavigationModifiersManager>();
         ShipNavigation ship = DBUtils.Instance.ShipNavigation;
 
         string map = Play.Run(player, output, "show");
         Assert.Contains("Modifier(Clone)", map);
-        Assert.Contains("Storm", modifiers.GetGameObjectFromModifier(1).GetComponent<ModifierTooltipComponent>().TooltipText);
+        Assert.Contains("Storm\n----\nNavigation speed -30%", modifiers.GetGameObjectFromModifier(9).GetComponent<ModifierTooltipComponent>().TooltipText);
 
         Play.Run(player, output, "click Peterhead", "wait 1");
         float openSeaSpeed = DBUtils.Instance.GetShipSpeed();
@@ -124,24 +125,14 @@ public class NavigationTests
             player.Frames(1);
         Assert.Contains(modifiers.GetModifiersOnShip(), m => m.Type == ModifierInfo.ModifierType.Storm);
         Assert.True(DBUtils.Instance.GetShipSpeed() < openSeaSpeed);
-    }
 
-    /// <summary>
-    /// On 15 March, a feeding and a mating area of sperm whales south of the island, and the route
-    /// between them in two pieces (the second at secondPiece); the whales migrate to the feeding
-    /// area in March.
-    /// </summary>
-    static void WhaleAreasSouthOfTheIsland(GameDB db, Vector2 secondPiece)
-    {
-        db.CurrentTime = new TimeStamp(15, 3, 1846);
-        db.Modifiers.Modifiers.Add(new Modifier { ID = 10, Type = ModifierInfo.ModifierType.WhaleFeedingArea, Position = new Vector2(-3.5f, -3.5f), Visible = true });
-        db.Modifiers.Modifiers.Add(new Modifier { ID = 11, Type = ModifierInfo.ModifierType.WhaleMatingArea, Position = new Vector2(3.5f, -3.5f), Visible = true });
-        db.Modifiers.Modifiers.Add(new Modifier { ID = 12, Type = ModifierInfo.ModifierType.WhaleMigrationRoute, Position = secondPiece, Visible = true });
-        db.Modifiers.Modifiers.Add(new Modifier { ID = 13, Type = ModifierInfo.ModifierType.WhaleMigrationRoute, Position = new Vector2(1f, -3.5f), Visible = true });
-        db.Modifiers.WhalesInAreas.Add(new WhaleTypeInArea { IDModifier = 10, WhaleType = EnemiesDB.EnemyCategory.SpermWhale });
-        db.Modifiers.WhalesInAreas.Add(new WhaleTypeInArea { IDModifier = 11, WhaleType = EnemiesDB.EnemyCategory.SpermWhale });
-        db.Modifiers.WhaleRoutes.Add(new WhaleRouteInfo { IDModifier = 12, IDFeedingModifier = 10, IDMatingModifier = 11, RouteOrder = 1, Size = WhaleRouteInfo.RoutePieceSize.Medium });
-        db.Modifiers.WhaleRoutes.Add(new WhaleRouteInfo { IDModifier = 13, IDFeedingModifier = 10, IDMatingModifier = 11, RouteOrder = 0, Size = WhaleRouteInfo.RoutePieceSize.Medium });
+        // A storm raised at sea (the cheats' spawn at the ship) is weather as the map's own are:
+        // the days go on with it.
+        int day = LevelManager.Instance.gameDB.CurrentTime.Day;
+        Cheats.SpawnModifierInCurrentPosition("Storm");
+        Play.Run(player, output, "wait 10.5");
+        Assert.NotEqual(day, LevelManager.Instance.gameDB.CurrentTime.Day);
+        Assert.DoesNotContain("Exception", output.ToString());
     }
 
     [Fact]
@@ -150,36 +141,38 @@ public class NavigationTests
         var output = new StringWriter();
         Player player = Play.Start(output);
         GameDB db = LevelManager.Instance.gameDB;
-        WhaleAreasSouthOfTheIsland(db, new Vector2(-1f, -3.5f));
+        // The new game's sperm whales: a feeding area (0) north of Nantucket, a mating area (1)
+        // south of Red Bay and the route between them in two pieces (2, then 3).
+        db.CurrentTime = new TimeStamp(15, 3, 1846);
         player = AtSea(output, player);
         NavigationModifiersManager modifiers = Object.FindObjectOfType<NavigationModifiersManager>();
         System.Func<int, string> tooltip = id => modifiers.GetGameObjectFromModifier(id).GetComponent<ModifierTooltipComponent>().TooltipText;
         System.Func<int, bool> pinShown = id => modifiers.GetGameObjectFromModifier(id).GetComponent<NavigationModifierComponent>().Attachments[0].IsUsed();
 
         // Halfway through March the whales are on the route's first piece; the feeding area waits for April.
-        Assert.True(pinShown(13));
-        Assert.False(pinShown(12));
-        Assert.Contains("Whale Migration Route", tooltip(13));
-        Assert.Contains("Whales are here now", tooltip(13));
-        Assert.Contains("Whales pass from March 1st to March 16th and back from October 16th to October 31st", tooltip(13));
-        Assert.Contains("Whales: Sperm Whale", tooltip(13));
-        Assert.Contains("No whales here now", tooltip(10));
-        Assert.Contains("Whales feed here from April to September", tooltip(10));
+        Assert.True(pinShown(2));
+        Assert.False(pinShown(3));
+        Assert.Contains("Whale Migration Route", tooltip(2));
+        Assert.Contains("Whales are here now", tooltip(2));
+        Assert.Contains("Whales pass from March 1st to March 16th and back from October 16th to October 31st", tooltip(2));
+        Assert.Contains("Whales: Sperm Whale", tooltip(2));
+        Assert.Contains("No whales here now", tooltip(0));
+        Assert.Contains("Whales feed here from April to September", tooltip(0));
 
         // The whales filter shows the areas; the pointer over the feeding area (a right click, which
         // the map ignores) names it in the map info.
         string map = Play.Run(player, output, "click WhalesFilter", "wait 0.5", "rclick Modifier(Clone)", "wait 0.5", "show");
-        Assert.Contains("text MapInfoArea: South Atlantic", map);
+        Assert.Contains("text MapInfoArea: North Atlantic", map);
         Assert.Contains("text MapInfoWhales: Whale feeding area: no whales now", map);
         Assert.Contains("text MapInfoWarnings: No warnings", map);
 
         // The next day the whales have passed on to the second piece.
         Play.Run(player, output, "wait 10.5");
         Assert.Equal(16, db.CurrentTime.Day);
-        Assert.True(pinShown(12));
-        Assert.False(pinShown(13));
-        Assert.Contains("Whales are here now", tooltip(12));
-        Assert.Contains("No whales here now", tooltip(13));
+        Assert.True(pinShown(3));
+        Assert.False(pinShown(2));
+        Assert.Contains("Whales are here now", tooltip(3));
+        Assert.Contains("No whales here now", tooltip(2));
     }
 
     [Fact]
@@ -253,16 +246,15 @@ public class NavigationTests
     public void HuntingWhalesFromTheMapPopupRaisesTheChanceToMeetThem()
     {
         var output = new StringWriter();
-        Player player = Play.Start(output);
+        Player player = AtSea(output);
         GameDB db = LevelManager.Instance.gameDB;
-        // The route's second piece, where the whales pass from 16 March, covers the map cell of the second safe dock site.
-        WhaleAreasSouthOfTheIsland(db, new Vector2(1.5f, -2.5f));
-        player = AtSea(output, player);
+        // The new game's whale areas south of Red Bay cover the map cell of the second safe dock
+        // site: the mating area and the route's first piece, where whales pass in early March.
         ShipNavigation ship = Object.FindObjectOfType<ShipNavigation>();
 
         // The areas the ship is in are counted at the turn of the day, which comes while the popup waits.
         string popup = Play.Run(player, output, "click SafeDockSlot1", "wait 12", "show");
-        Assert.Equal(16, db.CurrentTime.Day);
+        Assert.Equal(2, db.CurrentTime.Day);
         Assert.Contains("text MapPopupOption1Text: Hunt whales", popup);
         Assert.Equal(ShipNavigation.NavigationType.DropAnchor, ship.NavType);
         int anchored = DBUtils.Instance.GetEncounterChance(ModifierInfo.ModifierType.WhaleMigrationRoute);
@@ -332,24 +324,25 @@ public class NavigationTests
     }
 
     [Fact]
-    public void APirateThatSeesTheShipChasesItUntilContact()
+    public void APirateComesToTheMapsPirateAreaAtTheTurnOfTheMonthAndChasesTheShipUntilContact()
     {
         var output = new StringWriter();
+        UnityEngine.Random.InitState(1);   // a turn of the month whose roll brings a pirate
         Player player = Play.Start(output);
         GameDB db = LevelManager.Instance.gameDB;
-        db.Modifiers.Modifiers.Add(new Modifier { ID = 2, Type = ModifierInfo.ModifierType.Pirates, Position = new Vector2(3f, 3.5f), Visible = true });
-        var pirate = new ActivePirate { ID = 1, IDRef = 2, Name = "Black Bart", Status = PiratesDB.PirateStatus.Active, Position = new Vector2(3f, 3.5f) };
-        db.Pirates.Pirates.Add(pirate);
+        db.CurrentTime = new TimeStamp(31, 3, 1846);
         player = AtSea(output, player);
+        Assert.Empty(db.Pirates.Pirates);
 
-        // Out of sight it keeps to its waters.
-        Play.Run(player, output, "wait 1");
-        Assert.NotEqual(PirateBehaviour.PirateStatus.Chasing, pirate.CurrentStatus);
-        Assert.Equal(new Vector2(3f, 3.5f), pirate.Position);
+        // The first of April places a pirate near the new game's pirate area, east of the island.
+        Play.Run(player, output, "wait 10", "click EventOption2", "wait 0.5", "click EventClose", "wait 0.5", "key Space");
+        ActivePirate pirate = db.Pirates.Pirates.Single();
+        Assert.Equal(PiratesDB.PirateStatus.Active, pirate.Status);
+        Assert.True(Vector2.Distance(pirate.Position, db.Modifiers.Modifiers.Single(m => m.Type == ModifierInfo.ModifierType.Pirates).Position) <= 3f);
 
         // Once the ship sails within its view it gives chase and reaches it.
         Play.Run(player, output, "click Peterhead");
-        for (int i = 0; i < 900 && !pirate.CollidedInLastChase; i++)
+        for (int i = 0; i < 1500 && !pirate.CollidedInLastChase; i++)
             player.Frames(1);
         Assert.Equal(PirateBehaviour.PirateStatus.Chasing, pirate.CurrentStatus);
         Assert.True(pirate.CollidedInLastChase);
@@ -422,8 +415,9 @@ public class NavigationTests
         Player player = Play.Start(output);
         player = AtSea(output, player, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept0", "wait 0.5", "click JobsClose", "wait 0.5");
         GameDB db = LevelManager.Instance.gameDB;
-        Quest quest = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket);
-        Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
+        Quest quest = db.ActiveQuests.Quests.Single(q => q.Status == QuestsSpecsDB.QuestStatusType.Going);
+        // The March newspaper read in the harbour discovered the whaling station of Red Bay.
+        Assert.True(db.NonCityHarbors.Harbors.Single(h => h.City == CityDB.CityID.RedBay).Discovered);
 
         // The widget opens the journal: the delivery stands first among the minor quests, in bold
         // while unread.
@@ -441,5 +435,8 @@ public class NavigationTests
         Assert.Contains("JournalPopupClose", details);
         string closed = Play.Run(player, output, "click JournalClose", "wait 0.5", "show");
         Assert.DoesNotContain("JournalQuest4", closed);
+        // None of the journal's clicks was a map click.
+        Assert.Empty(DBUtils.Instance.ShipNavigation.GetSubPaths());
+        Assert.DoesNotContain("Exception", output.ToString());
     }
 }
