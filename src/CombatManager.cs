@@ -295,6 +295,7 @@ public class CombatManager : MonoBehaviour
 			return;
 		Result = result;
 		Running = false;
+		Singleton<DBUtils>.Instance.ApplyCombatOutcomeToDB(GetEntities(), GetEntities(Entity.Whale).Where(e => !e.IsAlive).ToList());
 		if (eventManager != null)
 			eventManager.TriggerFinish();
 	}

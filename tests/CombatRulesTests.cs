@@ -318,6 +318,8 @@ public class CombatRulesTests
         CombatManager manager = Object.FindObjectOfType<CombatManager>();
         var whale = Single<WhaleCombatEntity>(manager, CombatManager.Entity.Whale);
         whale.Health = 10;
+        var boat = Single<WhaleboatCombatEntity>(manager, CombatManager.Entity.WhaleBoat);
+        boat.Health = 7;
 
         player.Execute("click Whaleboat(Clone)");
         player.Execute("drag Harpoon(Clone) Whale");
@@ -326,6 +328,8 @@ public class CombatRulesTests
         player.Execute("wait 3.5");
         Assert.False(whale.IsAlive);
         Assert.Equal(CombatManager.CombatResult.Win, manager.Result);
+        // The outcome is written back: the boat keeps the damage it had in the fight.
+        Assert.Equal((int)boat.Health, LevelManager.Instance.gameDB.Ship.GetWhaleboat(boat.IDDB).HP);
 
         // The combat is over: the play button starts nothing and the debug panel is gone.
         player.Execute("click PlayButton");
