@@ -69,12 +69,6 @@ namespace Host
             if (menu != null)
                 menu.EventsManager = manager;
 
-            // The hotkeys force the events the static data's debug settings list; with none set,
-            // they force the events shipped in src/Data/Events.
-            GameStaticDB staticDB = UnityEngine.Object.FindObjectOfType<GameStaticDB>();
-            if (staticDB != null && staticDB.Debug != null && (staticDB.Debug.HotkeyEventsID == null || staticDB.Debug.HotkeyEventsID.Length == 0))
-                staticDB.Debug.HotkeyEventsID = new[] { "14002" };
-
             // The level's OnLevelLoaded reaches the manager, its handlers and the GUI manager.
             LevelBehaviour levelBehaviour = UnityEngine.Object.FindObjectOfType<LevelBehaviour>();
             if (levelBehaviour != null)

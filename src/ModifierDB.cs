@@ -23,13 +23,14 @@ public class ModifierDB
 		return null;
 	}
 
-	// Whale kind living in a feeding or mating area modifier
+	// Whale kind living in a feeding or mating area modifier; an area with no record of its own
+	// (one spawned at the ship by the cheats panel) holds the first kind
 	public EnemiesDB.EnemyCategory GetWhaleTypeInModifier(int IDModifier)
 	{
 		for (int i = 0; i < WhalesInAreas.Count; i++)
 			if (WhalesInAreas[i].IDModifier == IDModifier)
 				return WhalesInAreas[i].WhaleType;
-		throw new InvalidOperationException("No whale area for modifier " + IDModifier);
+		return default(EnemiesDB.EnemyCategory);
 	}
 
 	// Whale kind travelling on a migration route piece: the one of the route's feeding area

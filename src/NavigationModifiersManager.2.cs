@@ -142,11 +142,10 @@ public class NavigationModifiersManager : MonoBehaviour {
                 Singleton<ModifierGUISingleton>.Instance.WhaleAreaTextOffset.y, 0);
             comp.Attachments[1].ShowText(whaleCat.Name, textOffset);
 
-            // The whale area icon is mirrored so it faces the paired opposite area, which must
-            // exist or this line throws.
+            // The whale area icon is mirrored so it faces the paired opposite area, if it has one.
             int otherModifier = gameDB.Modifiers.GetWhaleModifierOfOppositeArea(modifier.ID);
             Modifier otherMod = gameDB.Modifiers.GetModifierFromID(otherModifier);
-            if(modifier.Position.x > otherMod.Position.x) {
+            if(otherMod != null && modifier.Position.x > otherMod.Position.x) {
                 comp.MainImageObject.transform.localScale = new Vector3(-1, 1, 1);
             } else {
                 comp.MainImageObject.transform.localScale = new Vector3(1, 1, 1);

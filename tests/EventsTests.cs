@@ -8,9 +8,9 @@ using Xunit;
 /// The events part, from the start as a player goes: a new game from the main menu, Nantucket,
 /// sailing away, then days pass at sea. An event of src/Data/Events fires (Events2Manager, its
 /// prerequisite and chance handlers), a choice applies its effects and the popup closes, the
-/// help button opens the events help and the hotkeys force an event. The shipped event 14001
-/// (RandomEncounter, chance 100) has three options: one needing 50$ (Money -50, crew morale +5),
-/// one needing 100000$, one with no prerequisite.
+/// help button opens the events help and the hotkeys force an event. The debug settings' hotkeys
+/// force (Alpha1) 14002, (Alpha2) 14001, (Alpha3) 14003 and on. 14001 has three options: one
+/// needing 50$ (Money -50, crew morale +5), one needing 100000$, one with no prerequisite.
 /// </summary>
 public class EventsTests
 {
@@ -31,6 +31,7 @@ public class EventsTests
     {
         var output = new StringWriter();
         Player player = StartAtSea(output);
+        player.Execute("key Alpha2");
         player.Execute("wait 11");
         player.Execute("show");
 
@@ -46,6 +47,7 @@ public class EventsTests
     {
         var output = new StringWriter();
         Player player = StartAtSea(output);
+        player.Execute("key Alpha2");
         player.Execute("wait 11");
         // The option whose prerequisite fails (100000$) takes no click: popup 1 stays.
         player.Execute("click EventOption1");

@@ -57,6 +57,27 @@ public class ToolsTests
     }
 
     [Fact]
+    public void CheatSpawnsAWhaleMatingAreaAtTheShipAndTheDaysGoOn()
+    {
+        var output = new StringWriter();
+        Player player = Play.Start(output);
+        foreach (string c in Play.ToMenu.Concat(Play.NewGame).Concat(new[] { "click SailAway", "wait 1" }))
+            player.Execute(c);
+        EngineLoop.ScriptErrors.Clear();
+        player.Execute("key " + Scenes.CheatsKey);
+        player.Execute("button SpawnModifierInCurrentPosition");
+        Field(player, 0, "WhaleMatingArea");
+        player.Execute("button Call SpawnModifierInCurrentPosition");
+        Assert.Contains("gui: WhaleMatingArea modifier added", Show(player, output));
+        player.Execute("key " + Scenes.CheatsKey);
+        player.Execute("wait 12");
+        Assert.Equal(2, LevelManager.Instance.gameDB.CurrentTime.Day);
+        Assert.Contains(LevelManager.Instance.gameDB.Modifiers.Modifiers, m => m.Type == ModifierInfo.ModifierType.WhaleMatingArea);
+        Assert.DoesNotContain("error:", output.ToString());
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
+    [Fact]
     public void CheatWithMalformedParameterIsNotRunAndPanelClosesWithItsKey()
     {
         var output = new StringWriter();
@@ -180,9 +201,8 @@ public class ToolsTests
         player.Execute("menu DateDiffTest Calculate Seconds Difference");
         player.Execute("menu ZipTest Test Zip");
         player.Execute("key V");
-        // The filler draws hired classes among all ClassType values; Captain has no class record, so the
-        // draw is seeded to one without it.
-        Random.InitState(1);
+        // The filler draws hired classes among all ClassType values, Captain too (seeded to draw it).
+        Random.InitState(3);
         player.Execute("menu GameDBTestFiller Fill Game Database");
         player.Execute("menu SaveVersioningTest Save Class1 To File");
         player.Execute("menu SaveVersioningTest Calc Meta 2");
