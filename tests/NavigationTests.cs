@@ -415,7 +415,8 @@ public class NavigationTests
         Player player = Play.Start(output);
         player = AtSea(output, player, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept0", "wait 0.5", "click JobsClose", "wait 0.5");
         GameDB db = LevelManager.Instance.gameDB;
-        Quest quest = db.ActiveQuests.Quests.Single(q => q.Status == QuestsSpecsDB.QuestStatusType.Going);
+        Quest quest = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket);
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
         // The March newspaper read in the harbour discovered the whaling station of Red Bay.
         Assert.True(db.NonCityHarbors.Harbors.Single(h => h.City == CityDB.CityID.RedBay).Discovered);
 
