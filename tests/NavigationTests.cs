@@ -413,7 +413,9 @@ public class NavigationTests
         var output = new StringWriter();
         UnityEngine.Random.InitState(3);   // a month whose roll offers a delivery in Nantucket
         Player player = Play.Start(output);
-        player = AtSea(output, player, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept0", "wait 0.5", "click JobsClose", "wait 0.5");
+        // The new game's hold is full: water sold at the merchant makes room for the delivery.
+        player = AtSea(output, player, new[] { "click Merchant", "wait 0.5" }.Concat(Enumerable.Repeat("click SellWater", 15))
+            .Concat(new[] { "click MerchantOK", "wait 0.5", "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept0", "wait 0.5", "click JobsClose", "wait 0.5" }).ToArray());
         GameDB db = LevelManager.Instance.gameDB;
         Quest quest = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);

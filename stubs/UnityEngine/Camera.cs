@@ -92,12 +92,8 @@ namespace UnityEngine
         static List<Camera> Enabled()
         {
             var list = new List<Camera>();
-            foreach (var go in EngineLoop.AllGameObjects)
-            {
-                if (go == null || !go.activeInHierarchy) continue;
-                foreach (var c in go.GetComponents<Camera>())
-                    if (c != null && c.enabled) list.Add(c);
-            }
+            foreach (var c in EngineLoop.SceneCameras())
+                if (c.gameObject.activeInHierarchy && c.enabled) list.Add(c);
             return list;
         }
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -20,6 +21,9 @@ namespace UnityEngine
         static readonly List<PendingLoad> pendingLoads = new List<PendingLoad>();
         static readonly List<GameObject> gameObjects = new List<GameObject>();
         static readonly List<Component> components = new List<Component>();
+        static readonly List<Collider2D> colliders2D = new List<Collider2D>();
+        static readonly List<Camera> cameras = new List<Camera>();
+        static long registered;
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<ScriptableObject> scriptableObjects = new List<ScriptableObject>();
         static readonly List<Object> otherObjects = new List<Object>();
@@ -84,6 +88,8 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines) c.Stop();
             gameObjects.Clear();
             components.Clear();
+            colliders2D.Clear();
+            cameras.Clear();
             behaviours.Clear();
             scriptableObjects.Clear();
             otherObjects.Clear();
@@ -155,7 +161,7 @@ namespace UnityEngine
 
         internal static int SceneCountInBuild { get { return scenes.Count; } }
 
-        internal static void Register(GameObject go) { gameObjects.Add(go); }
+        internal static void Register(GameObject go) { go.registration = registered++; gameObjects.Add(go); }
 
         internal static void Register(ScriptableObject so) { scriptableObjects.Add(so); }
 
@@ -164,9 +170,33 @@ namespace UnityEngine
         internal static void RegisterComponent(Component c)
         {
             components.Add(c);
+            Collider2D collider = c as Collider2D;
+            if (collider != null) { colliders2D.Add(collider); sorted.Remove(colliders2D); }
+            if (c is Camera) { cameras.Add((Camera)c); sorted.Remove(cameras); }
             MonoBehaviour b = c as MonoBehaviour;
             if (b != null) behaviours.Add(b);
         }
+
+        /// The 2D colliders of live scene objects, in the order of their objects (as AllGameObjects lists them) and components.
+        internal static List<Collider2D> SceneColliders2D() { return InSceneOrder(colliders2D); }
+
+        /// The cameras of live scene objects, in the same order.
+        internal static List<Camera> SceneCameras() { return InSceneOrder(cameras); }
+
+        static List<T> InSceneOrder<T>(List<T> registered) where T : Component
+        {
+            // Kept sorted: a component added to an older object goes before the newer objects' ones.
+            if (!sorted.Contains(registered))
+            {
+                registered.Sort((a, b) => a.gameObject.registration != b.gameObject.registration
+                    ? a.gameObject.registration.CompareTo(b.gameObject.registration)
+                    : a.gameObject.components.IndexOf(a).CompareTo(b.gameObject.components.IndexOf(b)));
+                sorted.Add(registered);
+            }
+            return registered.FindAll(c => !c.isDestroyed && !c.gameObject.isDestroyed && !c.gameObject.isAsset && !c.transform.root.gameObject.isAsset);
+        }
+
+        static readonly HashSet<object> sorted = new HashSet<object>();
 
         internal static IEnumerable<GameObject> LiveGameObjects()
         {
@@ -233,6 +263,8 @@ namespace UnityEngine
         {
             gameObjects.RemoveAll(o => o.isDestroyed);
             components.RemoveAll(o => o.isDestroyed);
+            colliders2D.RemoveAll(o => o.isDestroyed);
+            cameras.RemoveAll(o => o.isDestroyed);
             behaviours.RemoveAll(o => o.isDestroyed);
             scriptableObjects.RemoveAll(o => o.isDestroyed);
             otherObjects.RemoveAll(o => o.isDestroyed);

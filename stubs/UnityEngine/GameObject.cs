@@ -10,6 +10,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfFlag = true;
         internal bool dontDestroyOnLoad;
+        internal long registration;   // order of creation, as the scene lists its objects
         internal bool isAsset;        // prefab-like asset: never active in the scene, only a source for Instantiate
         internal int sceneIndex;
         Transform transformComponent;

@@ -265,16 +265,13 @@ namespace UnityEngine
         static List<Collider2D> Candidates(int layerMask)
         {
             var list = new List<Collider2D>();
-            foreach (var go in EngineLoop.AllGameObjects)
+            foreach (var c in EngineLoop.SceneColliders2D())
             {
-                if (go == null || !go.activeInHierarchy) continue;
-                if ((layerMask & (1 << go.layer)) == 0) continue;
-                foreach (var c in go.GetComponents<Collider2D>())
-                {
-                    if (c == null || !c.enabled) continue;
-                    if (c.isTrigger && !queriesHitTriggers) continue;
-                    list.Add(c);
-                }
+                GameObject go = c.gameObject;
+                if ((layerMask & (1 << go.layer)) == 0 || !c.enabled) continue;
+                if (c.isTrigger && !queriesHitTriggers) continue;
+                if (!go.activeInHierarchy) continue;
+                list.Add(c);
             }
             return list;
         }
