@@ -89,4 +89,31 @@ public class EventsTests
         player.Execute("show");
         Assert.Contains("text HelpSubtitle: Events (1 of 2)", output.ToString());
     }
+
+    [Fact]
+    public void OtherEventsApplyTheirOwnEffectsAndAChainedEventFollowsOnClose()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        // 14011 (Alpha0): money and an event fired in chain, 14002, whose popup follows the close.
+        string news = Play.Run(player, output, "key Alpha0", "wait 11", "click EventOption0", "wait 0.5", "show");
+        Assert.Contains("text EventEffect0Text: +20$", news);
+        Assert.Contains("text EventEffect1Text: Something else happens", news);
+        string chained = Play.Run(player, output, "click EventClose", "wait 0.5", "show");
+        Assert.Contains("text EventTitle: A bottle drifts by with a message inside.", chained);
+    }
+
+    [Fact]
+    public void AWeatherEventDamagesTheHullAndChangesTheWind()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        float hull = LevelManager.Instance.gameDB.Ship.Health;
+        string squall = Play.Run(player, output, "key Alpha3", "wait 11", "click EventOption0", "wait 0.5", "show");
+        Assert.Contains("text EventOutcome: The ship rides out the squall with torn canvas.", squall);
+        Assert.Contains("text EventEffect0Text: Ship hull -5", squall);
+        Assert.Contains("text EventEffect1Text: The wind changes", squall);
+        Assert.True(LevelManager.Instance.gameDB.Ship.Health < hull);
+        Assert.DoesNotContain("Exception", squall);
+    }
 }
