@@ -201,8 +201,7 @@ public class ToolsTests
         player.Execute("menu DateDiffTest Calculate Seconds Difference");
         player.Execute("menu ZipTest Test Zip");
         player.Execute("key V");
-        // The filler draws hired classes among all ClassType values, Captain too (seeded to draw it).
-        Random.InitState(3);
+        // The filler draws hired classes among all ClassType values, Captain too (it has its class record).
         player.Execute("menu GameDBTestFiller Fill Game Database");
         player.Execute("menu SaveVersioningTest Save Class1 To File");
         player.Execute("menu SaveVersioningTest Calc Meta 2");
