@@ -61,6 +61,12 @@ public class HarborTests
         string tavern = Play.Run(player, output, "click Tavern", "wait 0.5", "show");
         Assert.Contains("text UITextClassName: Harpooner", tavern);
         Assert.Contains("text UITextPrestige: 0/1", tavern);
+        // The captain's level-up buttons are not offered (nothing in the tavern shows them).
+        Assert.DoesNotContain("LevelUp", tavern);
+        // Each class tab lists its members for hire.
+        string sailors = Play.Run(player, output, "click TabSailor", "wait 0.5", "show", "click TabHarpooner", "wait 0.5");
+        Assert.Contains("text UITextClassName: Sailor", sailors);
+        Assert.DoesNotContain("Exception", sailors);
 
         // The captain's prestige of 1 pays for one level-1 member: the second hire is refused.
         Play.Run(player, output, "click ForHire0", "click HireButton", "click ForHire0", "click HireButton");
@@ -74,7 +80,9 @@ public class HarborTests
         // The hired member is fired again and leaves the crew when confirmed.
         string again = Play.Run(player, output, "click Tavern", "wait 0.5", "show");
         Assert.Contains("text UITextName: " + hiredName, again);
-        Play.Run(player, output, "click Hired0", "click FireButton", "click TavernOK", "wait 0.5");
+        // Firing a member hired before costs a prestige point, as the button says.
+        Assert.Contains("text UIPrestigeBonusObject: -1", Play.Run(player, output, "click Hired0", "wait 0.2", "show"));
+        Play.Run(player, output, "click FireButton", "click TavernOK", "wait 0.5");
         Assert.Empty(LevelManager.Instance.gameDB.HiredCrew);
     }
 
@@ -254,6 +262,9 @@ public class HarborTests
         Assert.Equal(0, active.Slot);
         Assert.Equal(SkillsDB.SkillLevelType.Fasten, active.Skill);
         Assert.Equal(new[] { SkillsDB.SkillLevelType.Fasten }, db.Captain.UnlockedSkills);
+        // The seventh slot is the first level of the tab's third branch.
+        Play.Run(player, output, "click SkillsCaptainSkillButton6", "click SkillsCaptainUnlockButton", "wait 0.2");
+        Assert.Equal(new[] { SkillsDB.SkillLevelType.Fasten, SkillsDB.SkillLevelType.CleanBillOfHealth }, db.Captain.UnlockedSkills);
 
         // The captain takes the first object; assigning it to him again changes nothing.
         string inventory = Play.Run(player, output, "click SkillsCaptainCloseButton", "wait 0.2", "click CaptainObjectButton", "wait 0.5",
@@ -300,6 +311,12 @@ public class HarborTests
         Assert.Equal(captainRoom, room(member).Compartment);
         Assert.Equal(ShipsDB.ShipCompartmentType.Forecastle, room(-1).Compartment);
         Assert.Equal(2, ship.Assignments.Count);
+
+        // A room's and a member's tooltips.
+        string rooms = Play.Run(player, output, "click ForecastleSlot1", "wait 1.5", "show");
+        Assert.Contains("text CompartmentName: Forecastle", rooms);
+        string name = LevelManager.Instance.gameDB.Crew.GetCrewMemberFromID(member).Name;
+        Assert.Contains("text Name: " + name + Environment.NewLine, Play.Run(player, output, "click CrewMember0", "wait 1.5", "show"));
     }
 
     [Fact]
