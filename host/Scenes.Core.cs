@@ -107,19 +107,25 @@ namespace Host
                         Wire(state.OnStart, state, prefix + "_Start");
                         Wire(state.OnUpdate, state, prefix + "_Update");
                         Wire(state.OnEnd, state, prefix + "_End");
-                        var callbacks = new List<EventCallback>();
-                        foreach (var ev in new[] { SimulationEventManager.SimulationEvent.CombatFinished, SimulationEventManager.SimulationEvent.EventHappened })
-                        {
-                            string method = prefix + (ev == SimulationEventManager.SimulationEvent.CombatFinished ? "_OnCombatFinished" : "_OnEventHappened");
-                            if (typeof(QuestStateHandler).GetMethod(method) == null)
-                                continue;
-                            var callback = new EventCallback { Event = ev, Callback = new UnityEngine.Events.UnityEvent() };
-                            Wire(callback.Callback, state, method);
-                            callbacks.Add(callback);
-                        }
-                        state.EventCallbacks = callbacks.ToArray();
+                        state.EventCallbacks = QuestEventCallbacks(state, prefix);
                     }
             }
+        }
+
+        /// <summary>The state's {prefix}_OnCombatFinished and _OnEventHappened handlers, on their simulation events.</summary>
+        static EventCallback[] QuestEventCallbacks(QuestStateHandler state, string prefix)
+        {
+            var callbacks = new List<EventCallback>();
+            foreach (var ev in new[] { SimulationEventManager.SimulationEvent.CombatFinished, SimulationEventManager.SimulationEvent.EventHappened })
+            {
+                string method = prefix + (ev == SimulationEventManager.SimulationEvent.CombatFinished ? "_OnCombatFinished" : "_OnEventHappened");
+                if (typeof(QuestStateHandler).GetMethod(method) == null)
+                    continue;
+                var callback = new EventCallback { Event = ev, Callback = new UnityEngine.Events.UnityEvent() };
+                Wire(callback.Callback, state, method);
+                callbacks.Add(callback);
+            }
+            return callbacks.ToArray();
         }
 
         /// <summary>The objects of the list that handle the message, as the scenes registered them for it.</summary>

@@ -743,6 +743,7 @@ namespace Host
                     Wire(state.OnStart, state, type + "_" + status + "_Start");
                     Wire(state.OnUpdate, state, type + "_" + status + "_Update");
                     Wire(state.OnEnd, state, type + "_" + status + "_End");
+                    state.EventCallbacks = QuestEventCallbacks(state, type + "_" + status);
                 }
             }
             AddMainQuestHandlers(quests);
