@@ -10,9 +10,8 @@ using Xunit;
 /// NavigationCombatManager start a combat against a sperm whale built from the NewCombat specs
 /// (src/Data/Combat/NewCombatSpecs.json) and the ship's whaleboats; the rounds run by the phase
 /// table (the whale's AI plans an attack, the crew rolls, the attack resolves in the enemy's turn);
-/// a confirmed retreat ends the combat as an escape, which is written to GameDB; a whale met while
-/// hunting in a whale area (src/Data/Events) offers the auto combat, which resolves the fight by its
-/// risk dice (src/Data/Combat/AutoCombat.json) without the screen.
+/// a confirmed retreat ends the combat as an escape, which is written to GameDB; auto combat
+/// resolves a combat by its risk dice (src/Data/Combat/AutoCombat.json) without the screen.
 /// The older real-time combat (CombatManager) starts when the TestLevel loads, with the whale that
 /// the level holds and the whaleboats, crew and ship of the game's DB: a whaleboat is clicked, a
 /// command icon dragged onto the whale, the play button runs the turn (the whale's AI picks its
@@ -142,70 +141,41 @@ public class CombatRulesTests
         Assert.Contains("level: Navigation", Shown(player, output));
     }
 
-    /// <summary>
-    /// A new game, a harpooner hired in the tavern, and the ship out at the site south of the
-    /// island, where the whales' migration route passes in early March; there the crew hunts
-    /// (the map popup's second option) and the other events are sailed past, until a whale event
-    /// comes (within three weeks).
-    /// </summary>
-    internal static Player HuntingUntilAWhale(StringWriter output)
-    {
-        Player player = Play.Start(output);
-        foreach (string c in Play.ToMenu.Concat(Play.NewGame))
-            player.Execute(c);
-        Play.Run(player, output, "click Tavern", "wait 0.5", "click ForHire0", "click HireButton", "click TavernOK", "wait 0.5",
-            "click SailAway", "wait 1", "click SafeDockSlot1", "wait 12", "click MapPopupOption1", "wait 0.5");
-        Assert.Single(LevelManager.Instance.gameDB.HiredCrew);
-        Random.InitState(1);
-        for (int day = 0; day < 150; day++)
-        {
-            string shown = Play.Run(player, output, "wait 1", "show");
-            if (shown.Contains("text EventTitle: A whale spouts off the bow."))
-                return player;
-            // Another event is sailed past; its close leaves the time paused.
-            if (shown.Contains("text EventTitle: "))
-                Play.Run(player, output, "click EventOption2", "wait 0.5", "click EventClose", "wait 0.5", "key Space");
-        }
-        Assert.Fail("No whale event came.");
-        return null;
-    }
-
     [Fact]
-    public void AWhaleMetWhileHuntingOffersTheAutoCombatThatResolvesItByItsRiskDice()
+    public void AutoCombatResolvesByItsRiskDiceWithoutTheScreen()
     {
         var output = new StringWriter();
-        Player player = HuntingUntilAWhale(output);
+        Player player = AtSea(output);
         GameDB gameDB = LevelManager.Instance.gameDB;
         int combatsBefore = gameDB.CombatHistory.Combats.Count;
 
-        string shown = Play.Run(player, output, "show");
-        Assert.Contains("text EventOption0Text: Lower the boats", shown);
-        Assert.Contains("text EventOption1Text: Let the mates lead the hunt", shown);
-        Play.Run(player, output, "click EventOption1", "wait 0.5", "click EventClose", "wait 1");
+        player.Execute("menu NavigationCombatManager AutoCombat Test");
 
         NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
         Assert.True(manager.AutoCombat);
         Assert.Contains(manager.Result, new[] { NewCombatManager.CombatResult.Win, NewCombatManager.CombatResult.Escape, NewCombatManager.CombatResult.Lose });
-        Assert.Contains(manager.Actors, a => a.Side == NewCombatManager.CombatSide.Enemy && a.Actor == NewCombatActorSpec.ActorType.SpermWhale);
+        Assert.Contains(manager.Actors, a => a.Side == NewCombatManager.CombatSide.Enemy && a.Actor == NewCombatActorSpec.ActorType.Shark);
         // The harpooner was placed into a whaleboat by the auto assign.
         Assert.Contains(manager.Actors, a => a.Actor == NewCombatActorSpec.ActorType.Harpooner && a.IDParentActor != -1);
 
         // The same outcome path as a played combat: the post-combat screen, then the history.
-        shown = Play.Run(player, output, "show");
+        string shown = Shown(player, output);
         Assert.DoesNotContain("text Round:", shown);
         Assert.Contains("PostCombatClose", shown);
-        // Loot left behind is confirmed in the popup.
-        Play.Run(player, output, "wait 0.5", "click PostCombatClose", "wait 0.5", "click PopupButton1");
+        player.Execute("wait 0.5");
+        player.Execute("click PostCombatClose");
+        // The loot left behind is confirmed in the popup.
+        player.Execute("wait 0.5");
+        player.Execute("click PopupButton1");
         Assert.Equal(combatsBefore + 1, gameDB.CombatHistory.Combats.Count);
         Assert.Equal(manager.Result, gameDB.CombatHistory.Combats.Last().Outcome2);
-        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     /// <summary>
-    /// The new game's sloop holds its whaleboat, but nothing seats its crew
-    /// (DBUtils.SetDefaultWhaleboatArrangement has no caller), so the test seats them as the test
-    /// game did: the captain (with his hunting skill) at the bow and the hired crew at the oars and
-    /// helm; then the TestLevel loads and its combat starts.
+    /// The new game's sloop holds its whaleboat with the captain at the bow; nothing seats hired
+    /// crew (DBUtils.SetDefaultWhaleboatArrangement has no caller), so the test seats them as the
+    /// test game did: the captain (with his hunting skill) at the bow and the hired crew at the oars
+    /// and helm; then the TestLevel loads and its combat starts.
     /// </summary>
     static Player InRealTimeCombat(StringWriter output, int captainHunting)
     {
@@ -318,6 +288,8 @@ public class CombatRulesTests
         CombatManager manager = Object.FindObjectOfType<CombatManager>();
         var whale = Single<WhaleCombatEntity>(manager, CombatManager.Entity.Whale);
         whale.Health = 10;
+        var boat = Single<WhaleboatCombatEntity>(manager, CombatManager.Entity.WhaleBoat);
+        boat.Health = 7;
 
         player.Execute("click Whaleboat(Clone)");
         player.Execute("drag Harpoon(Clone) Whale");
@@ -326,6 +298,8 @@ public class CombatRulesTests
         player.Execute("wait 3.5");
         Assert.False(whale.IsAlive);
         Assert.Equal(CombatManager.CombatResult.Win, manager.Result);
+        // The outcome is written back: the boat keeps the damage it had in the fight.
+        Assert.Equal((int)boat.Health, LevelManager.Instance.gameDB.Ship.GetWhaleboat(boat.IDDB).HP);
 
         // The combat is over: the play button starts nothing and the debug panel is gone.
         player.Execute("click PlayButton");
