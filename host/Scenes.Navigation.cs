@@ -199,7 +199,11 @@ namespace Host
             GameObject questMark = NavNode("QuestMark", questMap.transform);
             questMark.layer = NavQuestMapLayer;
             questMark.AddComponent<SpriteRenderer>();
-            questMark.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            questMark.AddComponent<CircleCollider2D>().radius = 0.5f;
+            // The mark's blink overlay is its first child; its tooltip's texts come from the cache on the manager.
+            NavNode("Blink", questMark.transform).SetActive(false);
+            questMark.AddComponent<TooltipComponent>();
+            questMap.gameObject.AddComponent<TooltipCache>();
             questMark.AddComponent<QuestMapObject>();
             questMark.SetActive(false);
             questMap.QuestMapObjectFactory = questMap.gameObject.AddComponent<GameObjectFactory>();
