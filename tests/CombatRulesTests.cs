@@ -154,7 +154,7 @@ public class CombatRulesTests
         NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
         Assert.True(manager.AutoCombat);
         Assert.Contains(manager.Result, new[] { NewCombatManager.CombatResult.Win, NewCombatManager.CombatResult.Escape, NewCombatManager.CombatResult.Lose });
-        Assert.Contains(manager.Actors, a => a.Side == NewCombatManager.CombatSide.Enemy && a.Actor == NewCombatActorSpec.ActorType.Shark);
+        Assert.Contains(manager.Actors, a => a.Side == NewCombatManager.CombatSide.Enemy && a.Actor == NewCombatActorSpec.ActorType.SpermWhale);
         // The harpooner was placed into a whaleboat by the auto assign.
         Assert.Contains(manager.Actors, a => a.Actor == NewCombatActorSpec.ActorType.Harpooner && a.IDParentActor != -1);
 
