@@ -117,7 +117,7 @@ namespace Host
                     cb.Callback.AddPersistentCall(prerequisites, method);
                     prerequisites.PrerequisiteCallBacks.Add(cb);
                 }
-                method = EventsMethod(manager, type + "PrerequisiteCallback");
+                method = EventsMethod(manager, type + "PrerequisiteCallback", (type == EventsData.EventPrerequisiteType.WorkingSkillValue ? "WorkingSkill" : "") + "PrerequisiteCallback");
                 var icon = new EventPrerequisiteCallback { Prerequisite = type, Callback = new UnityEvent() };
                 icon.Callback.AddPersistentCall(manager, method ?? "NoIconPrerequisiteCallback");
                 manager.PrerequisiteCallbacks.Add(icon);
@@ -157,7 +157,7 @@ namespace Host
                     effects.CallBacks.Add(cb);
                 }
                 string popup = EventsMethod(manager, (popupNames.ContainsKey(type) ? popupNames[type] : type.ToString()) + "EffectCallback");
-                string text = EventsMethod(manager, type + "EffectStringCallback");
+                string text = EventsMethod(manager, type + "EffectStringCallback", (handlerNames.ContainsKey(type) ? handlerNames[type] : "") + "EffectStringCallback");
                 if (popup == null && text == null)
                     continue;
                 var entry = new EventEffectCallback { Effect = type, Callback = new UnityEvent(), StringCallback = new UnityEvent() };
