@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Host;
@@ -367,6 +368,10 @@ public class NavigationTests
         GameDB db = LevelManager.Instance.gameDB;
         int hold = db.Ship.UpgradeLevels[(int)ShipsDB.ShipUpgradeType.Hold];
         db.Ship.CurrentResearches.Add(new ResearchingUpgrade { Upgrade = ShipsDB.ShipUpgradeType.Hold, City = CityDB.CityID.Peterhead, StartDate = new TimeStamp(1, 1, 1845) });
+        // The captain comes in with scurvy and hurt: the harbour visit cures him.
+        DBUtils.Instance.SetState(new List<int> { -1 }, CrewStateSpecsDB.CrewStateType.Scurvy, true);
+        DBUtils.Instance.AddHP(new List<int> { -1 }, -3);
+        float captainHP = db.Captain.HP;
 
         // Entering the harbour from the sea opens the report on the harbour's news.
         Play.Run(player, output, "click Peterhead", "wait 12");
@@ -375,6 +380,8 @@ public class NavigationTests
         Assert.Contains("text ReportCaptainName: Ahab", report);
         Assert.Contains("text ReportNews0: An upgrade is ready to be installed at the shipwright.", report);
         Assert.Contains("ReportClose", report);
+        Assert.False(DBUtils.Instance.HasState(-1, CrewStateSpecsDB.CrewStateType.Scurvy));
+        Assert.True(db.Captain.HP > captainHP);
 
         // Closing it installs the upgrade researched in this harbour.
         string closed = Play.Run(player, output, "click ReportClose", "wait 0.5", "show");
