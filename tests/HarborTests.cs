@@ -114,7 +114,10 @@ public class HarborTests
 
         string news = Play.Run(player, output, "click Newspaper", "wait 0.5", "show");
         Assert.Contains("text UITextObject: March, 1846", news);
-        Assert.Contains("text UITextObject: News of March 1846", news);
+        // The month's gameplay news (Red Bay's station, discovered on 1 March) heads the issue;
+        // the month's history follows.
+        Assert.Contains("text UITextObject: WhalingStations reported", news);
+        Assert.Contains("text UITextObject: Ships leave port", news);
         Assert.Equal(3, LevelManager.Instance.gameDB.Newspaper.Month);
 
         string jobs = Play.Run(player, output, "click JobsTab", "wait 0.5", "show");
