@@ -407,7 +407,9 @@ public class NavigationTests
         db.Ship.Health = health;
         string repaired = Play.Run(player, output, "wait 0.5", "show");
         Assert.DoesNotContain(db.Notifications.Notifications, n => n.Notification == NotificationsDB.NotificationType.ShipLowHP);
-        Assert.DoesNotContain("NotificationButton0", repaired);
+        // Its button goes; the new game's other notices stay.
+        System.Func<string, int> buttons = shown => System.Text.RegularExpressions.Regex.Matches(shown, @"NotificationButton\d").Count;
+        Assert.Equal(buttons(raised) - 1, buttons(repaired));
 
         db.Ship.Health = 5f;
         Play.Run(player, output, "wait 0.5", "click NotificationButton0");
