@@ -336,7 +336,10 @@ public class NavigationTests
         Assert.Empty(db.Pirates.Pirates);
 
         // The first of April places a pirate near the new game's pirate area, east of the island.
-        Play.Run(player, output, "wait 10", "click EventOption2", "wait 0.5", "click EventClose", "wait 0.5", "key Space");
+        // The day's event on the way is answered with its last option.
+        string shown = Play.Run(player, output, "wait 10", "show");
+        int last = System.Text.RegularExpressions.Regex.Matches(shown, @"text EventOption\dText").Count - 1;
+        Play.Run(player, output, "click EventOption" + last, "wait 0.5", "click EventClose", "wait 0.5", "key Space");
         ActivePirate pirate = db.Pirates.Pirates.Single();
         Assert.Equal(PiratesDB.PirateStatus.Active, pirate.Status);
         Assert.True(Vector2.Distance(pirate.Position, db.Modifiers.Modifiers.Single(m => m.Type == ModifierInfo.ModifierType.Pirates).Position) <= 3f);
