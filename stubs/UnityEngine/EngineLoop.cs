@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -23,6 +22,7 @@ namespace UnityEngine
         static readonly List<Component> components = new List<Component>();
         static readonly List<Collider2D> colliders2D = new List<Collider2D>();
         static readonly List<Camera> cameras = new List<Camera>();
+        static readonly HashSet<object> sorted = new HashSet<object>();   // the lists above that are in scene order
         static long registered;
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<ScriptableObject> scriptableObjects = new List<ScriptableObject>();
@@ -183,20 +183,18 @@ namespace UnityEngine
         /// The cameras of live scene objects, in the same order.
         internal static List<Camera> SceneCameras() { return InSceneOrder(cameras); }
 
-        static List<T> InSceneOrder<T>(List<T> registered) where T : Component
+        static List<T> InSceneOrder<T>(List<T> list) where T : Component
         {
             // Kept sorted: a component added to an older object goes before the newer objects' ones.
-            if (!sorted.Contains(registered))
+            if (!sorted.Contains(list))
             {
-                registered.Sort((a, b) => a.gameObject.registration != b.gameObject.registration
+                list.Sort((a, b) => a.gameObject.registration != b.gameObject.registration
                     ? a.gameObject.registration.CompareTo(b.gameObject.registration)
                     : a.gameObject.components.IndexOf(a).CompareTo(b.gameObject.components.IndexOf(b)));
-                sorted.Add(registered);
+                sorted.Add(list);
             }
-            return registered.FindAll(c => !c.isDestroyed && !c.gameObject.isDestroyed && !c.gameObject.isAsset && !c.transform.root.gameObject.isAsset);
+            return list.FindAll(c => !c.isDestroyed && !c.gameObject.isDestroyed && !c.gameObject.isAsset && !c.transform.root.gameObject.isAsset);
         }
-
-        static readonly HashSet<object> sorted = new HashSet<object>();
 
         internal static IEnumerable<GameObject> LiveGameObjects()
         {
