@@ -204,6 +204,10 @@ public class Events2Manager : MonoBehaviour
 
             yield return lastChoiceMTTask.WaitFor();
 
+            // A popup or another event may have come up while the job ran.
+            if (this.simEventManager != null && !this.simEventManager.CanFireEvent())
+                yield break;
+
             // if high priority events, choose here
 
             if (lastChoiceMTTask.triggerableHighPriorityEvents.Count > 0)

@@ -116,4 +116,24 @@ public class EventsTests
         Assert.True(LevelManager.Instance.gameDB.Ship.Health < hull);
         Assert.DoesNotContain("Exception", squall);
     }
+
+    [Fact]
+    public void NoEventFiresOverAMapPopupThatOpensWhileTheDaysChoiceRuns()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        var sim = Object.FindObjectOfType<SimulationEventManager>();
+        var events = Object.FindObjectOfType<Events2Manager>();
+        // The day turns (its choice runs on a job) and, in the same frame, the ship stops and its
+        // map popup opens: the choice's result must not fire over the popup. Ten days, as the
+        // day's roll fires an event six times in ten.
+        for (int day = 0; day < 10; day++)
+        {
+            sim.Fire((int)BaseSimulationEventManager.Slot.DateChanged);
+            sim.ShowPopup(SimulationEventManager.PopupType.Explore);
+            player.Frames(3);
+            Assert.False(events.IsPopupActive);
+            sim.HidePopup();
+        }
+    }
 }
