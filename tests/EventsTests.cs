@@ -136,4 +136,90 @@ public class EventsTests
             sim.HidePopup();
         }
     }
+
+    static string OptionTooltip(int index)
+    {
+        return Object.FindObjectsOfType<EventOptionGUIComponent>().First(o => o.UIIndex == index && o.gameObject.activeInHierarchy).GetComponent<TooltipComponent>().TooltipText;
+    }
+
+    [Fact]
+    public void FlotsamNeedsASailorAndBringsRandomBarrelsAboard()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        System.Func<float> stores = () => new[] { ShipDB.ResourceType.Water, ShipDB.ResourceType.Food, ShipDB.ResourceType.Grog,
+            ShipDB.ResourceType.Wood, ShipDB.ResourceType.Blubber }.Sum(r => db.Ship.GetResource(r));
+        float oil = db.Ship.GetResource(ShipDB.ResourceType.Oil);
+        // 14012 (Alpha4): the option needs a hand with Sailing 1 (the captain has it) and its
+        // tooltip tells of the random barrels, all but oil.
+        Play.Run(player, output, "key Alpha4", "wait 11");
+        Assert.Contains("Some barrels of stores but no Oil", OptionTooltip(0));
+        float before = stores();
+        string hauled = Play.Run(player, output, "click EventOption0", "wait 0.5", "show");
+        Assert.Contains("text EventOutcome: Barrels are hauled aboard.", hauled);
+        Assert.Contains("text EventEffect0Resource0: +", hauled);
+        Assert.True(stores() > before);
+        Assert.Equal(oil, db.Ship.GetResource(ShipDB.ResourceType.Oil));
+        Assert.DoesNotContain("Exception", hauled);
+    }
+
+    [Fact]
+    public void ACastawayJoinsMarksLandThatIsStruckFromTheChartAndIsLostAtSea()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        // 14015 (Alpha7): the castaway is a unique character whom the option hires.
+        string hired = Play.Run(player, output, "key Alpha7", "wait 11", "click EventOption0", "wait 0.5", "show");
+        Assert.Contains("text EventEffect0Text: Ellwood joins the crew", hired);
+        Assert.Single(db.HiredCrew);
+        // 14010 (Alpha9): he swears he saw land, a trivial quest; 14016 (Alpha8), which needs that
+        // quest, strikes it from the chart (its status goes to Completed and the quest goes).
+        Play.Run(player, output, "click EventClose", "wait 0.5", "key Space", "key Alpha9", "wait 11", "click EventOption0", "wait 0.5", "click EventClose", "wait 0.5", "key Space");
+        Assert.Contains(db.ActiveQuests.Quests, q => q.Type == QuestsSpecsDB.QuestType.Trivial);
+        string struck = Play.Run(player, output, "key Alpha8", "wait 11", "click EventOption0", "wait 0.5", "show", "click EventClose", "wait 0.5", "key Space", "wait 0.5");
+        Assert.Contains("text EventEffect0Text: The chart is changed", struck);
+        Assert.DoesNotContain(db.ActiveQuests.Quests, q => q.Type == QuestsSpecsDB.QuestType.Trivial);
+        // 14014 (Alpha6): sailing on leaves him to the sea; he was the captain's favourite, so
+        // his death ends the voyage.
+        string lost = Play.Run(player, output, "key Alpha6", "wait 11", "click EventOption0", "wait 0.5", "show");
+        Assert.Contains("text EventEffect0Text: Lost at sea", lost);
+        Assert.Contains("text EventEffect0Crew: Ellwood", lost);
+        Assert.Empty(db.HiredCrew);
+        Assert.Contains("text GameOverDescription: The voyage ends: VIPDies", Play.Run(player, output, "click EventClose", "wait 1", "show"));
+    }
+
+    [Fact]
+    public void RefusingTheNavyEndsTheVoyageInIrons()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        // 14013 (Alpha5): of its three options, refusing and running is the game over.
+        string refused = Play.Run(player, output, "key Alpha5", "wait 11", "click EventOption1", "wait 0.5", "show");
+        Assert.Contains("text EventEffect0Text: The voyage is over", refused);
+        Assert.Contains("text GameOverDescription: The voyage ends: Imprisoned", Play.Run(player, output, "click EventClose", "wait 1", "show"));
+    }
+
+    [Fact]
+    public void DaysAtSeaBringSeveralDifferentEventsByTheRolls()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        UnityEngine.Random.InitState(7);
+        var titles = new System.Collections.Generic.HashSet<string>();
+        for (int day = 0; day < 8 && titles.Count < 3; day++)
+        {
+            string shown = Play.Run(player, output, "wait 10", "show");
+            Assert.DoesNotContain("Exception", shown);
+            var title = System.Text.RegularExpressions.Regex.Match(shown, "text EventTitle: (.*)");
+            if (!title.Success)
+                continue;
+            titles.Add(title.Groups[1].Value);
+            // Each is answered with its last option, as one that asks for nothing.
+            int last = System.Text.RegularExpressions.Regex.Matches(shown, @"text EventOption\dText").Count - 1;
+            Play.Run(player, output, "click EventOption" + last, "wait 0.5", "click EventClose", "wait 0.5", "key Space");
+        }
+        Assert.True(titles.Count >= 2, string.Join(" | ", titles));
+    }
 }
