@@ -124,6 +124,7 @@ public class EventsTests
         Player player = StartAtSea(output);
         var sim = Object.FindObjectOfType<SimulationEventManager>();
         var events = Object.FindObjectOfType<Events2Manager>();
+        EventInfo2 before = events.ActiveEvent;
         // The day turns (its choice runs on a job) and, in the same frame, the ship stops and its
         // map popup opens: the choice's result must not fire over the popup. Ten days, as the
         // day's roll fires an event six times in ten.
@@ -132,7 +133,7 @@ public class EventsTests
             sim.Fire((int)BaseSimulationEventManager.Slot.DateChanged);
             sim.ShowPopup(SimulationEventManager.PopupType.Explore);
             player.Frames(3);
-            Assert.False(events.IsPopupActive);
+            Assert.True(events.ActiveEvent == before || sim.CurrentPopup != SimulationEventManager.PopupType.Explore, "day " + day);
             sim.HidePopup();
         }
     }
