@@ -9,8 +9,9 @@ using Xunit;
 /// sailing away, then days pass at sea. An event of src/Data/Events fires (Events2Manager, its
 /// prerequisite and chance handlers), a choice applies its effects and the popup closes, the
 /// help button opens the events help and the hotkeys force an event. The debug settings' hotkeys
-/// force (Alpha1) 14002, (Alpha2) 14001, (Alpha3) 14003 and on. 14001 has three options: one
-/// needing 50$ (Money -50, crew morale +5), one needing 100000$, one with no prerequisite.
+/// force (Alpha1) 14002, (Alpha2) 14001, (Alpha3) 14003, (Alpha4 to Alpha8) 14012 to 14016,
+/// (Alpha9) 14010 and (Alpha0) 14011. 14001 has three options: one needing 50$ (Money -50, crew
+/// morale +5), one needing 100000$, one with no prerequisite.
 /// </summary>
 public class EventsTests
 {
@@ -219,7 +220,7 @@ public class EventsTests
             titles.Add(title.Groups[1].Value);
             // Each is answered with its last option, as one that asks for nothing.
             int last = System.Text.RegularExpressions.Regex.Matches(shown, @"text EventOption\dText").Count - 1;
-            Play.Run(player, output, "click EventOption" + last, "wait 0.5", "click EventClose", "wait 0.5", "key Space");
+            Play.Run(player, output, "wait 0.5", "click EventOption" + last, "wait 0.5", "click EventClose", "wait 0.5", "key Space");
         }
         Assert.True(titles.Count >= 2, string.Join(" | ", titles));
     }
