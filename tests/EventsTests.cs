@@ -224,4 +224,27 @@ public class EventsTests
         }
         Assert.True(titles.Count >= 2, string.Join(" | ", titles));
     }
+
+    [Fact]
+    public void PayingOffAPirateAtContactLeavesItPassive()
+    {
+        var output = new StringWriter();
+        UnityEngine.Random.InitState(1);   // as the navigation tests: a turn of the month whose roll brings a pirate
+        Player player = Play.Start(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        db.CurrentTime = new TimeStamp(31, 3, 1846);
+        foreach (string c in NewGameAtSea)
+            player.Execute(c);
+        string shown = Play.Run(player, output, "wait 10", "show");
+        int last = System.Text.RegularExpressions.Regex.Matches(shown, @"text EventOption\dText").Count - 1;
+        Play.Run(player, output, "click EventOption" + last, "wait 0.5", "click EventClose", "wait 0.5", "key Space", "click Peterhead");
+        ActivePirate pirate = db.Pirates.Pirates.Single();
+        for (int i = 0; i < 1500 && !pirate.CollidedInLastChase; i++)
+            player.Frames(1);
+        // The contact's event (PirateCollision): paying them off costs 100$ and the pirate turns passive.
+        string paid = Play.Run(player, output, "wait 0.5", "click EventOption1", "wait 0.5", "show");
+        Assert.Contains("text EventEffect0Text: -100$", paid);
+        Assert.Contains("text EventEffect1Text: The pirates leave you be", paid);
+        Assert.Equal(PirateBehaviour.PirateStatus.Passive, pirate.CurrentStatus);
+    }
 }
