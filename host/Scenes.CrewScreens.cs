@@ -412,7 +412,8 @@ namespace Host
                     SetField(c, "GUIType", value);
                     SetField(c, "UIIndex", i);
                     WireChildren(c);
-                    if (kind == "Button")
+                    // Buttons, and the trait icons that show their tooltip under the pointer.
+                    if (kind == "Button" || name == "Trait")
                     {
                         int cell = crewCell++;
                         g.transform.position = NavGUIOrigin + new Vector3(-9f + (cell % 45) * 0.4f, -0.5f - (cell / 45) * 0.4f, 0f);

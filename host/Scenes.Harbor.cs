@@ -404,8 +404,9 @@ namespace Host
             {
                 Comp<TavernFiredSlotGUIComponent>(w, "Fired" + i, m, TavernGUIManager.TavernGUIType.CrewSlotFired, i, true, typeof(TooltipCrewComponent));
             }
-            Comp<TavernCrewDetailGUIComponent>(w, "ForHireDetail", m, TavernGUIManager.TavernGUIType.CrewDetailForHire, 0, false);
-            Comp<TavernCrewDetailGUIComponent>(w, "HiredDetail", m, TavernGUIManager.TavernGUIType.CrewDetailHired, 0, false);
+            // The trait icons show their tooltip under the pointer: each has its collider.
+            HoverCells(Comp<TavernCrewDetailGUIComponent>(w, "ForHireDetail", m, TavernGUIManager.TavernGUIType.CrewDetailForHire, 0, false).UISpritesTrait);
+            HoverCells(Comp<TavernCrewDetailGUIComponent>(w, "HiredDetail", m, TavernGUIManager.TavernGUIType.CrewDetailHired, 0, false).UISpritesTrait);
             for (int i = 0; i < dice; i++)
             {
                 Comp<TavernDiceGUIComponent>(w, "ForHireDice" + i, m, TavernGUIManager.TavernGUIType.DiceForHire, i, true);
@@ -422,7 +423,7 @@ namespace Host
                 tab.Class = tabs[i];
             }
 
-            Comp<TavernCaptainGUIComponent>(w, "CaptainPanel", m, TavernGUIManager.TavernGUIType.CaptainPanel, 0, false);
+            HoverCells(Comp<TavernCaptainGUIComponent>(w, "CaptainPanel", m, TavernGUIManager.TavernGUIType.CaptainPanel, 0, false).UISpritesTrait);
             CrewClassDB.ClassType[] levelUps = { CrewClassDB.ClassType.Harpooner, CrewClassDB.ClassType.Sailor, CrewClassDB.ClassType.Scientist, CrewClassDB.ClassType.Craftsman };
             for (int i = 0; i < levelUps.Length; i++)
             {
@@ -942,6 +943,17 @@ namespace Host
                 g.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
             }
             return c;
+        }
+
+        /// <summary>Icons that carry a tooltip, each with a collider in a cell of its own.</summary>
+        static void HoverCells(List<GameObject> icons)
+        {
+            foreach (GameObject icon in icons)
+            {
+                int cell = harborCell++;
+                icon.transform.position = new Vector3(-9f + (cell % 30) * 0.6f, 5f - (cell / 30) * 0.6f, 0);
+                icon.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            }
         }
 
         static void SetField(object target, string field, object value)

@@ -1454,7 +1454,7 @@ namespace Host
             ReportComp<NavReportTextGUIComponent>(w, "ReportCaptainLevel", m, NavReportGUIManager.NavReportGUIType.CaptainLevel, 0);
             ReportComp<NavReportHealthBarGUIComponent>(w, "ReportCaptainHealth", m, NavReportGUIManager.NavReportGUIType.CaptainHealthBar, 0);
             for (int i = 0; i < m.TraitSlots; i++)
-                ReportComp<NavReportSpriteGUIComponent>(w, "ReportCaptainTrait" + i, m, NavReportGUIManager.NavReportGUIType.CaptainTrait, i);
+                Comp<NavReportSpriteGUIComponent>(w, "ReportCaptainTrait" + i, m, NavReportGUIManager.NavReportGUIType.CaptainTrait, i, true);   // hovered for its tooltip
             for (int i = 0; i < 3; i++)
                 ReportComp<NavReportSpriteGUIComponent>(w, "ReportCaptainState" + i, m, NavReportGUIManager.NavReportGUIType.CaptainModifier, i);
             for (int i = 0; i < 2; i++)
