@@ -285,6 +285,57 @@ public class HarborTests
         Assert.DoesNotContain(EngineLoop.ScriptErrors, e => e.StackTrace.Contains("CaptainGUIManager"));
     }
 
+    /// <summary>
+    /// A hired member whose morale is below the leaving threshold docks after two days at sea: the
+    /// arrival report's crew news tell of his leaving, and closing the report takes him off the crew.
+    /// No short voyage brings morale that low (the threshold is -50: an empty store of water, food
+    /// and grog costs 25, a day's event at most 5), so the game's cheats panel lowers it to -100,
+    /// where he surely leaves.
+    /// </summary>
+    [Fact]
+    public void AMemberOfLowMoraleLeavesTheCrewWhenTheArrivalReportCloses()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output);
+        Play.Run(player, output, "click Tavern", "wait 0.5", "click ForHire0", "click HireButton", "click TavernOK", "wait 0.5", "click SailAway", "wait 1");
+        GameDB db = LevelManager.Instance.gameDB;
+        CrewMember member = db.Crew.GetCrewMemberFromID(db.HiredCrew.Single());
+        Play.Run(player, output, "key F1", "button ChangeMorale", "field 0 " + member.Name, "field 1 -200", "button Call ChangeMorale", "key F1", "click Map");
+        Assert.Equal(-100, DBUtils.Instance.GetMemberMorale(member));
+
+        // Nobody leaves in his first two days at sea; then to Peterhead. A day's event is answered
+        // with its last option, and the time that it paused goes on.
+        var seen = new System.Text.StringBuilder();
+        Func<string> sail = () =>
+        {
+            string shown = Play.Run(player, output, "wait 4", "show");
+            seen.Append(shown);
+            int last = System.Text.RegularExpressions.Regex.Matches(shown, @"text EventOption\dText").Count - 1;
+            if (last >= 0)
+                seen.Append(shown = Play.Run(player, output, "click EventOption" + last, "wait 0.5", "click EventClose", "wait 0.5", "show"));
+            // The event leaves the time paused.
+            if (shown.Contains("text PausedText: Time paused") && !shown.Contains("EventOption0"))
+                Play.Run(player, output, "key Space");
+            return shown;
+        };
+        for (int i = 0; i < 10 && DBUtils.Instance.GetDaysAtSea() < 2; i++)
+            sail();
+        Play.Run(player, output, "click Peterhead");
+        string docked = "";
+        for (int i = 0; i < 10 && !docked.Contains("text Option1: Enter the harbor"); i++)
+            docked = sail();
+        Assert.Contains("text Option1: Enter the harbor", docked);
+        Assert.DoesNotContain("Exception", seen.ToString());
+
+        string report = Play.Run(player, output, "click Option1", "wait 3", "show");
+        Assert.Contains("text ReportCrewNews0: " + member.Name + " leaves: morale is too low", report);
+        Assert.Contains(member.ID, LevelManager.Instance.gameDB.HiredCrew);
+        Play.Run(player, output, "click ReportClose", "wait 1");
+        db = LevelManager.Instance.gameDB;
+        Assert.Empty(db.HiredCrew);
+        Assert.Equal(CrewMember.OwnershipType.Inactive, db.Crew.GetCrewMemberFromID(member.ID).Ownership);
+    }
+
     [Fact]
     public void CrewAreDraggedBetweenTheShipsRooms()
     {
