@@ -125,6 +125,8 @@ public class HarborTests
         Assert.DoesNotContain("NewsClose", jobs);
         Play.Run(player, output, "click JobsClose", "wait 0.5");
         Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
+        // Red Bay, which the issue discovers and the jobs board may send deliveries to, is on the sea map.
+        Assert.Contains(", RedBay, ", Play.Run(player, output, "click SailAway", "wait 1", "show"));
     }
 
     [Fact]
@@ -214,6 +216,9 @@ public class HarborTests
         string crew = Play.Run(player, output, "click ForHire0", "wait 1", "show");
         Assert.Contains(forHire, name => crew.Contains("text Name: " + name + Environment.NewLine));
         Assert.Contains("text Level: ", crew);
+        // The captain's trait, chosen at his creation: its name and what it does.
+        string trait = Play.Run(player, output, "click Harbor/TavernGUIManager/TavernWindow/CaptainPanel/UISpritesTrait0", "wait 1", "show");
+        Assert.Contains("text Text: <b>" + db.Captain.Traits[0].Trait + "</b> / ---- / A ", trait);
         Play.Run(player, output, "click TavernCancel", "wait 0.5");
 
         // At sea (Nantucket's popup open, so no route is set), a harbour not yet visited: its name
