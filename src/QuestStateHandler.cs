@@ -134,7 +134,7 @@ public class QuestStateHandler : MonoBehaviour {
 	/// them. If nothing matches, the list is empty and the loops that follow do nothing.
 	/// </summary>
 	void GetQuestsForHandler () {
-		in_Quests = gameDB.ActiveQuests.Quests.Where (q => q.Type == parentHandler.QuestType && q.Number == parentHandler.QuestNumber && q.Status == Status && q.Step == Step).ToList ();
+		in_Quests = gameDB.ActiveQuests.Quests.Where (q => q.Type == parentHandler.QuestType && (parentHandler.QuestNumber == -1 || q.Number == parentHandler.QuestNumber) && q.Status == Status && q.Step == Step).ToList ();
 	}
 
 

@@ -454,4 +454,39 @@ public class NavigationTests
         Assert.Empty(DBUtils.Instance.ShipNavigation.GetSubPaths());
         Assert.DoesNotContain("Exception", output.ToString());
     }
+
+    /// <summary>
+    /// A whaling area job taken at Nantucket's jobs board sends the ship to the waters the rumour
+    /// names; the new game's whale areas are charted already, so the rumour is a false lead. The
+    /// ship anchored on the spot, the next day's search there is the event that ends the job.
+    /// </summary>
+    [Fact]
+    public void AWhalingAreaJobSucceedsWhenTheShipSearchesTheReportedWaters()
+    {
+        var output = new StringWriter();
+        UnityEngine.Random.InitState(8);   // a month whose roll offers a whaling area in Nantucket
+        Player player = Play.Start(output);
+        player = AtSea(output, player, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept0", "wait 0.5", "click JobsClose", "wait 0.5");
+        GameDB db = LevelManager.Instance.gameDB;
+        Quest quest = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket);
+        Assert.Equal(QuestsSpecsDB.QuestType.WhalingArea, quest.Type);
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
+        WhalingAreaDiscovery discovery = db.ActiveQuests.WhalingAreas.Single(a => a.ID == quest.IDRef);
+        NonWhalingArea area = db.Modifiers.NonWhalingAreas.Single(a => a.ID == discovery.IDRef);
+
+        // The player clicks the sea at the spot, drops anchor there and lets the day turn.
+        Input.HostSetMousePosition(Camera.main.WorldToScreenPoint(area.Position));
+        player.Frames(1);
+        Input.HostSetMouseButton(0, true);
+        player.Frames(1);
+        Input.HostSetMouseButton(0, false);
+        string search = Play.Run(player, output, "wait 6", "click MapPopupOption0", "wait 0.5", "key Space", "wait 6", "show");
+        Assert.Contains("text EventTitle: The lookouts search the waters where whales were reported.", search);
+        string closed = Play.Run(player, output, "click EventOption0", "wait 0.5", "click EventClose", "wait 0.5");
+        // Done at sea on a false lead: the job's text tells that no whales were found there.
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, quest.Status);
+        Assert.Contains("No whales were found " + area.NewsPostfix, quest.Description);
+        Assert.DoesNotContain("Exception", search + closed);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
 }
