@@ -317,6 +317,7 @@ public class ShipNavigation : MonoBehaviour
 		DelayDays = 0;
 
 		eventManager.Fire((int)BaseSimulationEventManager.Slot.RouteSet);
+		FindObjectOfType<NavigationSoundController>().PlayRouteSet();
 		eventManager.Fire((int)BaseSimulationEventManager.Slot.NavigationStarted);
 	}
 

@@ -346,12 +346,13 @@ public class SimulationEventManager : BaseSimulationEventManager
 	}
 
 	/// <summary>
-	/// Stops the ship where it is: the simulation pauses.
+	/// Stops the ship where it is: the anchor drops and the simulation pauses.
 	/// </summary>
 	public void DropAnchor()
 	{
 		Fire((int)Slot.PauseMapPopupClick);
 		SetPause(true);
+		FindObjectOfType<NavigationSoundController>().PlayAnchorDrop();
 	}
 
 	/// <summary>
