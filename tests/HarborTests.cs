@@ -305,11 +305,11 @@ public class HarborTests
         Play.Run(player, output, "click Tavern", "wait 0.5", "click ForHire0", "click HireButton", "click TavernOK", "wait 0.5", "click SailAway", "wait 1");
         GameDB db = LevelManager.Instance.gameDB;
         CrewMember member = db.Crew.GetCrewMemberFromID(db.HiredCrew.Single());
-        Play.Run(player, output, "key F1", "button ChangeMorale", "field 0 " + member.Name, "field 1 -200", "button Call ChangeMorale", "key F1", "click Map");
+        Play.Run(player, output, "key F1", "button ChangeMorale", "field 0 " + member.Name, "field 1 -200", "button Call ChangeMorale", "key F1", "click GameSpeedx2", "click Map");
         Assert.Equal(-100, DBUtils.Instance.GetMemberMorale(member));
 
-        // Nobody leaves in his first two days at sea; then to Peterhead. A day's event is answered
-        // with its last option, and the time that it paused goes on.
+        // Nobody leaves in his first two days at sea (sailed at double speed); then to Peterhead. A
+        // day's event is answered with its last option, and the time that it paused goes on.
         var seen = new System.Text.StringBuilder();
         Func<string> sail = () =>
         {
