@@ -323,12 +323,15 @@ public class HarborTests
                 Play.Run(player, output, "key Space");
             return shown;
         };
-        for (int i = 0; i < 10 && DBUtils.Instance.GetDaysAtSea() < 2; i++)
-            sail();
-        Play.Run(player, output, "click Peterhead");
         string docked = "";
-        for (int i = 0; i < 10 && !docked.Contains("text Option1: Enter the harbor"); i++)
+        for (int i = 0; i < 10 && (DBUtils.Instance.GetDaysAtSea() < 2 || docked.Contains("EventOption0")); i++)
             docked = sail();
+        // The harbour is clicked again while an event popup may have taken the click.
+        for (int i = 0; i < 10 && !docked.Contains("text Option1: Enter the harbor"); i++)
+        {
+            Play.Run(player, output, "click Peterhead");
+            docked = sail();
+        }
         Assert.Contains("text Option1: Enter the harbor", docked);
         Assert.DoesNotContain("Exception", seen.ToString());
 
