@@ -258,17 +258,47 @@ public class MetaTests
     [Fact]
     public void TutorialStepsFollowWhatThePlayerDoes()
     {
-        string output = RunIn(NewFolder(), ToMenu, TutorialGame, new[]
+        UnityEngine.Random.InitState(3);   // the newspaper's job is a delivery, and no other event comes at sea
+        Func<string, int, string[]> times = (c, n) => Enumerable.Repeat(c, n).ToArray();
+        string[] harbor = new[]
         {
             "show", "click TutorialNext", "wait 0.5", "show", "click Tavern", "wait 1", "show", "click TabSailor", "wait 0.5", "show",
-        });
-        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
-        Assert.Contains("TutorialTitle: Welcome to Nantucket", shows[shows.Length - 4]);
-        Assert.StartsWith("Harbor", shows[shows.Length - 4]);
-        Assert.Contains("TutorialTitle: The harbor", shows[shows.Length - 3]);
-        Assert.Contains("TutorialGoal0: Open the tavern", shows[shows.Length - 3]);
-        Assert.Contains("TutorialTitle: The tavern", shows[shows.Length - 2]);
-        Assert.Contains("TutorialGoal0: Hire a crew member", shows[shows.Length - 1]);
+            "click ForHire0", "click HireButton", "wait 0.5", "click TutorialNext", "wait 0.5", "show",
+            "click Shipwright", "wait 1", "show", "click ShipwrightUpgradeTabButton8", "wait 0.5", "click ShipwrightCurrentCompartmentResearchButton", "wait 0.5",
+            "click TutorialNext", "wait 0.5", "click Merchant", "wait 1", "show",
+        }.Concat(times("click BuyWater", 20)).Concat(times("click BuyFood", 10)).Concat(times("click BuyGrog", 3)).Concat(times("click BuyWood", 5)).Concat(new[]
+        {
+            "click TutorialNext", "wait 0.5", "click Newspaper", "wait 1", "show", "click JobsTab", "wait 0.5", "click Accept0", "wait 0.5",
+            "click TutorialNext", "wait 0.5", "show", "click SailAway", "wait 3", "show",
+        }).ToArray();
+        string[] sea =
+        {
+            "click ShipExpandButton", "wait 1", "show", "drag CabooseSlot0 QuarterdeckSlot0", "wait 0.3", "click TutorialNext", "wait 0.3", "show",
+            "click WindsFilter", "wait 0.3", "show", "click JournalWidget", "wait 0.3", "click JournalQuest4", "wait 0.3", "click JournalGoToQuest", "wait 0.3",
+            "click TutorialNext", "wait 0.3", "show", "click Peterhead", "wait 0.3", "show",
+            // Once the player reads on, the whale event forced for the 4th of July comes.
+            "click TutorialNext", "wait 9", "show", "click EventOption0", "wait 0.5", "show", "click EventClose", "click TutorialNext", "wait 2", "show",
+            "click DeployActor0", "wait 0.5", "show", "click TutorialNext", "wait 0.5", "click DeployActor0", "wait 0.3", "click Assign", "wait 0.5",
+            "click Continue", "wait 2", "show", "click TutorialNext", "wait 0.5", "click Continue", "wait 2", "show",
+        };
+        string output = RunIn(NewFolder(), ToMenu, TutorialGame, harbor, sea);
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None).Skip(1).ToArray();
+        string[] expected =
+        {
+            "Welcome to Nantucket", "The harbor", "The tavern", "Your crew", "The shipwright", "Upgrades", "Supplies", "News", "Setting sail",
+            "The ship", "Crew arrangement", "The winds", "Quests", "Navigation", "Time", "Events", "Deployment", "Whaleboats", "Whaleboats",
+            "The hunt", "Targets",
+        };
+        Assert.Equal(expected.Length, shows.Length);
+        for (int i = 0; i < expected.Length; i++)
+            Assert.Contains("TutorialTitle: " + expected[i], shows[i]);
+        Assert.StartsWith("Harbor", shows[0]);
+        Assert.StartsWith("Navigation", shows[9]);
+        Assert.Contains("TutorialGoal0: Open the tavern", shows[1]);
+        Assert.Contains("TutorialGoal0: Hire a crew member", shows[3]);
+        Assert.Contains("EventTitle: Whales spout on the horizon.", shows[15]);
+        Assert.Contains("SeaCreatureCard0Name: Narwhal", shows[19]);
+        Assert.Empty(UnityEngine.EngineLoop.ScriptErrors);
     }
 
     [Fact]
