@@ -125,6 +125,8 @@ public class HarborTests
         Assert.DoesNotContain("NewsClose", jobs);
         Play.Run(player, output, "click JobsClose", "wait 0.5");
         Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
+        // Red Bay, which the issue discovers and the jobs board may send deliveries to, is on the sea map.
+        Assert.Contains(", RedBay, ", Play.Run(player, output, "click SailAway", "wait 1", "show"));
     }
 
     [Fact]
@@ -214,6 +216,9 @@ public class HarborTests
         string crew = Play.Run(player, output, "click ForHire0", "wait 1", "show");
         Assert.Contains(forHire, name => crew.Contains("text Name: " + name + Environment.NewLine));
         Assert.Contains("text Level: ", crew);
+        // The captain's trait, chosen at his creation: its name and what it does.
+        string trait = Play.Run(player, output, "click Harbor/TavernGUIManager/TavernWindow/CaptainPanel/UISpritesTrait0", "wait 1", "show");
+        Assert.Contains("text Text: <b>" + db.Captain.Traits[0].Trait + "</b> / ---- / A ", trait);
         Play.Run(player, output, "click TavernCancel", "wait 0.5");
 
         // At sea (Nantucket's popup open, so no route is set), a harbour not yet visited: its name
@@ -300,11 +305,11 @@ public class HarborTests
         Play.Run(player, output, "click Tavern", "wait 0.5", "click ForHire0", "click HireButton", "click TavernOK", "wait 0.5", "click SailAway", "wait 1");
         GameDB db = LevelManager.Instance.gameDB;
         CrewMember member = db.Crew.GetCrewMemberFromID(db.HiredCrew.Single());
-        Play.Run(player, output, "key F1", "button ChangeMorale", "field 0 " + member.Name, "field 1 -200", "button Call ChangeMorale", "key F1", "click Map");
+        Play.Run(player, output, "key F1", "button ChangeMorale", "field 0 " + member.Name, "field 1 -200", "button Call ChangeMorale", "key F1", "click GameSpeedx2", "click Map");
         Assert.Equal(-100, DBUtils.Instance.GetMemberMorale(member));
 
-        // Nobody leaves in his first two days at sea; then to Peterhead. A day's event is answered
-        // with its last option, and the time that it paused goes on.
+        // Nobody leaves in his first two days at sea (sailed at double speed); then to Peterhead. A
+        // day's event is answered with its last option, and the time that it paused goes on.
         var seen = new System.Text.StringBuilder();
         Func<string> sail = () =>
         {
