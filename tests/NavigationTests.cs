@@ -456,9 +456,10 @@ public class NavigationTests
     }
 
     /// <summary>
-    /// A whaling area job taken at Nantucket's jobs board sends the ship to the waters the rumour
-    /// names; the new game's whale areas are charted already, so the rumour is a false lead. The
-    /// ship anchored on the spot, the next day's search there is the event that ends the job.
+    /// A whaling area job taken at Nantucket's jobs board stands in the journal and sends the ship
+    /// to the waters the rumour names; the new game's whale areas are charted already, so the
+    /// rumour is a false lead. The ship anchored on the spot, the next day's search there is the
+    /// event that ends the job.
     /// </summary>
     [Fact]
     public void AWhalingAreaJobSucceedsWhenTheShipSearchesTheReportedWaters()
@@ -471,6 +472,9 @@ public class NavigationTests
         Quest quest = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket);
         Assert.Equal(QuestsSpecsDB.QuestType.WhalingArea, quest.Type);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
+        // The journal lists it among the minor quests.
+        string journal = Play.Run(player, output, "click JournalWidget", "wait 0.5", "show", "click JournalClose", "wait 0.5");
+        Assert.Contains("text JournalQuestTitle4: <b>" + quest.Title + "</b>", journal);
         WhalingAreaDiscovery discovery = db.ActiveQuests.WhalingAreas.Single(a => a.ID == quest.IDRef);
         NonWhalingArea area = db.Modifiers.NonWhalingAreas.Single(a => a.ID == discovery.IDRef);
 
