@@ -144,12 +144,21 @@ namespace Host
             Frames(2);
         }
 
+        /// <summary>Clicks the named object, or the world point "X Y" (the open sea, where no object stands).</summary>
         void Click(string name, int button)
         {
-            GameObject target = FindActive(name);
-            if (target == null)
-                return;
-            Input.HostSetMousePosition(ScreenPointOf(target));
+            string[] xy = name.Split(' ');
+            float x, y;
+            if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+                && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+                Input.HostSetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f)));
+            else
+            {
+                GameObject target = FindActive(name);
+                if (target == null)
+                    return;
+                Input.HostSetMousePosition(ScreenPointOf(target));
+            }
             Frames(1);
             Input.HostSetMouseButton(button, true);
             Frames(1);

@@ -479,12 +479,7 @@ public class NavigationTests
         NonWhalingArea area = db.Modifiers.NonWhalingAreas.Single(a => a.ID == discovery.IDRef);
 
         // The player clicks the sea at the spot, drops anchor there and lets the day turn.
-        Input.HostSetMousePosition(Camera.main.WorldToScreenPoint(area.Position));
-        player.Frames(1);
-        Input.HostSetMouseButton(0, true);
-        player.Frames(1);
-        Input.HostSetMouseButton(0, false);
-        string search = Play.Run(player, output, "wait 6", "click MapPopupOption0", "wait 0.5", "key Space", "wait 6", "show");
+        string search = Play.Run(player, output, System.FormattableString.Invariant($"click {area.Position.x} {area.Position.y}"), "wait 6", "click MapPopupOption0", "wait 0.5", "key Space", "wait 6", "show");
         Assert.Contains("text EventTitle: The lookouts search the waters where whales were reported.", search);
         string closed = Play.Run(player, output, "click EventOption0", "wait 0.5", "click EventClose", "wait 0.5");
         // Done at sea on a false lead: the job's text tells that no whales were found there.
