@@ -456,9 +456,10 @@ public class NavigationTests
     }
 
     /// <summary>
-    /// A whaling area job taken at Nantucket's jobs board sends the ship to the waters the rumour
-    /// names; the new game's whale areas are charted already, so the rumour is a false lead. The
-    /// ship anchored on the spot, the next day's search there is the event that ends the job.
+    /// A whaling area job taken at Nantucket's jobs board stands in the journal and sends the ship
+    /// to the waters the rumour names; the new game's whale areas are charted already, so the
+    /// rumour is a false lead. The ship anchored on the spot, the next day's search there is the
+    /// event that ends the job.
     /// </summary>
     [Fact]
     public void AWhalingAreaJobSucceedsWhenTheShipSearchesTheReportedWaters()
@@ -471,16 +472,14 @@ public class NavigationTests
         Quest quest = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket);
         Assert.Equal(QuestsSpecsDB.QuestType.WhalingArea, quest.Type);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
+        // The journal lists it among the minor quests.
+        string journal = Play.Run(player, output, "click JournalWidget", "wait 0.5", "show", "click JournalClose", "wait 0.5");
+        Assert.Contains("text JournalQuestTitle4: <b>" + quest.Title + "</b>", journal);
         WhalingAreaDiscovery discovery = db.ActiveQuests.WhalingAreas.Single(a => a.ID == quest.IDRef);
         NonWhalingArea area = db.Modifiers.NonWhalingAreas.Single(a => a.ID == discovery.IDRef);
 
         // The player clicks the sea at the spot, drops anchor there and lets the day turn.
-        Input.HostSetMousePosition(Camera.main.WorldToScreenPoint(area.Position));
-        player.Frames(1);
-        Input.HostSetMouseButton(0, true);
-        player.Frames(1);
-        Input.HostSetMouseButton(0, false);
-        string search = Play.Run(player, output, "wait 6", "click MapPopupOption0", "wait 0.5", "key Space", "wait 6", "show");
+        string search = Play.Run(player, output, System.FormattableString.Invariant($"click {area.Position.x} {area.Position.y}"), "wait 6", "click MapPopupOption0", "wait 0.5", "key Space", "wait 6", "show");
         Assert.Contains("text EventTitle: The lookouts search the waters where whales were reported.", search);
         string closed = Play.Run(player, output, "click EventOption0", "wait 0.5", "click EventClose", "wait 0.5");
         // Done at sea on a false lead: the job's text tells that no whales were found there.
