@@ -39,6 +39,7 @@ namespace Host
             // The story's marks on the sea map, which the editor's fill puts among the quest specs.
             holder.AddComponent<QuestMarkDBFiller>().marks = new List<QuestMark>
             {
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 3, MarkNumber = 0, Position = new Vector2(3f, -3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 7, MarkNumber = 0, Position = new Vector2(3f, 3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 0, Position = new Vector2(-3f, -3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 1, Position = new Vector2(3f, 3f) },
