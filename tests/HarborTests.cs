@@ -66,7 +66,7 @@ public class HarborTests
         // Each class tab lists its members for hire.
         string sailors = Play.Run(player, output, "click TabSailor", "wait 0.5", "show", "click TabHarpooner", "wait 0.5");
         Assert.Contains("text UITextClassName: Sailor", sailors);
-        Assert.DoesNotContain("Exception", sailors);
+        Assert.Empty(EngineLoop.ScriptErrors);
 
         // The captain's prestige of 1 pays for one level-1 member: the second hire is refused.
         Play.Run(player, output, "click ForHire0", "click HireButton", "click ForHire0", "click HireButton");
@@ -333,7 +333,7 @@ public class HarborTests
             docked = sail();
         }
         Assert.Contains("text Option1: Enter the harbor", docked);
-        Assert.DoesNotContain("Exception", seen.ToString());
+        Assert.Empty(EngineLoop.ScriptErrors);
 
         string report = Play.Run(player, output, "click Option1", "wait 3", "show");
         Assert.Contains("text ReportCrewNews0: " + member.Name + " leaves: morale is too low", report);

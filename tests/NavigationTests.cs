@@ -133,7 +133,7 @@ public class NavigationTests
         Cheats.SpawnModifierInCurrentPosition("Storm");
         Play.Run(player, output, "wait 10.5");
         Assert.NotEqual(day, LevelManager.Instance.gameDB.CurrentTime.Day);
-        Assert.DoesNotContain("Exception", output.ToString());
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -452,7 +452,7 @@ public class NavigationTests
         Assert.DoesNotContain("JournalQuest4", closed);
         // None of the journal's clicks was a map click.
         Assert.Empty(DBUtils.Instance.ShipNavigation.GetSubPaths());
-        Assert.DoesNotContain("Exception", output.ToString());
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     /// <summary>
@@ -485,7 +485,6 @@ public class NavigationTests
         // Done at sea on a false lead: the job's text tells that no whales were found there.
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, quest.Status);
         Assert.Contains("No whales were found " + area.NewsPostfix, quest.Description);
-        Assert.DoesNotContain("Exception", search + closed);
         Assert.Empty(EngineLoop.ScriptErrors);
     }
 }
