@@ -226,6 +226,43 @@ public class MetaTests
         Assert.DoesNotContain("CreditsBack", shows[shows.Length - 1]);
     }
 
+    /// <summary>The cheats panel (F1) skips to a main quest, as its SkipToQuest does.</summary>
+    static string[] SkipTo(int number)
+    {
+        return new[] { "key F1", "button SkipToQuest", "field 0 Main", "field 1 " + number, "button Call SkipToQuest", "key F1", "wait 0.5" };
+    }
+
+    [Fact]
+    public void TheMainQuestsLeadThroughTheirCutscenesToTheFinalCredits()
+    {
+        // Quest 3 (its pirate at its mark) ends as the skip to quest 9 starts that one; its cutscene
+        // and post-quest screen come before the next skip.
+        string[] story = new[] { "click SailAway", "wait 1" }.Concat(SkipTo(3)).Concat(SkipTo(9)).Concat(new[]
+        {
+            "wait 9", "show", "click PostQuestCloseButton", "wait 0.5", "click JournalWidget", "wait 0.5", "click JournalQuest0", "wait 0.5",
+            // Skipping to the last quest ends quest 9, whose cutscene comes next; the journal's last
+            // quest is completed meanwhile.
+            "key F1", "button SkipToQuest", "field 0 Main", "field 1 10", "button Call SkipToQuest",
+            "button CompleteSelectedQuest", "button Call CompleteSelectedQuest", "key F1", "wait 10", "show",
+        }).ToArray();
+        Player player;
+        string output = RunIn(NewFolder(), out player, ToMenu, NewGame, story);
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
+        GameDB db = LevelManager.Instance.gameDB;
+        Assert.All(db.ActiveQuests.Quests.Where(q => q.Type == QuestsSpecsDB.QuestType.Main),
+            q => Assert.Equal(QuestsSpecsDB.QuestStatusType.Completed, q.Status));
+        Assert.Contains(ObjectsDB.ObjectType.GardinerRevolver, db.Captain.UnlockedObjects);
+        Assert.Contains(ObjectsDB.ObjectType.RavenSpear, db.Captain.UnlockedObjects);
+        Assert.Contains("PostQuestCloseButton", shows[shows.Length - 2]);
+        Assert.Contains("FinalCreditsText: The End", shows[shows.Length - 1]);
+
+        // Escape ends the credits after their first second, back to the main menu.
+        foreach (string c in new[] { "wait 1.5", "key Escape", "wait 1" })
+            player.Execute(c);
+        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Empty(UnityEngine.EngineLoop.ScriptErrors);
+    }
+
     // ---- 6. game over
 
     [Fact]
@@ -258,17 +295,47 @@ public class MetaTests
     [Fact]
     public void TutorialStepsFollowWhatThePlayerDoes()
     {
-        string output = RunIn(NewFolder(), ToMenu, TutorialGame, new[]
+        UnityEngine.Random.InitState(3);   // the newspaper's job is a delivery, and no other event comes at sea
+        Func<string, int, string[]> times = (c, n) => Enumerable.Repeat(c, n).ToArray();
+        string[] harbor = new[]
         {
             "show", "click TutorialNext", "wait 0.5", "show", "click Tavern", "wait 1", "show", "click TabSailor", "wait 0.5", "show",
-        });
-        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
-        Assert.Contains("TutorialTitle: Welcome to Nantucket", shows[shows.Length - 4]);
-        Assert.StartsWith("Harbor", shows[shows.Length - 4]);
-        Assert.Contains("TutorialTitle: The harbor", shows[shows.Length - 3]);
-        Assert.Contains("TutorialGoal0: Open the tavern", shows[shows.Length - 3]);
-        Assert.Contains("TutorialTitle: The tavern", shows[shows.Length - 2]);
-        Assert.Contains("TutorialGoal0: Hire a crew member", shows[shows.Length - 1]);
+            "click ForHire0", "click HireButton", "wait 0.5", "click TutorialNext", "wait 0.5", "show",
+            "click Shipwright", "wait 1", "show", "click ShipwrightUpgradeTabButton8", "wait 0.5", "click ShipwrightCurrentCompartmentResearchButton", "wait 0.5",
+            "click TutorialNext", "wait 0.5", "click Merchant", "wait 1", "show",
+        }.Concat(times("click BuyWater", 20)).Concat(times("click BuyFood", 10)).Concat(times("click BuyGrog", 3)).Concat(times("click BuyWood", 5)).Concat(new[]
+        {
+            "click TutorialNext", "wait 0.5", "click Newspaper", "wait 1", "show", "click JobsTab", "wait 0.5", "click Accept0", "wait 0.5",
+            "click TutorialNext", "wait 0.5", "show", "click SailAway", "wait 3", "show",
+        }).ToArray();
+        string[] sea =
+        {
+            "click ShipExpandButton", "wait 1", "show", "drag CabooseSlot0 QuarterdeckSlot0", "wait 0.3", "click TutorialNext", "wait 0.3", "show",
+            "click WindsFilter", "wait 0.3", "show", "click JournalWidget", "wait 0.3", "click JournalQuest4", "wait 0.3", "click JournalGoToQuest", "wait 0.3",
+            "click TutorialNext", "wait 0.3", "show", "click Peterhead", "wait 0.3", "show",
+            // Once the player reads on, the whale event forced for the 4th of July comes.
+            "click TutorialNext", "wait 9", "show", "click EventOption0", "wait 0.5", "show", "click EventClose", "click TutorialNext", "wait 2", "show",
+            "click DeployActor0", "wait 0.5", "show", "click TutorialNext", "wait 0.5", "click DeployActor0", "wait 0.3", "click Assign", "wait 0.5",
+            "click Continue", "wait 2", "show", "click TutorialNext", "wait 0.5", "click Continue", "wait 2", "show",
+        };
+        string output = RunIn(NewFolder(), ToMenu, TutorialGame, harbor, sea);
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None).Skip(1).ToArray();
+        string[] expected =
+        {
+            "Welcome to Nantucket", "The harbor", "The tavern", "Your crew", "The shipwright", "Upgrades", "Supplies", "News", "Setting sail",
+            "The ship", "Crew arrangement", "The winds", "Quests", "Navigation", "Time", "Events", "Deployment", "Whaleboats", "Whaleboats",
+            "The hunt", "Targets",
+        };
+        Assert.Equal(expected.Length, shows.Length);
+        for (int i = 0; i < expected.Length; i++)
+            Assert.Contains("TutorialTitle: " + expected[i], shows[i]);
+        Assert.StartsWith("Harbor", shows[0]);
+        Assert.StartsWith("Navigation", shows[9]);
+        Assert.Contains("TutorialGoal0: Open the tavern", shows[1]);
+        Assert.Contains("TutorialGoal0: Hire a crew member", shows[3]);
+        Assert.Contains("EventTitle: Whales spout on the horizon.", shows[15]);
+        Assert.Contains("SeaCreatureCard0Name: Narwhal", shows[19]);
+        Assert.Empty(UnityEngine.EngineLoop.ScriptErrors);
     }
 
     [Fact]
