@@ -115,7 +115,7 @@ public class EventsTests
         Assert.Contains("text EventEffect0Text: Ship hull -5", squall);
         Assert.Contains("text EventEffect1Text: The wind changes", squall);
         Assert.True(LevelManager.Instance.gameDB.Ship.Health < hull);
-        Assert.DoesNotContain("Exception", squall);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -163,7 +163,7 @@ public class EventsTests
         Assert.Contains("text EventEffect0Resource0: +", hauled);
         Assert.True(stores() > before);
         Assert.Equal(oil, db.Ship.GetResource(ShipDB.ResourceType.Oil));
-        Assert.DoesNotContain("Exception", hauled);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -190,6 +190,7 @@ public class EventsTests
         Assert.Contains("text EventEffect0Crew: Ellwood", lost);
         Assert.Empty(db.HiredCrew);
         Assert.Contains("text GameOverDescription: The voyage ends: VIPDies", Play.Run(player, output, "click EventClose", "wait 1", "show"));
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -201,6 +202,7 @@ public class EventsTests
         string refused = Play.Run(player, output, "key Alpha5", "wait 11", "click EventOption1", "wait 0.5", "show");
         Assert.Contains("text EventEffect0Text: The voyage is over", refused);
         Assert.Contains("text GameOverDescription: The voyage ends: Imprisoned", Play.Run(player, output, "click EventClose", "wait 1", "show"));
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -213,7 +215,7 @@ public class EventsTests
         for (int day = 0; day < 8 && titles.Count < 3; day++)
         {
             string shown = Play.Run(player, output, "wait 10", "show");
-            Assert.DoesNotContain("Exception", shown);
+            Assert.Empty(EngineLoop.ScriptErrors);
             var title = System.Text.RegularExpressions.Regex.Match(shown, "text EventTitle: (.*)");
             if (!title.Success)
                 continue;
@@ -246,5 +248,6 @@ public class EventsTests
         Assert.Contains("text EventEffect0Text: -100$", paid);
         Assert.Contains("text EventEffect1Text: The pirates leave you be", paid);
         Assert.Equal(PirateBehaviour.PirateStatus.Passive, pirate.CurrentStatus);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 }
