@@ -293,13 +293,6 @@ public partial class DBUtils : Singleton<DBUtils> {
         if (curModifiers.Count == 0) {
             return 0;
         }
-        for (int i = 0; i < curModifiers.Count; i++) {
-            // If any area of this type already has a whale assigned, no new encounter can roll.
-            var whaleTypeInArea = gameDB.Modifiers.WhalesInAreas.FirstOrDefault(w => w.IDModifier == curModifiers[i].ID);
-            if (whaleTypeInArea != null) {
-                return 0;
-            }
-        }
         var modifierSpec = gameStaticDB.Modifiers.GetModifierSpec(modifierType);
         var modifierClassSpec = gameStaticDB.Modifiers.GetClassSpec(modifierSpec.Class);
         switch (modifierType) {

@@ -10,8 +10,9 @@ using Xunit;
 /// NavigationCombatManager start a combat against a sperm whale built from the NewCombat specs
 /// (src/Data/Combat/NewCombatSpecs.json) and the ship's whaleboats; the rounds run by the phase
 /// table (the whale's AI plans an attack, the crew rolls, the attack resolves in the enemy's turn);
-/// a confirmed retreat ends the combat as an escape, which is written to GameDB; auto combat
-/// resolves a combat by its risk dice (src/Data/Combat/AutoCombat.json) without the screen.
+/// a confirmed retreat ends the combat as an escape, which is written to GameDB; a whale met while
+/// hunting in a whale area (src/Data/Events) offers the auto combat, which resolves the fight by its
+/// risk dice (src/Data/Combat/AutoCombat.json) without the screen.
 /// The older real-time combat (CombatManager) starts when the TestLevel loads, with the whale that
 /// the level holds and the whaleboats, crew and ship of the game's DB: a whaleboat is clicked, a
 /// command icon dragged onto the whale, the play button runs the turn (the whale's AI picks its
@@ -141,15 +142,47 @@ public class CombatRulesTests
         Assert.Contains("level: Navigation", Shown(player, output));
     }
 
+    /// <summary>
+    /// A new game, a harpooner hired in the tavern, and the ship out at the site south of the
+    /// island, where the whales' migration route passes in early March; there the crew hunts
+    /// (the map popup's second option) and the other events are answered with their last option,
+    /// until a whale event comes.
+    /// </summary>
+    internal static Player HuntingUntilAWhale(StringWriter output)
+    {
+        Player player = Play.Start(output);
+        // The captain's points go to hunting and science: his science die rolls the First Aid side.
+        foreach (string c in Play.ToMenu.Concat(Play.NewGame))
+            player.Execute(c == "click SkillSailingUp" ? "click SkillScienceUp" : c);
+        Play.Run(player, output, "click Tavern", "wait 0.5", "click ForHire0", "click HireButton", "click TavernOK", "wait 0.5",
+            "click SailAway", "wait 1", "click SafeDockSlot1", "wait 12", "click MapPopupOption1", "wait 0.5");
+        Assert.Single(LevelManager.Instance.gameDB.HiredCrew);
+        Random.InitState(2);
+        for (int hour = 0; hour < 200; hour++)
+        {
+            string shown = Play.Run(player, output, "wait 1", "show");
+            if (shown.Contains("text EventTitle: A whale spouts off the bow."))
+                return player;
+            int last = System.Text.RegularExpressions.Regex.Matches(shown, @"text EventOption\dText").Count - 1;
+            // Another event is answered; its close leaves the time paused.
+            if (last >= 0)
+                Play.Run(player, output, "wait 1", "click EventOption" + last, "wait 0.5", "click EventClose", "wait 0.5", "key Space");
+        }
+        Assert.Fail("No whale event came.");
+        return null;
+    }
+
     [Fact]
-    public void AutoCombatResolvesByItsRiskDiceWithoutTheScreen()
+    public void AWhaleMetWhileHuntingOffersTheAutoCombatThatResolvesItByItsRiskDice()
     {
         var output = new StringWriter();
-        Player player = AtSea(output);
+        Player player = HuntingUntilAWhale(output);
         GameDB gameDB = LevelManager.Instance.gameDB;
         int combatsBefore = gameDB.CombatHistory.Combats.Count;
 
-        player.Execute("menu NavigationCombatManager AutoCombat Test");
+        string shown = Play.Run(player, output, "show");
+        Assert.Contains("text EventOption1Text: Let the mates lead the hunt", shown);
+        Play.Run(player, output, "wait 1", "click EventOption1", "wait 0.5", "click EventClose", "wait 1");
 
         NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
         Assert.True(manager.AutoCombat);
@@ -159,7 +192,7 @@ public class CombatRulesTests
         Assert.Contains(manager.Actors, a => a.Actor == NewCombatActorSpec.ActorType.Harpooner && a.IDParentActor != -1);
 
         // The same outcome path as a played combat: the post-combat screen, then the history.
-        string shown = Shown(player, output);
+        shown = Shown(player, output);
         Assert.DoesNotContain("text Round:", shown);
         Assert.Contains("PostCombatClose", shown);
         player.Execute("wait 0.5");
@@ -169,6 +202,7 @@ public class CombatRulesTests
         player.Execute("click PopupButton1");
         Assert.Equal(combatsBefore + 1, gameDB.CombatHistory.Combats.Count);
         Assert.Equal(manager.Result, gameDB.CombatHistory.Combats.Last().Outcome2);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     /// <summary>

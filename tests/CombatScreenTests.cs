@@ -193,4 +193,97 @@ public class CombatScreenTests
         Assert.Equal(NewCombatManager.CombatResult.Escape, gameDB.CombatHistory.Combats.Last().Outcome2);
         Assert.Equal(captain.HP, gameDB.Captain.HP);
     }
+
+    /// <summary>Clicks the button of the given type on the card of the given actor.</summary>
+    static void ClickOnCard(Player player, Combat2GUIManager gui, NewCombatActor actor, Combat2GUIManager.CombatGUIType type, int index)
+    {
+        CombatButtonGUIComponent button = Object.FindObjectsOfType<CombatButtonGUIComponent>()
+            .First(b => b.GUIType == type && b.UIIndex == index && gui.GetActorFromComponent(b) == actor);
+        player.Execute("click " + button.name);
+    }
+
+    /// <summary>
+    /// Gives each issuer's rolled command to its target, then plays the round to the next one;
+    /// returns the commands' types.
+    /// </summary>
+    static NewCombatCommandSpec.CommandType[] PlayRound(Player player, NewCombatManager manager, Combat2GUIManager gui, params NewCombatActor[] issuerAndTarget)
+    {
+        int turn = manager.Turn;
+        player.Execute("click Continue");
+        player.Execute("wait 1");
+        var types = new NewCombatCommandSpec.CommandType[issuerAndTarget.Length / 2];
+        for (int i = 0; i < issuerAndTarget.Length; i += 2)
+        {
+            NewCombatCommand own = manager.Commands.Single(c => c.IDIssuer == issuerAndTarget[i].ID);
+            types[i / 2] = own.CommandType;
+            player.Execute("click " + gui.GetCommandGameObjectFromCommand(own).name + "Button");
+            ClickOnCard(player, gui, issuerAndTarget[i + 1], Combat2GUIManager.CombatGUIType.ActorButton, 0);
+            player.Execute("wait 1");
+        }
+        for (int i = 0; i < 6 && manager.Turn == turn && manager.Result == NewCombatManager.CombatResult.Going; i++)
+        {
+            player.Execute("click Continue");
+            player.Execute("wait 1");
+        }
+        return types;
+    }
+
+    /// <summary>
+    /// A whale met while hunting (see CombatRulesTests.HuntingUntilAWhale): lowering the boats
+    /// opens the screen on it, with the map popup closed. The harpooner's Strike (his first die's
+    /// Hunting side) hurts the whale; the captain's First Aid (his science die's Science side,
+    /// chosen with the card's dice switcher) heals the friend the whale hit; the harpooner's Clumsy
+    /// Strike (his cabin boy's die) deals the last blow. The won fight's blubber taken on the
+    /// post-combat screen goes into the blubber barrels.
+    /// </summary>
+    [Fact]
+    public void AWhaleMetWhileHuntingIsFoughtOnTheScreenAndItsBlubberGoesIntoTheBlubberBarrels()
+    {
+        var output = new StringWriter();
+        Player player = CombatRulesTests.HuntingUntilAWhale(output);
+        GameDB gameDB = LevelManager.Instance.gameDB;
+        string shown = Play.Run(player, output, "wait 1", "click EventOption0", "wait 0.5", "click EventClose", "wait 1", "show");
+        NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
+        Combat2GUIManager gui = Object.FindObjectOfType<Combat2GUIManager>();
+        Assert.Contains("text Phase: Deployment", shown);
+        Assert.DoesNotContain("MapPopupOption", shown);
+        NewCombatActor whale = Assert.Single(manager.Actors, a => a.Side == NewCombatManager.CombatSide.Enemy);
+        Assert.Equal(NewCombatActorSpec.ActorType.SpermWhale, whale.Actor);
+
+        Play.Run(player, output, "click AutoAssign", "click Continue", "wait 1");
+        NewCombatActor captain = manager.Actors.Single(a => a.Actor == NewCombatActorSpec.ActorType.Captain);
+        NewCombatActor harpooner = manager.Actors.Single(a => a.Actor == NewCombatActorSpec.ActorType.Harpooner);
+        var harpoonerRoll = new ForcedDiceRoll { ActorIDRef = harpooner.IDRef, RollIndex = 0 };
+        manager.ForcedDiceRolls.Add(harpoonerRoll);
+        int whaleHP = whale.HP;
+        NewCombatCommand attack = manager.Commands.Single(c => c.IDIssuer == whale.ID);
+        Assert.Equal(new[] { NewCombatCommandSpec.CommandType.Strike }, PlayRound(player, manager, gui, harpooner, whale));
+        Assert.True(whale.HP < whaleHP);
+
+        // The whale hit a friend. Before the roll the harpooner takes his cabin boy's die and the
+        // captain his science die; one command a round goes from their boat: the captain's First Aid.
+        NewCombatActor hurt = manager.Actors.First(a => attack.IDTargets.Contains(a.ID));
+        Assert.True(hurt.HP < Object.FindObjectOfType<NewCombatUtils>().GetMaxHealth(hurt));
+        ClickOnCard(player, gui, harpooner, Combat2GUIManager.CombatGUIType.ActorDiceButton, 1);
+        ClickOnCard(player, gui, captain, Combat2GUIManager.CombatGUIType.ActorDiceButton, 1);
+        Assert.Equal(1, harpooner.SelectedDice);
+        Assert.Equal(1, captain.SelectedDice);
+        harpoonerRoll.RollIndex = System.Array.FindIndex(harpooner.Dices[1].Faces, f => f.Face == NewCombatDice.FaceType.CabinBoy);
+        int science = System.Array.FindIndex(captain.Dices[1].Faces, f => f.Face == NewCombatDice.FaceType.Science);
+        manager.ForcedDiceRolls.Add(new ForcedDiceRoll { ActorIDRef = captain.IDRef, RollIndex = science });
+        Assert.Equal(new[] { NewCombatCommandSpec.CommandType.FirstAid }, PlayRound(player, manager, gui, captain, hurt));
+        Assert.Contains(manager.History.Items, i => i.Item == NewCombatHistory.ItemType.Healed && i.IDIssuer == captain.ID && i.IDTargets.Contains(hurt.ID));
+
+        // The harpooner's Clumsy Strike deals the last blow and wins the fight.
+        whale.HP = 1;
+        Assert.Equal(new[] { NewCombatCommandSpec.CommandType.ClumsyStrike }, PlayRound(player, manager, gui, harpooner, whale));
+        Assert.Equal(NewCombatManager.CombatResult.Win, manager.Result);
+        Play.Run(player, output, "wait 0.5", "click EndPopupClose", "wait 0.5");
+        float blubber = gameDB.Ship.Blubber, water = gameDB.Ship.Water;
+        int blubberIndex = (int)ShipDB.ResourceType.Blubber;
+        Play.Run(player, output, "click TakeResource" + blubberIndex, "click TakeResource" + blubberIndex, "click PostCombatClose", "wait 0.5", "click PopupButton1", "wait 0.5");
+        Assert.Equal(blubber + 2, gameDB.Ship.Blubber);
+        Assert.Equal(water, gameDB.Ship.Water);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
 }
