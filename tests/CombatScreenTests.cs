@@ -14,11 +14,13 @@ using Xunit;
 /// </summary>
 public class CombatScreenTests
 {
-    static Player StartCombatAtSea(StringWriter output)
+    static Player StartCombatAtSea(StringWriter output, params string[] atSea)
     {
         Player player = Play.Start(output);
         Assert.True(LevelManager.Instance.LoadSaveManager.SwitchLevel(LevelManager.LevelType.Navigation));
         player.Frames(10);
+        foreach (string c in atSea)
+            player.Execute(c);
         player.Execute("key F8");
         // The screen takes clicks a moment after it opens.
         player.Execute("wait 0.5");
@@ -45,11 +47,14 @@ public class CombatScreenTests
     public void TheScreenOpensOnTheActorsWithTheirHealthAndDice()
     {
         var output = new StringWriter();
-        Player player = StartCombatAtSea(output);
+        // The ship stops at open sea, where the map popup opens; the combat closes it.
+        Player player = StartCombatAtSea(output, "click SafeDockSlot1", "wait 12", "show");
+        Assert.Contains("text MapPopupOption0Text: Drop anchor", output.ToString());
         NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
 
         // Deployment: the hired crew waits to be placed into the ship's whaleboats.
         string shown = Shown(player, output);
+        Assert.DoesNotContain("MapPopupOption", shown);
         Assert.Contains("text Phase: Deployment", shown);
         Assert.Contains("text DeployName0: Captain", shown);
         Assert.Contains("text BoatCard0Name: Whaleboat", shown);
