@@ -144,9 +144,9 @@ public class CombatRulesTests
 
     /// <summary>
     /// A new game, a harpooner hired in the tavern, and the ship out at the site south of the
-    /// island, where the whales' migration route passes in early March; there the crew hunts
-    /// (the map popup's second option) and the other events are answered with their last option,
-    /// until a whale event comes.
+    /// island, in the whales' mating area, where their migration route passes in early March;
+    /// there the crew hunts (the map popup's second option) and the other events are answered with
+    /// their last option, until a whale event comes.
     /// </summary>
     internal static Player HuntingUntilAWhale(StringWriter output)
     {
