@@ -317,6 +317,9 @@ public class MetaTests
             "click TutorialNext", "wait 9", "show", "click EventOption0", "wait 0.5", "show", "click EventClose", "click TutorialNext", "wait 2", "show",
             "click DeployActor0", "wait 0.5", "show", "click TutorialNext", "wait 0.5", "click DeployActor0", "wait 0.3", "click Assign", "wait 0.5",
             "click Continue", "wait 2", "show", "click TutorialNext", "wait 0.5", "click Continue", "wait 2", "show",
+            // George's forced roll shows his Fasten face; then he switches to the cabin boy's die.
+            "click Command1Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5", "show",
+            "click Continue", "wait 3", "click CrewMemberCard3DiceSwitcher1", "wait 0.5", "click Continue", "wait 3", "show",
         };
         string output = RunIn(NewFolder(), ToMenu, TutorialGame, harbor, sea);
         string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None).Skip(1).ToArray();
@@ -324,7 +327,7 @@ public class MetaTests
         {
             "Welcome to Nantucket", "The harbor", "The tavern", "Your crew", "The shipwright", "Upgrades", "Supplies", "News", "Setting sail",
             "The ship", "Crew arrangement", "The winds", "Quests", "Navigation", "Time", "Events", "Deployment", "Whaleboats", "Whaleboats",
-            "The hunt", "Targets",
+            "The hunt", "Targets", "Dice", "Harpoons",
         };
         Assert.Equal(expected.Length, shows.Length);
         for (int i = 0; i < expected.Length; i++)
