@@ -300,7 +300,7 @@ public class MetaTests
         string[] harbor = new[]
         {
             "show", "click TutorialNext", "wait 0.5", "show", "click Tavern", "wait 1", "show", "click TabSailor", "wait 0.5", "show",
-            "click ForHire0", "click HireButton", "wait 0.5", "click TutorialNext", "wait 0.5", "show",
+            "click TabHarpooner", "wait 0.5", "click ForHire0", "click HireButton", "wait 0.5", "click TutorialNext", "wait 0.5", "show",
             "click Shipwright", "wait 1", "show", "click ShipwrightUpgradeTabButton8", "wait 0.5", "click ShipwrightCurrentCompartmentResearchButton", "wait 0.5",
             "click TutorialNext", "wait 0.5", "click Merchant", "wait 1", "show",
         }.Concat(times("click BuyWater", 20)).Concat(times("click BuyFood", 10)).Concat(times("click BuyGrog", 3)).Concat(times("click BuyWood", 5)).Concat(new[]
