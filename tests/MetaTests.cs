@@ -320,6 +320,8 @@ public class MetaTests
             // George's forced roll shows his Fasten face; then he switches to the cabin boy's die.
             "click Command1Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5", "show",
             "click Continue", "wait 3", "click CrewMemberCard3DiceSwitcher1", "wait 0.5", "click Continue", "wait 3", "show",
+            // The hired harpooner (crew 0) strikes the whale with his forced Hunting face; the next step waits for the fight's end.
+            "click Command3Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5", "show",
         };
         string output = RunIn(NewFolder(), ToMenu, TutorialGame, harbor, sea);
         string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None).Skip(1).ToArray();
@@ -329,7 +331,7 @@ public class MetaTests
             "The ship", "Crew arrangement", "The winds", "Quests", "Navigation", "Time", "Events", "Deployment", "Whaleboats", "Whaleboats",
             "The hunt", "Targets", "Dice", "Harpoons",
         };
-        Assert.Equal(expected.Length, shows.Length);
+        Assert.Equal(expected.Length + 1, shows.Length);
         for (int i = 0; i < expected.Length; i++)
             Assert.Contains("TutorialTitle: " + expected[i], shows[i]);
         Assert.StartsWith("Harbor", shows[0]);
@@ -338,6 +340,8 @@ public class MetaTests
         Assert.Contains("TutorialGoal0: Hire a crew member", shows[3]);
         Assert.Contains("EventTitle: Whales spout on the horizon.", shows[15]);
         Assert.Contains("SeaCreatureCard0Name: Narwhal", shows[19]);
+        Assert.Contains("SeaCreatureCard0Health: 6", shows[expected.Length]);
+        Assert.DoesNotContain("TutorialTitle", shows[expected.Length]);
         Assert.Empty(UnityEngine.EngineLoop.ScriptErrors);
     }
 
