@@ -405,8 +405,8 @@ namespace Host
                 Comp<TavernFiredSlotGUIComponent>(w, "Fired" + i, m, TavernGUIManager.TavernGUIType.CrewSlotFired, i, true, typeof(TooltipCrewComponent));
             }
             // The trait icons show their tooltip under the pointer: each has its collider.
-            HoverCells(Comp<TavernCrewDetailGUIComponent>(w, "ForHireDetail", m, TavernGUIManager.TavernGUIType.CrewDetailForHire, 0, false).UISpritesTrait);
-            HoverCells(Comp<TavernCrewDetailGUIComponent>(w, "HiredDetail", m, TavernGUIManager.TavernGUIType.CrewDetailHired, 0, false).UISpritesTrait);
+            Comp<TavernCrewDetailGUIComponent>(w, "ForHireDetail", m, TavernGUIManager.TavernGUIType.CrewDetailForHire, 0, false).UISpritesTrait.ForEach(InCell);
+            Comp<TavernCrewDetailGUIComponent>(w, "HiredDetail", m, TavernGUIManager.TavernGUIType.CrewDetailHired, 0, false).UISpritesTrait.ForEach(InCell);
             for (int i = 0; i < dice; i++)
             {
                 Comp<TavernDiceGUIComponent>(w, "ForHireDice" + i, m, TavernGUIManager.TavernGUIType.DiceForHire, i, true);
@@ -423,7 +423,7 @@ namespace Host
                 tab.Class = tabs[i];
             }
 
-            HoverCells(Comp<TavernCaptainGUIComponent>(w, "CaptainPanel", m, TavernGUIManager.TavernGUIType.CaptainPanel, 0, false).UISpritesTrait);
+            Comp<TavernCaptainGUIComponent>(w, "CaptainPanel", m, TavernGUIManager.TavernGUIType.CaptainPanel, 0, false).UISpritesTrait.ForEach(InCell);
             CrewClassDB.ClassType[] levelUps = { CrewClassDB.ClassType.Harpooner, CrewClassDB.ClassType.Sailor, CrewClassDB.ClassType.Scientist, CrewClassDB.ClassType.Craftsman };
             for (int i = 0; i < levelUps.Length; i++)
             {
@@ -936,24 +936,17 @@ namespace Host
             if (g.GetComponent<TooltipComponent>() == null)
                 g.AddComponent<TooltipComponent>();
             if (clickable)
-            {
-                int cell = harborCell++;
-                // 30 columns of 0.6 world units across the screen, rows downward from the top.
-                g.transform.position = new Vector3(-9f + (cell % 30) * 0.6f, 5f - (cell / 30) * 0.6f, 0);
-                g.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
-            }
+                InCell(g);
             return c;
         }
 
-        /// <summary>Icons that carry a tooltip, each with a collider in a cell of its own.</summary>
-        static void HoverCells(List<GameObject> icons)
+        /// <summary>Gives the object a collider in a cell of its own, where the pointer finds it.</summary>
+        static void InCell(GameObject g)
         {
-            foreach (GameObject icon in icons)
-            {
-                int cell = harborCell++;
-                icon.transform.position = new Vector3(-9f + (cell % 30) * 0.6f, 5f - (cell / 30) * 0.6f, 0);
-                icon.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
-            }
+            int cell = harborCell++;
+            // 30 columns of 0.6 world units across the screen, rows downward from the top.
+            g.transform.position = new Vector3(-9f + (cell % 30) * 0.6f, 5f - (cell / 30) * 0.6f, 0);
+            g.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
         }
 
         static void SetField(object target, string field, object value)
