@@ -201,7 +201,8 @@ public class ToolsTests
         player.Execute("menu DateDiffTest Calculate Seconds Difference");
         player.Execute("menu ZipTest Test Zip");
         player.Execute("key V");
-        // The filler draws hired classes among all ClassType values, Captain too (it has its class record).
+        // The filler draws hired classes among all ClassType values; this seed draws Captain, which has its class record.
+        Random.InitState(3);
         player.Execute("menu GameDBTestFiller Fill Game Database");
         player.Execute("menu SaveVersioningTest Save Class1 To File");
         player.Execute("menu SaveVersioningTest Calc Meta 2");
@@ -215,10 +216,29 @@ public class ToolsTests
         Assert.True(((MovieTexture)GameObject.Find("Video").GetComponent<GUITexture>().texture).isPlaying);
         GameDB filled = GameObject.Find("GameDBTestFiller").GetComponent<GameDB>();
         Assert.Equal(4, filled.HiredCrew.Count);
+        Assert.Contains(filled.Crew.Members, m => m.Class == CrewClassDB.ClassType.Captain);
         Assert.Equal(2, filled.Modifiers.Modifiers.Count);
         // Class1's saved values land in Class2 by field name.
         SaveVersioningTest versioning = Object.FindObjectOfType<SaveVersioningTest>();
         Assert.Equal(7, versioning.Class2.intVal);
+    }
+
+    [Fact]
+    public void CombatDebugPanelRestartsTheTestLevelThatLevelNOpened()
+    {
+        var output = new StringWriter();
+        Player player = Play.Start(output);
+        foreach (string c in Play.ToMenu)
+            player.Execute(c);
+        player.Execute("level 5");
+        player.Execute("wait 1");
+        CombatManager before = Object.FindObjectOfType<CombatManager>();
+        player.Execute("button Restart Combat");
+        player.Execute("wait 1");
+        Assert.Contains("level: TestLevel", Show(player, output));
+        Assert.True(before == null);
+        Assert.NotNull(Object.FindObjectOfType<CombatManager>());
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     // Job 6
