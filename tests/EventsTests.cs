@@ -212,7 +212,9 @@ public class EventsTests
         Player player = StartAtSea(output);
         UnityEngine.Random.InitState(7);
         var titles = new System.Collections.Generic.HashSet<string>();
-        for (int day = 0; day < 8 && titles.Count < 3; day++)
+        var effects = new System.Collections.Generic.HashSet<string>();
+        // Up to three weeks' sail, until three events have shown three different effects.
+        for (int day = 0; day < 21 && (titles.Count < 3 || effects.Count < 3); day++)
         {
             string shown = Play.Run(player, output, "wait 10", "show");
             Assert.Empty(EngineLoop.ScriptErrors);
@@ -222,9 +224,13 @@ public class EventsTests
             titles.Add(title.Groups[1].Value);
             // Each is answered with its last option, as one that asks for nothing.
             int last = System.Text.RegularExpressions.Regex.Matches(shown, @"text EventOption\dText").Count - 1;
-            Play.Run(player, output, "wait 0.5", "click EventOption" + last, "wait 0.5", "click EventClose", "wait 0.5", "key Space");
+            string outcome = Play.Run(player, output, "wait 0.5", "click EventOption" + last, "wait 0.5", "show");
+            foreach (System.Text.RegularExpressions.Match effect in System.Text.RegularExpressions.Regex.Matches(outcome, @"text EventEffect\dText: (.+)"))
+                effects.Add(effect.Groups[1].Value);
+            Play.Run(player, output, "click EventClose", "wait 0.5", "key Space");
         }
-        Assert.True(titles.Count >= 2, string.Join(" | ", titles));
+        Assert.True(titles.Count >= 3, string.Join(" | ", titles));
+        Assert.True(effects.Count >= 3, string.Join(" | ", effects));
     }
 
     [Fact]
