@@ -206,6 +206,28 @@ public class EventsTests
     }
 
     [Fact]
+    public void DiabolitoAtContactStartsTheBattleOfMainQuest3()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        // The cheats panel skips to main quest 3, whose special pirate patrols at its mark; the ship sails at him.
+        Play.Run(player, output, "key F1", "button SkipToQuest", "field 0 Main", "field 1 3", "button Call SkipToQuest", "key F1", "wait 0.5");
+        Quest quest = db.ActiveQuests.Quests.Single(q => q.Type == QuestsSpecsDB.QuestType.Main && q.Number == 3);
+        ActivePirate diabolito = db.Pirates.Pirates.Single(p => p.Special);
+        Play.Run(player, output, System.FormattableString.Invariant($"click {diabolito.PositionX} {diabolito.PositionY}"));
+        for (int i = 0; i < 3000 && !diabolito.CollidedInLastChase; i++)
+            player.Frames(1);
+        Assert.Contains("text EventTitle: Diabolito's ship bears down on you under full sail.", Play.Run(player, output, "wait 0.5", "show"));
+        Assert.Contains("text EventEffect0Text: Battle of the quest", Play.Run(player, output, "click EventOption0", "wait 0.5", "show"));
+        // The quest's own battle (QuestCombats.csv), against pirates, tied to the quest.
+        Assert.Contains("text Phase: Deployment", Play.Run(player, output, "click EventClose", "wait 1", "show"));
+        Assert.Equal(quest.ID, Object.FindObjectOfType<NavigationCombatManager>().IDQuest);
+        Assert.Contains(Object.FindObjectOfType<NewCombatManager>().Actors, a => a.Side == NewCombatManager.CombatSide.Enemy);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
+    [Fact]
     public void DaysAtSeaBringSeveralDifferentEventsByTheRolls()
     {
         var output = new StringWriter();
