@@ -228,6 +228,18 @@ public class EventsTests
     }
 
     [Fact]
+    public void ARogueWhaleQueuesAFightOnItsOwnTerms()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        // 14018, forced through the cheats panel: its fight (CombatSpecial) is queued for the popup's close.
+        Play.Run(player, output, "key F1", "button ForceEvent", "field 0 14018", "button Call ForceEvent", "key F1", "wait 11");
+        Assert.Contains("text EventEffect0Text: A fight with the whale", Play.Run(player, output, "click EventOption0", "wait 0.5", "show"));
+        Assert.True(Object.FindObjectOfType<NavigationCombatManager>().IsCombatStarting());
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
+    [Fact]
     public void DaysAtSeaBringSeveralDifferentEventsByTheRolls()
     {
         var output = new StringWriter();
