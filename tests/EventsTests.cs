@@ -240,6 +240,20 @@ public class EventsTests
     }
 
     [Fact]
+    public void RunningOutOfFoodBringsItsEventFirst()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        // The food set to nothing through the cheats panel: 14019 (Out category) comes before the day's roll.
+        Play.Run(player, output, "key F1", "button SetResource", "field 0 Food", "field 1 0", "button Call SetResource", "key F1");
+        Assert.Contains("text EventTitle: The last of the food is gone.", Play.Run(player, output, "wait 11", "show"));
+        string fished = Play.Run(player, output, "wait 0.5", "click EventOption0", "wait 0.5", "show");
+        Assert.Contains("text EventEffect0Text: Crew health -1", fished);
+        Assert.Contains("text EventEffect1Text: Crew morale -5", fished);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
+    [Fact]
     public void DaysAtSeaBringSeveralDifferentEventsByTheRolls()
     {
         var output = new StringWriter();
