@@ -254,6 +254,29 @@ public class EventsTests
     }
 
     [Fact]
+    public void TheSpotAManSworeToIsSearchedWhenTheShipGetsThere()
+    {
+        var output = new StringWriter();
+        Player player = StartAtSea(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        UnityEngine.Random.InitState(3);   // no other event comes on the way
+        // A hand (hired through the cheats panel) swears he saw land (14010, Alpha9): a trivial quest at a sea spot.
+        Play.Run(player, output, "key F1", "button HireMember", "field 0 Sailor", "button Call HireMember", "key F1",
+            "key Alpha9", "wait 11", "click EventOption0", "wait 0.5", "click EventClose", "wait 0.5", "key Space");
+        Vector2 spot = db.ActiveQuests.TrivialQuests.Single().Position;
+        // The ship sails there and drops anchor (its map popup's first option); there 14021, a quest
+        // event that comes before the day's roll, searches the spot and strikes the quest off.
+        Play.Run(player, output, System.FormattableString.Invariant($"click {spot.x} {spot.y}"), "wait 6", "click MapPopupOption0", "wait 0.5", "key Space");
+        string shown = "";
+        for (int day = 0; day < 6 && !shown.Contains("text EventTitle: The lookout sights the spot"); day++)
+            shown = Play.Run(player, output, "wait 5", "show");
+        Assert.Contains("text EventEffect0Text: The mark is struck off", Play.Run(player, output, "wait 0.5", "click EventOption0", "wait 0.5", "show"));
+        Play.Run(player, output, "click EventClose", "wait 0.5");
+        Assert.DoesNotContain(db.ActiveQuests.Quests, q => q.Type == QuestsSpecsDB.QuestType.Trivial);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
+    [Fact]
     public void DaysAtSeaBringSeveralDifferentEventsByTheRolls()
     {
         var output = new StringWriter();
