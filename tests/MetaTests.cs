@@ -321,15 +321,25 @@ public class MetaTests
             "click Command1Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5", "show",
             "click Continue", "wait 3", "click CrewMemberCard3DiceSwitcher1", "wait 0.5", "click Continue", "wait 3", "show",
             // The hired harpooner (crew 0) strikes the whale with his forced Hunting face; the next step waits for the fight's end.
-            "click Command3Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5", "show",
+            "click Command3Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5",
+            // Each round Continue runs the whale's plan and the roll; a Strike on the narwhal follows, until it dies.
+            "click Continue", "wait 3", "click Continue", "wait 3", "click Command3Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5",
+            "click Continue", "wait 3", "click Command1Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5",
+            "click Continue", "wait 3", "click Command1Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5", "show",
+            "click EndPopupClose", "wait 2", "show",
         };
-        string output = RunIn(NewFolder(), ToMenu, TutorialGame, harbor, sea);
+        string[] end = times("click TakeResource4", 30).Concat(times("click TakeResource1", 15)).Concat(new[]
+        {
+            "click PostCombatClose", "wait 1", "show", "click TutorialNext", "wait 0.5", "show",
+            "click WhalesFilter", "wait 0.5", "click TutorialNext", "wait 0.5", "show", "click TutorialNext", "wait 12", "show",
+        }).ToArray();
+        string output = RunIn(NewFolder(), ToMenu, TutorialGame, harbor, sea, end);
         string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None).Skip(1).ToArray();
         string[] expected =
         {
             "Welcome to Nantucket", "The harbor", "The tavern", "Your crew", "The shipwright", "Upgrades", "Supplies", "News", "Setting sail",
             "The ship", "Crew arrangement", "The winds", "Quests", "Navigation", "Time", "Events", "Deployment", "Whaleboats", "Whaleboats",
-            "The hunt", "Targets", "Dice", "Harpoons",
+            "The hunt", "Targets", "Dice", "Harpoons", "The kill", "After the hunt", "Whaling areas", "Exploring", "The end of the tutorial",
         };
         Assert.Equal(expected.Length + 1, shows.Length);
         for (int i = 0; i < expected.Length; i++)
@@ -340,7 +350,9 @@ public class MetaTests
         Assert.Contains("TutorialGoal0: Hire a crew member", shows[3]);
         Assert.Contains("EventTitle: Whales spout on the horizon.", shows[15]);
         Assert.Contains("SeaCreatureCard0Name: Narwhal", shows[19]);
-        Assert.Contains("SeaCreatureCard0Health: 6", shows[expected.Length]);
+        Assert.Contains("EndPopupTitle: Victory", shows[23]);
+        // Next on the last step ends the tutorial: the new game starts in Nantucket's harbour.
+        Assert.StartsWith("Harbor", shows[expected.Length]);
         Assert.DoesNotContain("TutorialTitle", shows[expected.Length]);
         Assert.Empty(UnityEngine.EngineLoop.ScriptErrors);
     }
