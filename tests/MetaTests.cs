@@ -51,7 +51,8 @@ public class MetaTests
     public void QuitAsksThroughThePopupAndEndsTheProgram()
     {
         Player player;
-        string output = RunIn(NewFolder(), out player, ToMenu, new[] { "click Quit", "wait 0.5", "show", "click PopupButton2", "wait 0.5", "show" });
+        string dir = NewFolder();
+        string output = RunIn(dir, out player, ToMenu, new[] { "click Quit", "wait 0.5", "show", "click PopupButton2", "wait 0.5", "show" });
         string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
         Assert.Contains("PopupTitle: QuitGame", shows[shows.Length - 2]);
         Assert.Contains("PopupButton1Text: OK", shows[shows.Length - 2]);
@@ -61,6 +62,8 @@ public class MetaTests
         foreach (string c in new[] { "click Quit", "wait 0.5", "click PopupButton1", "wait 3" })
             player.Execute(c);
         Assert.True(player.Quit);
+        // Quitting saves the settings of the session: the release notes were seen.
+        Assert.Contains(InfoBoxGUIManager.ReleaseNotesSeenKey, File.ReadAllText(Path.Combine(dir, "PlayerPrefs.txt")));
     }
 
     [Fact]
@@ -106,10 +109,12 @@ public class MetaTests
     [Fact]
     public void NewGameStartsInNantucketHarborAfterTheIntro()
     {
-        string output = RunIn(NewFolder(), ToMenu, NewGame, new[] { "show" });
-        string last = LastShow(output);
-        Assert.StartsWith("level: Harbor", last);
-        Assert.Contains("Nantucket", last);
+        string output = RunIn(NewFolder(), ToMenu, NewGame, new[] { "show", "click HarborHelp", "wait 1", "click HelpClose", "wait 0.5", "click HarborHelp", "wait 1", "show" });
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
+        Assert.StartsWith("Harbor", shows[shows.Length - 2]);
+        Assert.Contains("Nantucket", shows[shows.Length - 2]);
+        // The harbour's help opens, and opens again once closed.
+        Assert.Contains("HelpTitle: The harbor", shows[shows.Length - 1]);
     }
 
     [Fact]
@@ -124,7 +129,7 @@ public class MetaTests
     {
         string output = RunIn(NewFolder(), ToMenu, new[]
         {
-            "click NewGame", "wait 0.5", "click SelectedTrait", "click Trait0", "click AssignTrait",
+            "click NewGame", "wait 0.5", "click CharacterCreation", "type A", "key Backspace", "click SelectedTrait", "click Trait0", "click AssignTrait",
             "click SkillHuntingUp", "click SkillSailingUp", "click Tutorial", "click Play", "wait 11", "show",
         });
         string last = LastShow(output);
@@ -388,12 +393,12 @@ public class MetaTests
         {
             RunIn(NewFolder(), ToMenu, new[]
             {
-                "click BugReportButton", "wait 0.5", "click Description", "type S", "type i", "type n", "type k",
+                "click BugReportButton", "wait 0.5", "click Description", "type S", "type i", "type n", "type x", "key Backspace", "type k", "key Return", "type A",
                 "click SendReport", "wait 2",
             });
             string issue = File.ReadAllText(Directory.GetFiles(Path.Combine(store, "issues")).Single());
             Assert.Contains("[BUG] Player", issue);
-            Assert.Contains("Sink", issue);
+            Assert.Matches("Sink\\r?\nA", issue);
             Assert.Single(Directory.GetFiles(Path.Combine(store, "uploads")));
         }
         finally
