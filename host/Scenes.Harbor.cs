@@ -556,6 +556,7 @@ namespace Host
         static JobsGUIManager BuildJobs(Transform r, Camera camera)
         {
             JobsGUIManager m = Manager<JobsGUIManager>(r, "JobsGUIManager", camera);
+            m.soundManager = UnityEngine.Object.FindObjectOfType<SoundManager>();
             GameObject window = Node("JobsWindow", m.transform);
             window.SetActive(false);
             m.GUIObjects = new[] { window };

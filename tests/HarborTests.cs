@@ -413,8 +413,7 @@ public class HarborTests
         // At sea the quest goes on; docking in the destination's harbour succeeds it, takes the
         // cargo off the ship and frees the route drawn for it.
         Assert.Equal(CityDB.CityID.Peterhead, delivery.Destination);
-        string sea = Play.Run(player, output, "click JobsClose", "wait 0.5", "click SailAway", "wait 1", "show");
-        Assert.DoesNotContain("error", sea);
+        Play.Run(player, output, "click JobsClose", "wait 0.5", "click SailAway", "wait 1");
         db = LevelManager.Instance.gameDB;
         quest = db.ActiveQuests.Quests.Single(q => q.ID == quest.ID);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
@@ -446,5 +445,6 @@ public class HarborTests
         Assert.Contains("text UITextObject: Rewarded", paid);
         Assert.Equal(cash + money, db.Captain.Cash);
         Assert.Equal(xp + specs.ExperienceRewardFactor * factor, db.Captain.XP);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 }
