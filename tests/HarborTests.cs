@@ -49,6 +49,7 @@ public class HarborTests
         string sea = Play.Run(player, output, "click SailAway", "wait 1", "show");
         Assert.Contains("level: Navigation", sea);
         Assert.Equal(CityDB.CityID.NoCity, LevelManager.Instance.gameDB.CurrentCity);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -61,12 +62,13 @@ public class HarborTests
         string tavern = Play.Run(player, output, "click Tavern", "wait 0.5", "show");
         Assert.Contains("text UITextClassName: Harpooner", tavern);
         Assert.Contains("text UITextPrestige: 0/1", tavern);
+        // The first for hire, a level-1 harpooner: his class's lay, in whole percent.
+        Assert.Contains("text UITextLay: 2%", tavern);
         // The captain's level-up buttons are not offered (nothing in the tavern shows them).
         Assert.DoesNotContain("LevelUp", tavern);
         // Each class tab lists its members for hire.
         string sailors = Play.Run(player, output, "click TabSailor", "wait 0.5", "show", "click TabHarpooner", "wait 0.5");
         Assert.Contains("text UITextClassName: Sailor", sailors);
-        Assert.Empty(EngineLoop.ScriptErrors);
 
         // The captain's prestige of 1 pays for one level-1 member: the second hire is refused.
         Play.Run(player, output, "click ForHire0", "click HireButton", "click ForHire0", "click HireButton");
@@ -84,6 +86,7 @@ public class HarborTests
         Assert.Contains("text UIPrestigeBonusObject: -1", Play.Run(player, output, "click Hired0", "wait 0.2", "show"));
         Play.Run(player, output, "click FireButton", "click TavernOK", "wait 0.5");
         Assert.Empty(LevelManager.Instance.gameDB.HiredCrew);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -97,6 +100,8 @@ public class HarborTests
 
         string merchant = Play.Run(player, output, "click Merchant", "wait 0.5", "click BuyWater", "click BuyWater", "show");
         Assert.Contains("text UITextObject: Return", merchant);
+        // A bought barrel's sell label shows the buy price, which it refunds.
+        Assert.Contains("text UITextObject: Price: " + DBUtils.Instance.GetMerchantResourceBuyPrice(ShipDB.ResourceType.Water, CityDB.CityID.Nantucket) + Environment.NewLine, merchant);
         // Cancelling drops the purchase.
         Play.Run(player, output, "click MerchantCancel", "wait 0.5");
         Assert.Equal(cash, db.Captain.Cash);
@@ -104,6 +109,7 @@ public class HarborTests
         Play.Run(player, output, "click Merchant", "wait 0.5", "click BuyWater", "click BuyWater", "click MerchantOK", "wait 0.5");
         Assert.Equal(water + 2, db.Ship.GetResource(ShipDB.ResourceType.Water));
         Assert.True(db.Captain.Cash < cash);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -127,6 +133,7 @@ public class HarborTests
         Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
         // Red Bay, which the issue discovers and the jobs board may send deliveries to, is on the sea map.
         Assert.Contains(", RedBay, ", Play.Run(player, output, "click SailAway", "wait 1", "show"));
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -138,8 +145,11 @@ public class HarborTests
         string shipwright = Play.Run(player, output, "click Shipwright", "wait 0.5", "show");
         Assert.Contains("text UITextObject: " + LevelManager.Instance.gameDB.Ship.Name, shipwright);
         Assert.Contains("ShipwrightBuyButton", shipwright);
+        // A new game's ship is of standard quality: its type's base HP.
+        Assert.Equal(LevelManager.Instance.gameStaticDB.Ships.GetShipType(LevelManager.Instance.gameDB.Ship.Ship).BaseHP, DBUtils.Instance.GetShipMaxHealth());
         Play.Run(player, output, "click ShipwrightConfirmButton", "wait 0.5");
         Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -160,8 +170,7 @@ public class HarborTests
         Play.Run(player, output, "click ShipwrightCurrentShipRepairButton");
         Assert.Equal(cash - repairCost, db.Captain.Cash);
         Assert.Equal(DBUtils.Instance.GetShipMaxHealth(), (int)db.Ship.Health);
-        string cancelled = Play.Run(player, output, "click ShipwrightCancelButton", "wait 0.5");
-        Assert.DoesNotContain("error", cancelled);
+        Play.Run(player, output, "click ShipwrightCancelButton", "wait 0.5");
         db = LevelManager.Instance.gameDB;
         Assert.Equal(cash, db.Captain.Cash);
         Assert.Equal(health, db.Ship.Health);
@@ -201,6 +210,7 @@ public class HarborTests
         Assert.Equal(CityDB.CityID.Nantucket, research.City);
         Assert.Equal(0, db.Ship.UpgradeLevels[(int)caboose]);
         Assert.Equal(db.CurrentTime.GetDateTime().Date.AddDays(next.BuildDays), DBUtils.Instance.GetResearchEndDate(caboose).GetDateTime().Date);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -233,6 +243,7 @@ public class HarborTests
             "click RouteTarget", "wait 1", "show");
         Assert.Contains("text Text: Route / Arriving " + DBUtils.Instance.GetFullDateString(UnityEngine.Object.FindObjectOfType<ShipNavigation>().TargetDate), route);
         Assert.Contains("days) / On schedule", route);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     /// <summary>
@@ -287,7 +298,7 @@ public class HarborTests
         Assert.Equal(ObjectsDB.ObjectType.KnightDiary, member.OwnedObject);
         Assert.Equal(ObjectsDB.ObjectType.NoObject, db.Captain.OwnedObject);
         // The captain's sheet drew his dice throughout (their tooltips read the combat engine).
-        Assert.DoesNotContain(EngineLoop.ScriptErrors, e => e.StackTrace.Contains("CaptainGUIManager"));
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     /// <summary>
@@ -333,7 +344,6 @@ public class HarborTests
             docked = sail();
         }
         Assert.Contains("text Option1: Enter the harbor", docked);
-        Assert.Empty(EngineLoop.ScriptErrors);
 
         string report = Play.Run(player, output, "click Option1", "wait 3", "show");
         Assert.Contains("text ReportCrewNews0: " + member.Name + " leaves: morale is too low", report);
@@ -342,6 +352,7 @@ public class HarborTests
         db = LevelManager.Instance.gameDB;
         Assert.Empty(db.HiredCrew);
         Assert.Equal(CrewMember.OwnershipType.Inactive, db.Crew.GetCrewMemberFromID(member.ID).Ownership);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -357,8 +368,7 @@ public class HarborTests
         Func<int, string> slot = id => room(id).Compartment + "Slot" + room(id).Slot;
 
         // A member dragged into an empty slot of a room moves there.
-        string moved = Play.Run(player, output, "drag " + slot(member) + " ForecastleSlot3", "wait 1");
-        Assert.DoesNotContain("error", moved);
+        Play.Run(player, output, "drag " + slot(member) + " ForecastleSlot3", "wait 1");
         Assert.Equal(ShipsDB.ShipCompartmentType.Forecastle, room(member).Compartment);
         Assert.Equal(3, room(member).Slot);
 
@@ -377,8 +387,10 @@ public class HarborTests
         // A room's and a member's tooltips.
         string rooms = Play.Run(player, output, "click ForecastleSlot1", "wait 1.5", "show");
         Assert.Contains("text CompartmentName: Forecastle", rooms);
+        Assert.DoesNotContain("{0}", rooms);
         string name = LevelManager.Instance.gameDB.Crew.GetCrewMemberFromID(member).Name;
         Assert.Contains("text Name: " + name + Environment.NewLine, Play.Run(player, output, "click CrewMember0", "wait 1.5", "show"));
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
