@@ -448,13 +448,7 @@ namespace Host
                     scroll.ForHire = who == "ForHire";
                 }
 
-            // The help's highlights over the tavern's parts, hidden until a help page shows them.
-            foreach (var f in typeof(TavernGUIManager).GetFields().Where(f => f.Name.StartsWith("Blink") && f.FieldType == typeof(GameObject)))
-            {
-                GameObject blink = Node(f.Name, t);
-                blink.SetActive(false);
-                f.SetValue(m, blink);
-            }
+            HelpBlinks(m, t);
 
             // The box that follows the pointer while a member is dragged.
             m.DraggedCrewObject = Node("DraggedCrew", t);
@@ -678,8 +672,20 @@ namespace Host
                 if (popup != null)
                     part(name).SetParent(part(popup), true);
             }
+            HelpBlinks(m, w);
             shared.SetActive(false);
             return m;
+        }
+
+        /// <summary>The help's highlights over a screen's parts, hidden until a help page shows them.</summary>
+        static void HelpBlinks(GUIManager m, Transform t)
+        {
+            foreach (var f in m.GetType().GetFields().Where(f => f.Name.StartsWith("Blink") && f.FieldType == typeof(GameObject)))
+            {
+                GameObject blink = Node(f.Name, t);
+                blink.SetActive(false);
+                f.SetValue(m, blink);
+            }
         }
 
         static ShipUpgradesGUIManager BuildShipUpgrades(Transform r, Camera camera, ShipwrightGUIManager shipwright)

@@ -147,7 +147,10 @@ public class HarborTests
         Assert.Contains("ShipwrightBuyButton", shipwright);
         // A new game's ship is of standard quality: its type's base HP.
         Assert.Equal(LevelManager.Instance.gameStaticDB.Ships.GetShipType(LevelManager.Instance.gameDB.Ship.Ship).BaseHP, DBUtils.Instance.GetShipMaxHealth());
-        Play.Run(player, output, "click ShipwrightConfirmButton", "wait 0.5");
+        // The help's pages highlight the screen's parts one after the other.
+        string help = Play.Run(player, output, "click ShipwrightHelpButton", "wait 0.5", "click HelpNext", "wait 0.5", "click HelpNext", "wait 0.5", "click HelpNext", "wait 0.5", "show");
+        Assert.Contains("text HelpSubtitle: The shipwright (4 of 4)", help);
+        Play.Run(player, output, "click HelpClose", "wait 0.5", "click ShipwrightConfirmButton", "wait 0.5");
         Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
         Assert.Empty(EngineLoop.ScriptErrors);
     }
