@@ -129,7 +129,9 @@ public class HarborTests
         string jobs = Play.Run(player, output, "click JobsTab", "wait 0.5", "show");
         Assert.Contains("JobsClose", jobs);
         Assert.DoesNotContain("NewsClose", jobs);
-        Play.Run(player, output, "click JobsClose", "wait 0.5");
+        // The board's help is the newspaper's second page.
+        Assert.Contains("text HelpSubtitle: The newspaper (2 of 2)", Play.Run(player, output, "click JobsHelp", "wait 0.5", "show"));
+        Play.Run(player, output, "click HelpClose", "wait 0.5", "click JobsClose", "wait 0.5");
         Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
         // Red Bay, which the issue discovers and the jobs board may send deliveries to, is on the sea map.
         Assert.Contains(", RedBay, ", Play.Run(player, output, "click SailAway", "wait 1", "show"));
