@@ -232,7 +232,10 @@ public class HarborTests
         Assert.Contains(forHire, name => crew.Contains("text Name: " + name + Environment.NewLine));
         Assert.Contains("text Level: ", crew);
         // The captain's trait, chosen at his creation: its name and what it does.
-        string trait = Play.Run(player, output, "click Harbor/TavernGUIManager/TavernWindow/CaptainPanel/UISpritesTrait0", "wait 1", "show");
+        const string traitIcon = "Harbor/TavernGUIManager/TavernWindow/CaptainPanel/UISpritesTrait0";
+        Assert.Equal(TraitGUISingleton.Instance.GetIcon(db.Captain.Traits[0].Trait), GameObject.Find(traitIcon).GetComponent<SpriteRenderer>().sprite);
+        Assert.NotNull(GameObject.Find(traitIcon).GetComponent<SpriteRenderer>().sprite);
+        string trait = Play.Run(player, output, "click " + traitIcon, "wait 1", "show");
         Assert.Contains("text Text: <b>" + db.Captain.Traits[0].Trait + "</b> / ---- / A ", trait);
         Play.Run(player, output, "click TavernCancel", "wait 0.5");
 
