@@ -328,24 +328,28 @@ public class NavigationTests
     public void APirateComesToTheMapsPirateAreaAtTheTurnOfTheMonthAndChasesTheShipUntilContact()
     {
         var output = new StringWriter();
-        UnityEngine.Random.InitState(1);   // a turn of the month whose roll brings a pirate
+        UnityEngine.Random.InitState(1);   // a pirate that starts idle, not passive
         Player player = Play.Start(output);
         GameDB db = LevelManager.Instance.gameDB;
+        // The turn of the month's roll brings a pirate, and none is captured.
+        LevelManager.Instance.gameStaticDB.PirateSpecs.BaseMonthlyApperanceChance = 100;
+        LevelManager.Instance.gameStaticDB.PirateSpecs.MonthlyCaptureChance = 0;
         db.CurrentTime = new TimeStamp(31, 3, 1846);
         player = AtSea(output, player);
         Assert.Empty(db.Pirates.Pirates);
 
-        // The first of April places a pirate near the new game's pirate area, east of the island.
-        // The day's event on the way is answered with its last option.
+        // The first of April places a pirate at sea near the new game's pirate area, south-east of
+        // the island. The day's event, if one comes, is answered with its last option.
         string shown = Play.Run(player, output, "wait 10", "show");
         int last = System.Text.RegularExpressions.Regex.Matches(shown, @"text EventOption\dText").Count - 1;
-        Play.Run(player, output, "click EventOption" + last, "wait 0.5", "click EventClose", "wait 0.5", "key Space");
+        if (last >= 0)
+            Play.Run(player, output, "click EventOption" + last, "wait 0.5", "click EventClose", "wait 0.5", "key Space");
         ActivePirate pirate = db.Pirates.Pirates.Single();
         Assert.Equal(PiratesDB.PirateStatus.Active, pirate.Status);
-        Assert.True(Vector2.Distance(pirate.Position, db.Modifiers.Modifiers.Single(m => m.Type == ModifierInfo.ModifierType.Pirates).Position) <= 3f);
+        Assert.True(Vector2.Distance(pirate.Position, db.Modifiers.Modifiers.Single(m => m.Type == ModifierInfo.ModifierType.Pirates).Position) <= 1.5f);
 
         // Once the ship sails within its view it gives chase and reaches it.
-        Play.Run(player, output, "click Peterhead");
+        Play.Run(player, output, string.Format(System.Globalization.CultureInfo.InvariantCulture, "click {0} {1}", pirate.Position.x, pirate.Position.y));
         for (int i = 0; i < 1500 && !pirate.CollidedInLastChase; i++)
             player.Frames(1);
         Assert.Equal(PirateBehaviour.PirateStatus.Chasing, pirate.CurrentStatus);
