@@ -145,7 +145,11 @@ namespace Host
             sound.SimEventManager = sim;
             navLevelLoaded.Add(sound.gameObject);
             foreach (var field in typeof(NavigationSoundController).GetFields().Where(f => f.FieldType == typeof(AudioSource)))
-                field.SetValue(sound, NavNode(field.Name, sound.transform).AddComponent<AudioSource>());
+            {
+                AudioSource source = NavNode(field.Name, sound.transform).AddComponent<AudioSource>();
+                source.clip = AudioClip.Create(field.Name, 44100, 1, 44100, false);   // a blank second of sound
+                field.SetValue(sound, source);
+            }
 
             // The player's ship.
             GameObject shipObject = NavNode("Ship", r);

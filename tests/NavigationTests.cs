@@ -216,7 +216,10 @@ public class NavigationTests
         Player player = AtSea(output);
         GameDB db = LevelManager.Instance.gameDB;
 
-        string popup = Play.Run(player, output, "click SafeDockSlot0", "wait 3", "click MapPopupOption2", "wait 0.5", "show");
+        NavigationSoundController sound = Object.FindObjectOfType<NavigationSoundController>();
+        Play.Run(player, output, "click SafeDockSlot0", "wait 0.2");
+        Assert.True(sound.RouteSet.isPlaying);
+        string popup = Play.Run(player, output, "wait 2.8", "click MapPopupOption2", "wait 0.5", "show");
         Assert.Contains("text MapPopupOption0Text: Drop anchor", popup);
         Assert.Contains("text MapPopupOption1Text: Hunt whales", popup);
         Assert.Contains("text MapPopupOption2Text: Create safe dock", popup);
@@ -227,6 +230,7 @@ public class NavigationTests
         Assert.DoesNotContain("EventTitle", nextDay);
         string anchored = Play.Run(player, output, "click MapPopupOption0", "wait 0.5", "show");
         Assert.Contains("text PausedText: Time paused", anchored);
+        Assert.True(sound.AnchorDrop.isPlaying);
         Assert.DoesNotContain("MapPopupOption0", anchored);
 
         db.Captain.ActiveSkills.Add(new AssignedSkill { Skill = SkillsDB.SkillLevelType.SafeDocking });
