@@ -49,6 +49,7 @@ public class HarborTests
         string sea = Play.Run(player, output, "click SailAway", "wait 1", "show");
         Assert.Contains("level: Navigation", sea);
         Assert.Equal(CityDB.CityID.NoCity, LevelManager.Instance.gameDB.CurrentCity);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -61,12 +62,13 @@ public class HarborTests
         string tavern = Play.Run(player, output, "click Tavern", "wait 0.5", "show");
         Assert.Contains("text UITextClassName: Harpooner", tavern);
         Assert.Contains("text UITextPrestige: 0/1", tavern);
+        // The first for hire, a level-1 harpooner: his class's lay, in whole percent.
+        Assert.Contains("text UITextLay: 2%", tavern);
         // The captain's level-up buttons are not offered (nothing in the tavern shows them).
         Assert.DoesNotContain("LevelUp", tavern);
         // Each class tab lists its members for hire.
         string sailors = Play.Run(player, output, "click TabSailor", "wait 0.5", "show", "click TabHarpooner", "wait 0.5");
         Assert.Contains("text UITextClassName: Sailor", sailors);
-        Assert.Empty(EngineLoop.ScriptErrors);
 
         // The captain's prestige of 1 pays for one level-1 member: the second hire is refused.
         Play.Run(player, output, "click ForHire0", "click HireButton", "click ForHire0", "click HireButton");
@@ -84,6 +86,7 @@ public class HarborTests
         Assert.Contains("text UIPrestigeBonusObject: -1", Play.Run(player, output, "click Hired0", "wait 0.2", "show"));
         Play.Run(player, output, "click FireButton", "click TavernOK", "wait 0.5");
         Assert.Empty(LevelManager.Instance.gameDB.HiredCrew);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -97,6 +100,8 @@ public class HarborTests
 
         string merchant = Play.Run(player, output, "click Merchant", "wait 0.5", "click BuyWater", "click BuyWater", "show");
         Assert.Contains("text UITextObject: Return", merchant);
+        // A bought barrel's sell label shows the buy price, which it refunds.
+        Assert.Contains("text UITextObject: Price: " + DBUtils.Instance.GetMerchantResourceBuyPrice(ShipDB.ResourceType.Water, CityDB.CityID.Nantucket) + Environment.NewLine, merchant);
         // Cancelling drops the purchase.
         Play.Run(player, output, "click MerchantCancel", "wait 0.5");
         Assert.Equal(cash, db.Captain.Cash);
@@ -104,6 +109,7 @@ public class HarborTests
         Play.Run(player, output, "click Merchant", "wait 0.5", "click BuyWater", "click BuyWater", "click MerchantOK", "wait 0.5");
         Assert.Equal(water + 2, db.Ship.GetResource(ShipDB.ResourceType.Water));
         Assert.True(db.Captain.Cash < cash);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -123,10 +129,13 @@ public class HarborTests
         string jobs = Play.Run(player, output, "click JobsTab", "wait 0.5", "show");
         Assert.Contains("JobsClose", jobs);
         Assert.DoesNotContain("NewsClose", jobs);
-        Play.Run(player, output, "click JobsClose", "wait 0.5");
+        // The board's help is the newspaper's second page.
+        Assert.Contains("text HelpSubtitle: The newspaper (2 of 2)", Play.Run(player, output, "click JobsHelp", "wait 0.5", "show"));
+        Play.Run(player, output, "click HelpClose", "wait 0.5", "click JobsClose", "wait 0.5");
         Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
         // Red Bay, which the issue discovers and the jobs board may send deliveries to, is on the sea map.
         Assert.Contains(", RedBay, ", Play.Run(player, output, "click SailAway", "wait 1", "show"));
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -138,8 +147,14 @@ public class HarborTests
         string shipwright = Play.Run(player, output, "click Shipwright", "wait 0.5", "show");
         Assert.Contains("text UITextObject: " + LevelManager.Instance.gameDB.Ship.Name, shipwright);
         Assert.Contains("ShipwrightBuyButton", shipwright);
-        Play.Run(player, output, "click ShipwrightConfirmButton", "wait 0.5");
+        // A new game's ship is of standard quality: its type's base HP.
+        Assert.Equal(LevelManager.Instance.gameStaticDB.Ships.GetShipType(LevelManager.Instance.gameDB.Ship.Ship).BaseHP, DBUtils.Instance.GetShipMaxHealth());
+        // The help's pages highlight the screen's parts one after the other.
+        string help = Play.Run(player, output, "click ShipwrightHelpButton", "wait 0.5", "click HelpNext", "wait 0.5", "click HelpNext", "wait 0.5", "click HelpNext", "wait 0.5", "show");
+        Assert.Contains("text HelpSubtitle: The shipwright (4 of 4)", help);
+        Play.Run(player, output, "click HelpClose", "wait 0.5", "click ShipwrightConfirmButton", "wait 0.5");
         Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -160,8 +175,7 @@ public class HarborTests
         Play.Run(player, output, "click ShipwrightCurrentShipRepairButton");
         Assert.Equal(cash - repairCost, db.Captain.Cash);
         Assert.Equal(DBUtils.Instance.GetShipMaxHealth(), (int)db.Ship.Health);
-        string cancelled = Play.Run(player, output, "click ShipwrightCancelButton", "wait 0.5");
-        Assert.DoesNotContain("error", cancelled);
+        Play.Run(player, output, "click ShipwrightCancelButton", "wait 0.5");
         db = LevelManager.Instance.gameDB;
         Assert.Equal(cash, db.Captain.Cash);
         Assert.Equal(health, db.Ship.Health);
@@ -201,6 +215,7 @@ public class HarborTests
         Assert.Equal(CityDB.CityID.Nantucket, research.City);
         Assert.Equal(0, db.Ship.UpgradeLevels[(int)caboose]);
         Assert.Equal(db.CurrentTime.GetDateTime().Date.AddDays(next.BuildDays), DBUtils.Instance.GetResearchEndDate(caboose).GetDateTime().Date);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -217,7 +232,10 @@ public class HarborTests
         Assert.Contains(forHire, name => crew.Contains("text Name: " + name + Environment.NewLine));
         Assert.Contains("text Level: ", crew);
         // The captain's trait, chosen at his creation: its name and what it does.
-        string trait = Play.Run(player, output, "click Harbor/TavernGUIManager/TavernWindow/CaptainPanel/UISpritesTrait0", "wait 1", "show");
+        const string traitIcon = "Harbor/TavernGUIManager/TavernWindow/CaptainPanel/UISpritesTrait0";
+        Assert.Equal(TraitGUISingleton.Instance.GetIcon(db.Captain.Traits[0].Trait), GameObject.Find(traitIcon).GetComponent<SpriteRenderer>().sprite);
+        Assert.NotNull(GameObject.Find(traitIcon).GetComponent<SpriteRenderer>().sprite);
+        string trait = Play.Run(player, output, "click " + traitIcon, "wait 1", "show");
         Assert.Contains("text Text: <b>" + db.Captain.Traits[0].Trait + "</b> / ---- / A ", trait);
         Play.Run(player, output, "click TavernCancel", "wait 0.5");
 
@@ -233,6 +251,7 @@ public class HarborTests
             "click RouteTarget", "wait 1", "show");
         Assert.Contains("text Text: Route / Arriving " + DBUtils.Instance.GetFullDateString(UnityEngine.Object.FindObjectOfType<ShipNavigation>().TargetDate), route);
         Assert.Contains("days) / On schedule", route);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     /// <summary>
@@ -287,7 +306,7 @@ public class HarborTests
         Assert.Equal(ObjectsDB.ObjectType.KnightDiary, member.OwnedObject);
         Assert.Equal(ObjectsDB.ObjectType.NoObject, db.Captain.OwnedObject);
         // The captain's sheet drew his dice throughout (their tooltips read the combat engine).
-        Assert.DoesNotContain(EngineLoop.ScriptErrors, e => e.StackTrace.Contains("CaptainGUIManager"));
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     /// <summary>
@@ -333,7 +352,6 @@ public class HarborTests
             docked = sail();
         }
         Assert.Contains("text Option1: Enter the harbor", docked);
-        Assert.Empty(EngineLoop.ScriptErrors);
 
         string report = Play.Run(player, output, "click Option1", "wait 3", "show");
         Assert.Contains("text ReportCrewNews0: " + member.Name + " leaves: morale is too low", report);
@@ -342,6 +360,7 @@ public class HarborTests
         db = LevelManager.Instance.gameDB;
         Assert.Empty(db.HiredCrew);
         Assert.Equal(CrewMember.OwnershipType.Inactive, db.Crew.GetCrewMemberFromID(member.ID).Ownership);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -357,8 +376,7 @@ public class HarborTests
         Func<int, string> slot = id => room(id).Compartment + "Slot" + room(id).Slot;
 
         // A member dragged into an empty slot of a room moves there.
-        string moved = Play.Run(player, output, "drag " + slot(member) + " ForecastleSlot3", "wait 1");
-        Assert.DoesNotContain("error", moved);
+        Play.Run(player, output, "drag " + slot(member) + " ForecastleSlot3", "wait 1");
         Assert.Equal(ShipsDB.ShipCompartmentType.Forecastle, room(member).Compartment);
         Assert.Equal(3, room(member).Slot);
 
@@ -377,8 +395,10 @@ public class HarborTests
         // A room's and a member's tooltips.
         string rooms = Play.Run(player, output, "click ForecastleSlot1", "wait 1.5", "show");
         Assert.Contains("text CompartmentName: Forecastle", rooms);
+        Assert.DoesNotContain("{0}", rooms);
         string name = LevelManager.Instance.gameDB.Crew.GetCrewMemberFromID(member).Name;
         Assert.Contains("text Name: " + name + Environment.NewLine, Play.Run(player, output, "click CrewMember0", "wait 1.5", "show"));
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -413,8 +433,7 @@ public class HarborTests
         // At sea the quest goes on; docking in the destination's harbour succeeds it, takes the
         // cargo off the ship and frees the route drawn for it.
         Assert.Equal(CityDB.CityID.Peterhead, delivery.Destination);
-        string sea = Play.Run(player, output, "click JobsClose", "wait 0.5", "click SailAway", "wait 1", "show");
-        Assert.DoesNotContain("error", sea);
+        Play.Run(player, output, "click JobsClose", "wait 0.5", "click SailAway", "wait 1");
         db = LevelManager.Instance.gameDB;
         quest = db.ActiveQuests.Quests.Single(q => q.ID == quest.ID);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
@@ -446,5 +465,6 @@ public class HarborTests
         Assert.Contains("text UITextObject: Rewarded", paid);
         Assert.Equal(cash + money, db.Captain.Cash);
         Assert.Equal(xp + specs.ExperienceRewardFactor * factor, db.Captain.XP);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 }

@@ -51,7 +51,8 @@ public class MetaTests
     public void QuitAsksThroughThePopupAndEndsTheProgram()
     {
         Player player;
-        string output = RunIn(NewFolder(), out player, ToMenu, new[] { "click Quit", "wait 0.5", "show", "click PopupButton2", "wait 0.5", "show" });
+        string dir = NewFolder();
+        string output = RunIn(dir, out player, ToMenu, new[] { "click Quit", "wait 0.5", "show", "click PopupButton2", "wait 0.5", "show" });
         string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
         Assert.Contains("PopupTitle: QuitGame", shows[shows.Length - 2]);
         Assert.Contains("PopupButton1Text: OK", shows[shows.Length - 2]);
@@ -61,6 +62,8 @@ public class MetaTests
         foreach (string c in new[] { "click Quit", "wait 0.5", "click PopupButton1", "wait 3" })
             player.Execute(c);
         Assert.True(player.Quit);
+        // Quitting saves the settings of the session: the release notes were seen.
+        Assert.Contains(InfoBoxGUIManager.ReleaseNotesSeenKey, File.ReadAllText(Path.Combine(dir, "PlayerPrefs.txt")));
     }
 
     [Fact]
@@ -106,10 +109,12 @@ public class MetaTests
     [Fact]
     public void NewGameStartsInNantucketHarborAfterTheIntro()
     {
-        string output = RunIn(NewFolder(), ToMenu, NewGame, new[] { "show" });
-        string last = LastShow(output);
-        Assert.StartsWith("level: Harbor", last);
-        Assert.Contains("Nantucket", last);
+        string output = RunIn(NewFolder(), ToMenu, NewGame, new[] { "show", "click HarborHelp", "wait 1", "click HelpClose", "wait 0.5", "click HarborHelp", "wait 1", "show" });
+        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
+        Assert.StartsWith("Harbor", shows[shows.Length - 2]);
+        Assert.Contains("Nantucket", shows[shows.Length - 2]);
+        // The harbour's help opens, and opens again once closed.
+        Assert.Contains("HelpTitle: The harbor", shows[shows.Length - 1]);
     }
 
     [Fact]
@@ -124,7 +129,7 @@ public class MetaTests
     {
         string output = RunIn(NewFolder(), ToMenu, new[]
         {
-            "click NewGame", "wait 0.5", "click SelectedTrait", "click Trait0", "click AssignTrait",
+            "click NewGame", "wait 0.5", "click CharacterCreation", "type A", "key Backspace", "click SelectedTrait", "click Trait0", "click AssignTrait",
             "click SkillHuntingUp", "click SkillSailingUp", "click Tutorial", "click Play", "wait 11", "show",
         });
         string last = LastShow(output);
@@ -321,15 +326,25 @@ public class MetaTests
             "click Command1Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5", "show",
             "click Continue", "wait 3", "click CrewMemberCard3DiceSwitcher1", "wait 0.5", "click Continue", "wait 3", "show",
             // The hired harpooner (crew 0) strikes the whale with his forced Hunting face; the next step waits for the fight's end.
-            "click Command3Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5", "show",
+            "click Command3Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5",
+            // Each round Continue runs the whale's plan and the roll; a Strike on the narwhal follows, until it dies.
+            "click Continue", "wait 3", "click Continue", "wait 3", "click Command3Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5",
+            "click Continue", "wait 3", "click Command1Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5",
+            "click Continue", "wait 3", "click Command1Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5", "show",
+            "click EndPopupClose", "wait 2", "show",
         };
-        string output = RunIn(NewFolder(), ToMenu, TutorialGame, harbor, sea);
+        string[] end = times("click TakeResource4", 30).Concat(times("click TakeResource1", 15)).Concat(new[]
+        {
+            "click PostCombatClose", "wait 1", "show", "click TutorialNext", "wait 0.5", "show",
+            "click WhalesFilter", "wait 0.5", "click TutorialNext", "wait 0.5", "show", "click TutorialNext", "wait 12", "show",
+        }).ToArray();
+        string output = RunIn(NewFolder(), ToMenu, TutorialGame, harbor, sea, end);
         string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None).Skip(1).ToArray();
         string[] expected =
         {
             "Welcome to Nantucket", "The harbor", "The tavern", "Your crew", "The shipwright", "Upgrades", "Supplies", "News", "Setting sail",
             "The ship", "Crew arrangement", "The winds", "Quests", "Navigation", "Time", "Events", "Deployment", "Whaleboats", "Whaleboats",
-            "The hunt", "Targets", "Dice", "Harpoons",
+            "The hunt", "Targets", "Dice", "Harpoons", "The kill", "After the hunt", "Whaling areas", "Exploring", "The end of the tutorial",
         };
         Assert.Equal(expected.Length + 1, shows.Length);
         for (int i = 0; i < expected.Length; i++)
@@ -340,7 +355,9 @@ public class MetaTests
         Assert.Contains("TutorialGoal0: Hire a crew member", shows[3]);
         Assert.Contains("EventTitle: Whales spout on the horizon.", shows[15]);
         Assert.Contains("SeaCreatureCard0Name: Narwhal", shows[19]);
-        Assert.Contains("SeaCreatureCard0Health: 6", shows[expected.Length]);
+        Assert.Contains("EndPopupTitle: Victory", shows[23]);
+        // Next on the last step ends the tutorial: the new game starts in Nantucket's harbour.
+        Assert.StartsWith("Harbor", shows[expected.Length]);
         Assert.DoesNotContain("TutorialTitle", shows[expected.Length]);
         Assert.Empty(UnityEngine.EngineLoop.ScriptErrors);
     }
@@ -376,12 +393,12 @@ public class MetaTests
         {
             RunIn(NewFolder(), ToMenu, new[]
             {
-                "click BugReportButton", "wait 0.5", "click Description", "type S", "type i", "type n", "type k",
+                "click BugReportButton", "wait 0.5", "click Description", "type S", "type i", "type n", "type x", "key Backspace", "type k", "key Return", "type A",
                 "click SendReport", "wait 2",
             });
             string issue = File.ReadAllText(Directory.GetFiles(Path.Combine(store, "issues")).Single());
             Assert.Contains("[BUG] Player", issue);
-            Assert.Contains("Sink", issue);
+            Assert.Matches("Sink\\r?\nA", issue);
             Assert.Single(Directory.GetFiles(Path.Combine(store, "uploads")));
         }
         finally
