@@ -308,16 +308,21 @@ public class EventsTests
     public void PayingOffAPirateAtContactLeavesItPassive()
     {
         var output = new StringWriter();
-        UnityEngine.Random.InitState(1);   // as the navigation tests: a turn of the month whose roll brings a pirate
+        UnityEngine.Random.InitState(1);   // as the navigation tests: a pirate that starts idle, not passive
         Player player = Play.Start(output);
         GameDB db = LevelManager.Instance.gameDB;
+        // The turn of the month's roll brings a pirate, and none is captured.
+        LevelManager.Instance.gameStaticDB.PirateSpecs.BaseMonthlyApperanceChance = 100;
+        LevelManager.Instance.gameStaticDB.PirateSpecs.MonthlyCaptureChance = 0;
         db.CurrentTime = new TimeStamp(31, 3, 1846);
         foreach (string c in NewGameAtSea)
             player.Execute(c);
         string shown = Play.Run(player, output, "wait 10", "show");
         int last = System.Text.RegularExpressions.Regex.Matches(shown, @"text EventOption\dText").Count - 1;
-        Play.Run(player, output, "click EventOption" + last, "wait 0.5", "click EventClose", "wait 0.5", "key Space", "click Peterhead");
+        if (last >= 0)
+            Play.Run(player, output, "click EventOption" + last, "wait 0.5", "click EventClose", "wait 0.5", "key Space");
         ActivePirate pirate = db.Pirates.Pirates.Single();
+        Play.Run(player, output, System.FormattableString.Invariant($"click {pirate.Position.x} {pirate.Position.y}"));
         for (int i = 0; i < 1500 && !pirate.CollidedInLastChase; i++)
             player.Frames(1);
         // The contact's event (PirateCollision): paying them off costs 100$ and the pirate turns passive.
