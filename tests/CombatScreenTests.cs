@@ -237,7 +237,7 @@ public class CombatScreenTests
     /// A whale met while hunting (see CombatRulesTests.HuntingUntilAWhale): lowering the boats
     /// opens the screen on it, with the map popup closed. The harpooner's Strike (his first die's
     /// Hunting side) hurts the whale; the captain's First Aid (his science die's Science side,
-    /// chosen with the card's dice switcher) heals the friend the whale hit; the harpooner's Clumsy
+    /// chosen with the card's dice switcher) heals a hurt friend; the harpooner's Clumsy
     /// Strike (his cabin boy's die) deals the last blow. The won fight's blubber taken on the
     /// post-combat screen goes into the blubber barrels.
     /// </summary>
@@ -265,9 +265,13 @@ public class CombatScreenTests
         Assert.Equal(new[] { NewCombatCommandSpec.CommandType.Strike }, PlayRound(player, manager, gui, harpooner, whale));
         Assert.True(whale.HP < whaleHP);
 
-        // The whale hit a friend. Before the roll the harpooner takes his cabin boy's die and the
-        // captain his science die; one command a round goes from their boat: the captain's First Aid.
+        // The whale hit a friend, or the boat, which no First Aid mends; then the friend is the
+        // captain, whom a new game starts below his full health. Before the roll the harpooner takes
+        // his cabin boy's die and the captain his science die; one command a round goes from their
+        // boat: the captain's First Aid.
         NewCombatActor hurt = manager.Actors.First(a => attack.IDTargets.Contains(a.ID));
+        if (hurt.Actor == NewCombatActorSpec.ActorType.Whaleboat)
+            hurt = captain;
         Assert.True(hurt.HP < Object.FindObjectOfType<NewCombatUtils>().GetMaxHealth(hurt));
         ClickOnCard(player, gui, harpooner, Combat2GUIManager.CombatGUIType.ActorDiceButton, 1);
         ClickOnCard(player, gui, captain, Combat2GUIManager.CombatGUIType.ActorDiceButton, 1);
@@ -279,8 +283,9 @@ public class CombatScreenTests
         Assert.Equal(new[] { NewCombatCommandSpec.CommandType.FirstAid }, PlayRound(player, manager, gui, captain, hurt));
         Assert.Contains(manager.History.Items, i => i.Item == NewCombatHistory.ItemType.Healed && i.IDIssuer == captain.ID && i.IDTargets.Contains(hurt.ID));
 
-        // The harpooner's Clumsy Strike deals the last blow and wins the fight.
-        whale.HP = 1;
+        // The harpooner's Clumsy Strike, round(harpoons × 0.5 + hunting) = 2 with the starting
+        // harpoons, deals the last blow and wins the fight.
+        whale.HP = 2;
         Assert.Equal(new[] { NewCombatCommandSpec.CommandType.ClumsyStrike }, PlayRound(player, manager, gui, harpooner, whale));
         Assert.Equal(NewCombatManager.CombatResult.Win, manager.Result);
         Play.Run(player, output, "wait 0.5", "click EndPopupClose", "wait 0.5");
