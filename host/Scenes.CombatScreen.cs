@@ -106,11 +106,12 @@ namespace Host
                                 new Vector3((index - (count - 1) * 0.5f) * 3f, side == NewCombatManager.CombatSide.Player ? -2.5f : 2.5f, 0));
                             gui.ParentActorTransforms.Add(new ParentActorTransform { parentIndex = index, parentsCount = count, onSea = onSea, side = side, Object = place });
                         }
+            // The crew's seats in the boats, a card's width apart, so that no card covers another's buttons.
             for (int parent = 0; parent < CsCardsPerCategory; parent++)
                 for (int child = 0; child < CsCardsPerCategory; child++)
                     gui.ChildActorTransforms.Add(new ChildActorTransform { parentIndex = parent, childIndex = child,
-                        Object = CsChild(places, "Seat_" + parent + "_" + child, new Vector3((parent - 1) * 3f + (child - 1) * 0.9f, -4f, 0)) });
-            gui.DeploymentSelectedActorBase = CsChild(places, "DeploymentSelected", new Vector3(6f, -4f, 0));
+                        Object = CsChild(places, "Seat_" + parent + "_" + child, new Vector3((parent - 1) * 6.6f + (child - 1) * 2.2f, -4f, 0)) });
+            gui.DeploymentSelectedActorBase = CsChild(places, "DeploymentSelected", new Vector3(8f, 1f, 0));
 
             // The slots the command cards move to.
             GameObject slots = CsChild(screen, "CommandSlots");
@@ -133,9 +134,9 @@ namespace Host
             CsText(gui, screen, "Round", Combat2GUIManager.CombatGUIType.RoundDescription, 0, new Vector3(0, 4.6f, 0));
             CsText(gui, screen, "Phase", Combat2GUIManager.CombatGUIType.PhaseName, 0, new Vector3(0, 4.2f, 0));
             CsAddButton(gui, screen, "Continue", Combat2GUIManager.CombatGUIType.ContinueButton, Combat2GUIManager.CombatGUIType.ContinueBack,
-                Combat2GUIManager.CombatGUIType.ContinueText, new Vector3(8f, -4.5f, 0));
+                Combat2GUIManager.CombatGUIType.ContinueText, new Vector3(8f, -1.5f, 0));
             CsAddButton(gui, screen, "Retreat", Combat2GUIManager.CombatGUIType.RetreatButton, Combat2GUIManager.CombatGUIType.RetreatBack,
-                Combat2GUIManager.CombatGUIType.RetreatText, new Vector3(-8f, -4.5f, 0));
+                Combat2GUIManager.CombatGUIType.RetreatText, new Vector3(-8f, -1.5f, 0));
 
             // Deployment: the hired crew's cards and the window's buttons.
             GameObject deployment = CsSprite(gui, screen, "DeploymentWindow", Combat2GUIManager.CombatGUIType.DeploymentWindow, 0, new Vector3(0, -1f, 0), false).gameObject;
@@ -387,13 +388,15 @@ namespace Host
             health.GUIType = Combat2GUIManager.CombatGUIType.ActorHealthBar;
             health.UIIndex = slot;
             CsSprite(gui, card, name + "Image", Combat2GUIManager.CombatGUIType.ActorImage, slot, Vector3.zero, false);
-            for (int side = 0; side < 6; side++)
+            GameObject cardButton = CsButton(gui, card, name + "Button", Combat2GUIManager.CombatGUIType.ActorButton, slot, new Vector3(0, 0.3f, 0), 1.2f).gameObject;
+            // The die's sides sit below the card's button, which a click on a side is handed to;
+            // only the crew's cards have them, as only the crew have dice.
+            for (int side = 0; side < 6 && category == NewCombatActorSpec.ActorCategory.CrewMember; side++)
             {
-                CombatSpriteGUIComponent face = CsSprite(gui, card, name + "Dice" + side, Combat2GUIManager.CombatGUIType.ActorDiceSide, side,
-                    new Vector3(-0.75f + side * 0.3f, -0.5f, 0), false);
+                CombatSpriteGUIComponent face = CsSprite(gui, cardButton, name + "Dice" + side, Combat2GUIManager.CombatGUIType.ActorDiceSide, side,
+                    new Vector3(-0.75f + side * 0.3f, -0.8f, 0), false);
                 CsButton(gui, face.gameObject, name + "DiceSide" + side, Combat2GUIManager.CombatGUIType.ActorDiceSideButton, side, Vector3.zero, 0.25f);
             }
-            CsButton(gui, card, name + "Button", Combat2GUIManager.CombatGUIType.ActorButton, slot, new Vector3(0, 0.3f, 0), 1.2f);
             // The dice switchers (a cabin boy has two dice): the button and the die's icon on one
             // object, the blinking overlay below it.
             for (int dice = 0; dice < 2; dice++)

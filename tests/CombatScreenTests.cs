@@ -69,9 +69,9 @@ public class CombatScreenTests
         Assert.Contains("text CrewMemberCard0Name: Captain", shown);
         Assert.Contains("text CrewMemberCard0Health: " + Mathf.CeilToInt(captain.HP), shown);
         Assert.Contains("text Round: Round 1", shown);
-        // Each card shows its actor's die, a button per side.
+        // A crew member's card shows his die, a button per side; the whale rolls none.
         Assert.Contains("CrewMemberCard0DiceSide5", shown);
-        Assert.Contains("SeaCreatureCard0DiceSide0", shown);
+        Assert.DoesNotContain("SeaCreatureCard0DiceSide0", shown);
         // Cards without an actor are hidden; a whaleboat's card shows the boat's health.
         Assert.DoesNotContain("SeaCreatureCard1Button", shown);
         Assert.Contains("text BoatCard0Health: 10", shown);
@@ -122,10 +122,11 @@ public class CombatScreenTests
         NewCombatCommand own = manager.Commands.Single(c => c.IDIssuer == captain.ID);
         Assert.Equal(NewCombatManager.CombatPhase.Inactive, own.Phase);
 
-        // The command card, then a target: the captain's own card is refused, the whale's taken.
+        // The command card, then a target: the captain's own card (clicked on its die, which hands
+        // the click to the card) is refused, the whale's taken.
         player.Execute("click " + gui.GetCommandGameObjectFromCommand(own).name + "Button");
         Assert.Same(own, gui.CommandBeingAssigned);
-        player.Execute("click CrewMemberCard0Button");
+        player.Execute("click CrewMemberCard0DiceSide0");
         Assert.Empty(own.IDTargets);
         Assert.Same(own, gui.CommandBeingAssigned);
         player.Execute("click SeaCreatureCard0Button");
@@ -148,6 +149,7 @@ public class CombatScreenTests
         // Every animation the round started has reached its end.
         Assert.False(gui.IsAnimationBusy());
         Assert.DoesNotContain(attack, manager.Commands);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
@@ -199,11 +201,14 @@ public class CombatScreenTests
         Assert.Equal(captain.HP, gameDB.Captain.HP);
     }
 
-    /// <summary>Clicks the button of the given type on the card of the given actor.</summary>
+    /// <summary>
+    /// Clicks the index-th button of the given type on the card of the given actor (a card has one
+    /// card button, indexed by its slot, and a dice switcher for each die).
+    /// </summary>
     static void ClickOnCard(Player player, Combat2GUIManager gui, NewCombatActor actor, Combat2GUIManager.CombatGUIType type, int index)
     {
         CombatButtonGUIComponent button = Object.FindObjectsOfType<CombatButtonGUIComponent>()
-            .First(b => b.GUIType == type && b.UIIndex == index && gui.GetActorFromComponent(b) == actor);
+            .Where(b => b.GUIType == type && gui.GetActorFromComponent(b) == actor).OrderBy(b => b.UIIndex).ElementAt(index);
         player.Execute("click " + button.name);
     }
 
