@@ -103,6 +103,43 @@ public class CombatRulesTests
     }
 
     [Fact]
+    public void ACrewMemberKilledByTheWhaleRollsNoMore()
+    {
+        var output = new StringWriter();
+        Player player = AtSea(output);
+        player.Execute("key F8");
+        player.Execute("wait 0.5");
+        player.Execute("click AutoAssign");
+        player.Execute("click Continue");
+        player.Execute("wait 1");
+        NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
+        NewCombatActor captain = manager.Actors.Single(a => a.Actor == NewCombatActorSpec.ActorType.Captain);
+        NewCombatActor harpooner = manager.Actors.Single(a => a.Actor == NewCombatActorSpec.ActorType.Harpooner);
+        NewCombatActor whale = manager.Actors.Single(a => a.Side == NewCombatManager.CombatSide.Enemy);
+        // The captain's roll gives him a Strike each round, which waits for its target.
+        manager.ForcedDiceRolls.Add(new ForcedDiceRoll { ActorIDRef = -1, RollIndex = 0 });
+        NewCombatCommand attack = manager.Commands.Single(c => c.IDIssuer == whale.ID);
+        attack.IDTargets = new System.Collections.Generic.List<int> { harpooner.ID };
+        harpooner.HP = 1;
+
+        // The whale's blow kills the harpooner; the next round's roll passes him by.
+        for (int i = 0; i < 6 && manager.Turn == 1; i++)
+        {
+            player.Execute("click Continue");
+            player.Execute("wait 1");
+        }
+        Assert.True(manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, harpooner.ID));
+        for (int i = 0; i < 3 && !manager.Commands.Any(c => c.IDIssuer == captain.ID); i++)
+        {
+            player.Execute("click Continue");
+            player.Execute("wait 1");
+        }
+        Assert.Contains(manager.Commands, c => c.IDIssuer == captain.ID);
+        Assert.Equal(-1, harpooner.RollIndex);
+        Assert.DoesNotContain(manager.Commands, c => c.IDIssuer == harpooner.ID);
+    }
+
+    [Fact]
     public void AnEscapeIsWrittenToTheCombatHistory()
     {
         var output = new StringWriter();
