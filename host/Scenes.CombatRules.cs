@@ -42,6 +42,7 @@ namespace Host
             // The NewCombat engine.
             GameObject engine = CrChild(root, "CombatManager");
             NewCombatManager manager = engine.AddComponent<NewCombatManager>();
+            manager.Result = NewCombatManager.CombatResult.Deployment;   // at rest between fights, not Going
             NewCombatModifierManager modifiers = engine.AddComponent<NewCombatModifierManager>();
             NewCombatUtils utils = engine.AddComponent<NewCombatUtils>();
             NewCombatAI ai = engine.AddComponent<NewCombatAI>();

@@ -236,6 +236,11 @@ public class EventsTests
         Play.Run(player, output, "key F1", "button ForceEvent", "field 0 14018", "button Call ForceEvent", "key F1", "wait 11");
         Assert.Contains("text EventEffect0Text: A fight with the whale", Play.Run(player, output, "click EventOption0", "wait 0.5", "show"));
         Assert.True(Object.FindObjectOfType<NavigationCombatManager>().IsCombatStarting());
+        // The popup's close opens the screen on a sperm whale, to be fought to its defeat.
+        Assert.Contains("text Phase: Deployment", Play.Run(player, output, "click EventClose", "wait 1", "show"));
+        NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
+        Assert.Equal(NewCombatOutcomeSpec.VictoryType.DefeatAll, manager.Victory);
+        Assert.Contains(manager.Actors, a => a.Actor == NewCombatActorSpec.ActorType.SpermWhale);
         Assert.Empty(EngineLoop.ScriptErrors);
     }
 
