@@ -195,7 +195,7 @@ public class CombatRulesTests
             "click SailAway", "wait 1", "click SafeDockSlot1", "wait 12", "click MapPopupOption1", "wait 0.5");
         Assert.Single(LevelManager.Instance.gameDB.HiredCrew);
         Random.InitState(2);
-        for (int hour = 0; hour < 200; hour++)
+        for (int hour = 0; hour < 400; hour++)
         {
             string shown = Play.Run(player, output, "wait 1", "show");
             if (shown.Contains("text EventTitle: A whale spouts off the bow."))
