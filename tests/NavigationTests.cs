@@ -353,7 +353,7 @@ public class NavigationTests
         Assert.True(Vector2.Distance(pirate.Position, db.Modifiers.Modifiers.Single(m => m.Type == ModifierInfo.ModifierType.Pirates).Position) <= 1.5f);
 
         // Once the ship sails within its view it gives chase and reaches it.
-        Play.Run(player, output, string.Format(System.Globalization.CultureInfo.InvariantCulture, "click {0} {1}", pirate.Position.x, pirate.Position.y));
+        Play.Run(player, output, System.FormattableString.Invariant($"click {pirate.Position.x} {pirate.Position.y}"));
         for (int i = 0; i < 1500 && !pirate.CollidedInLastChase; i++)
             player.Frames(1);
         Assert.Equal(PirateBehaviour.PirateStatus.Chasing, pirate.CurrentStatus);
