@@ -73,8 +73,9 @@ public class PirateBehaviour : ShipNavigation
         // A very old date makes IsUpdateNeeded true on the first frame.
         LastUpdate = new TimeStamp(1,1,1820);
         
-        // Set own position
+        // Set own position, and the cell it stands on for the first physics step
         transform.localPosition = thisPirate.Position;
+        currentCell = Pathfinding.GraphData.Grid.GetCellFromPosition(transform.position.x, transform.position.y, true);
 
         // Draw in sailing mode
         StartAnimation(AnimType.Explore);

@@ -369,6 +369,7 @@ public class NavigationTests
         Assert.Contains("text EventEffect0Text: Combat with <color=red>Pirate</color>", outcome);
         string combat = Play.Run(player, output, "click EventClose", "wait 1", "show");
         Assert.Contains("text Phase: Deployment", combat);
+        Assert.Empty(UnityEngine.EngineLoop.ScriptErrors);
     }
 
     [Fact]
