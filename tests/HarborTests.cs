@@ -270,7 +270,7 @@ public class HarborTests
             "key F1", "button ChangeXP", "field 0 Ahab", "field 1 250", "button Call ChangeXP", "key F1", "wait 0.5");
         GameDB db = LevelManager.Instance.gameDB;
         string levelUp = Play.Run(player, output, "show");
-        Assert.Contains("text PopupTitle: CaptainMustLevelUp", levelUp);
+        Assert.Contains("text PopupTitle: Level up", levelUp);
 
         // The first skill slot opens the skills of the first tab (the harpooner's branches): the
         // branch's second level needs its first and is refused; the first costs one point.

@@ -54,7 +54,7 @@ public class MetaTests
         string dir = NewFolder();
         string output = RunIn(dir, out player, ToMenu, new[] { "click Quit", "wait 0.5", "show", "click PopupButton2", "wait 0.5", "show" });
         string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
-        Assert.Contains("PopupTitle: QuitGame", shows[shows.Length - 2]);
+        Assert.Contains("PopupTitle: Quit" + Environment.NewLine, shows[shows.Length - 2]);
         Assert.Contains("PopupButton1Text: OK", shows[shows.Length - 2]);
         Assert.DoesNotContain("PopupTitle", shows[shows.Length - 1]);
         Assert.False(player.Quit);
@@ -98,7 +98,7 @@ public class MetaTests
             "click PopupButton2", "wait 0.5", "show", "click Delete0", "wait 0.5", "click PopupButton1", "wait 0.5", "show",
         });
         string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
-        Assert.Contains("PopupTitle: DeleteSaveGame", shows[shows.Length - 3]);
+        Assert.Contains("PopupTitle: Delete the save", shows[shows.Length - 3]);
         Assert.Contains("Slot0Name: Captain Ahab", shows[shows.Length - 2]);
         Assert.DoesNotContain("Slot0Name", shows[shows.Length - 1]);
         Assert.False(File.Exists(Path.Combine(dir, "Save_000.save")));
@@ -184,7 +184,7 @@ public class MetaTests
             "key Escape", "wait 0.5", "click SaveGame", "wait 0.5", "click NewSaveButton", "wait 0.5",
             "click SaveGame", "wait 0.5", "click Slot0", "click SaveButton", "wait 0.5", "show",
         });
-        Assert.Contains("PopupTitle: OverwriteSaveGame", LastShow(output));
+        Assert.Contains("PopupTitle: Overwrite the save", LastShow(output));
         DateTime before = File.GetLastWriteTime(Path.Combine(dir, "Save_000.save"));
 
         output = RunIn(dir, new[] { "wait 4", "click LoadGame", "wait 0.5", "show" });
@@ -375,7 +375,7 @@ public class MetaTests
         // Cancel keeps the tutorial going.
         Assert.Contains("TutorialTitle: Welcome to Nantucket", shows[shows.Length - 3]);
         Assert.DoesNotContain("PopupTitle", shows[shows.Length - 3]);
-        Assert.Contains("PopupTitle: EndTutorial", shows[shows.Length - 2]);
+        Assert.Contains("PopupTitle: End the tutorial", shows[shows.Length - 2]);
         string last = shows[shows.Length - 1];
         Assert.StartsWith("Harbor", last);
         Assert.DoesNotContain("TutorialTitle", last);
