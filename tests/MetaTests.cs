@@ -391,11 +391,15 @@ public class MetaTests
         RedmineManager.StoreFolder = store;
         try
         {
-            RunIn(NewFolder(), ToMenu, new[]
+            Player player;
+            RunIn(NewFolder(), out player, ToMenu, new[]
             {
                 "click BugReportButton", "wait 0.5", "click Description", "type S", "type i", "type n", "type x", "key Backspace", "type k", "key Return", "type A",
-                "click SendReport", "wait 2",
+                "click SendReport", "wait 0.5",
             });
+            // The report leaves the reporter's list once it is zipped and sent (on background threads).
+            BackgroundBugReportManager reporter = UnityEngine.Object.FindObjectOfType<BackgroundBugReportManager>();
+            Play.WaitUntil(player, () => reporter.Issues.Count == 0);
             string issue = File.ReadAllText(Directory.GetFiles(Path.Combine(store, "issues")).Single());
             Assert.Contains("[BUG] Player", issue);
             Assert.Matches("Sink\\r?\nA", issue);
@@ -419,7 +423,10 @@ public class MetaTests
         RedmineManager.StoreFolder = store;
         try
         {
-            RunIn(dir, new[] { "wait 2" });
+            Player player;
+            RunIn(dir, out player, new[] { "wait 2" });
+            BackgroundBugReportManager reporter = UnityEngine.Object.FindObjectOfType<BackgroundBugReportManager>();
+            Play.WaitUntil(player, () => reporter.Issues.Count == 0);
             string issue = File.ReadAllText(Directory.GetFiles(Path.Combine(store, "issues")).Single());
             Assert.Contains("[BUG] Anonymous", issue);
             Assert.False(Directory.Exists(Path.Combine(dir, "ReportsTemp_20240101_120000")));

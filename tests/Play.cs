@@ -35,6 +35,18 @@ public static class Play
         return output.ToString();
     }
 
+    /// <summary>
+    /// Runs frames until the game's own state says that its background job is done: the job's
+    /// thread runs on the wall clock, not on the host's simulated one, so no `wait N` is sure to
+    /// outlast it. Gives up after 30 real seconds; the caller then asserts what the job left.
+    /// </summary>
+    public static void WaitUntil(Player player, Func<bool> done)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && clock.Elapsed.TotalSeconds < 30)
+            player.Execute("wait 0.1");
+    }
+
     /// <summary>Runs more commands on a started player and returns only what they printed.</summary>
     public static string Run(Player player, StringWriter output, params string[] commands)
     {
