@@ -832,25 +832,30 @@ namespace Host
         /// <summary>
         /// The tooltip panels that the objects manager picks from, as the prefabs held them: a
         /// back sprite first, the text, and a holder per field the panel writes (texts, sprites, bars). One crew panel per
-        /// count of bonus lines (the crew tooltip matches its LineNumber to the bonuses).
+        /// count of bonus lines (the crew tooltip matches its LineNumber to the bonuses). Each panel
+        /// once for each arrow direction, among which the manager picks one that fits on screen.
         /// </summary>
         public static void BuildTooltipPanels(Transform parent)
         {
-            TooltipPanel<TooltipObject>(parent, "TooltipStandard", -1);
-            for (int lines = 0; lines <= 4; lines++)
-                TooltipPanel<TooltipCrewObject>(parent, "TooltipCrew" + lines, lines);
-            TooltipPanel<TooltipShipCompartmentObject>(parent, "TooltipCompartment", -1);
-            TooltipPanel<TooltipCityObject>(parent, "TooltipCity", -1);
+            foreach (TooltipObject.TooltipDirection arrow in new[] { TooltipObject.TooltipDirection.ArrowUp, TooltipObject.TooltipDirection.ArrowDown,
+                TooltipObject.TooltipDirection.ArrowLeft, TooltipObject.TooltipDirection.ArrowRight })
+            {
+                TooltipPanel<TooltipObject>(parent, "TooltipStandard", -1, arrow);
+                for (int lines = 0; lines <= 4; lines++)
+                    TooltipPanel<TooltipCrewObject>(parent, "TooltipCrew" + lines, lines, arrow);
+                TooltipPanel<TooltipShipCompartmentObject>(parent, "TooltipCompartment", -1, arrow);
+                TooltipPanel<TooltipCityObject>(parent, "TooltipCity", -1, arrow);
+            }
         }
 
-        static T TooltipPanel<T>(Transform parent, string name, int lines) where T : TooltipObject
+        static T TooltipPanel<T>(Transform parent, string name, int lines, TooltipObject.TooltipDirection arrow) where T : TooltipObject
         {
-            GameObject panel = Node(name, parent);
-            SpriteNode("Back", panel.transform).GetComponent<SpriteRenderer>().sprite = Art("Tooltips/" + name);
+            GameObject panel = Node(name + arrow, parent);
+            SpriteNode("Back", panel.transform).GetComponent<SpriteRenderer>().sprite = Art("Tooltips/" + name + arrow);
             TooltipTextNode("Text", panel.transform).AddComponent<TextMeshExtra>().lineWidth = 4;
             T tooltip = panel.AddComponent<T>();
             tooltip.LineNumber = lines;
-            tooltip.ArrowDirection = TooltipObject.TooltipDirection.ArrowUp;
+            tooltip.ArrowDirection = arrow;
             foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
                 Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;

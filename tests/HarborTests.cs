@@ -251,6 +251,9 @@ public class HarborTests
             "click RouteTarget", "wait 1", "show");
         Assert.Contains("text Text: Route / Arriving " + DBUtils.Instance.GetFullDateString(UnityEngine.Object.FindObjectOfType<ShipNavigation>().TargetDate), route);
         Assert.Contains("days) / On schedule", route);
+        // A route to the map's lower edge: its tooltip turns to fit on screen (a panel pointing down).
+        string edge = Play.Run(player, output, "click 2 -5", "wait 1", "show");
+        Assert.Contains("text Text: Route / Arriving ", edge);
         Assert.Empty(EngineLoop.ScriptErrors);
     }
 
