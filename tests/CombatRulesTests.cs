@@ -243,6 +243,33 @@ public class CombatRulesTests
     }
 
     /// <summary>
+    /// The mates' hunt with no crew hired and the harpoons improved once (as the shipwright sells
+    /// them), started by NavigationCombatManager's "AutoCombat Test" item as the whale event's
+    /// option starts it: a hunting value of 0, which the lowest risk dice holds; the fight ends on
+    /// its post-combat screen.
+    /// </summary>
+    [Fact]
+    public void TheMatesHuntWithNoCrewEndsOnThePostCombatScreen()
+    {
+        var output = new StringWriter();
+        Player player = Play.Start(output);
+        foreach (string c in Play.ToMenu.Concat(Play.NewGame))
+            player.Execute(c);
+        GameDB gameDB = LevelManager.Instance.gameDB;
+        gameDB.Ship.UpgradeLevels[(int)ShipsDB.ShipUpgradeType.Harpoons] = 1;
+        int combatsBefore = gameDB.CombatHistory.Combats.Count;
+        Play.Run(player, output, "click SailAway", "wait 1", "menu NavigationCombatManager AutoCombat Test", "wait 1");
+
+        Assert.Empty(gameDB.HiredCrew);
+        Assert.Contains("PostCombatClose", Shown(player, output));
+        string popup = Play.Run(player, output, "click PostCombatClose", "wait 0.5", "show", "click PopupButton1");
+        Assert.Contains("text PopupTitle: Loot left behind", popup);
+        Assert.Equal(combatsBefore + 1, gameDB.CombatHistory.Combats.Count);
+        Assert.Equal(NewCombatManager.CombatResult.Win, gameDB.CombatHistory.Combats.Last().Outcome2);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
+    /// <summary>
     /// The new game's sloop holds its whaleboat with the captain at the bow; nothing seats hired
     /// crew (DBUtils.SetDefaultWhaleboatArrangement has no caller), so the test seats them as the
     /// test game did: the captain (with his hunting skill) at the bow and the hired crew at the oars
