@@ -44,6 +44,23 @@ namespace Host
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 0, Position = new Vector2(-3f, -3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 1, Position = new Vector2(3f, 3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 2, Position = new Vector2(-3f, 3f) },
+                // The side quests' marks: each chain's four quests a short way apart along its waters.
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Hunting, QuestNumber = 1, MarkNumber = 0, Position = new Vector2(-1.3f, -3.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Hunting, QuestNumber = 2, MarkNumber = 0, Position = new Vector2(-0.9f, -3.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Hunting, QuestNumber = 3, MarkNumber = 0, Position = new Vector2(-0.5f, -3.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Hunting, QuestNumber = 4, MarkNumber = 0, Position = new Vector2(-0.1f, -3.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Sailing, QuestNumber = 1, MarkNumber = 0, Position = new Vector2(-0.2f, 4f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Sailing, QuestNumber = 2, MarkNumber = 0, Position = new Vector2(0.2f, 4f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Sailing, QuestNumber = 3, MarkNumber = 0, Position = new Vector2(0.6f, 4f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Sailing, QuestNumber = 4, MarkNumber = 0, Position = new Vector2(1f, 4f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Science, QuestNumber = 1, MarkNumber = 0, Position = new Vector2(2.2f, -0.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Science, QuestNumber = 2, MarkNumber = 0, Position = new Vector2(2.6f, -0.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Science, QuestNumber = 3, MarkNumber = 0, Position = new Vector2(3f, -0.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Science, QuestNumber = 4, MarkNumber = 0, Position = new Vector2(3.4f, -0.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Crafting, QuestNumber = 1, MarkNumber = 0, Position = new Vector2(-3.5f, -3.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Crafting, QuestNumber = 2, MarkNumber = 0, Position = new Vector2(-3.1f, -3.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Crafting, QuestNumber = 3, MarkNumber = 0, Position = new Vector2(-2.7f, -3.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Crafting, QuestNumber = 4, MarkNumber = 0, Position = new Vector2(-2.3f, -3.5f) },
             };
             FillStaticDB(descriptor);
 

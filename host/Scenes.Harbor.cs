@@ -59,6 +59,7 @@ namespace Host
                 dbUtils.GraphData = graph;
             VisibilityGraphPathfinding pathfinding = Node("Pathfinding", r).AddComponent<VisibilityGraphPathfinding>();
             pathfinding.GraphData = graph;
+            AddSeaAreas(Node("SeaAreas", r), graph);
 
             BuildHarborSingletons(r);
             coordinator.HarborBack = BuildHarborBackground(r, game);
@@ -755,7 +756,41 @@ namespace Host
                 }
             }
             AddMainQuestHandlers(quests);
+            AddSideQuestHandlers(quests);
             return quests;
+        }
+
+        /// <summary>
+        /// The side quests' handlers (Hunting, Sailing, Science and Crafting, numbers 1 to 4), one
+        /// per quest: each quest shows its mark (QuestMark_Position) while it goes on, and a state
+        /// handler per status calls {Type}{n}_{status}_Start, _Update, _End and, on the
+        /// simulation's combat and event ends, their OnCombatFinished and OnEventHappened.
+        /// </summary>
+        static void AddSideQuestHandlers(GameObject quests)
+        {
+            foreach (QuestsSpecsDB.QuestType type in new[] { QuestsSpecsDB.QuestType.Hunting, QuestsSpecsDB.QuestType.Sailing,
+                QuestsSpecsDB.QuestType.Science, QuestsSpecsDB.QuestType.Crafting })
+                for (int number = 1; number <= 4; number++)
+                {
+                    GameObject h = Node("Quest" + type + number, quests.transform);
+                    QuestHandler handler = h.AddComponent<QuestHandler>();
+                    handler.QuestType = type;
+                    handler.QuestNumber = number;
+                    Wire(handler.PositionCallback, handler, "QuestMark_Position");
+                    Wire(handler.VisibleCallback, handler, "AlwaysVisible");
+                    foreach (QuestsSpecsDB.QuestStatusType status in Enum.GetValues(typeof(QuestsSpecsDB.QuestStatusType)))
+                    {
+                        string prefix = type.ToString() + number + "_" + status;
+                        GameObject st = Node(prefix, h.transform);
+                        QuestStateHandler state = st.AddComponent<QuestStateHandler>();
+                        state.Status = status;
+                        state.Step = 0;
+                        Wire(state.OnStart, state, prefix + "_Start");
+                        Wire(state.OnUpdate, state, prefix + "_Update");
+                        Wire(state.OnEnd, state, prefix + "_End");
+                        state.EventCallbacks = QuestEventCallbacks(state, prefix);
+                    }
+                }
         }
 
         static QuestManager BuildHarborQuests(Transform r)

@@ -123,22 +123,7 @@ namespace Host
                 navLevelLoaded.Add(city);
             }
 
-            // The sea areas: the cells of each area, as the editor's "Fill areas info" left them.
-            SeaAreasManager seaAreas = NavNode("SeaAreas", r).AddComponent<SeaAreasManager>();
-            SeaAreasFiller seaFiller = seaAreas.gameObject.AddComponent<SeaAreasFiller>();
-            seaFiller.SeaAreas = seaAreas;
-            seaFiller.GraphData = graphData;
-            seaAreas.Areas = new List<AreaNavigationInfo>();
-            foreach (string[] row in NavCsv("SeaAreas"))
-            {
-                var area = (SeaAreasDB.SeaAreaType)Enum.Parse(typeof(SeaAreasDB.SeaAreaType), row[0]);
-                var rect = new Rect(NavFloat(row[1]), NavFloat(row[2]), NavFloat(row[3]), NavFloat(row[4]));
-                seaAreas.SeaCollidersZOrder.Add(area);
-                seaAreas.Areas.Add(new AreaNavigationInfo {
-                    SeaArea = area,
-                    Cells = graphData.Grid.Cells.Where(c => c.CellType != GridCell.GridCellType.Land && rect.Contains(graphData.Grid.GetCellCenter(c))).ToList()
-                });
-            }
+            AddSeaAreas(NavNode("SeaAreas", r), graphData);
 
             // The sounds of the map.
             NavigationSoundController sound = NavNode("NavigationSound", r).AddComponent<NavigationSoundController>();
@@ -1277,6 +1262,30 @@ namespace Host
         /// CrossPolygon and their edges made ("Use current nodes"), then the grid's cells and the
         /// nodes each sees ("Reset Visibility Cache"); the harbours are the nodes at their places.
         /// </summary>
+        /// <summary>
+        /// The sea areas: the cells of each area, as the editor's "Fill areas info" left them. The
+        /// harbour holds them too (a legendary creature job's creation places its creature there).
+        /// </summary>
+        public static SeaAreasManager AddSeaAreas(GameObject holder, VisibilityGraphData graphData)
+        {
+            SeaAreasManager seaAreas = holder.AddComponent<SeaAreasManager>();
+            SeaAreasFiller seaFiller = holder.AddComponent<SeaAreasFiller>();
+            seaFiller.SeaAreas = seaAreas;
+            seaFiller.GraphData = graphData;
+            seaAreas.Areas = new List<AreaNavigationInfo>();
+            foreach (string[] row in NavCsv("SeaAreas"))
+            {
+                var area = (SeaAreasDB.SeaAreaType)Enum.Parse(typeof(SeaAreasDB.SeaAreaType), row[0]);
+                var rect = new Rect(NavFloat(row[1]), NavFloat(row[2]), NavFloat(row[3]), NavFloat(row[4]));
+                seaAreas.SeaCollidersZOrder.Add(area);
+                seaAreas.Areas.Add(new AreaNavigationInfo {
+                    SeaArea = area,
+                    Cells = graphData.Grid.Cells.Where(c => c.CellType != GridCell.GridCellType.Land && rect.Contains(graphData.Grid.GetCellCenter(c))).ToList()
+                });
+            }
+            return seaAreas;
+        }
+
         static VisibilityGraphData NavGraphData()
         {
             VisibilityGraphData data = ScriptableObject.CreateInstance<VisibilityGraphData>();

@@ -1081,9 +1081,8 @@ public class JobsGUIManager : GUIManager
 	}
 
 	/// <summary>
-	/// Collects quests in slot order (slot 0, then slot 1) and gives each one a day estimate.
-	/// UpdateQuestDuration indexes this array by UIIndex, which matches only while each slot holds
-	/// at most one quest in this city. Two matches in slot 0 would shift slot 1's days.
+	/// Takes the quest of each slot (slot 0, then slot 1, null for an empty slot) and gives each
+	/// one a day estimate. UpdateQuestDuration indexes this array by UIIndex, the slot.
 	/// </summary>
 	private void InitQuestDurations()
 	{
@@ -1092,9 +1091,7 @@ public class JobsGUIManager : GUIManager
 		// that.
 		for (var i = 0; i < 2; i++)
 		{
-			var slotTypes = gameStaticDB.QuestSpecs.MinorQuestsCreationParams.Where(p => p.NewspaperSlot == i)
-				.Select(p => p.QuestType).ToList();
-			cityQuests.AddRange(gameDB.ActiveQuests.Quests.Where(q => q.City == gameDB.CurrentCity && slotTypes.Contains(q.Type)));
+			cityQuests.Add(GetQuestAtSlot(i));
 		}
 		
 		questDurationDays = new int[cityQuests.Count];
@@ -1105,6 +1102,8 @@ public class JobsGUIManager : GUIManager
 			// Cleared on every pass so a quest type with no route falls through to zero days,
 			// instead of reusing the previous quest's path.
 			path = null;
+			if (cityQuests[i] == null)
+				continue;
 			
 			switch (cityQuests[i].Type)
 			{

@@ -593,11 +593,11 @@ public class NavigationCombatManager : MonoBehaviour {
         CombatItem combatItem = new CombatItem();
         combatItem.DeadActors2 = deadActors;
         combatItem.Outcome2 = CombatManager2.Result;
-        // A fight counts as MobyDick when a dead enemy is a sea creature at level 4 whose IDRef is
-        // listed among the legendary creatures.
-        combatItem.Type = deadActors.Count(a => CombatUtils2.GetActorCategories(a).Contains(NewCombatActorSpec.ActorCategory.SeaCreature) && a.Level == 4 &&
+        // A fight counts as LegendaryCreature when a dead enemy is a sea creature at the legendary
+        // level whose IDRef is listed among the legendary creatures.
+        combatItem.Type = deadActors.Count(a => CombatUtils2.GetActorCategories(a).Contains(NewCombatActorSpec.ActorCategory.SeaCreature) && a.Level == (int)EnemiesDB.EnemyAge.Legendary &&
                                         LevelManager.Instance.gameDB.Modifiers.LegendaryCreature.Creatures.FirstOrDefault(c => c.ID == a.IDRef) != null) > 0 ?
-            CombatItem.CombatType.MobyDick : CombatItem.CombatType.Normal;
+            CombatItem.CombatType.LegendaryCreature : CombatItem.CombatType.Normal;
         combatItem.Date = new TimeStamp(LevelManager.Instance.gameDB.CurrentTime);
         combatItem.Position = Ship.transform.position;
         combatItem.IDModifier = IDModifier;

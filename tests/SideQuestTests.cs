@@ -1,0 +1,61 @@
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The side quests and the jobs board's second slot, from a new game as a player goes: the board
+/// of Nantucket offers a job in each slot, a shipwreck job and a legendary creature job are taken
+/// from it and ended at sea by their own event or fight, and a side quest chain is found at its
+/// mark and followed to the object its last quest unlocks.
+/// </summary>
+public class SideQuestTests
+{
+    static readonly string[] NewGame = Play.ToMenu.Concat(Play.NewGame).ToArray();
+
+    /// <summary>A new game in Nantucket's harbour, the month's jobs rolled from the given seed.</summary>
+    static Player InHarbor(StringWriter output, int seed)
+    {
+        UnityEngine.Random.InitState(seed);
+        Player player = Play.Start(output);
+        foreach (string c in NewGame)
+            player.Execute(c);
+        return player;
+    }
+
+    /// <summary>Sails to the point, drops anchor when the ship stops there and lets the day turn.</summary>
+    static string AnchorAt(Player player, StringWriter output, Vector2 at)
+    {
+        return Play.Run(player, output, System.FormattableString.Invariant($"click {at.x} {at.y}"), "wait 8", "click MapPopupOption0", "wait 0.5", "key Space", "wait 8", "show");
+    }
+
+    [Fact]
+    public void AShipwreckJobFromTheBoardEndsWhenTheShipSearchesTheWreck()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output, 2);   // a month whose roll offers a shipwreck in Nantucket's second slot
+        GameDB db = LevelManager.Instance.gameDB;
+        Quest quest = Assert.Single(db.ActiveQuests.Quests, q => q.City == CityDB.CityID.Nantucket);
+        Assert.Equal(QuestsSpecsDB.QuestType.Shipwreck, quest.Type);
+        string board = Play.Run(player, output, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept1", "wait 0.5", "show");
+        Assert.Contains("text UITextObject: " + quest.Title, board);
+        Assert.Contains(quest.ID, db.ActiveQuests.AcceptedQuests);
+
+        // At sea the job goes on and hides its wreck on the way to the destination; the ship
+        // anchored on it, the next day's search is the event that ends the job.
+        Play.Run(player, output, "click JobsClose", "wait 0.5", "click SailAway", "wait 1");
+        db = LevelManager.Instance.gameDB;
+        quest = db.ActiveQuests.Quests.Single(q => q.ID == quest.ID);
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
+        ShipwreckOnModifier wreck = db.Modifiers.Shipwrecks.Shipwrecks.Single(s => s.ID == quest.IDRef);
+        Modifier mod = db.Modifiers.Modifiers.Single(m => m.ID == wreck.IDModifier);
+        Assert.False(mod.Visible);
+        string search = AnchorAt(player, output, mod.Position);
+        Assert.Contains("text EventTitle: The lookout sights a broken mast above the waves.", search);
+        Play.Run(player, output, "click EventOption0", "wait 0.5", "click EventClose", "wait 0.5");
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, quest.Status);
+        Assert.DoesNotContain(db.Modifiers.Modifiers, m => m.ID == mod.ID);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+}
