@@ -205,7 +205,7 @@ public class CombatScreenTests
     /// Clicks the index-th button of the given type on the card of the given actor (a card has one
     /// card button, indexed by its slot, and a dice switcher for each die).
     /// </summary>
-    static void ClickOnCard(Player player, Combat2GUIManager gui, NewCombatActor actor, Combat2GUIManager.CombatGUIType type, int index)
+    internal static void ClickOnCard(Player player, Combat2GUIManager gui, NewCombatActor actor, Combat2GUIManager.CombatGUIType type, int index)
     {
         CombatButtonGUIComponent button = Object.FindObjectsOfType<CombatButtonGUIComponent>()
             .Where(b => b.GUIType == type && gui.GetActorFromComponent(b) == actor).OrderBy(b => b.UIIndex).ElementAt(index);
@@ -216,7 +216,7 @@ public class CombatScreenTests
     /// Gives each issuer's rolled command to its target, then plays the round to the next one;
     /// returns the commands' types.
     /// </summary>
-    static NewCombatCommandSpec.CommandType[] PlayRound(Player player, NewCombatManager manager, Combat2GUIManager gui, params NewCombatActor[] issuerAndTarget)
+    internal static NewCombatCommandSpec.CommandType[] PlayRound(Player player, NewCombatManager manager, Combat2GUIManager gui, params NewCombatActor[] issuerAndTarget)
     {
         int turn = manager.Turn;
         player.Execute("click Continue");

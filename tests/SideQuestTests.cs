@@ -58,4 +58,65 @@ public class SideQuestTests
         Assert.DoesNotContain(db.Modifiers.Modifiers, m => m.ID == mod.ID);
         Assert.Empty(EngineLoop.ScriptErrors);
     }
+
+    /// <summary>
+    /// Wins the fight on the combat screen: the crew placed by the auto assign, each round the
+    /// captain's die forced to its Hunting side (a Strike) against a living enemy, brought to the
+    /// blow's reach first.
+    /// </summary>
+    static void WinTheFight(Player player, StringWriter output)
+    {
+        Play.Run(player, output, "click AutoAssign", "click Continue", "wait 1");
+        NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
+        Combat2GUIManager gui = Object.FindObjectOfType<Combat2GUIManager>();
+        NewCombatActor captain = manager.Actors.Single(a => a.Actor == NewCombatActorSpec.ActorType.Captain);
+        int strike = System.Array.FindIndex(captain.Dices[captain.SelectedDice].Faces, f => f.Face == NewCombatDice.FaceType.Hunting);
+        for (int round = 0; round < 6 && manager.Result == NewCombatManager.CombatResult.Going; round++)
+        {
+            NewCombatActor enemy = manager.Actors.First(a => a.Side == NewCombatManager.CombatSide.Enemy && !manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, a.ID));
+            enemy.HP = 1;
+            manager.ForcedDiceRolls.Add(new ForcedDiceRoll { ActorIDRef = captain.IDRef, RollIndex = strike });
+            CombatScreenTests.PlayRound(player, manager, gui, captain, enemy);
+        }
+        Assert.Equal(NewCombatManager.CombatResult.Win, manager.Result);
+        Play.Run(player, output, "wait 0.5", "click EndPopupClose", "wait 0.5", "click PostCombatClose", "wait 0.5", "click PopupButton1", "wait 0.5");
+    }
+
+    [Fact]
+    public void ALegendaryCreatureJobFromTheBoardEndsWhenTheShipKillsItsCreature()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output, 1);   // a month whose roll offers a legendary creature in Nantucket's second slot
+        GameDB db = LevelManager.Instance.gameDB;
+        Quest quest = Assert.Single(db.ActiveQuests.Quests, q => q.City == CityDB.CityID.Nantucket && q.Type == QuestsSpecsDB.QuestType.LegendaryCreature);
+        CreatureOnModifier creature = db.Modifiers.LegendaryCreature.Creatures.Single(c => c.ID == quest.IDRef);
+
+        // The job asks for a captain two levels above the creature's; a new captain has not
+        // reached it, so the board refuses it until the cheats panel raises his level.
+        Play.Run(player, output, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept1", "wait 0.5");
+        Assert.Empty(db.ActiveQuests.AcceptedQuests);
+        Play.Run(player, output, "click JobsClose", "wait 0.5", "key F1", "button SetLevel", "field 0 Ahab", "field 1 5", "button Call SetLevel", "key F1", "wait 0.5",
+            "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept1", "wait 0.5");
+        Assert.Contains(quest.ID, db.ActiveQuests.AcceptedQuests);
+
+        // At sea the creature roams its area; the ship anchored there, the next day it breaches
+        // and the boats are lowered against it. Its death in a won fight ends the job.
+        Play.Run(player, output, "click JobsClose", "wait 0.5", "click SailAway", "wait 1");
+        db = LevelManager.Instance.gameDB;
+        quest = db.ActiveQuests.Quests.Single(q => q.ID == quest.ID);
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
+        Modifier mod = db.Modifiers.Modifiers.Single(m => m.ID == creature.IDModifier);
+        string met = AnchorAt(player, output, mod.Position);
+        Assert.Contains("text EventTitle: A legendary creature breaches beside the ship.", met);
+        Play.Run(player, output, "click EventOption0", "wait 0.5", "click EventClose", "wait 1");
+        NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
+        NewCombatActor legend = Assert.Single(manager.Actors, a => a.IDRef == creature.ID && a.Side == NewCombatManager.CombatSide.Enemy);
+        Assert.Equal(creature.Name, legend.Name);
+        WinTheFight(player, output);
+        Assert.Equal(CombatItem.CombatType.LegendaryCreature, db.CombatHistory.GetLastCombat().Type);
+        Play.Run(player, output, "wait 0.5");
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, quest.Status);
+        Assert.DoesNotContain(db.Modifiers.Modifiers, m => m.ID == mod.ID);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
 }
