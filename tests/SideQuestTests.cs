@@ -24,10 +24,20 @@ public class SideQuestTests
         return player;
     }
 
-    /// <summary>Sails to the point, drops anchor when the ship stops there and lets the day turn.</summary>
+    /// <summary>Sails to the point, drops anchor when the ship stops there and lets the days pass until an event comes.</summary>
     static string AnchorAt(Player player, StringWriter output, Vector2 at)
     {
-        return Play.Run(player, output, System.FormattableString.Invariant($"click {at.x} {at.y}"), "wait 8", "click MapPopupOption0", "wait 0.5", "key Space", "wait 8", "show");
+        Play.Run(player, output, System.FormattableString.Invariant($"click {at.x} {at.y}"), "wait 8", "click MapPopupOption0", "wait 0.5", "key Space");
+        return UntilAnEvent(player, output);
+    }
+
+    /// <summary>Lets the time run (bounded, a few days) until the day's event shows its popup.</summary>
+    static string UntilAnEvent(Player player, StringWriter output)
+    {
+        string shown = string.Empty;
+        for (int i = 0; i < 20 && !shown.Contains("text EventTitle:"); i++)
+            shown = Play.Run(player, output, "wait 2", "show");
+        return shown;
     }
 
     [Fact]
@@ -53,7 +63,7 @@ public class SideQuestTests
         Assert.False(mod.Visible);
         string search = AnchorAt(player, output, mod.Position);
         Assert.Contains("text EventTitle: The lookout sights a broken mast above the waves.", search);
-        Play.Run(player, output, "click EventOption0", "wait 0.5", "click EventClose", "wait 0.5");
+        Play.Run(player, output, "wait 1", "click EventOption0", "wait 0.5", "click EventClose", "wait 0.5");
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, quest.Status);
         Assert.DoesNotContain(db.Modifiers.Modifiers, m => m.ID == mod.ID);
         Assert.Empty(EngineLoop.ScriptErrors);
@@ -108,7 +118,7 @@ public class SideQuestTests
         Modifier mod = db.Modifiers.Modifiers.Single(m => m.ID == creature.IDModifier);
         string met = AnchorAt(player, output, mod.Position);
         Assert.Contains("text EventTitle: A legendary creature breaches beside the ship.", met);
-        Play.Run(player, output, "click EventOption0", "wait 0.5", "click EventClose", "wait 1");
+        Play.Run(player, output, "wait 1", "click EventOption0", "wait 0.5", "click EventClose", "wait 1");
         NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
         NewCombatActor legend = Assert.Single(manager.Actors, a => a.IDRef == creature.ID && a.Side == NewCombatManager.CombatSide.Enemy);
         Assert.Equal(creature.Name, legend.Name);
@@ -117,6 +127,50 @@ public class SideQuestTests
         Play.Run(player, output, "wait 0.5");
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, quest.Status);
         Assert.DoesNotContain(db.Modifiers.Modifiers, m => m.ID == mod.ID);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
+    /// <summary>
+    /// The Hunting chain: its first quest waits until the ship sights its mark (it is not seen from
+    /// Nantucket); each quest's event at its mark ends it and sets the next one going, the last
+    /// one's is the fight with the great bull, whose win completes the chain and unlocks its
+    /// object, Kahekili's spear, shown on the post-quest screen.
+    /// </summary>
+    [Fact]
+    public void TheHuntingChainIsFoundAtItsMarkAndFollowedToItsObject()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output, 4);
+        Play.Run(player, output, "click SailAway", "wait 1");
+        GameDB db = LevelManager.Instance.gameDB;
+        Quest[] chain = Enumerable.Range(1, 4).Select(n => db.ActiveQuests.Quests.Single(q => q.Type == QuestsSpecsDB.QuestType.Hunting && q.Number == n)).ToArray();
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Available, chain[0].Status);
+        Assert.DoesNotContain(db.Captain.UnlockedObjects, o => o == ObjectsDB.ObjectType.KahekiliSpear);
+
+        string[] titles = { "Harpoon scars mark a drifting carcass.", "A broken harpoon floats among the weed.", "Old whalers on a passing ship tell of the great bull." };
+        string shown = AnchorAt(player, output, new Vector2(-0.7f, -3.5f));
+        for (int n = 0; n < 3; n++)
+        {
+            Assert.Contains("text EventTitle: " + titles[n], shown);
+            Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, chain[n].Status);
+            Play.Run(player, output, "wait 1", "click EventOption0", "wait 0.5", "click EventClose", "wait 0.5");
+            Assert.Equal(QuestsSpecsDB.QuestStatusType.Completed, chain[n].Status);
+            Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, chain[n + 1].Status);
+            Assert.Equal("Hunting " + (n + 2), chain[n + 1].Title);
+            player.Execute("key Space");
+            shown = UntilAnEvent(player, output);
+        }
+
+        Assert.Contains("text EventTitle: The great bull surfaces beside the ship.", shown);
+        Play.Run(player, output, "wait 1", "click EventOption0", "wait 0.5", "click EventClose", "wait 1");
+        NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
+        Assert.Contains(manager.Actors, a => a.Side == NewCombatManager.CombatSide.Enemy && a.Actor == NewCombatActorSpec.ActorType.SpermWhale);
+        WinTheFight(player, output);
+        Assert.Equal(chain[3].ID, db.CombatHistory.GetLastCombat().IDQuest);
+        shown = Play.Run(player, output, "wait 1", "show");
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Completed, chain[3].Status);
+        Assert.Contains(ObjectsDB.ObjectType.KahekiliSpear, db.Captain.UnlockedObjects);
+        Assert.Contains("PostQuestCloseButton", shown);
         Assert.Empty(EngineLoop.ScriptErrors);
     }
 }
