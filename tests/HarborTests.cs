@@ -408,8 +408,8 @@ public class HarborTests
         UnityEngine.Random.InitState(3);   // a month whose roll offers a delivery in Nantucket
         Player player = InHarbor(output);
         GameDB db = LevelManager.Instance.gameDB;
-        Quest quest = Assert.Single(db.ActiveQuests.Quests, q => q.City == CityDB.CityID.Nantucket);
-        Assert.Equal(QuestsSpecsDB.QuestType.Delivery, quest.Type);
+        // The board's first slot: the second one offers a shipwreck this month.
+        Quest quest = Assert.Single(db.ActiveQuests.Quests, q => q.City == CityDB.CityID.Nantucket && q.Type == QuestsSpecsDB.QuestType.Delivery);
         Delivery delivery = db.ActiveQuests.Deliveries.Single(d => d.ID == quest.IDRef);
 
         string board = Play.Run(player, output, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "show");

@@ -438,7 +438,7 @@ public class NavigationTests
         player = AtSea(output, player, new[] { "click Merchant", "wait 0.5" }.Concat(Enumerable.Repeat("click SellWater", 15))
             .Concat(new[] { "click MerchantOK", "wait 0.5", "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept0", "wait 0.5", "click JobsClose", "wait 0.5" }).ToArray());
         GameDB db = LevelManager.Instance.gameDB;
-        Quest quest = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket);
+        Quest quest = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket && q.Type == QuestsSpecsDB.QuestType.Delivery);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
         // The March newspaper read in the harbour discovered the whaling station of Red Bay.
         Assert.True(db.NonCityHarbors.Harbors.Single(h => h.City == CityDB.CityID.RedBay).Discovered);
@@ -478,8 +478,7 @@ public class NavigationTests
         Player player = Play.Start(output);
         player = AtSea(output, player, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept0", "wait 0.5", "click JobsClose", "wait 0.5");
         GameDB db = LevelManager.Instance.gameDB;
-        Quest quest = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket);
-        Assert.Equal(QuestsSpecsDB.QuestType.WhalingArea, quest.Type);
+        Quest quest = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket && q.Type == QuestsSpecsDB.QuestType.WhalingArea);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
         // The journal lists it among the minor quests.
         string journal = Play.Run(player, output, "click JournalWidget", "wait 0.5", "show", "click JournalClose", "wait 0.5");

@@ -148,7 +148,7 @@ public class SideQuestTests
         Assert.DoesNotContain(db.Captain.UnlockedObjects, o => o == ObjectsDB.ObjectType.KahekiliSpear);
 
         string[] titles = { "Harpoon scars mark a drifting carcass.", "A broken harpoon floats among the weed.", "Old whalers on a passing ship tell of the great bull." };
-        string shown = AnchorAt(player, output, new Vector2(-0.7f, -3.5f));
+        string shown = AnchorAt(player, output, new Vector2(-0.7f, -4.5f));
         for (int n = 0; n < 3; n++)
         {
             Assert.Contains("text EventTitle: " + titles[n], shown);
@@ -157,6 +157,9 @@ public class SideQuestTests
             Assert.Equal(QuestsSpecsDB.QuestStatusType.Completed, chain[n].Status);
             Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, chain[n + 1].Status);
             Assert.Equal("Hunting " + (n + 2), chain[n + 1].Title);
+            // The journal lists the quest that goes on among the side quests (quest 1 stays out of it).
+            if (n == 0)
+                Assert.Contains("text JournalQuestTitle1: <b>Hunting 2</b>", Play.Run(player, output, "click JournalWidget", "wait 0.5", "show", "click JournalClose", "wait 0.5"));
             player.Execute("key Space");
             shown = UntilAnEvent(player, output);
         }
@@ -171,6 +174,25 @@ public class SideQuestTests
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Completed, chain[3].Status);
         Assert.Contains(ObjectsDB.ObjectType.KahekiliSpear, db.Captain.UnlockedObjects);
         Assert.Contains("PostQuestCloseButton", shown);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
+    /// <summary>
+    /// The board's two slots: the first offers a delivery or a whaling area, the second a
+    /// shipwreck or a legendary creature; a month whose rolls fill both shows both jobs, each
+    /// with its days to sail.
+    /// </summary>
+    [Fact]
+    public void TheJobsBoardOffersAJobInEachOfItsTwoSlots()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output, 3);   // a month whose rolls offer a delivery and a shipwreck in Nantucket
+        GameDB db = LevelManager.Instance.gameDB;
+        Quest delivery = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket && q.Type == QuestsSpecsDB.QuestType.Delivery);
+        Quest wreck = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket && q.Type == QuestsSpecsDB.QuestType.Shipwreck);
+        string board = Play.Run(player, output, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "show");
+        Assert.Contains("text UITextObject: " + delivery.Title, board);
+        Assert.Contains("text UITextObject: " + wreck.Title, board);
         Assert.Empty(EngineLoop.ScriptErrors);
     }
 }
