@@ -91,6 +91,8 @@ namespace Host
                 Classes = new List<NewCombatDice.FaceType>((NewCombatDice.FaceType[])Enum.GetValues(typeof(NewCombatDice.FaceType))) };
             gui.AutoassignHelper.WhaleboatChoiceRules.Add(new AutoassignWhaleboatChoiceRule { PlaceIndex = -1, Rule = anyCrew, Priority = 0 });
             gui.AutoassignHelper.DeckChoiceRules.Add(new AutoassignDeckChoiceRule { Rule = anyCrew, Priority = 0 });
+            // The deck's default rule (priority -1) fills the places left after the ranked rules.
+            gui.AutoassignHelper.DeckChoiceRules.Add(new AutoassignDeckChoiceRule { Rule = anyCrew, Priority = -1 });
 
             GameObject screen = CsChild(guiObject, "CombatScreen");
             screen.SetActive(false);

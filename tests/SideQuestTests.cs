@@ -195,4 +195,30 @@ public class SideQuestTests
         Assert.Contains("text UITextObject: " + wreck.Title, board);
         Assert.Empty(EngineLoop.ScriptErrors);
     }
+
+    /// <summary>
+    /// The Crafting chain's second quest is a fight with raiders aboard: its deck takes the crew
+    /// that the auto assign places there (the deck's default rule fills it), and the fight begins.
+    /// </summary>
+    [Fact]
+    public void TheCraftingChainsRaidersAreFoughtOnDeckWithTheAutoAssignedCrew()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output, 4);
+        Play.Run(player, output, "click SailAway", "wait 1");
+        string shown = AnchorAt(player, output, new Vector2(-3.9f, -4.5f));
+        Assert.Contains("text EventTitle: Timbers of an old knight's ship drift by.", shown);
+        Play.Run(player, output, "wait 1", "click EventOption0", "wait 0.5", "click EventClose", "wait 0.5", "key Space");
+        Assert.Contains("text EventTitle: Raiders guard the rest of the wreckage.", UntilAnEvent(player, output));
+        Play.Run(player, output, "wait 1", "click EventOption0", "wait 0.5", "click EventClose", "wait 1");
+        NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
+        Assert.Contains(manager.Actors, a => a.Side == NewCombatManager.CombatSide.Enemy && a.Actor == NewCombatActorSpec.ActorType.Pirate);
+        Assert.DoesNotContain(manager.Actors, a => a.Side == NewCombatManager.CombatSide.Player);
+
+        shown = Play.Run(player, output, "click AutoAssign", "click Continue", "wait 1", "show");
+        Assert.Contains(manager.Actors, a => a.Side == NewCombatManager.CombatSide.Player && a.Actor == NewCombatActorSpec.ActorType.Captain);
+        Assert.Equal(NewCombatManager.CombatResult.Going, manager.Result);
+        Assert.Contains("text CrewMemberCard0Name: Ahab", shown);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
 }
