@@ -44,6 +44,23 @@ namespace Host
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 0, Position = new Vector2(-3f, -3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 1, Position = new Vector2(3f, 3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 2, Position = new Vector2(-3f, 3f) },
+                // The side quests' marks: each chain's four quests a short way apart, off the harbours' routes.
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Hunting, QuestNumber = 1, MarkNumber = 0, Position = new Vector2(-1.3f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Hunting, QuestNumber = 2, MarkNumber = 0, Position = new Vector2(-0.9f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Hunting, QuestNumber = 3, MarkNumber = 0, Position = new Vector2(-0.5f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Hunting, QuestNumber = 4, MarkNumber = 0, Position = new Vector2(-0.1f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Sailing, QuestNumber = 1, MarkNumber = 0, Position = new Vector2(-0.2f, 4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Sailing, QuestNumber = 2, MarkNumber = 0, Position = new Vector2(0.2f, 4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Sailing, QuestNumber = 3, MarkNumber = 0, Position = new Vector2(0.6f, 4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Sailing, QuestNumber = 4, MarkNumber = 0, Position = new Vector2(1f, 4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Science, QuestNumber = 1, MarkNumber = 0, Position = new Vector2(2f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Science, QuestNumber = 2, MarkNumber = 0, Position = new Vector2(2.4f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Science, QuestNumber = 3, MarkNumber = 0, Position = new Vector2(2.8f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Science, QuestNumber = 4, MarkNumber = 0, Position = new Vector2(3.2f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Crafting, QuestNumber = 1, MarkNumber = 0, Position = new Vector2(-4.5f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Crafting, QuestNumber = 2, MarkNumber = 0, Position = new Vector2(-4.1f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Crafting, QuestNumber = 3, MarkNumber = 0, Position = new Vector2(-3.7f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Crafting, QuestNumber = 4, MarkNumber = 0, Position = new Vector2(-3.3f, -4.5f) },
             };
             FillStaticDB(descriptor);
 
