@@ -42,8 +42,11 @@ namespace Host
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 3, MarkNumber = 0, Position = new Vector2(3f, -3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 7, MarkNumber = 0, Position = new Vector2(3f, 3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 0, Position = new Vector2(-3f, -3f) },
-                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 1, Position = new Vector2(3f, 3f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 1, Position = new Vector2(0f, 4f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 2, Position = new Vector2(-3f, 3f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 0, MarkNumber = 0, Position = new Vector2(-3f, -4f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 5, MarkNumber = 0, Position = new Vector2(-1.5f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 10, MarkNumber = 0, Position = new Vector2(4f, 4f) },
             };
             FillStaticDB(descriptor);
 
@@ -94,7 +97,8 @@ namespace Host
                 QuestHandler handler = h.AddComponent<QuestHandler>();
                 handler.QuestType = QuestsSpecsDB.QuestType.Main;
                 handler.QuestNumber = number;
-                Wire(handler.PositionCallback, handler, typeof(QuestHandler).GetMethod("Main" + number + "_Position") != null ? "Main" + number + "_Position" : "NoPosition");
+                bool marked = System.Array.Exists(LevelManager.Instance.gameStaticDB.QuestSpecs.Marks, m => m.QuestType == QuestsSpecsDB.QuestType.Main && m.QuestNumber == number);
+                Wire(handler.PositionCallback, handler, typeof(QuestHandler).GetMethod("Main" + number + "_Position") != null ? "Main" + number + "_Position" : marked ? "QuestMark_Position" : "NoPosition");
                 Wire(handler.VisibleCallback, handler, typeof(QuestHandler).GetMethod("Main" + number + "_Visible") != null ? "Main" + number + "_Visible" : "AlwaysVisible");
                 foreach (QuestsSpecsDB.QuestStatusType status in System.Enum.GetValues(typeof(QuestsSpecsDB.QuestStatusType)))
                     for (int step = 0; step <= 2; step++)
@@ -108,18 +112,22 @@ namespace Host
                         Wire(state.OnStart, state, prefix + "_Start");
                         Wire(state.OnUpdate, state, prefix + "_Update");
                         Wire(state.OnEnd, state, prefix + "_End");
-                        state.EventCallbacks = QuestEventCallbacks(state, prefix);
+                        // A status's handler named without a step serves each step of that status.
+                        state.EventCallbacks = QuestEventCallbacks(state, prefix, "Main" + number + "_" + status);
                     }
             }
         }
 
         /// <summary>The state's {prefix}_OnCombatFinished and _OnEventHappened handlers, on their simulation events.</summary>
-        static EventCallback[] QuestEventCallbacks(QuestStateHandler state, string prefix)
+        static EventCallback[] QuestEventCallbacks(QuestStateHandler state, string prefix, string statusPrefix = null)
         {
             var callbacks = new List<EventCallback>();
             foreach (var ev in new[] { SimulationEventManager.SimulationEvent.CombatFinished, SimulationEventManager.SimulationEvent.EventHappened })
             {
-                string method = prefix + (ev == SimulationEventManager.SimulationEvent.CombatFinished ? "_OnCombatFinished" : "_OnEventHappened");
+                string suffix = ev == SimulationEventManager.SimulationEvent.CombatFinished ? "_OnCombatFinished" : "_OnEventHappened";
+                string method = prefix + suffix;
+                if (typeof(QuestStateHandler).GetMethod(method) == null && statusPrefix != null)
+                    method = statusPrefix + suffix;
                 if (typeof(QuestStateHandler).GetMethod(method) == null)
                     continue;
                 var callback = new EventCallback { Event = ev, Callback = new UnityEngine.Events.UnityEvent() };

@@ -252,9 +252,9 @@ public class ShipNavigation : MonoBehaviour
 		if (!Input.GetMouseButtonDown(0) || !eventManager.CanStartNavigation()) {
 			return;
 		}
-		// Only a click whose topmost collider is the map (or a harbour on it) sets a target
+		// Only a click whose topmost collider is the map (or a harbour or a quest's area on it) sets a target
 		Collider2D top = Singleton<ColliderManager>.Instance.GetTopCollider();
-		LayerMask routeMask = Pathfinding.GraphData.MapLayer.value | Pathfinding.GraphData.CityLayer.value;
+		LayerMask routeMask = Pathfinding.GraphData.MapLayer.value | Pathfinding.GraphData.CityLayer.value | (QuestMapManager != null ? QuestMapManager.QuestMapLayer.value : 0);
 		if (top == null || ((1 << top.gameObject.layer) & routeMask.value) == 0) {
 			return;
 		}
