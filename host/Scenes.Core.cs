@@ -85,8 +85,9 @@ namespace Host
         /// The main story's handlers under the quest manager, one per quest number (0 to 10): a
         /// state handler per status and step, whose callbacks call Main{n}[_{step}]_{status}_Start,
         /// _Update, _End, and on the simulation's combat and event ends their OnCombatFinished and
-        /// OnEventHappened; each quest's position and visibility from Main{n}_Position and
-        /// Main{n}_Visible where the quest has them.
+        /// OnEventHappened (a status's handler named without a step serves each step of it); each
+        /// quest's position and visibility from Main{n}_Position and Main{n}_Visible where the quest
+        /// has them, else its mark (QuestMark_Position) where the marks hold one.
         /// </summary>
         static void AddMainQuestHandlers(GameObject quests)
         {
@@ -112,7 +113,6 @@ namespace Host
                         Wire(state.OnStart, state, prefix + "_Start");
                         Wire(state.OnUpdate, state, prefix + "_Update");
                         Wire(state.OnEnd, state, prefix + "_End");
-                        // A status's handler named without a step serves each step of that status.
                         state.EventCallbacks = QuestEventCallbacks(state, prefix, "Main" + number + "_" + status);
                     }
             }

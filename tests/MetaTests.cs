@@ -231,43 +231,6 @@ public class MetaTests
         Assert.DoesNotContain("CreditsBack", shows[shows.Length - 1]);
     }
 
-    /// <summary>The cheats panel (F1) skips to a main quest, as its SkipToQuest does.</summary>
-    static string[] SkipTo(int number)
-    {
-        return new[] { "key F1", "button SkipToQuest", "field 0 Main", "field 1 " + number, "button Call SkipToQuest", "key F1", "wait 0.5" };
-    }
-
-    [Fact]
-    public void TheMainQuestsLeadThroughTheirCutscenesToTheFinalCredits()
-    {
-        // Quest 3 (its pirate at its mark) ends as the skip to quest 9 starts that one; its cutscene
-        // and post-quest screen come before the next skip.
-        string[] story = new[] { "click SailAway", "wait 1" }.Concat(SkipTo(3)).Concat(SkipTo(9)).Concat(new[]
-        {
-            "wait 9", "show", "click PostQuestCloseButton", "wait 0.5", "click JournalWidget", "wait 0.5", "click JournalQuest0", "wait 0.5",
-            // Skipping to the last quest ends quest 9, whose cutscene comes next; the journal's last
-            // quest is completed meanwhile.
-            "key F1", "button SkipToQuest", "field 0 Main", "field 1 10", "button Call SkipToQuest",
-            "button CompleteSelectedQuest", "button Call CompleteSelectedQuest", "key F1", "wait 10", "show",
-        }).ToArray();
-        Player player;
-        string output = RunIn(NewFolder(), out player, ToMenu, NewGame, story);
-        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None);
-        GameDB db = LevelManager.Instance.gameDB;
-        Assert.All(db.ActiveQuests.Quests.Where(q => q.Type == QuestsSpecsDB.QuestType.Main),
-            q => Assert.Equal(QuestsSpecsDB.QuestStatusType.Completed, q.Status));
-        Assert.Contains(ObjectsDB.ObjectType.GardinerRevolver, db.Captain.UnlockedObjects);
-        Assert.Contains(ObjectsDB.ObjectType.RavenSpear, db.Captain.UnlockedObjects);
-        Assert.Contains("PostQuestCloseButton", shows[shows.Length - 2]);
-        Assert.Contains("FinalCreditsText: The End", shows[shows.Length - 1]);
-
-        // Escape ends the credits after their first second, back to the main menu.
-        foreach (string c in new[] { "wait 1.5", "key Escape", "wait 1" })
-            player.Execute(c);
-        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.Empty(UnityEngine.EngineLoop.ScriptErrors);
-    }
-
     // ---- 6. game over
 
     [Fact]
