@@ -405,7 +405,7 @@ public class HarborTests
     public void TheJobsBoardListsTheCitysDeliveryAndDockingAtItsDestinationSucceedsIt()
     {
         var output = new StringWriter();
-        UnityEngine.Random.InitState(13);   // a month whose roll offers a delivery in Nantucket
+        UnityEngine.Random.InitState(13);   // a month whose roll offers a delivery from Nantucket to Peterhead
         Player player = InHarbor(output);
         GameDB db = LevelManager.Instance.gameDB;
         Quest quest = Assert.Single(db.ActiveQuests.Quests, q => q.City == CityDB.CityID.Nantucket);
