@@ -42,8 +42,11 @@ namespace Host
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 3, MarkNumber = 0, Position = new Vector2(3f, -3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 7, MarkNumber = 0, Position = new Vector2(3f, 3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 0, Position = new Vector2(-3f, -3f) },
-                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 1, Position = new Vector2(3f, 3f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 1, Position = new Vector2(0f, 4f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 2, Position = new Vector2(-3f, 3f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 0, MarkNumber = 0, Position = new Vector2(-3f, -4f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 5, MarkNumber = 0, Position = new Vector2(-1.5f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 10, MarkNumber = 0, Position = new Vector2(4f, 4f) },
                 // The side quests' marks: each chain's four quests a short way apart, off the harbours' routes.
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Hunting, QuestNumber = 1, MarkNumber = 0, Position = new Vector2(-1.3f, -4.5f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Hunting, QuestNumber = 2, MarkNumber = 0, Position = new Vector2(-0.9f, -4.5f) },
@@ -99,8 +102,9 @@ namespace Host
         /// The main story's handlers under the quest manager, one per quest number (0 to 10): a
         /// state handler per status and step, whose callbacks call Main{n}[_{step}]_{status}_Start,
         /// _Update, _End, and on the simulation's combat and event ends their OnCombatFinished and
-        /// OnEventHappened; each quest's position and visibility from Main{n}_Position and
-        /// Main{n}_Visible where the quest has them.
+        /// OnEventHappened (a status's handler named without a step serves each step of it); each
+        /// quest's position and visibility from Main{n}_Position and Main{n}_Visible where the quest
+        /// has them, else its mark (QuestMark_Position) where the marks hold one.
         /// </summary>
         static void AddMainQuestHandlers(GameObject quests)
         {
@@ -111,7 +115,8 @@ namespace Host
                 QuestHandler handler = h.AddComponent<QuestHandler>();
                 handler.QuestType = QuestsSpecsDB.QuestType.Main;
                 handler.QuestNumber = number;
-                Wire(handler.PositionCallback, handler, typeof(QuestHandler).GetMethod("Main" + number + "_Position") != null ? "Main" + number + "_Position" : "NoPosition");
+                bool marked = System.Array.Exists(LevelManager.Instance.gameStaticDB.QuestSpecs.Marks, m => m.QuestType == QuestsSpecsDB.QuestType.Main && m.QuestNumber == number);
+                Wire(handler.PositionCallback, handler, typeof(QuestHandler).GetMethod("Main" + number + "_Position") != null ? "Main" + number + "_Position" : marked ? "QuestMark_Position" : "NoPosition");
                 Wire(handler.VisibleCallback, handler, typeof(QuestHandler).GetMethod("Main" + number + "_Visible") != null ? "Main" + number + "_Visible" : "AlwaysVisible");
                 foreach (QuestsSpecsDB.QuestStatusType status in System.Enum.GetValues(typeof(QuestsSpecsDB.QuestStatusType)))
                     for (int step = 0; step <= 2; step++)
@@ -125,18 +130,21 @@ namespace Host
                         Wire(state.OnStart, state, prefix + "_Start");
                         Wire(state.OnUpdate, state, prefix + "_Update");
                         Wire(state.OnEnd, state, prefix + "_End");
-                        state.EventCallbacks = QuestEventCallbacks(state, prefix);
+                        state.EventCallbacks = QuestEventCallbacks(state, prefix, "Main" + number + "_" + status);
                     }
             }
         }
 
         /// <summary>The state's {prefix}_OnCombatFinished and _OnEventHappened handlers, on their simulation events.</summary>
-        static EventCallback[] QuestEventCallbacks(QuestStateHandler state, string prefix)
+        static EventCallback[] QuestEventCallbacks(QuestStateHandler state, string prefix, string statusPrefix = null)
         {
             var callbacks = new List<EventCallback>();
             foreach (var ev in new[] { SimulationEventManager.SimulationEvent.CombatFinished, SimulationEventManager.SimulationEvent.EventHappened })
             {
-                string method = prefix + (ev == SimulationEventManager.SimulationEvent.CombatFinished ? "_OnCombatFinished" : "_OnEventHappened");
+                string suffix = ev == SimulationEventManager.SimulationEvent.CombatFinished ? "_OnCombatFinished" : "_OnEventHappened";
+                string method = prefix + suffix;
+                if (typeof(QuestStateHandler).GetMethod(method) == null && statusPrefix != null)
+                    method = statusPrefix + suffix;
                 if (typeof(QuestStateHandler).GetMethod(method) == null)
                     continue;
                 var callback = new EventCallback { Event = ev, Callback = new UnityEngine.Events.UnityEvent() };

@@ -408,7 +408,7 @@ public class HarborTests
     public void TheJobsBoardListsTheCitysDeliveryAndDockingAtItsDestinationSucceedsIt()
     {
         var output = new StringWriter();
-        UnityEngine.Random.InitState(3);   // a month whose roll offers a delivery in Nantucket
+        UnityEngine.Random.InitState(13);   // a month whose roll offers a delivery from Nantucket to Peterhead
         Player player = InHarbor(output);
         GameDB db = LevelManager.Instance.gameDB;
         // The board's first slot: the second one offers a shipwreck this month.
