@@ -42,10 +42,10 @@ namespace Host
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 3, MarkNumber = 0, Position = new Vector2(3f, -3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 7, MarkNumber = 0, Position = new Vector2(3f, 3f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 0, Position = new Vector2(-3f, -3f) },
-                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 1, Position = new Vector2(0f, 4f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 1, Position = new Vector2(2.5f, -1f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 9, MarkNumber = 2, Position = new Vector2(-3f, 3f) },
-                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 0, MarkNumber = 0, Position = new Vector2(-3f, -4f) },
-                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 5, MarkNumber = 0, Position = new Vector2(-1.5f, -4.5f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 0, MarkNumber = 0, Position = new Vector2(-3f, -1f) },
+                new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 5, MarkNumber = 0, Position = new Vector2(-2.5f, -2f) },
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Main, QuestNumber = 10, MarkNumber = 0, Position = new Vector2(4f, 4f) },
                 // The side quests' marks: each chain's four quests a short way apart, off the harbours' routes.
                 new QuestMark { QuestType = QuestsSpecsDB.QuestType.Hunting, QuestNumber = 1, MarkNumber = 0, Position = new Vector2(-1.3f, -4.5f) },
