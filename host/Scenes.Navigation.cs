@@ -1257,12 +1257,6 @@ namespace Host
         // ---------------------------------------------------------------- the map's data
 
         /// <summary>
-        /// The visibility graph as the editor generated it: the land polygons, their convex corners
-        /// as nodes ("Generate Visibility Graph"), the corners that join other polygons marked
-        /// CrossPolygon and their edges made ("Use current nodes"), then the grid's cells and the
-        /// nodes each sees ("Reset Visibility Cache"); the harbours are the nodes at their places.
-        /// </summary>
-        /// <summary>
         /// The sea areas: the cells of each area, as the editor's "Fill areas info" left them. The
         /// harbour holds them too (a legendary creature job's creation places its creature there).
         /// </summary>
@@ -1286,6 +1280,12 @@ namespace Host
             return seaAreas;
         }
 
+        /// <summary>
+        /// The visibility graph as the editor generated it: the land polygons, their convex corners
+        /// as nodes ("Generate Visibility Graph"), the corners that join other polygons marked
+        /// CrossPolygon and their edges made ("Use current nodes"), then the grid's cells and the
+        /// nodes each sees ("Reset Visibility Cache"); the harbours are the nodes at their places.
+        /// </summary>
         static VisibilityGraphData NavGraphData()
         {
             VisibilityGraphData data = ScriptableObject.CreateInstance<VisibilityGraphData>();
