@@ -120,19 +120,25 @@ namespace Host
                 Wire(handler.VisibleCallback, handler, typeof(QuestHandler).GetMethod("Main" + number + "_Visible") != null ? "Main" + number + "_Visible" : "AlwaysVisible");
                 foreach (QuestsSpecsDB.QuestStatusType status in System.Enum.GetValues(typeof(QuestsSpecsDB.QuestStatusType)))
                     for (int step = 0; step <= 2; step++)
-                    {
-                        string prefix = "Main" + number + (step > 0 ? "_" + step : "") + "_" + status;
-                        var st = new GameObject(prefix);
-                        st.transform.SetParent(h.transform, false);
-                        QuestStateHandler state = st.AddComponent<QuestStateHandler>();
-                        state.Status = status;
-                        state.Step = step;
-                        Wire(state.OnStart, state, prefix + "_Start");
-                        Wire(state.OnUpdate, state, prefix + "_Update");
-                        Wire(state.OnEnd, state, prefix + "_End");
-                        state.EventCallbacks = QuestEventCallbacks(state, prefix, "Main" + number + "_" + status);
-                    }
+                        AddStateHandler(h, "Main" + number + (step > 0 ? "_" + step : "") + "_" + status, status, step, "Main" + number + "_" + status);
             }
+        }
+
+        /// <summary>
+        /// A state handler for one status and step, whose callbacks call {prefix}_Start, _Update,
+        /// _End and, on the simulation's combat and event ends, its OnCombatFinished and OnEventHappened.
+        /// </summary>
+        static void AddStateHandler(GameObject quest, string prefix, QuestsSpecsDB.QuestStatusType status, int step, string statusPrefix = null)
+        {
+            var st = new GameObject(prefix);
+            st.transform.SetParent(quest.transform, false);
+            QuestStateHandler state = st.AddComponent<QuestStateHandler>();
+            state.Status = status;
+            state.Step = step;
+            Wire(state.OnStart, state, prefix + "_Start");
+            Wire(state.OnUpdate, state, prefix + "_Update");
+            Wire(state.OnEnd, state, prefix + "_End");
+            state.EventCallbacks = QuestEventCallbacks(state, prefix, statusPrefix);
         }
 
         /// <summary>The state's {prefix}_OnCombatFinished and _OnEventHappened handlers, on their simulation events.</summary>

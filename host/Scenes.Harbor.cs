@@ -779,17 +779,7 @@ namespace Host
                     Wire(handler.PositionCallback, handler, "QuestMark_Position");
                     Wire(handler.VisibleCallback, handler, "AlwaysVisible");
                     foreach (QuestsSpecsDB.QuestStatusType status in Enum.GetValues(typeof(QuestsSpecsDB.QuestStatusType)))
-                    {
-                        string prefix = type.ToString() + number + "_" + status;
-                        GameObject st = Node(prefix, h.transform);
-                        QuestStateHandler state = st.AddComponent<QuestStateHandler>();
-                        state.Status = status;
-                        state.Step = 0;
-                        Wire(state.OnStart, state, prefix + "_Start");
-                        Wire(state.OnUpdate, state, prefix + "_Update");
-                        Wire(state.OnEnd, state, prefix + "_End");
-                        state.EventCallbacks = QuestEventCallbacks(state, prefix);
-                    }
+                        AddStateHandler(h, type.ToString() + number + "_" + status, status, 0);
                 }
         }
 
