@@ -313,7 +313,7 @@ public class EventsTests
     public void PayingOffAPirateAtContactLeavesItPassive()
     {
         var output = new StringWriter();
-        UnityEngine.Random.InitState(2);   // as the navigation tests: a pirate that starts idle, not passive
+        UnityEngine.Random.InitState(0);   // as the navigation tests: a pirate that starts idle, not passive
         Player player = Play.Start(output);
         GameDB db = LevelManager.Instance.gameDB;
         // The turn of the month's roll brings a pirate, and none is captured.

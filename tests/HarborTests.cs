@@ -411,6 +411,7 @@ public class HarborTests
         UnityEngine.Random.InitState(13);   // a month whose roll offers a delivery from Nantucket to Peterhead
         Player player = InHarbor(output);
         GameDB db = LevelManager.Instance.gameDB;
+        // The board's first slot: the second one offers a shipwreck this month.
         Quest quest = Assert.Single(db.ActiveQuests.Quests, q => q.City == CityDB.CityID.Nantucket && q.Type == QuestsSpecsDB.QuestType.Delivery);
         Delivery delivery = db.ActiveQuests.Deliveries.Single(d => d.ID == quest.IDRef);
 

@@ -288,21 +288,39 @@ public class MetaTests
             // George's forced roll shows his Fasten face; then he switches to the cabin boy's die.
             "click Command1Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5", "show",
             "click Continue", "wait 3", "click CrewMemberCard3DiceSwitcher1", "wait 0.5", "click Continue", "wait 3", "show",
-            // The hired harpooner (crew 0) strikes the whale with his forced Hunting face; the next step waits for the fight's end.
-            "click Command3Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5",
-            // Each round Continue runs the whale's plan and the roll; a Strike on the narwhal follows, until it dies.
-            "click Continue", "wait 3", "click Continue", "wait 3", "click Command3Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5",
-            "click Continue", "wait 3", "click Command1Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5",
-            "click Continue", "wait 3", "click Command1Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5", "show",
-            "click EndPopupClose", "wait 2", "show",
         };
-        string[] end = times("click TakeResource4", 30).Concat(times("click TakeResource1", 15)).Concat(new[]
+        string[] end = new[] { "show", "click EndPopupClose", "wait 2", "show" }.Concat(times("click TakeResource4", 30)).Concat(times("click TakeResource1", 15)).Concat(new[]
         {
             "click PostCombatClose", "wait 1", "show", "click TutorialNext", "wait 0.5", "show",
             "click WhalesFilter", "wait 0.5", "click TutorialNext", "wait 0.5", "show", "click TutorialNext", "wait 12", "show",
         }).ToArray();
-        string output = RunIn(NewFolder(), ToMenu, TutorialGame, harbor, sea, end);
-        string[] shows = output.Split(new[] { "level: " }, StringSplitOptions.None).Skip(1).ToArray();
+        var output = new StringWriter();
+        var player = new Player(output);
+        player.Start(NewFolder());
+        foreach (string c in ToMenu.Concat(TutorialGame).Concat(harbor).Concat(sea))
+            player.Execute(c);
+        // From the Harpoons step only the hired harpooner's (crew 0) commands can be clicked: he
+        // strikes the narwhal with his forced Hunting face, then each round with what he rolled,
+        // and Continue runs the round, until it dies.
+        Combat2GUIManager gui = NavigationGUICoordinator.Instance.CombatGUI;
+        NewCombatManager combat = gui.CombatManager;
+        for (int round = 0; round < 12 && combat.Result == NewCombatManager.CombatResult.Going; round++)
+        {
+            foreach (NewCombatCommand command in combat.Commands.ToList())
+            {
+                NewCombatActor issuer = combat.Actors.First(a => a.ID == command.IDIssuer);
+                UnityEngine.GameObject card = gui.GetCommandGameObjectFromCommand(command);
+                if (issuer.IDRef != 0 || issuer.Side != NewCombatManager.CombatSide.Player || command.CommandType != NewCombatCommandSpec.CommandType.Strike || card == null)
+                    continue;
+                foreach (string c in new[] { "click " + card.name + "Button", "wait 0.5", "click SeaCreatureCard0Button", "wait 0.5" })
+                    player.Execute(c);
+            }
+            player.Execute("click Continue");
+            player.Execute("wait 3");
+        }
+        foreach (string c in end)
+            player.Execute(c);
+        string[] shows = output.ToString().Split(new[] { "level: " }, StringSplitOptions.None).Skip(1).ToArray();
         string[] expected =
         {
             "Welcome to Nantucket", "The harbor", "The tavern", "Your crew", "The shipwright", "Upgrades", "Supplies", "News", "Setting sail",

@@ -332,7 +332,7 @@ public class NavigationTests
     public void APirateComesToTheMapsPirateAreaAtTheTurnOfTheMonthAndChasesTheShipUntilContact()
     {
         var output = new StringWriter();
-        UnityEngine.Random.InitState(2);   // a pirate that starts idle, not passive
+        UnityEngine.Random.InitState(0);   // a pirate that starts idle, not passive
         Player player = Play.Start(output);
         GameDB db = LevelManager.Instance.gameDB;
         // The turn of the month's roll brings a pirate, and none is captured.

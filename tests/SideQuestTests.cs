@@ -5,8 +5,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The side quests, from a new game as a player goes: a side quest chain is found at its mark and
-/// followed to the object its last quest unlocks.
+/// The side quests and the jobs board's second slot, from a new game as a player goes: the board
+/// of Nantucket offers a job in each slot, a shipwreck job and a legendary creature job are taken
+/// from it and ended at sea by their own event or fight, and a side quest chain is found at its
+/// mark and followed to the object its last quest unlocks.
 /// </summary>
 public class SideQuestTests
 {
@@ -38,6 +40,35 @@ public class SideQuestTests
         return shown;
     }
 
+    [Fact]
+    public void AShipwreckJobFromTheBoardEndsWhenTheShipSearchesTheWreck()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output, 2);   // a month whose roll offers a shipwreck in Nantucket's second slot
+        GameDB db = LevelManager.Instance.gameDB;
+        Quest quest = Assert.Single(db.ActiveQuests.Quests, q => q.City == CityDB.CityID.Nantucket);
+        Assert.Equal(QuestsSpecsDB.QuestType.Shipwreck, quest.Type);
+        string board = Play.Run(player, output, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept1", "wait 0.5", "show");
+        Assert.Contains("text UITextObject: " + quest.Title, board);
+        Assert.Contains(quest.ID, db.ActiveQuests.AcceptedQuests);
+
+        // At sea the job goes on and hides its wreck on the way to the destination; the ship
+        // anchored on it, the next day's search is the event that ends the job.
+        Play.Run(player, output, "click JobsClose", "wait 0.5", "click SailAway", "wait 1");
+        db = LevelManager.Instance.gameDB;
+        quest = db.ActiveQuests.Quests.Single(q => q.ID == quest.ID);
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
+        ShipwreckOnModifier wreck = db.Modifiers.Shipwrecks.Shipwrecks.Single(s => s.ID == quest.IDRef);
+        Modifier mod = db.Modifiers.Modifiers.Single(m => m.ID == wreck.IDModifier);
+        Assert.False(mod.Visible);
+        string search = AnchorAt(player, output, mod.Position);
+        Assert.Contains("text EventTitle: The lookout sights a broken mast above the waves.", search);
+        Play.Run(player, output, "wait 1", "click EventOption0", "wait 0.5", "click EventClose", "wait 0.5");
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, quest.Status);
+        Assert.DoesNotContain(db.Modifiers.Modifiers, m => m.ID == mod.ID);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
     /// <summary>
     /// Wins the fight on the combat screen: the crew placed by the auto assign, each round the
     /// captain's die forced to its Hunting side (a Strike) against a living enemy, brought to the
@@ -59,6 +90,44 @@ public class SideQuestTests
         }
         Assert.Equal(NewCombatManager.CombatResult.Win, manager.Result);
         Play.Run(player, output, "wait 0.5", "click EndPopupClose", "wait 0.5", "click PostCombatClose", "wait 0.5", "click PopupButton1", "wait 0.5");
+    }
+
+    [Fact]
+    public void ALegendaryCreatureJobFromTheBoardEndsWhenTheShipKillsItsCreature()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output, 1);   // a month whose roll offers a legendary creature in Nantucket's second slot
+        GameDB db = LevelManager.Instance.gameDB;
+        Quest quest = Assert.Single(db.ActiveQuests.Quests, q => q.City == CityDB.CityID.Nantucket && q.Type == QuestsSpecsDB.QuestType.LegendaryCreature);
+        CreatureOnModifier creature = db.Modifiers.LegendaryCreature.Creatures.Single(c => c.ID == quest.IDRef);
+
+        // The job asks for a captain two levels above the creature's; a new captain has not
+        // reached it, so the board refuses it until the cheats panel raises his level.
+        Play.Run(player, output, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept1", "wait 0.5");
+        Assert.Empty(db.ActiveQuests.AcceptedQuests);
+        Play.Run(player, output, "click JobsClose", "wait 0.5", "key F1", "button SetLevel", "field 0 Ahab", "field 1 5", "button Call SetLevel", "key F1", "wait 0.5",
+            "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept1", "wait 0.5");
+        Assert.Contains(quest.ID, db.ActiveQuests.AcceptedQuests);
+
+        // At sea the creature roams its area; the ship anchored there, the next day it breaches
+        // and the boats are lowered against it. Its death in a won fight ends the job.
+        Play.Run(player, output, "click JobsClose", "wait 0.5", "click SailAway", "wait 1");
+        db = LevelManager.Instance.gameDB;
+        quest = db.ActiveQuests.Quests.Single(q => q.ID == quest.ID);
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
+        Modifier mod = db.Modifiers.Modifiers.Single(m => m.ID == creature.IDModifier);
+        string met = AnchorAt(player, output, mod.Position);
+        Assert.Contains("text EventTitle: A legendary creature breaches beside the ship.", met);
+        Play.Run(player, output, "wait 1", "click EventOption0", "wait 0.5", "click EventClose", "wait 1");
+        NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
+        NewCombatActor legend = Assert.Single(manager.Actors, a => a.IDRef == creature.ID && a.Side == NewCombatManager.CombatSide.Enemy);
+        Assert.Equal(creature.Name, legend.Name);
+        WinTheFight(player, output);
+        Assert.Equal(CombatItem.CombatType.LegendaryCreature, db.CombatHistory.GetLastCombat().Type);
+        Play.Run(player, output, "wait 0.5");
+        Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, quest.Status);
+        Assert.DoesNotContain(db.Modifiers.Modifiers, m => m.ID == mod.ID);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     /// <summary>
@@ -105,6 +174,25 @@ public class SideQuestTests
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Completed, chain[3].Status);
         Assert.Contains(ObjectsDB.ObjectType.KahekiliSpear, db.Captain.UnlockedObjects);
         Assert.Contains("PostQuestCloseButton", shown);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
+    /// <summary>
+    /// The board's two slots: the first offers a delivery or a whaling area, the second a
+    /// shipwreck or a legendary creature; a month whose rolls fill both shows both jobs, each
+    /// with its days to sail.
+    /// </summary>
+    [Fact]
+    public void TheJobsBoardOffersAJobInEachOfItsTwoSlots()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output, 3);   // a month whose rolls offer a delivery and a shipwreck in Nantucket
+        GameDB db = LevelManager.Instance.gameDB;
+        Quest delivery = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket && q.Type == QuestsSpecsDB.QuestType.Delivery);
+        Quest wreck = db.ActiveQuests.Quests.Single(q => q.City == CityDB.CityID.Nantucket && q.Type == QuestsSpecsDB.QuestType.Shipwreck);
+        string board = Play.Run(player, output, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "show");
+        Assert.Contains("text UITextObject: " + delivery.Title, board);
+        Assert.Contains("text UITextObject: " + wreck.Title, board);
         Assert.Empty(EngineLoop.ScriptErrors);
     }
 
