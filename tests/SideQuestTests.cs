@@ -70,23 +70,23 @@ public class SideQuestTests
     }
 
     /// <summary>
-    /// Wins the fight on the combat screen: the crew placed by the auto assign, each round the
-    /// captain's die forced to its Hunting side (a Strike) against a living enemy, brought to the
-    /// blow's reach first.
+    /// Wins the fight on the combat screen: the crew placed by the auto assign, every boat's man
+    /// with his die forced to its Hunting side (a Strike); each round the one whose harpoon hits
+    /// hardest strikes the first living enemy (a boat sends one command a round).
     /// </summary>
     static void WinTheFight(Player player, StringWriter output)
     {
         Play.Run(player, output, "click AutoAssign", "click Continue", "wait 1");
         NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
         Combat2GUIManager gui = Object.FindObjectOfType<Combat2GUIManager>();
-        NewCombatActor captain = manager.Actors.Single(a => a.Actor == NewCombatActorSpec.ActorType.Captain);
-        int strike = System.Array.FindIndex(captain.Dices[captain.SelectedDice].Faces, f => f.Face == NewCombatDice.FaceType.Hunting);
-        for (int round = 0; round < 6 && manager.Result == NewCombatManager.CombatResult.Going; round++)
+        NewCombatActor[] men = manager.Actors.Where(a => a.Side == NewCombatManager.CombatSide.Player && a.Actor != NewCombatActorSpec.ActorType.Whaleboat).ToArray();
+        foreach (NewCombatActor man in men)
+            manager.ForcedDiceRolls.Add(new ForcedDiceRoll { ActorIDRef = man.IDRef, RollIndex = System.Array.FindIndex(man.Dices[man.SelectedDice].Faces, f => f.Face == NewCombatDice.FaceType.Hunting) });
+        for (int round = 0; round < 12 && manager.Result == NewCombatManager.CombatResult.Going; round++)
         {
             NewCombatActor enemy = manager.Actors.First(a => a.Side == NewCombatManager.CombatSide.Enemy && !manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, a.ID));
-            enemy.HP = 1;
-            manager.ForcedDiceRolls.Add(new ForcedDiceRoll { ActorIDRef = captain.IDRef, RollIndex = strike });
-            CombatScreenTests.PlayRound(player, manager, gui, captain, enemy);
+            NewCombatActor best = men.Where(m => !manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, m.ID)).OrderByDescending(m => Object.FindObjectOfType<NewCombatUtils>().GetHarpoonBaseDamage(m, 1f)).First();
+            CombatScreenTests.PlayRound(player, manager, gui, best, enemy);
         }
         Assert.Equal(NewCombatManager.CombatResult.Win, manager.Result);
         Play.Run(player, output, "wait 0.5", "click EndPopupClose", "wait 0.5", "click PostCombatClose", "wait 0.5", "click PopupButton1", "wait 0.5");
@@ -102,16 +102,19 @@ public class SideQuestTests
         CreatureOnModifier creature = db.Modifiers.LegendaryCreature.Creatures.Single(c => c.ID == quest.IDRef);
 
         // The job asks for a captain two levels above the creature's; a new captain has not
-        // reached it, so the board refuses it until the cheats panel raises his level.
+        // reached it, so the board refuses it until the cheats panel makes him a veteran: his
+        // level, the prestige that hires two harpooners, and upgraded harpoons.
         Play.Run(player, output, "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept1", "wait 0.5");
         Assert.Empty(db.ActiveQuests.AcceptedQuests);
-        Play.Run(player, output, "click JobsClose", "wait 0.5", "key F1", "button SetLevel", "field 0 Ahab", "field 1 5", "button Call SetLevel", "key F1", "wait 0.5",
+        Play.Run(player, output, "click JobsClose", "wait 0.5", "key F1", "button SetLevel", "field 0 Ahab", "field 1 5", "button Call SetLevel",
+            "button SetPrestige", "field 0 10", "button Call SetPrestige", "button SetUpgradeLevel", "field 0 Harpoons", "field 1 3", "button Call SetUpgradeLevel", "key F1", "wait 0.5",
             "click Newspaper", "wait 0.5", "click JobsTab", "wait 0.5", "click Accept1", "wait 0.5");
         Assert.Contains(quest.ID, db.ActiveQuests.AcceptedQuests);
 
         // At sea the creature roams its area; the ship anchored there, the next day it breaches
         // and the boats are lowered against it. Its death in a won fight ends the job.
-        Play.Run(player, output, "click JobsClose", "wait 0.5", "click SailAway", "wait 1");
+        Play.Run(player, output, "click JobsClose", "wait 0.5", "click Tavern", "wait 0.5", "click ForHire0", "click HireButton", "click ForHire0", "click HireButton",
+            "click TavernOK", "wait 0.5", "click SailAway", "wait 1");
         db = LevelManager.Instance.gameDB;
         quest = db.ActiveQuests.Quests.Single(q => q.ID == quest.ID);
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, quest.Status);
