@@ -534,10 +534,10 @@ public class NewCombatUtils : MonoBehaviour
   if (actor.IDRef != -1)
   {   
    CrewMember member = Singleton<LevelManager>.Instance.gameDB.Crew.GetCrewMemberFromID(actor.IDRef);
-   // Level 4 sea creatures count as legendary; the flag is raised only for crew members who have
+   // Sea creatures at the legendary level count as legendary; the flag is raised only for crew members who have
    // not killed one before, and its morale is reported separately as NotAppliedBonus.
    if (member.HasKilledLegendary == false && enemies.FirstOrDefault(a => GetActorCategories(a).Contains(NewCombatActorSpec.ActorCategory.SeaCreature) &&
-                                                                     a.Level == 4 && (Manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, a.ID) || Manager.ActorsRemoved.Contains(a))) != null)
+                                                                     a.Level == (int)EnemiesDB.EnemyAge.Legendary && (Manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, a.ID) || Manager.ActorsRemoved.Contains(a))) != null)
    {
     legendaryKilled = true;
    }
@@ -609,7 +609,7 @@ public class NewCombatUtils : MonoBehaviour
   {   
    CrewMember member = Singleton<LevelManager>.Instance.gameDB.Crew.GetCrewMemberFromID(actor.IDRef);
    if (member.HasKilledLegendary == false && enemies.FirstOrDefault(a => GetActorCategories(a).Contains(NewCombatActorSpec.ActorCategory.SeaCreature) &&
-                                                                     a.Level == 4 && (Manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, a.ID) || Manager.ActorsRemoved.Contains(a))) != null)
+                                                                     a.Level == (int)EnemiesDB.EnemyAge.Legendary && (Manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, a.ID) || Manager.ActorsRemoved.Contains(a))) != null)
    {
     result.AppendFormat(Singleton<LevelManager>.Instance.gameStaticDB.Tooltips.GetTooltip(tp_POSTMORALEBONUS_04), Utils.GetSignedNumber(Singleton<LevelManager>.Instance.gameStaticDB.CrewInfo.MoraleLegendaryKilledFactor));
    }
@@ -622,7 +622,7 @@ public class NewCombatUtils : MonoBehaviour
   // Every living crew member is marked once a legendary creature has died, wherever the killing
   // blow came from.
   List<NewCombatActor> legendaryCreaturesInCombat = Manager.Actors.Where(a => GetActorCategories(a).Contains(NewCombatActorSpec.ActorCategory.SeaCreature) &&
-                                                                          a.Side == NewCombatManager.CombatSide.Enemy && a.Level == 4 && (Manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, a.ID) || Manager.ActorsRemoved.Contains(a))).ToList();
+                                                                          a.Side == NewCombatManager.CombatSide.Enemy && a.Level == (int)EnemiesDB.EnemyAge.Legendary && (Manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, a.ID) || Manager.ActorsRemoved.Contains(a))).ToList();
   if (legendaryCreaturesInCombat.Count > 0)
   {
    foreach (NewCombatActor actor in actors)

@@ -127,6 +127,8 @@ public class SideQuestTests
         Assert.Equal(creature.Name, legend.Name);
         WinTheFight(player, output);
         Assert.Equal(CombatItem.CombatType.LegendaryCreature, db.CombatHistory.GetLastCombat().Type);
+        // The harpooners in the boat are marked as legendary killers (their morale bonus).
+        Assert.All(db.HiredCrew, id => Assert.True(db.Crew.GetCrewMemberFromID(id).HasKilledLegendary));
         Play.Run(player, output, "wait 0.5");
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, quest.Status);
         Assert.DoesNotContain(db.Modifiers.Modifiers, m => m.ID == mod.ID);
