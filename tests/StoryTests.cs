@@ -174,7 +174,7 @@ public class StoryTests
         // the route to Honolulu; 1 and 2: the wreck's fight, the log, the pirates' fight.
         v.SailTo(mark(0, 0));
         v.Until(() => v.Is(1, QuestsSpecsDB.QuestStatusType.Going), 60);
-        Modifier wreck = v.DB.Modifiers.Modifiers.Single(m => m.ID == v.DB.Modifiers.Shipwrecks.Shipwrecks.Single(s => s.Destination == CityDB.CityID.Honolulu).IDModifier);
+        Modifier wreck = v.DB.Modifiers.Modifiers.Single(m => m.ID == v.DB.Modifiers.Shipwrecks.Shipwrecks.Single(s => s.Name == specs.RachelShipwreckName).IDModifier);
         v.SailTo(wreck.Position);
         v.Until(() => v.Is(3, QuestsSpecsDB.QuestStatusType.Going), 120);
         // 3: Diabolito patrols around his mark; the ship sails at him until he is met.
@@ -241,9 +241,10 @@ public class StoryTests
         {
             Play.Run(player, output, "key F1", "button SkipToQuest", "field 0 Main", "field 1 " + n, "button Call SkipToQuest", "key F1", "wait 0.5");
             Assert.Equal(QuestsSpecsDB.QuestStatusType.Going, db.ActiveQuests.Quests.Single(q => q.Type == QuestsSpecsDB.QuestType.Main && q.Number == n).Status);
-            // Quest 1's start lays the Rachel's wreck on the route from Nantucket to Honolulu.
+            // Quest 1's start lays the Rachel's wreck on the route from Nantucket to Honolulu (the
+            // board's wreck job may lay another).
             if (n == 1)
-                Assert.Single(db.Modifiers.Shipwrecks.Shipwrecks, s => s.Destination == CityDB.CityID.Honolulu);
+                Assert.Single(db.Modifiers.Shipwrecks.Shipwrecks, s => s.Name == LevelManager.Instance.gameStaticDB.QuestSpecs.RachelShipwreckName && s.Destination == CityDB.CityID.Honolulu);
         }
         Assert.All(db.ActiveQuests.Quests.Where(q => q.Type == QuestsSpecsDB.QuestType.Main && q.Number < 10), q => Assert.Equal(QuestsSpecsDB.QuestStatusType.Completed, q.Status));
         Assert.Empty(UnityEngine.EngineLoop.ScriptErrors);
