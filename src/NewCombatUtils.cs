@@ -534,8 +534,8 @@ public class NewCombatUtils : MonoBehaviour
   if (actor.IDRef != -1)
   {   
    CrewMember member = Singleton<LevelManager>.Instance.gameDB.Crew.GetCrewMemberFromID(actor.IDRef);
-   // Sea creatures at the legendary level count as legendary; the flag is raised only for crew members who have
-   // not killed one before, and its morale is reported separately as NotAppliedBonus.
+   // Sea creatures at the legendary level count as legendary; the flag is raised only for crew
+   // members who have not killed one before, and its morale is reported separately as NotAppliedBonus.
    if (member.HasKilledLegendary == false && enemies.FirstOrDefault(a => GetActorCategories(a).Contains(NewCombatActorSpec.ActorCategory.SeaCreature) &&
                                                                      a.Level == (int)EnemiesDB.EnemyAge.Legendary && (Manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, a.ID) || Manager.ActorsRemoved.Contains(a))) != null)
    {
