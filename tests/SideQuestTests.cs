@@ -79,13 +79,15 @@ public class SideQuestTests
         Play.Run(player, output, "click AutoAssign", "click Continue", "wait 1");
         NewCombatManager manager = Object.FindObjectOfType<NewCombatManager>();
         Combat2GUIManager gui = Object.FindObjectOfType<Combat2GUIManager>();
-        NewCombatActor[] men = manager.Actors.Where(a => a.Side == NewCombatManager.CombatSide.Player && a.Actor != NewCombatActorSpec.ActorType.Whaleboat).ToArray();
+        NewCombatUtils utils = Object.FindObjectOfType<NewCombatUtils>();
+        NewCombatActor[] men = manager.Actors.Where(a => a.Side == NewCombatManager.CombatSide.Player && a.Actor != NewCombatActorSpec.ActorType.Whaleboat)
+            .OrderByDescending(a => utils.GetHarpoonBaseDamage(a, 1f)).ToArray();
         foreach (NewCombatActor man in men)
             manager.ForcedDiceRolls.Add(new ForcedDiceRoll { ActorIDRef = man.IDRef, RollIndex = System.Array.FindIndex(man.Dices[man.SelectedDice].Faces, f => f.Face == NewCombatDice.FaceType.Hunting) });
         for (int round = 0; round < 12 && manager.Result == NewCombatManager.CombatResult.Going; round++)
         {
             NewCombatActor enemy = manager.Actors.First(a => a.Side == NewCombatManager.CombatSide.Enemy && !manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, a.ID));
-            NewCombatActor best = men.Where(m => !manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, m.ID)).OrderByDescending(m => Object.FindObjectOfType<NewCombatUtils>().GetHarpoonBaseDamage(m, 1f)).First();
+            NewCombatActor best = men.First(m => !manager.HasStatus(NewCombatStatusSpec.StatusType.Dead, m.ID));
             CombatScreenTests.PlayRound(player, manager, gui, best, enemy);
         }
         Assert.Equal(NewCombatManager.CombatResult.Win, manager.Result);
