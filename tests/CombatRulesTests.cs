@@ -180,6 +180,25 @@ public class CombatRulesTests
     }
 
     /// <summary>
+    /// A legendary creature may be of any whale kind (DBUtils.IsWhale); the encounter generator
+    /// weighs every age of that kind from its specs and builds a fight with the legendary one in it.
+    /// </summary>
+    [Fact]
+    public void TheLegendaryEncounterIsBuiltForEveryKindACreatureCanTake()
+    {
+        AtSea(new StringWriter());
+        CombatEncountersGenerator generator = Object.FindObjectOfType<CombatEncountersGenerator>();
+        foreach (EnemiesDB.EnemyCategory kind in System.Enum.GetValues(typeof(EnemiesDB.EnemyCategory)).Cast<EnemiesDB.EnemyCategory>().Where(c => DBUtils.Instance.IsWhale(c)))
+        {
+            Assert.True(EnemiesDB.ToCombatActor(kind, out NewCombatActorSpec.ActorType actor));
+            float ccr = float.MaxValue;
+            var encounter = generator.GetSeaCreaturesEncounter(actor, new System.Collections.Generic.List<EnemiesDB.EnemyAge> { EnemiesDB.EnemyAge.Legendary },
+                new System.Collections.Generic.List<EnemiesDB.EnemyAge> { EnemiesDB.EnemyAge.Unique }, ref ccr);
+            Assert.Single(encounter, a => a.Actor == actor && a.Level == (int)EnemiesDB.EnemyAge.Legendary);
+        }
+    }
+
+    /// <summary>
     /// A new game, a harpooner hired in the tavern, and the ship out at the site south of the
     /// island, in the whales' mating area, where their migration route passes in early March;
     /// there the crew hunts (the map popup's second option) and the other events are answered with

@@ -62,6 +62,9 @@ public class HarborTests
         string tavern = Play.Run(player, output, "click Tavern", "wait 0.5", "show");
         Assert.Contains("text UITextClassName: Harpooner", tavern);
         Assert.Contains("text UITextPrestige: 0/1", tavern);
+        // The new captain starts at his full health.
+        int health = DBUtils.Instance.GetCaptainMaxHealth();
+        Assert.Contains("text UITextHealth: " + health + "/" + health, tavern);
         // The first for hire, a level-1 harpooner: his class's lay, in whole percent.
         Assert.Contains("text UITextLay: 2%", tavern);
         // The captain's level-up buttons are not offered (nothing in the tavern shows them).

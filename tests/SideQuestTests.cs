@@ -98,10 +98,11 @@ public class SideQuestTests
     public void ALegendaryCreatureJobFromTheBoardEndsWhenTheShipKillsItsCreature()
     {
         var output = new StringWriter();
-        Player player = InHarbor(output, 1);   // a month whose roll offers a legendary creature in Nantucket's second slot
+        Player player = InHarbor(output, 10);   // a month whose roll offers a legendary orca in Nantucket's second slot
         GameDB db = LevelManager.Instance.gameDB;
         Quest quest = Assert.Single(db.ActiveQuests.Quests, q => q.City == CityDB.CityID.Nantucket && q.Type == QuestsSpecsDB.QuestType.LegendaryCreature);
         CreatureOnModifier creature = db.Modifiers.LegendaryCreature.Creatures.Single(c => c.ID == quest.IDRef);
+        Assert.Equal(EnemiesDB.EnemyCategory.Orca, creature.CreatureType);
 
         // The job asks for a captain two levels above the creature's; a new captain has not
         // reached it, so the board refuses it until the cheats panel makes him a veteran: his
