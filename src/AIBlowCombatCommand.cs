@@ -15,7 +15,7 @@ public class AIBlowCombatCommand : CombatCommand
   public override Vector3 GetTarget() { return entity.transform.position; }
   public override void SetTarget(ref Vector3 pos) {}
   public override void SetTargetEntity(CombatEntity target, ref Vector3 pos) {}
-  public override Vector3 GetFinalDirection() { return Vector3.right; }
+  public override Vector3 GetFinalDirection() { return entity.transform.right; }
   public override Vector3[] GetLinePositions() { return null; }
   public override Vector2[] GetFutureBox(float time) { return entity.GetStartingBox(); }
   public override void OnStartSimulation() {

@@ -56,8 +56,8 @@ public class AIDoNothingCombatCommand : CombatCommand
 	
 	public override Vector3 GetFinalDirection ()
 	{
-		// Fixed direction that does not follow the entity's real heading.
-		return Vector2.right;
+		// Keeps the entity's current heading.
+		return entity.transform.right;
 	}
 	
 	public override Vector3[] GetLinePositions ()
