@@ -329,7 +329,7 @@ public class AchievementsManager : MonoBehaviour {
         {
             // storeStats stays true while StoreStats returns false, so a failed store is retried
             // every frame until it succeeds.
-            storeStats = SteamUserStats.StoreStats();
+            storeStats = !SteamUserStats.StoreStats();
         }
 
         if (achievements==null)
