@@ -53,6 +53,7 @@ public class CharacterMovement : MonoBehaviour
 				if (currentTile == cur)
 				{
 					// Clicking the current tile needs no path; reaching it ends movement.
+					currentPath = null;
 					nextTile = cur;
 				}
 				else
