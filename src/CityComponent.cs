@@ -293,7 +293,7 @@ public class CityComponent : MonoBehaviour
         NonCityHarbor safeDock = gameDB.NonCityHarbors.GetHarborFromCity(City, IDSafeDock);
 
         // Only discovered harbors that are still hidden are revealed.
-        if (!safeDock.Visible && safeDock.Discovered)
+        if (safeDock != null && !safeDock.Visible && safeDock.Discovered)
         {
             SetVisibility(true);
             safeDock.Discovered = true;
