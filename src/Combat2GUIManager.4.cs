@@ -406,12 +406,14 @@ public partial class Combat2GUIManager : GUIManager
 
 	private bool CanDeployActorBeAssigned(NewCombatActor actor)
 	{
-		// Assignment rule: on deck, a parent index past the player cards (or -1) means an empty
-		// deck slot, which can always take one crew member, while an existing deck card cannot. At
-		// sea, each selected ship card holds at most 3 crew, so with 2 already assigned one more
-		// fits.
+		// Assignment rule: on deck, a parent index past the player cards means an empty deck slot,
+		// which can always take one crew member, while an existing deck card cannot; -1, no card
+		// selected, takes nobody. At sea, each selected ship card holds at most 3 crew, so with 2
+		// already assigned one more fits.
 		List<NewCombatActor> cards = CombatUtils.GetActorCards(NewCombatManager.CombatSide.Player);
 		bool onSea = CombatUtils.IsCombatOnSea();
+		if (ParentActorSelected == -1)
+			return false;
 		if (ParentActorSelected >= cards.Count)
 			return !onSea;
 		if (!onSea)
