@@ -465,6 +465,10 @@ public partial class Combat2GUIManager : GUIManager
 
         bool onSea = CombatUtils.IsCombatOnSea();
         NewCombatActor actor = GetActorFromComponent(guiComp);
+        if (actor == null)
+        {
+            return null;
+        }
 
         // Child fighters use their own transforms, looked up by the parent card index and the
         // child's position among its siblings.
