@@ -335,6 +335,9 @@ public partial class Combat2GUIManager : GUIManager {
 		inTooltip = false;
 
 		CombatSpriteGUIComponent commandComponent = GetCommandComponentFromComponent(guiComp);
+		if(commandComponent == null) {
+			return null;
+		}
 
 		int guiIndex = commandComponent.GetGuiIndex();
 
