@@ -209,8 +209,8 @@ public class CombatAIHandler : MonoBehaviour
         }
 
         Combat2Command maxDmgCommand = null;
-        // Only a damage strictly above 0 selects a command. If every attack's maximum damage is 0,
-        // maxDmgCommand stays null.
+        // The first command is always taken, and a later one replaces it only with a strictly
+        // higher damage.
         int maxDmg = 0;
 
         foreach (Combat2Command curCommand in attackOnSelfCommands)
@@ -229,7 +229,7 @@ public class CombatAIHandler : MonoBehaviour
 
             int curDmg = CombatUtils.GetMaxDamage(issuer, curCommand, in_Issuer);
             // Strict greater-than, so on a tie the earliest command in the list wins.
-            if (curDmg > maxDmg)
+            if (maxDmgCommand == null || curDmg > maxDmg)
             {
                 maxDmg = curDmg;
                 maxDmgCommand = curCommand;
