@@ -126,8 +126,7 @@ public class CombatConfig : Singleton<CombatConfig> {
 			else if (entity2.GetEntityType () == rule.Entity1 &&
 				entity1.GetEntityType () == rule.Entity2) {
 				possibleRules.Add (rule);
-				// Set once any candidate matched in swapped order, and then applied to whichever
-				// rule is finally returned through GetRule.
+				// Set once any candidate matched in swapped order; applied when a single rule matched.
 				Reversed = true;
 			}
 		}
@@ -175,7 +174,7 @@ public class CombatConfig : Singleton<CombatConfig> {
 			// only conditions that failed.
 			foreach (CollisionRule rule in possibleRules) {
 				if (rule.specialCondition == CollisionRule.SpecialCondition.Standard) {
-					return GetRule (rule, Reversed);
+					return GetRule (rule, entity1.GetEntityType () != rule.Entity1);
 				}
 			}
 		}
