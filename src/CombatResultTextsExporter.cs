@@ -13,7 +13,9 @@ public class CombatResultTextsExporter : MonoBehaviour
     {
         string str =
             spec.EndPopupName + ";";
-        // An empty array adds no ";" at all, which shifts every later column left by one.
+        // An empty array still adds its ";", so every later column keeps its place.
+        if (spec.EnemyCategories.Length == 0)
+            str += ";";
         for (int i = 0; i < spec.EnemyCategories.Length; i++)
         {
             str += spec.EnemyCategories[i].ToString();
@@ -22,6 +24,8 @@ public class CombatResultTextsExporter : MonoBehaviour
             else
                 str += ";";
         }
+        if (spec.EnemyActors.Length == 0)
+            str += ";";
         for (int i = 0; i < spec.EnemyActors.Length; i++)
         {
             str += spec.EnemyActors[i].ToString();
