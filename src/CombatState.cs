@@ -469,11 +469,10 @@ public class CombatState : MonoBehaviour {
 			CombatActor combatActor = list3.FirstOrDefault();
 			if (combatActor != null) {
 				list.Add(combatActor);
-                var actorSpec = CombatUtils.GetActorSpec(actor) as CombatEnemyActorSpec;
                 flag = true;
-				// The cast assumes the fallen actor's spec is an enemy spec; a different spec type
-				// yields null and throws here. Example: HPMax 10 with multiplier 0.5 gives 5 HP.
-				actor.HP = Mathf.RoundToInt((float)actorSpec.HPMax * Specs.BackToLifeHealthMultiplier);
+				// Revival health is a share of the actor's maximum health, for crew and enemies alike.
+				// Example: a maximum of 10 with multiplier 0.5 gives 5 HP.
+				actor.HP = Mathf.RoundToInt(CombatUtils.GetMaxHealth(actor) * Specs.BackToLifeHealthMultiplier);
 			}
 			// Death clears every other status first, so later effects no longer see bleeding or
 			// fastening on a dead actor.
