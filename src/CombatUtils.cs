@@ -1348,9 +1348,11 @@ public class CombatUtils : MonoBehaviour
 			List<Combat2Command> attackCommands = State.CurrentCommands.Where(c => CombatCommandSpec.IsAttackCommand(c.Command) && c.IDTargets.Contains(command.IDIssuer)).ToList();
 			Combat2Command lowestCommand = attackCommands.FirstOrDefault(c => c.ZOrder == 0);
 
-			// lowestCommand is used without a null check, so this throws when no ZOrder 0 attack
-			// targets the issuer.
-			result.Add(lowestCommand.IDIssuer);
+			// When no ZOrder 0 attack targets the issuer, the dodge gets no auto target.
+			if (lowestCommand != null)
+			{
+				result.Add(lowestCommand.IDIssuer);
+			}
 			return result;
 		} else if (CombatCommandSpec.IsAttackCommand(command.Command))
 		{
