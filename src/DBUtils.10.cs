@@ -364,7 +364,7 @@ public partial class DBUtils : Singleton<DBUtils> {
         // of 0.1 give a bonus of 0.5.
         float skillChanceBonus = GetMaxWorkingSkillLevelInCompartment(ShipsDB.ShipCompartmentType.CrowsNest) * gameStaticDB.FogOfWar.SailingCrowsNestBonus;
         float upgradeChanceBonus = GetShipModifiers().Contains(ModifierInfo.ModifierType.Fog) ? gameStaticDB.Ships.FogCrowsNestSailingBonus : 0f;
-        float upgradeBonus = (float)GetUpgradeParameter(ShipsDB.ShipUpgradeType.CrowsNest);
+        float upgradeBonus = Convert.ToSingle(GetUpgradeParameter(ShipsDB.ShipUpgradeType.CrowsNest));
         return skillChanceBonus + upgradeBonus + upgradeChanceBonus;
     }
     public float GetFogOfWarRadius() {

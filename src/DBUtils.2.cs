@@ -198,7 +198,7 @@ public partial class DBUtils : Singleton<DBUtils> {
 
     public int GetWhaleboatsMaxHealth() {
         int baseHP = gameStaticDB.Ships.WhaleboatBaseHealth;
-        float upgradeBonus = (float)GetUpgradeParameter(ShipsDB.ShipUpgradeType.Whaleboats);
+        float upgradeBonus = Convert.ToSingle(GetUpgradeParameter(ShipsDB.ShipUpgradeType.Whaleboats));
         // The upgrade bonus is a fraction. A base of 100 with a bonus of 0.25 gives 125.
         return Mathf.RoundToInt(baseHP*(1+upgradeBonus));
     }
@@ -393,7 +393,7 @@ public partial class DBUtils : Singleton<DBUtils> {
         if (members.Length == 0 && !loneBonus) {
             return 0;
         }
-        var upgradeBonus = (float)GetUpgradeParameter(ShipsDB.ShipUpgradeType.Quarterdeck);
+        var upgradeBonus = Convert.ToSingle(GetUpgradeParameter(ShipsDB.ShipUpgradeType.Quarterdeck));
         float windsRiderBonus = 0;
         if (IsSkillActive(SkillsDB.SkillLevelType.WindsRider)) {
             windsRiderBonus = gameStaticDB.Skills.WindsRiderNavigationSpeedBonus;
@@ -470,7 +470,7 @@ public partial class DBUtils : Singleton<DBUtils> {
         if (members.Length == 0 && !loneBonus) {
             return 0;
         }
-        var upgradeBonus = (float)GetUpgradeParameter(ShipsDB.ShipUpgradeType.Cannon);
+        var upgradeBonus = Convert.ToSingle(GetUpgradeParameter(ShipsDB.ShipUpgradeType.Cannon));
         float memberBonus = 0;
         if (members.Length > 0 || loneBonus) {
             var maxMemberLevel = GetMaxWorkingSkillLevelInCompartment(ShipsDB.ShipCompartmentType.Cannon);
@@ -513,7 +513,7 @@ public partial class DBUtils : Singleton<DBUtils> {
         ShipQualityDB qualityType = gameStaticDB.Ships.GetShipQuality(shipQuality);
         float baseCargo = shipTypeDB.Cargo;
         var qualityCargo = qualityType.CargoModifier;
-        var holdUpgradeBonus = (float)GetUpgradeParameter(ShipsDB.ShipUpgradeType.Hold);
+        var holdUpgradeBonus = Convert.ToSingle(GetUpgradeParameter(ShipsDB.ShipUpgradeType.Hold));
         // The quality and hold bonuses add before multiplying. 50 barrels with 0.1 and 0.2 gives
         // 65.
         var total = baseCargo*(1+qualityCargo+holdUpgradeBonus);

@@ -442,7 +442,7 @@ public partial class DBUtils : Singleton<DBUtils>
         int maxCraftsmanLevel = GetMaxWorkingSkillLevel(members, CrewClassDB.WorkingSkillType.Crafting, isCaptainIn);
         float workingSkillBonus = maxCraftsmanLevel * gameStaticDB.Ships.TryWorksOilBonus;
 
-        float upgradeBonus = (float)GetUpgradeParameter(ShipsDB.ShipUpgradeType.TryWorks);
+        float upgradeBonus = Convert.ToSingle(GetUpgradeParameter(ShipsDB.ShipUpgradeType.TryWorks));
 
         float skillBonus = 0;
         bool captainMasterBoiler;
@@ -464,7 +464,7 @@ public partial class DBUtils : Singleton<DBUtils>
             return 0;
         }
 
-        return (float)GetUpgradeParameter(ShipsDB.ShipUpgradeType.CaptainsCabin);
+        return Convert.ToSingle(GetUpgradeParameter(ShipsDB.ShipUpgradeType.CaptainsCabin));
     }
 
     public int GetIncomeFromBlubber()
@@ -525,8 +525,8 @@ public partial class DBUtils : Singleton<DBUtils>
         int level = gameDB.Ship.UpgradeLevels[(int)upgrade];
         ShipUpgradeDB upgradeInfo = gameStaticDB.Ships.GetShipUpgradeFromLevel(upgrade, level);
 
-        // An undefined upgrade level yields a boxed int 0. Callers cast it to int or float, and
-        // unboxing an int as float throws.
+        // An undefined upgrade level yields a boxed int 0. Callers cast it to int, or convert it
+        // to float, as unboxing an int as float throws.
         if (upgradeInfo == null)
         {
             return 0;

@@ -242,7 +242,7 @@ public partial class DBUtils : Singleton<DBUtils> {
                 // A hold that has not been upgraded still yields a first argument, "0%" in signed
                 // form. This keeps the repair-per-day value in second position.
                 if (GetUpgradeLevel(ShipsDB.ShipUpgradeType.Hold) > 0) {
-                    parameters.Add(((float)GetUpgradeParameter(ShipsDB.ShipUpgradeType.Hold)).ToStringSignedPerc());
+                    parameters.Add(System.Convert.ToSingle(GetUpgradeParameter(ShipsDB.ShipUpgradeType.Hold)).ToStringSignedPerc());
                 }
                 else {
                     parameters.Add(0f.ToStringSignedPerc());

@@ -526,7 +526,7 @@ public class ShipGUIManager : GUIManager
 
 		tooltip.AppendLine(GetFilledTooltip(tp_CARGO_01, new string[] { qualityInfo.Name.ToBold(), qualityMod.ToStringSignedPerc() }));
 
-		float holdsBonus = (float)Singleton<DBUtils>.Instance.GetUpgradeParameter(ShipsDB.ShipUpgradeType.Hold);
+		float holdsBonus = Convert.ToSingle(Singleton<DBUtils>.Instance.GetUpgradeParameter(ShipsDB.ShipUpgradeType.Hold));
 
 		if (holdsBonus != 0)
 		{
@@ -808,7 +808,7 @@ public class ShipGUIManager : GUIManager
 			tooltip.AppendLine(GetFilledTooltip(tp_SPEED_02, new string[] { speedMods.ToStringSignedPerc() }));
 		}
 
-		float quarterUpgradeMod = (float)Singleton<DBUtils>.Instance.GetUpgradeParameter(ShipsDB.ShipUpgradeType.Quarterdeck);
+		float quarterUpgradeMod = Convert.ToSingle(Singleton<DBUtils>.Instance.GetUpgradeParameter(ShipsDB.ShipUpgradeType.Quarterdeck));
 
 		if (quarterUpgradeMod != 0f)
 		{
