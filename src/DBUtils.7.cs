@@ -137,9 +137,9 @@ public partial class DBUtils : Singleton<DBUtils> {
 		if (gameDB.CurrentTime.Year != gameDB.LastCityVisitedTime.Year) {
 			var cities = gameStaticDB.Cities.Where(c => c.HarborType == HarborTypeDB.HarborTypeID.City).Select(c => c.City).ToList();
 			var classTypes = (CrewClassDB.ClassType[])System.Enum.GetValues(typeof(CrewClassDB.ClassType)); 
-			// Keeps gone members and unique characters. Every other member is dropped and then
-			// regenerated, and new IDs avoid all the kept ones.
-			var members =  gameDB.Crew.Members.Where(m => (m.Ownership == CrewMember.OwnershipType.Gone || (m.IDUnique != -1))).ToList();
+			// Keeps every member who is not an available recruit, and unique characters. Available
+			// recruits are dropped and then regenerated, and new IDs avoid all the kept ones.
+			var members =  gameDB.Crew.Members.Where(m => (m.Ownership != CrewMember.OwnershipType.Available || (m.IDUnique != -1))).ToList();
 			foreach (CityDB.CityID currCity in cities) {
 				foreach (CrewClassDB.ClassType currClass in classTypes) {
 					GenerateMembers(members, currCity, currClass);
