@@ -9,6 +9,8 @@ public class DisableGameObjectOnAnimationEnd : MonoBehaviour
 
     GameObjectFactory TextFactory;
 
+    bool returning;
+
     void Start()
     {
         TextFactory = GetComponentInParent<GameObjectFactory>();
@@ -17,7 +19,11 @@ public class DisableGameObjectOnAnimationEnd : MonoBehaviour
     public void OnAnimationEnd()
     {
         if (TextFactory != null)
+        {
+            returning = true;
             TextFactory.DestroyObject(gameObject);
+            returning = false;
+        }
         else
             gameObject.SetActive(false);
     }
@@ -27,6 +33,11 @@ public class DisableGameObjectOnAnimationEnd : MonoBehaviour
     /// </summary>
     void OnDisable()
     {
-        OnAnimationEnd();
+        if (!returning && TextFactory != null)
+        {
+            returning = true;
+            TextFactory.DestroyObject(gameObject);
+            returning = false;
+        }
     }
 }
