@@ -129,14 +129,14 @@ public class EditableTextManager : MonoBehaviour
 
 
 	/// <summary>
-	/// Returns the index of the nearest '\n' before the cursor, or 0. The column is not kept.
+	/// Returns the index of the nearest line break before the cursor, ahead of its '\r', or 0. The column is not kept.
 	/// </summary>
 	private int GetCursorToPreviousLine(StringBuilder text)
 	{	
 		for(int it = cursorPos-1; it >= 0; it--)
 		{
 			if(text[it] == '\n')
-				return it;
+				return (it > 0 && text[it-1] == '\r') ? it-1 : it;
 		}
 		
 		return 0;
@@ -181,7 +181,7 @@ public class EditableTextManager : MonoBehaviour
 
                     if (cursorPos < text.Length)
                     {
-                        if (text[cursorPos] == '\r' || text[cursorPos] == '\n')
+                        if (text[cursorPos] == '\n')
                             cursorPos++;
                     }
                 }
@@ -201,7 +201,7 @@ public class EditableTextManager : MonoBehaviour
                     if (cursorPos < text.Length)
                     {
                         // Removes the other half of a "\r\n" pair.
-                        if (text[cursorPos] == '\r' || text[cursorPos] == '\n')
+                        if (text[cursorPos] == '\n')
                             text = text.Remove(cursorPos, 1);
                     }
                 }
