@@ -395,7 +395,7 @@ public class ActiveEvents2DB
 
     public bool IsEventHappened(string ID)
     {
-        return ActiveEvents.Count(e => e.EventID == ID) > 0;
+        return ActiveEvents != null && ActiveEvents.Count(e => e.EventID == ID) > 0;
     }
 
     public bool GetEventActivationTime(EventInfo2 ev, ref DateTime activationDate)
