@@ -1707,7 +1707,7 @@ public class Events2Manager : MonoBehaviour
 
     /// <summary>
     /// Passes the tagged member index, and the member's class unless the member is the captain
-    /// (-1). int.MaxValue would be looked up as a crew member.
+    /// (-1) or there is no tagged member (int.MaxValue).
     /// </summary>
     public void TagTargetStringCallback()
     {
@@ -1716,7 +1716,7 @@ public class Events2Manager : MonoBehaviour
 
         var result = new List<object>();
         result.Add(memberIndex);
-        if (memberIndex != -1)
+        if (memberIndex != -1 && memberIndex != int.MaxValue)
         {
             var member = this.gameDB.Crew.GetCrewMemberFromID(memberIndex);
             result.Add(member.Class);
@@ -1731,7 +1731,7 @@ public class Events2Manager : MonoBehaviour
 
         var result = new List<object>();
         result.Add(memberIndex);
-        if (memberIndex != -1)
+        if (memberIndex != -1 && memberIndex != int.MaxValue)
         {
             var member = this.gameDB.Crew.GetCrewMemberFromID(memberIndex);
             result.Add(member.Class);
@@ -1878,8 +1878,8 @@ public class Events2Manager : MonoBehaviour
         GUIManager.HidePopup2();
 
         bool fired = false;
-        // simEventManager is used here without a null check, unlike in the other methods.
-        if (NextEventInChain != string.Empty && this.simEventManager.CanFireNextEvent())
+        // Without a simEventManager the chained event is allowed to fire.
+        if (NextEventInChain != string.Empty && (this.simEventManager == null || this.simEventManager.CanFireNextEvent()))
         {
             fired = FireNextEventChain();
         }
