@@ -189,6 +189,11 @@ public class EventsDataDescriptor : MonoBehaviour
 						}
 					}
 
+					if (foundSpec == null)
+					{
+						Debug.LogError("No spec found for parameter header " + currString);
+						return null;
+					}
 				}
 				else
 				{
@@ -218,6 +223,10 @@ public class EventsDataDescriptor : MonoBehaviour
 		
 		// Reached when the cells run out before all expected values are read. The values collected
 		// so far are discarded.
+		if (retParam == null)
+		{
+			return null;
+		}
 		retParam.sourceParams = new List<string>();
 		return retParam;
 	}
@@ -257,7 +266,7 @@ public class EventsDataDescriptor : MonoBehaviour
 				firstLine = false;
 			}
 			
-			// Marks don't clear firstLine, so a mark can share the event's first row only when
+			// A mark can share the event's first row only when
 			// there are no prerequisites.
 			foreach (EventMark mark in newEvent.Marks)
 			{
@@ -266,6 +275,7 @@ public class EventsDataDescriptor : MonoBehaviour
 					lineList = new List<string>();
 					lineList.AddRange(new string[]{string.Empty, string.Empty, string.Empty, string.Empty});
 				}
+				firstLine = false;
 					
 				
 				lineList.Add("Mark");
