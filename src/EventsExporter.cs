@@ -73,6 +73,8 @@ public class EventsExporter : MonoBehaviour
         // One row object is reused; every field it relies on is set again before each
         // GetRowString.
         var row = new EventCsvRow();
+        foreach (var s in Specs)
+            s.OutCsvRows = null;
         foreach (var ev in Manager.Events)
         {
             // Events whose subcategory has no spec are skipped, so they are never exported.
@@ -81,8 +83,7 @@ public class EventsExporter : MonoBehaviour
                 continue;
             if (spec.SingleEventsToExclude.Contains(ev.ID))
                 continue;
-            // Rows keep adding to the same list, so running Export twice in one session writes the
-            // earlier rows again.
+            // Rows keep adding to the same list, which is reset at the start of each Export.
             if (spec.OutCsvRows == null)
                 spec.OutCsvRows = new List<string>();
 
