@@ -248,7 +248,8 @@ public class FogOfWarProcessor : MonoBehaviour
     {
         // Only the clipped rectangle is uploaded; this runs on the main thread because Unity
         // texture calls are not allowed on the worker.
-        OutputTexture.SetPixels(coords[0], coords[1], size[0], size[1], OutputCache);
+        if (size[0] > 0 && size[1] > 0)
+            OutputTexture.SetPixels(coords[0], coords[1], size[0], size[1], OutputCache);
         phase = 2;
     }
 
@@ -313,7 +314,11 @@ public class FogOfWarProcessor : MonoBehaviour
     public void Cancel()
     {
         if (UpdateCacheThread != null && UpdateCacheThread.IsAlive)
+        {
             UpdateCacheThread.Abort();
+            UpdateCacheThread.Join();
+        }
+        locked = false;
         // Pixels already uploaded in phase 2 get applied so the texture keeps matching the cache.
         if (phase == 2)
             ApplyTexture();
