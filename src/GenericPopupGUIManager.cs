@@ -49,6 +49,7 @@ public class GenericPopupGUIManager : GUIManager
 	{
 		currentPopup = popup;
 		popupCaller = caller;
+		hide = false;
 
 		if(simEventManager != null)
 		{
