@@ -164,7 +164,7 @@ public class HarborBackgroundController : MonoBehaviour
 			{
 				ActiveItem = HarborItem.Shipwright;
 			}
-			else if(hit == null)
+			else
 			{
 				ActiveItem = HarborItem.Background;
 			}
