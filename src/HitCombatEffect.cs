@@ -19,12 +19,12 @@ public class HitCombatEffect : CombatEffect
 
     public override Vector2[] GetFutureBox(float time) 
     {
-        // The movement is spread over the rest of the turn (until 1), not over EndTime, so this
-        // future box trails the actual motion.
-        float t = (time - StartTime) / (1f - StartTime);
+        // The movement follows the same eased curve as OnUpdate and finishes by EndTime.
+        float t = Mathf.Clamp01((time - StartTime) / (EndTime - StartTime));
+        float curveT = Singleton<CombatConfig>.Instance.AccelOnStart.Evaluate(t);
 
-        Vector2 pos = Vector2.Lerp(StartPosition, EndPosition, t);
-        Vector2 dir = Utils.SlerpDirections(StartDirection, EndDirection, t);
+        Vector2 pos = Vector2.Lerp(StartPosition, EndPosition, curveT);
+        Vector2 dir = Utils.SlerpDirections(StartDirection, EndDirection, curveT);
 
         return entity.gameObject.GetTransformedCollider(pos, dir);
     }
