@@ -260,9 +260,14 @@ public class JournalGUIManager : GUIManager
         {
             return false;
         }
+        // A quest out of view is first scrolled into the category's slots.
+        if (IndexInCategory < categoryGUIParams.CurrentScrollOffset || IndexInCategory >= categoryGUIParams.CurrentScrollOffset + categoryGUIParams.Spaces)
+        {
+            categoryGUIParams.CurrentScrollOffset = Utils.ClampScrollOffset(IndexInCategory, questsOfCategory.Count, categoryGUIParams.Spaces);
+        }
         // This is the inverse of the slot-to-quest mapping in GetQuestFromGUIIndex, so both must
         // use the same scroll offset.
-        SelectedQuestIndex = GetCategoryStartGUIIndex(questCategory) + categoryGUIParams.CurrentScrollOffset + IndexInCategory;
+        SelectedQuestIndex = GetCategoryStartGUIIndex(questCategory) - categoryGUIParams.CurrentScrollOffset + IndexInCategory;
         quest.ReadStatus = QuestsSpecsDB.QuestReadType.Read;
         popupOpen = true;
         return true;
@@ -697,14 +702,18 @@ public class JournalGUIManager : GUIManager
         // The selection only moves when the clamp left the requested offset unchanged, meaning the
         // list really scrolled. The selected slot shifts the opposite way so the same quest stays
         // highlighted while the rows move under it.
-        if (scrollOffset == categoryGUIParams.CurrentScrollOffset)
+        int starIndex = GetCategoryStartGUIIndex(categoryGUIParams.Category);
+        if (scrollOffset == categoryGUIParams.CurrentScrollOffset && SelectedQuestIndex >= starIndex && SelectedQuestIndex < starIndex + categoryGUIParams.Spaces)
         {
-            int starIndex = GetCategoryStartGUIIndex(categoryGUIParams.Category);
             int olderIndex = SelectedQuestIndex;
             SelectedQuestIndex -= offsetChange;
-            // The selection is kept inside this category's slots, and if the shifted slot holds no
-            // quest the previous selection is restored below.
-            SelectedQuestIndex = Mathf.Clamp(SelectedQuestIndex, starIndex, starIndex + categoryGUIParams.Spaces - 1);
+            // A selection shifted outside this category's slots is cleared, and if the shifted slot
+            // holds no quest the previous selection is restored below.
+            if (SelectedQuestIndex != Mathf.Clamp(SelectedQuestIndex, starIndex, starIndex + categoryGUIParams.Spaces - 1))
+            {
+                SelectedQuestIndex = -1;
+                olderIndex = -1;
+            }
             Quest curQuest = GetSelectedQuest();
             if (curQuest == null)
             {
