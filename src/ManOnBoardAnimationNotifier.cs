@@ -20,11 +20,11 @@ public class ManOnBoardAnimationNotifier : MonoBehaviour
         float angle = Vector2.Angle(entity.Direction, dir);
         float angleCCW = entity.Direction.AngleCCW(dir);
 
-        // Beyond the max angle, the turn is replaced by the unsigned angle, with its sign taken
+        // Beyond the max angle, the turn is replaced by the max angle, with its sign taken
         // from whether the CCW angle exceeds 180.
         if (angle > HarpoonerThrowMaxAngle)
         {
-            angleCCW = angleCCW > 180 ? 360 - angle : angle;
+            angleCCW = angleCCW > 180 ? 360 - HarpoonerThrowMaxAngle : HarpoonerThrowMaxAngle;
         }
 
         entity.gameObject.transform.localEulerAngles = new Vector3(0, 0, -angleCCW);
