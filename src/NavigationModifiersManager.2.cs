@@ -288,8 +288,9 @@ public class NavigationModifiersManager : MonoBehaviour {
                         DestroyModifierObject(mod.ID);
                         // The slot is set to null rather than removed so the loop index keeps
                         // pointing at the right entries; the matching WeatherModifier entry is
-                        // left in weatherModifiers.
+                        // removed from weatherModifiers.
                         gameDB.Modifiers.Modifiers[i] = null;
+                        weatherModifiers.RemoveAll(w => w.Modifier == mod);
                         continue;
                     }
                 }
@@ -310,6 +311,7 @@ public class NavigationModifiersManager : MonoBehaviour {
                     stats.AddModifierStat(ModifierEventStat.ModifierEventType.Disappear, gameDB.Modifiers.Modifiers[i]);
                     DestroyModifierObject(mod.ID);
                     gameDB.Modifiers.Modifiers[i] = null;
+                    weatherModifiers.Remove(curMod);
                 }
             }
         }
