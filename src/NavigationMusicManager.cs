@@ -372,6 +372,11 @@ public class NavigationMusicManager : MonoBehaviour
             return;
         }
 
+        if (curShanty != null) {
+            curShanty.AudioSources.ForEach(a => a.Stop());
+            curShanty.BackgroundAudioSources.ForEach(a => a.Stop());
+        }
+
         //Stop the currently playing music
         var currentlyPlaying = MusicItems.Where(i => i.MusicType == curMusicType).ToList();
         currentlyPlaying.ForEach(i => i.AudioSources.ForEach(a => a.Stop()));
