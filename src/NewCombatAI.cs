@@ -149,7 +149,7 @@ public class NewCombatAI : MonoBehaviour {
 		ForcedAITarget forcedTarget = Manager.ForcedAiTargets.FirstOrDefault (f => f.Command == command.CommandType);
 		if (forcedTarget != null) {
 			out_Targets = Manager.Actors.Where (a => a.IDRef == forcedTarget.ActorIDRef && a.Side == NewCombatManager.CombatSide.Player).Select(a => a.ID).ToList();
-			AdjustTargets (command, out_Targets);
+			out_Targets = AdjustTargets (command, out_Targets);
 
 			if (out_Targets.Count > 0) {return out_Targets;}
 		}
