@@ -141,13 +141,17 @@ public class NewCombatAnimationController : MonoBehaviour {
             }
         }
         foreach(ConditionFeedbackSpec spec in ConditionFeedbackSpecs) {
-            // Unlike the GUITypes loops, the OnHover and OnClick entries are incremented with no
-            // comparison against TypeAddedRemoved.
+            // As in the GUITypes loops, the OnHover and OnClick entries at or after
+            // TypeAddedRemoved are incremented.
             for(int i = 0; i < spec.OnHover.Length; i++) {
-                spec.OnHover[i]++;
+                if (spec.OnHover[i] >= TypeAddedRemoved) {
+                    spec.OnHover[i]++;
+                }
             }
             for(int i = 0; i < spec.OnClick.Length; i++) {
-                spec.OnClick[i]++;
+                if (spec.OnClick[i] >= TypeAddedRemoved) {
+                    spec.OnClick[i]++;
+                }
             }
             foreach(AnimationBehaviourSpec behav in spec.Behaviours) {
                 if (behav.GUITypes.Count > 0) {
@@ -161,10 +165,14 @@ public class NewCombatAnimationController : MonoBehaviour {
         }
         foreach(AbilityFeedbackSpec spec in AbilityFeedbackSpecs) {
             for(int i = 0; i < spec.OnHover.Length; i++) {
-                spec.OnHover[i]++;
+                if (spec.OnHover[i] >= TypeAddedRemoved) {
+                    spec.OnHover[i]++;
+                }
             }
             for(int i = 0; i < spec.OnClick.Length; i++) {
-                spec.OnClick[i]++;
+                if (spec.OnClick[i] >= TypeAddedRemoved) {
+                    spec.OnClick[i]++;
+                }
             }
             foreach(AnimationBehaviourSpec behav in spec.Behaviours) {
                 if (behav.GUITypes.Count > 0) {
@@ -563,7 +571,8 @@ public class NewCombatAnimationController : MonoBehaviour {
         }
 
         //check ability GUI, if involved
-        var notStatusEffect = in_Effect.Source != NewCombatEffectSpec.EffectSource.Status;
+        // Hover feedback is not bound to an effect, so ability feedback is never suppressed here.
+        var notStatusEffect = true;
         if (notStatusEffect) {
             foreach (var abilitySpec in AbilityFeedbackSpecs.Where(s => s.OnHover.Contains((Combat2GUIManager.CombatGUIType)comp.GetGuiID()))) {
                 // Only one actor per ability is animated. Statuses, below, animate every actor
@@ -626,7 +635,8 @@ public class NewCombatAnimationController : MonoBehaviour {
         }
 
         //check ability GUI, if involved
-        var notStatusEffect = in_Effect.Source != NewCombatEffectSpec.EffectSource.Status;
+        // Click feedback is not bound to an effect, so ability feedback is never suppressed here.
+        var notStatusEffect = true;
         if (notStatusEffect) {
             foreach (var abilitySpec in AbilityFeedbackSpecs.Where(s => s.OnClick.Contains((Combat2GUIManager.CombatGUIType)comp.GetGuiID()))) {
                 in_ActorAbilityStatus = Manager.GetActorWithAbility(abilitySpec.Ability);
@@ -835,10 +845,11 @@ public class NewCombatAnimationController : MonoBehaviour {
     }
 
     private IEnumerator StartAnimationOnComponentDelay(GUIComponent guiComp, float delay, NewCombatEffect effect) {
+        // Reads in_Behaviour when the coroutine starts, before the first yield, so the trigger
+        // name comes from the behaviour that started it.
+        var trigger = in_Behaviour.StringParams[0];
         yield return new WaitForSeconds(delay);
-        // Reads in_Behaviour when the delay ends, not when the coroutine starts. By then another
-        // behaviour may have replaced it, so the trigger name may come from a different spec.
-        AddAnimationInstance(guiComp, in_Behaviour.StringParams[0], effect);
+        AddAnimationInstance(guiComp, trigger, effect);
     }
 
     private void Callback_SetZOrderGroup() {
@@ -914,8 +925,7 @@ public class NewCombatAnimationController : MonoBehaviour {
 
     private void EffectSpecialCase_TargetHasStatus() {
         var status = (NewCombatStatusSpec.StatusType)in_SpecialCaseGraphic.SpecialCaseParam;
-        // Reads in_Effect, which holds the last effect that was resolved. It does not read
-        // in_Instance.Effect.
+        // Reads in_Effect, which GetAnimTriggerFromEffect sets to the effect being animated.
         out_SpecialCaseMet = in_Effect.IDTargets.Count(t => Manager.HasStatus(status, t)) > 0;
     }
 
@@ -936,6 +946,7 @@ public class NewCombatAnimationController : MonoBehaviour {
         if (nonDefaultGraphics.Length > 0) {
             foreach (var graphic in nonDefaultGraphics) {
                 in_SpecialCaseGraphic = graphic;
+                in_Effect = effect;
                 out_SpecialCaseMet = false;
                 GraphicEffectsSpecialCaseCallbacks[(int)graphic.SpecialCase]();
                 if (out_SpecialCaseMet) {
@@ -945,6 +956,9 @@ public class NewCombatAnimationController : MonoBehaviour {
         }
         var defaultGraphic = graphics.FirstOrDefault(g => g.SpecialCase == EffectSpecialGraphic.SpecialGraphicCase.Default);
         // If only special-case graphics matched and none passed, defaultGraphic is null here.
+        if (defaultGraphic == null) {
+            return string.Empty;
+        }
         return Utils.GetRandomArrayElement(defaultGraphic.Triggers);
     }
 
