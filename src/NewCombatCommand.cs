@@ -43,6 +43,7 @@ public class NewCombatCommand
         IDIssuer = issuer;
         IDRealIssuer = -1;
         IDTarget_OLD = target;
+        IDTargets = new List<int>();
         Parameters_OLD = new List<int>();
         Phase = NewCombatManager.CombatPhase.Unresolved;
         Revealed = true;
@@ -57,6 +58,7 @@ public class NewCombatCommand
         IDIssuer = issuer;
         IDRealIssuer = -1;
         IDTarget_OLD = target;
+        IDTargets = new List<int>();
         Parameters_OLD = new List<int>();
         Phase = NewCombatManager.CombatPhase.Unresolved;
         Revealed = true;
