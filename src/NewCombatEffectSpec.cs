@@ -376,12 +376,14 @@ public class NewCombatEffectSpec {
         newCombatEffect.Parameters.Add((int)randomListElement.Ability);
         out_Effects.Add(newCombatEffect);
       }
-      // The follow-up copies in_Effect unchanged, so it keeps every original target and parameter.
+      // The follow-up copies in_Effect, keeping every parameter but only the current target.
       // It runs CheckDealDamage again, with the redirect and dodge checks, once per loop
       // iteration.
       NewCombatEffect newCombatEffect2 = new NewCombatEffect(in_Effect){
         Effect2 = EffectType2.CheckDealDamage
       };
+      newCombatEffect2.IDTargets.Clear();
+      newCombatEffect2.IDTargets.Add(curTargetID);
       out_Effects.Add(newCombatEffect2);
     }
   }
@@ -803,8 +805,9 @@ public class NewCombatEffectSpec {
   public void Effect_RemoveCommand() {
     foreach (int curTargetID in in_Effect.IDTargets) {
       NewCombatCommand newCombatCommand = Manager.Commands.First((NewCombatCommand c) => c.ID == curTargetID);
-      // Removal does not delete the command; it only sets its phase back to Inactive.
-      newCombatCommand.Phase = NewCombatManager.CombatPhase.Inactive;
+      // Removal takes the command out of play: a Resolved command takes no targets and never
+      // resolves, and it stays in the list so that the history can still name it.
+      newCombatCommand.Phase = NewCombatManager.CombatPhase.Resolved;
     }
   }
 
