@@ -255,8 +255,8 @@ public class NewCombatGUIHighlightManager : MonoBehaviour
 		// Get usable command effects.
 		List<NewCombatEffect> commandEffects = activeEffects.Where(e => e.Effect2 == NewCombatEffectSpec.EffectType2.AddCommand).ToList();
 
-		// Check if the current actor has a command active and thus playing it.
-		this.out_Condition = (commandEffects.Count(e => e.IDIssuer == actor.ID) > 0);
+		// Check if the current actor has no command active and thus is not playing one.
+		this.out_Condition = (commandEffects.Count(e => e.IDIssuer == actor.ID) == 0);
 	}
 
 	// Explicit end turn button has to be clicked, so disable clicking outside.
