@@ -899,7 +899,7 @@ public class NewCombatManager : MonoBehaviour
 	public List<int> GetTargetsForCommand(NewCombatCommand command, int target)
 	{
 		NewCombatCommandSpec newCombatCommandSpec = this.Specs.CommandSpecs.First((NewCombatCommandSpec c) => c.Command == command.CommandType);
-		NewCombatActor newCombatActor = this.Actors.First((NewCombatActor a) => a.ID == command.IDIssuer);
+		NewCombatActor newCombatActor = this.Actors.First((NewCombatActor a) => a.ID == target);
 		if (NewCombatTargetSpec.IsCommandTarget(newCombatCommandSpec.Target))
 		{
 			List<int> possibleTargettableActors = (from a in this.GetAdjustedCommandTargets(command, newCombatCommandSpec.Target, newCombatActor, false)
