@@ -21,8 +21,11 @@ public class NewCombatModifierManager : MonoBehaviour
 
     public void ClearModifiers()
     {
-        // AllModifiers is null until GetAllModifiers has run once, so calling this first throws.
-        AllModifiers.Clear();
+        // AllModifiers is null until GetAllModifiers has run once.
+        if (AllModifiers != null)
+        {
+            AllModifiers.Clear();
+        }
         CacheValid = false;
     }
     
