@@ -710,11 +710,12 @@ public class NewCombatTargetSpec
     public void PossibleTargets_Command_Sibling()
     {
         NewCombatActor issuer = Manager.Actors.FirstOrDefault(a => a.ID == in_Command.IDIssuer);
-        // When parents are included and a parent exists, only the parent is offered and the
-        // siblings are skipped, because of the else branch.
+        // When parents are included and a parent exists, the parent is offered along with the
+        // siblings.
         if (in_IncludeParents && issuer.IDParentActor != -1)
         {
             out_Actors.Add(Manager.Actors.First(a => a.ID == issuer.IDParentActor));
+            out_Actors.AddRange(CombatUtils.GetActorAndSiblings(issuer).Where(a => a != issuer));
         }
         else
         {
