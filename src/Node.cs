@@ -30,9 +30,8 @@ public class Node
 
 	public override int GetHashCode ()
 	{
-		// Equals compares tiles, but this hash is per instance. Equal nodes can hash differently,
-		// so hash-based sets and dictionaries may treat them as different keys.
-		return base.GetHashCode ();
+		// Hashes the tile, matching Equals, so equal nodes share a hash code.
+		return ReferenceEquals(tile, null) ? 0 : tile.GetHashCode ();
 	}
 
 	public Vector2 GetTopLeft()
