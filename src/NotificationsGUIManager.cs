@@ -106,7 +106,7 @@ public class NotificationsGUIManager : GUIManager
         // are the window.
         int stringsAbove = currentIndex - MaxTooltipRows + 2;
         // On the last entry no "..." follows, so the window shifts down one less.
-        if (currentIndex == activeNotifications.Count - 1)
+        if (currentIndex == actualStrings.Count - 1)
             stringsAbove -= 1;
 
         int firstStringIndex = Mathf.Max(0, stringsAbove);
@@ -271,9 +271,9 @@ public class NotificationsGUIManager : GUIManager
         // exists the cursor stays put and wraps to 0 below.
         if (currentIndex == -1 || currentIndex == strings.Count)
         {
-            for (int i = 0; i < activeNotifications.Count; i++)
+            for (int i = 0; i < strings.Count; i++)
             {
-                if (activeNotifications[i].Status == ActiveNotification.StatusType.New)
+                if (strings[i].Notifications.Any(n => n.Status == ActiveNotification.StatusType.New))
                 {
                     currentIndex = i;
                     break;
