@@ -27,9 +27,8 @@ public class OverboardCombatEffect : CombatEffect
     {
         // Rescales the rest of the turn to 0..1: hit at 0.5, time 0.75 gives t = 0.5.
         float t = (time - StartTime) / (1.0f - StartTime);
-        // Predicts from the turn's start position, while OnUpdate moves from the position at the
-        // hit.
-        Vector2 position = Vector3.Lerp((Vector3)entity.StartTurnPosition, EndPosition, t);
+        // Predicts from the position at the hit, matching OnUpdate.
+        Vector2 position = Vector3.Lerp(StartPosition, EndPosition, t);
         return entity.gameObject.GetTransformedCollider(position, entity.StartTurnDirection);
     }
 
