@@ -342,9 +342,9 @@ public class PathfindingMap : IPathfinding
             int j = i + 1;
 
             bool existsObstacle = false;
-            // The last path node is never tested, so it is always kept. Because j stops before
-            // path.Length - 1, the lastPt branch never runs.
-            for (; (j < path.Length - 1); j++) {
+            // The last path node is never removed; at j == path.Length - 1 the cast is made
+            // towards lastPt instead of that node.
+            for (; (j < path.Length); j++) {
                 Vector2 nextPos = j == path.Length - 1 ? lastPt : (Vector2)path[j].node.tile.transform.position;
                 
                 // Build vec and perpVec for the 3 rays we wil cast
@@ -358,8 +358,10 @@ public class PathfindingMap : IPathfinding
 
                 // raycasts
                 if (!Physics2D.Raycast(casterPos, offsetDir, distance, ObstacleLayer.value) && !Physics2D.Raycast(offsetLeft, offsetDir, distance, ObstacleLayer.value) && !Physics2D.Raycast(offsetRight, offsetDir, distance, ObstacleLayer.value)) {
-                    len--;
-                    pathRemove[j] = true;
+                    if (j - 1 > i) {
+                        len--;
+                        pathRemove[j - 1] = true;
+                    }
                 } else {
                     existsObstacle = true;
                 }
@@ -368,9 +370,9 @@ public class PathfindingMap : IPathfinding
                     break;
                 }
             }
-            // The next cast starts from the node that blocked, or from the last one checked, so
-            // every removed run sits between two kept nodes.
-            i = j;
+            // The next cast starts from the last visible node, or from the blocking node when it
+            // is adjacent, so every removed run sits between two kept nodes.
+            i = (existsObstacle && j - 1 > i) ? j - 1 : j;
         }
 
         // generate path to return
