@@ -287,7 +287,8 @@ public class PostCombatGUIManager : GUIManager
 		int cargoSpace = Singleton<DBUtils>.Instance.GetShipCargoSpace();
 		
 		return GetSessionCargo() < cargoSpace &&
-			( foodBarrelsGot < foodWhale  ||
+			( blubberBarrelsGot < blubberWhale ||
+			 foodBarrelsGot < foodWhale  ||
 			 grogBarrelsGot < grogWhale  ||
 			 waterBarrelsGot < waterWhale ||
 			 woodBarrelsGot < woodWhale  ||
