@@ -77,7 +77,8 @@ public class QuestHandler : MonoBehaviour
     /// </summary>
     void ChangeQuestStatuses()
     {
-        foreach (QuestStatusChange change in StatusChanges)
+        int statusCount = StatusChanges.Count;
+        foreach (QuestStatusChange change in StatusChanges.GetRange(0, statusCount))
         {
             // Both lookups run before the status is assigned, so oldState is the handler for the
             // quest's current status and step.
@@ -112,9 +113,9 @@ public class QuestHandler : MonoBehaviour
             eventManager.Fire(SimulationEventManager.SimulationEvent.QuestChanged);
         }
 
-        // Cleared after the loop, so queuing from inside the OnStateStart calls above would change
-        // the list while it is being iterated.
-        StatusChanges.Clear();
+        // Only the changes processed above are removed; any queued from inside the OnStateStart
+        // calls stay for the next LateUpdate.
+        StatusChanges.RemoveRange(0, statusCount);
     }
 
     /// <summary>
@@ -123,7 +124,8 @@ public class QuestHandler : MonoBehaviour
     /// </summary>
     void ChangeQuestSteps()
     {
-        foreach (QuestStepChange change in StepChanges)
+        int stepCount = StepChanges.Count;
+        foreach (QuestStepChange change in StepChanges.GetRange(0, stepCount))
         {
             QuestStateHandler oldState = StateHandlers.First(h => h.Status == change.Quest.Status && h.Step == change.Quest.Step);
             // The status is unchanged here, so only handlers of the current status are matched.
@@ -146,7 +148,7 @@ public class QuestHandler : MonoBehaviour
             eventManager.Fire(SimulationEventManager.SimulationEvent.QuestChanged);
         }
 
-        StepChanges.Clear();
+        StepChanges.RemoveRange(0, stepCount);
     }
 
     /// <summary>
