@@ -153,9 +153,11 @@ public partial class DBUtils : Singleton<DBUtils>
 		ShipwreckOnModifier newShipwreck = new ShipwreckOnModifier();
 		newShipwreck.ID = Utils.GetFirstAvailableInt(gameDB.Modifiers.Shipwrecks.Shipwrecks.Select(s => s.ID).ToArray());
 		newShipwreck.Name = GetAvailableShipName();
-		// The destination is always a city other than the start city, so at least two harbor
-		// cities must exist.
+		// The destination is always a city other than the start city; with no other harbor city
+		// no shipwreck is made.
 		List<CityDB.CityID> destAvailableCities = gameDB.CityHarbors.Cities.Slinq().Where(c => c.City != startCity).Select(c => c.City).ToList();
+		if (destAvailableCities.Count == 0)
+			return null;
 		newShipwreck.Destination = Utils.GetRandomListElement(destAvailableCities);
 		
 		// No map modifier is linked yet; a shipwreck modifier is created separately.

@@ -122,6 +122,8 @@ public class QuestMinorCreation : MonoBehaviour
 		// Any harbor except the home town can be the destination. With only one harbor this list
 		// is empty.
 		List<CityDB.CityID> possibleDestinations = gameDB.CityHarbors.Cities.Where((c) => {return c.City != in_City;}).Select((c) => {return c.City;}).ToList();
+		if (possibleDestinations.Count == 0)
+			return;
 		delivery.Destination = possibleDestinations.GetRandomListElement();
 
 		CityDB startCity = gameStaticDB.Cities.First((c) => {return c.City == in_City;});
