@@ -144,7 +144,7 @@ public class ShipFogOfWarTest : MonoBehaviour {
 		int minX = offsetX - Mathf.RoundToInt(maskWidth * 0.5f); //x min of the rectangle in the explored texture
 		int minY = offsetY - Mathf.RoundToInt(maskHeight * 0.5f); //y min of the rectangle in the explored texture
 
-		// Negative when the rectangle starts past the texture's low edge; subtracting it below
+		// Negative when the rectangle starts past the texture's low edge; adding it below
 		// shortens the size by that overhang.
 		int minorgigenX = Mathf.Min(0, minX);
 		int minorgigenY = Mathf.Min(0, minY);
@@ -155,10 +155,10 @@ public class ShipFogOfWarTest : MonoBehaviour {
 
 		baseCoords = new int[]{minOriginX, minOriginY};
 
-		int x = Mathf.Max(0, minX - maskWidth - 4096);
-		int y = Mathf.Max(0, minY - maskHeight - 2048);
+		int x = Mathf.Max(0, minX + maskWidth - 4096);
+		int y = Mathf.Max(0, minY + maskHeight - 2048);
 
-		size = new int[]{maskWidth - minorgigenX - x, maskHeight - minorgigenY - y};
+		size = new int[]{maskWidth + minorgigenX - x, maskHeight + minorgigenY - y};
     }
 
 	private void UpdateExploredAreaTexture(){
@@ -183,7 +183,7 @@ public class ShipFogOfWarTest : MonoBehaviour {
 
 		for(int i=0; i<exploredSubTex.Length; i++){
 			int x = coords[0] + i % size[0];
-			int y = coords[1] + i / size[1];
+			int y = coords[1] + i / size[0];
 			int index = x + y * 4096;
 			// Max keeps each texel's highest alpha, so revealed areas stay revealed; the cache is
 			// updated too so later calls build on it.
@@ -216,9 +216,9 @@ public class ShipFogOfWarTest : MonoBehaviour {
 
 		GetCoordsForMask(transform.position, out coords, out size);
 
-		for(int i=0; i<CacheMask32.Length; i++){
+		for(int i=0; i<size[0] * size[1]; i++){
 			int x = coords[0] + i % size[0];
-			int y = coords[1] + i / size[1];
+			int y = coords[1] + i / size[0];
 			int index = x + y * 4096;
 			CacheExplored32[index].a |= CacheMask32[i].a;
 		}
@@ -239,7 +239,7 @@ public class ShipFogOfWarTest : MonoBehaviour {
 
 		for(int i=0; i<CacheMaskRaw.Length; i++){
 			int x = coords[0] + i % size[0];
-			int y = coords[1] + i / size[1];
+			int y = coords[1] + i / size[0];
 			int index = x + y * 4096;
 			CacheExploredRaw[index] |= CacheMaskRaw[i];
 		}
@@ -256,7 +256,7 @@ public class ShipFogOfWarTest : MonoBehaviour {
 
 		for(int i=0; i<exploredSubTex.Length; i++){
 			int x = coords[0] + i % size[0];
-			int y = coords[1] + i / size[1];
+			int y = coords[1] + i / size[0];
 			int index = x + y * 4096;
 			exploredSubTex[i].a = Mathf.Max(CacheMask[i].a, CacheExplored[index].a);
 			CacheExplored[index].a = exploredSubTex[i].a;
@@ -276,7 +276,7 @@ public class ShipFogOfWarTest : MonoBehaviour {
 
 		for(int i=0; i<exploredSubTex.Length; i++){
 			int x = coords[0] + i % size[0];
-			int y = coords[1] + i / size[1];
+			int y = coords[1] + i / size[0];
 			int index = x + y * 4096;
 			exploredSubTex[i].a = Mathf.Max(CacheMask[i].a, CacheExplored[index].a);
 			CacheExplored[index].a = exploredSubTex[i].a;
