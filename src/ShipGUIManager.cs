@@ -411,7 +411,7 @@ public class ShipGUIManager : GUIManager
 		}
 
 		CrewRoomAssignment assignment = gameDB.Ship.GetAssignmentFromCrewIndex(id);
-		ShipSlotGUIComponent slotGui = GetSlotFromAssignment(assignment);
+		ShipSlotGUIComponent slotGui = assignment != null ? GetSlotFromAssignment(assignment) : null;
 
 		SlotHighlight = slotGui;
 		SetComponentsDirty((int)ShipGUIType.Compartment);
@@ -435,7 +435,7 @@ public class ShipGUIManager : GUIManager
 		}
 
 		CrewRoomAssignment assignment = gameDB.Ship.GetAssignmentFromCrewIndex(id);
-		ShipSlotGUIComponent slotGui = GetSlotFromAssignment(assignment);
+		ShipSlotGUIComponent slotGui = assignment != null ? GetSlotFromAssignment(assignment) : null;
 
 		SlotClicked = slotGui;
 
