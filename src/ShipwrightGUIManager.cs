@@ -1656,10 +1656,11 @@ public class ShipwrightGUIManager : GUIManager {
             c.City == gameDB.CurrentCity
         );
 
-        // Moves the button under the anchor of the current city's level each refresh. This uses
-        // the city level even when ForceShipwrightLevel is set, and throws if no GUI object has
+        // Moves the button under the anchor of the shown level each refresh: the forced level
+        // when ForceShipwrightLevel is set, otherwise the city level. Throws if no GUI object has
         // that level.
-        guiComp.transform.parent = GUIObjects.First(o => o.Level == currentCitySpec.ShipwrightLevel).OKCancelAnchor.transform;
+        int shownLevel = ForceShipwrightLevel != -1 ? ForceShipwrightLevel : currentCitySpec.ShipwrightLevel;
+        guiComp.transform.parent = GUIObjects.First(o => o.Level == shownLevel).OKCancelAnchor.transform;
 		guiComp.transform.localPosition = Vector3.zero;
 
         if (CantClose) { 
@@ -1688,7 +1689,8 @@ public class ShipwrightGUIManager : GUIManager {
             c.City == gameDB.CurrentCity
         );
 
-        guiComp.transform.parent = GUIObjects.First(o => o.Level == currentCitySpec.ShipwrightLevel).OKCancelAnchor.transform;
+        int shownLevel = ForceShipwrightLevel != -1 ? ForceShipwrightLevel : currentCitySpec.ShipwrightLevel;
+        guiComp.transform.parent = GUIObjects.First(o => o.Level == shownLevel).OKCancelAnchor.transform;
 		guiComp.transform.localPosition = Vector3.zero;
 
         if (CantClose) { 
@@ -3203,10 +3205,10 @@ public class ShipwrightGUIManager : GUIManager {
             var availableShipSpec = gameStaticDB.Ships.GetShipType(availableShip.Ship);
 
             if (guiComp.UIIndex < availableShipSpec.Prerequisites.Length) {
-                // Jumps to the compartment for the prerequisite but does not refresh
-                // SelectedUpgradeRequirements, so the slots keep the previous upgrade's list until
-                // another refresh.
+                // Jumps to the compartment for the prerequisite and refreshes
+                // SelectedUpgradeRequirements for it.
                 SelectedUpgradeIndex = (int)availableShipSpec.Prerequisites[guiComp.UIIndex].Upgrade;
+                SelectedUpgradeRequirements = GetMissingRequirementsForUpgrade((ShipsDB.ShipUpgradeType)SelectedUpgradeIndex);
 
                 SetAllComponentsDirty();
 
