@@ -297,9 +297,9 @@ public class SkillsGUIManager : GUIManager
 			SkillLevelInfo levelInfo = gameStaticDB.Skills.GetSkillLevel(unlockedSkills[skillIndex]);
 			SkillInfo skillInfo = gameStaticDB.Skills.GetSkill(levelInfo.Skill);
 			CurrentWorkingSkillIndex = (int)skillInfo.Class;
-			// Only the level within the branch is kept. For example, UI index 7 (branch 2, level
-			// 1) becomes 1.
-			CurrentSkillIndex = GetUIIndexFromSkill(unlockedSkills[skillIndex]) % 3;
+			// GetUIIndexFromSkill keeps only the level in ShowBranch, so other views keep the
+			// flat index. For example, UI index 7 (branch 2, level 1) stays 7.
+			CurrentSkillIndex = GetUIIndexFromSkill(unlockedSkills[skillIndex]);
 		}
 		SetAllComponentsDirty();
 	}
@@ -651,7 +651,14 @@ public class SkillsGUIManager : GUIManager
 		}
 		else
 		{
-			SkillsDB.SkillLevelType skill = GetSkillFromUIIndex(guiComp.UIIndex).SkillLevel;
+			SkillLevelInfo levelInfo = GetSkillFromUIIndex(guiComp.UIIndex);
+			if(levelInfo == null)
+			{
+				guiComp.Change(null);
+				guiComp.SetTooltipText(string.Empty);
+				return;
+			}
+			SkillsDB.SkillLevelType skill = levelInfo.SkillLevel;
 			
 			Sprite icon = null;
 
@@ -687,7 +694,7 @@ public class SkillsGUIManager : GUIManager
 			string tooltip = string.Empty;
 			// Activation is checked before unlocking, so an unlocked skill that can also be
 			// assigned shows the assign icon.
-			if(Singleton<DBUtils>.Instance.CanSkillBeActivated(PersonIndex, skillToCheck, Singleton<NavigationGUICoordinator>.Instance.CaptainGUI2.SkillSelected))
+			if(skillToCheck != null && Singleton<DBUtils>.Instance.CanSkillBeActivated(PersonIndex, skillToCheck, Singleton<NavigationGUICoordinator>.Instance.CaptainGUI2.SkillSelected))
 			{
 					icon = SubSkillRightIconHighlight == guiComp.UIIndex ? 
 						Singleton<SkillsGUISingleton>.Instance.AssignableActiveSubSkillIcon : 
@@ -695,7 +702,7 @@ public class SkillsGUIManager : GUIManager
 	
 					tooltip += GetTooltip(tp_CAPTAINSKILL_05);
 			}
-			else if(Singleton<DBUtils>.Instance.CanSkillBeUnlocked(PersonIndex, skillToCheck))
+			else if(skillToCheck != null && Singleton<DBUtils>.Instance.CanSkillBeUnlocked(PersonIndex, skillToCheck))
 			{
 					icon = SubSkillRightIconHighlight == guiComp.UIIndex ? 
 						Singleton<SkillsGUISingleton>.Instance.UnlockableActiveSubSkillIcon : 
