@@ -26,9 +26,10 @@ public class ThrowHarpoonCombatEffect : CombatEffect {
 
 	public override void OnAdd() {
 		harpoonController = entity.GetComponent<HarpoonController>();
-		// The rope flag is read from the current command each time, so create, throw and destroy
-		// agree on whether a rope is used.
-		harpoonController.CreateHarpoon(Harpooner, entity.CurrentCommand.GetCommand() == CombatManager.Command.HarpoonWithRope);
+		// The rope flag is read from the current command and also kept for a removal with no
+		// current command, so create, throw and destroy agree on whether a rope is used.
+		UsesRope = entity.CurrentCommand.GetCommand() == CombatManager.Command.HarpoonWithRope;
+		harpoonController.CreateHarpoon(Harpooner, UsesRope);
 	}
 	public override void OnRemove() {
 
@@ -43,6 +44,7 @@ public class ThrowHarpoonCombatEffect : CombatEffect {
 	private float StartTime;
 	private float EndTime;
 	private bool Miss;
+	private bool UsesRope;
 
 	public void OnHarpoonThrow() {
 		HarpoonCombatCommand command = (HarpoonCombatCommand)entity.CurrentCommand;
@@ -58,7 +60,7 @@ public class ThrowHarpoonCombatEffect : CombatEffect {
 			HarpoonThrown = true;
 		}
 		else {
-			harpoonController.HarpoonDestroy(entity.CurrentCommand.GetCommand() == CombatManager.Command.HarpoonWithRope);
+			harpoonController.HarpoonDestroy(UsesRope);
 		}
 	}
 
