@@ -236,7 +236,7 @@ public class TooltipManager : MonoBehaviour
             {
                 //remake tooltip if text has changed
                 TooltipComponent tooltipComponent = Target.GetComponent<TooltipComponent>();
-                if (ActiveTooltip != null && tooltipComponent != null)
+                if (ActiveTooltip != null && tooltipComponent != null && Target.GetComponent<TooltipCityComponent>() == null && Target.GetComponent<TooltipCrewComponent>() == null)
                 {
                     TooltipObject tooltipObject = ActiveTooltip.GetComponent<TooltipObject>();
                     // Shown text holds inserted line breaks, so it is unwrapped before comparing
