@@ -218,7 +218,9 @@ public class TooltipObject : MonoBehaviour
             bottomLeft.y -= image.bounds.extents.y;
         }
 
-        topRight = bottomLeft + image.bounds.size;
+        Vector3 scale = BackRenderer.transform.lossyScale;
+        bottomLeft = position + Vector3.Scale(bottomLeft - position, scale);
+        topRight = bottomLeft + Vector3.Scale(image.bounds.size, scale);
     }
 
     //-------------------------------------------------------------------------
