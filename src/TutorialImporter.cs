@@ -12,9 +12,8 @@ public class TutorialImporter : MonoBehaviour
     {
         var csv = File.ReadAllText(CsvFileName);
         var grid = csv.SplitCsvGrid();
-        // Starts at 1 to skip a header row, yet the exporter writes none, so the first item is
-        // never imported; the last row is skipped too.
-        for (int i = 1; i < grid.GetUpperBound(1); i++)
+        // Starts at 0 because the exporter writes no header row.
+        for (int i = 0; i < grid.GetUpperBound(1); i++)
         {
             var id = grid[0, i];
             // Goal-text columns are ignored on import.

@@ -13,7 +13,8 @@ public class TutorialPopupImporter : MonoBehaviour
     {
         var csv = File.ReadAllText(CsvFileName);
         var grid = csv.SplitCsvGrid();
-        for (int i = 1; i < grid.GetUpperBound(1); i++)
+        // Starts at 0 because the exporter writes no header row.
+        for (int i = 0; i < grid.GetUpperBound(1); i++)
         {
             // The type name must match an enum member exactly, or Enum.Parse throws.
             var popupType = (TutorialPopupManager.TutorialPopupType)Enum.Parse(typeof(TutorialPopupManager.TutorialPopupType), grid[0, i]);
