@@ -304,8 +304,8 @@ public class TutorialPopupManager : MonoBehaviour
             .Where(m => { var inf = Singleton<LevelManager>.Instance.gameStaticDB.Modifiers.GetModifierSpec(m.Type); return (inf.Class == ModifierClass.ModifierClassType.WeatherCondition) && m.Visible && m.FogOfWarVisible; })
             .ToList();
         List<NavigationModifierComponent> gameObjects = mods.Select(m => Singleton<DBUtils>.Instance.ModifiersManager.GetGameObjectFromModifier(m.ID).GetComponent<NavigationModifierComponent>()).ToList();
-        // The modifier object's own scale is reset to one, not the blink's scale.
-        gameObjects.ForEach(m => { m.Blink.SetActive(true); m.transform.localScale = Vector3.one; });
+        // The blink's scale is reset to one, not the modifier object's own scale.
+        gameObjects.ForEach(m => { m.Blink.SetActive(true); m.Blink.transform.localScale = Vector3.one; });
     }
 
     private void Map_3_OnClose()
