@@ -54,6 +54,11 @@ public class VisibilityGraphPathfindingInstance
     /// </summary>
     void PushNodeToOpen( int node, float priority )
     {
+        if( NodeInOpen[node] )
+        { // remove the existing entry before searching for the new position
+            Open.Remove(node);
+            NodeInOpen[node] = false;
+        }
         for( var i = Open.Count-1; i >= 0; i-- )
         {
             if( NodeInOpen[node] && Open[i] == node )
