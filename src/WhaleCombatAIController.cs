@@ -429,7 +429,7 @@ public class WhaleCombatAIController : MonoBehaviour
             return;
 
         // attack man overboard
-        if (entity.AttackTarget == null || entity.AttackTarget.GetEntityType() != CombatManager.Entity.ManOverBoard)
+        if (entity.AttackTarget == null || entity.AttackTarget.GetEntityType() != CombatManager.Entity.ManOverBoard || !entity.AttackTarget.IsAlive)
         {
             CombatEntity target1 = Manager.GetClosestEntity(CombatManager.Entity.ManOverBoard, entity.transform.position);
             if (target1 != null)
