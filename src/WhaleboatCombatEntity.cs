@@ -58,6 +58,8 @@ public class WhaleboatCombatEntity : CombatEntity
             sum += man.GetLevel(); 
         }
 
+		if (Men.Length == 0)
+			return 0;
 		// The float cast keeps the fraction before rounding: levels 3, 4 and 4 give 11 / 3 = 3.67,
 		// which rounds to 4.
 		return Mathf.RoundToInt((float)sum / Men.Count());
