@@ -1,170 +1,53 @@
+using UnityEngine;
 using System;
-using System.Collections.Generic;
 
-[Serializable]
-public class NewCombatEffectWithTarget
+[System.Serializable]
+public abstract class CombatEffect
 {
-    public NewCombatEffectSpec.EffectType2 Effect;
-    public NewCombatTargetSpec.CombatTarget Target;
-    public List<int> Parameters;
+	protected CombatEntity entity;
 
-    public NewCombatEffectWithTarget()
-    {
-    }
-}
+	public abstract CombatManager.Effect GetEffectType();
 
-[Serializable]
-public class NewCombatEffect
-{
-    public int ID;
+	public abstract string GetEffectName();
 
-    //effect
-    public NewCombatEffectSpec.EffectType Effect;
-    public NewCombatEffectSpec.EffectType2 Effect2;
+	public abstract float GetDistanceForDamageCalculation();
 
-    //issuer
-    public int IDIssuer;
+	public abstract void OnAdd();
 
-    //source
-    public int IDCommandStatus;
-    public NewCombatEffectSpec.EffectSource Source;
-    public int IDTarget_OLD;
+	public abstract void OnRemove();
 
-    public List<int> IDTargets;
-    public NewCombatManager.CombatPhase Phase;
-    public List<int> Parameters;
+	public abstract void OnStartSimulation ();
 
-    /// <summary>
-    /// Leaves IDIssuer, IDCommandStatus and IDTarget_OLD at 0, unlike the other constructors, which
-    /// set -1.
-    /// </summary>
-    public NewCombatEffect()
-    {
-        ID = -1;
-        Phase = NewCombatManager.CombatPhase.Unresolved;
-        Parameters = new List<int>();
-        IDTargets = new List<int>();
-    }
+	public abstract void OnUpdate(float time);
 
-    public NewCombatEffect(NewCombatEffectSpec.EffectType2 effectType)
-    {
-        ID = -1;
-        Effect2 = effectType;
-        IDIssuer = -1;
-        IDCommandStatus = -1;
-        IDTarget_OLD = -1;
-        IDTargets = new List<int>();
-        Source = NewCombatEffectSpec.EffectSource.Other;
-        Phase = NewCombatManager.CombatPhase.Unresolved;
-        Parameters = new List<int>();
-    }
+	public abstract void OnPostUpdate(float time);
 
-    public NewCombatEffect(NewCombatEffectSpec.EffectType2 effectType, NewCombatEffectSpec.EffectSource source)
-    {
-        ID = -1;
-        Effect2 = effectType;
-        IDIssuer = -1;
-        IDCommandStatus = -1;
-        IDTarget_OLD = -1;
-        IDTargets = new List<int>();
-        Source = source;
-        Phase = NewCombatManager.CombatPhase.Unresolved;
-        Parameters = new List<int>();
-    }
+	public abstract void OnEndSimulation ();
 
-    /// <summary>
-    /// The copy gets ID -1 and phase Unresolved rather than the source's values, and lists are
-    /// copied so changes stay local. Effect is not copied.
-    /// </summary>
-    public NewCombatEffect(NewCombatEffect other)
-    {
-        ID = -1;
-        Effect2 = other.Effect2;
-        IDIssuer = other.IDIssuer;
-        IDCommandStatus = other.IDCommandStatus;
-        Source = other.Source;
-        IDTarget_OLD = other.IDTarget_OLD;
-        IDTargets = new List<int>(other.IDTargets);
-        Phase = NewCombatManager.CombatPhase.Unresolved;
-        Parameters = new List<int>(other.Parameters);
-    }
+	public abstract Vector2 [] GetFutureBox(float time);
 
-    /// <summary>
-    /// Target from baseEffect is not used; IDTargets starts empty and parameters are copied.
-    /// </summary>
-    public NewCombatEffect(NewCombatEffectWithTarget baseEffect)
-    {
-        ID = -1;
-        Effect2 = baseEffect.Effect;
-        IDIssuer = -1;
-        IDCommandStatus = -1;
-        IDTarget_OLD = -1;
-        IDTargets = new List<int>();
-        Source = NewCombatEffectSpec.EffectSource.Other;
-        Phase = NewCombatManager.CombatPhase.Unresolved;
-        Parameters = new List<int>(baseEffect.Parameters);
-    }
+	public CombatEffect(CombatEntity en)
+		: base()
+	{
+		entity = en;
+	}
 
-    /// <summary>
-    /// Takes issuer, command ID and old target from the command but leaves IDTargets empty; only
-    /// the constructor below copies the command's targets.
-    /// </summary>
-    public NewCombatEffect(NewCombatCommand command, NewCombatEffectWithTarget baseEffect)
-    {
-        ID = -1;
-        Effect2 = baseEffect.Effect;
-        IDIssuer = command.IDIssuer;
-        IDCommandStatus = command.ID;
-        IDTarget_OLD = command.IDTarget_OLD;
-        IDTargets = new List<int>();
-        Source = NewCombatEffectSpec.EffectSource.Command;
-        Phase = NewCombatManager.CombatPhase.Unresolved;
-        Parameters = new List<int>(baseEffect.Parameters);
-    }
+	/// <summary>
+	/// Does nothing by default, so only effects that react to collisions need to override it.
+	/// </summary>
+	public virtual void OnHit(CombatEntity other, CollisionRule.MovementReactions Reaction)
+	{
 
-    //effects with target spec
-    public NewCombatEffect(NewCombatCommand command, NewCombatEffectSpec.EffectType2 effectType)
-    {
-        ID = -1;
-        Effect2 = effectType;
-        IDIssuer = command.IDIssuer;
-        IDCommandStatus = command.ID;
-        IDTarget_OLD = command.IDTarget_OLD;
-        IDTargets = new List<int>(command.IDTargets);
-        Source = NewCombatEffectSpec.EffectSource.Command;
-        Phase = NewCombatManager.CombatPhase.Unresolved;
-        Parameters = new List<int>();
-    }
+	}
 
-    /// <summary>
-    /// Targets and parameters are copied, so both must be non-null; IDTarget_OLD is always -1 here.
-    /// </summary>
-    public NewCombatEffect(
-        NewCombatEffectSpec.EffectType2 effect,
-        int issuer, List<int> targets,
-        int command, NewCombatEffectSpec.EffectSource source,
-        List<int> parameters
-    )
-    {
-        ID = -1;
-        Effect2 = effect;
-        IDIssuer = issuer;
-        IDCommandStatus = command;
-        Source = source;
-        IDTarget_OLD = -1;
-        IDTargets = new List<int>(targets);
-        Phase = NewCombatManager.CombatPhase.Unresolved;
-        Parameters = new List<int>(parameters);
-    }
+	/// <summary>
+	/// Records this effect in the shared combat log under the fighter passed to the constructor.
+	/// </summary>
+	public void NotifyLog()
+	{
+		Singleton<CombatLog>.Instance.AddEffect(entity, this);
+	}
 
-    /// <summary>
-    /// Only IDTarget_OLD takes part; IDTargets is left unchanged. Swapping twice restores the
-    /// original.
-    /// </summary>
-    public void SwapIssuerTarget()
-    {
-        int tmp = IDIssuer;
-        IDIssuer = IDTarget_OLD;
-        IDTarget_OLD = tmp;
-    }
+
+
 }
