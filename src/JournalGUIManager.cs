@@ -702,14 +702,14 @@ public class JournalGUIManager : GUIManager
         // The selection only moves when the clamp left the requested offset unchanged, meaning the
         // list really scrolled. The selected slot shifts the opposite way so the same quest stays
         // highlighted while the rows move under it.
-        int starIndex = GetCategoryStartGUIIndex(categoryGUIParams.Category);
-        if (scrollOffset == categoryGUIParams.CurrentScrollOffset && SelectedQuestIndex >= starIndex && SelectedQuestIndex < starIndex + categoryGUIParams.Spaces)
+        int startIndex = GetCategoryStartGUIIndex(categoryGUIParams.Category);
+        if (scrollOffset == categoryGUIParams.CurrentScrollOffset && SelectedQuestIndex >= startIndex && SelectedQuestIndex < startIndex + categoryGUIParams.Spaces)
         {
             int olderIndex = SelectedQuestIndex;
             SelectedQuestIndex -= offsetChange;
             // A selection shifted outside this category's slots is cleared, and if the shifted slot
             // holds no quest the previous selection is restored below.
-            if (SelectedQuestIndex != Mathf.Clamp(SelectedQuestIndex, starIndex, starIndex + categoryGUIParams.Spaces - 1))
+            if (SelectedQuestIndex != Mathf.Clamp(SelectedQuestIndex, startIndex, startIndex + categoryGUIParams.Spaces - 1))
             {
                 SelectedQuestIndex = -1;
                 olderIndex = -1;

@@ -146,8 +146,8 @@ public class ShipFogOfWarTest : MonoBehaviour {
 
 		// Negative when the rectangle starts past the texture's low edge; adding it below
 		// shortens the size by that overhang.
-		int minorgigenX = Mathf.Min(0, minX);
-		int minorgigenY = Mathf.Min(0, minY);
+		int lowOverhangX = Mathf.Min(0, minX);
+		int lowOverhangY = Mathf.Min(0, minY);
 
 		// Start of the rectangle, clamped to the texture.
 		int minOriginX = Mathf.Max(0,minX);
@@ -158,7 +158,7 @@ public class ShipFogOfWarTest : MonoBehaviour {
 		int x = Mathf.Max(0, minX + maskWidth - 4096);
 		int y = Mathf.Max(0, minY + maskHeight - 2048);
 
-		size = new int[]{maskWidth + minorgigenX - x, maskHeight + minorgigenY - y};
+		size = new int[]{maskWidth + lowOverhangX - x, maskHeight + lowOverhangY - y};
     }
 
 	private void UpdateExploredAreaTexture(){
