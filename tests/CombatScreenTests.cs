@@ -244,7 +244,7 @@ public class CombatScreenTests
     /// Hunting side) hurts the whale; the captain's First Aid (his science die's Science side,
     /// chosen with the card's dice switcher) heals a hurt friend; the harpooner's Clumsy
     /// Strike (his cabin boy's die) deals the last blow. The won fight's blubber taken on the
-    /// post-combat screen goes into the blubber barrels.
+    /// post-combat screen goes into the blubber barrels; closing it with blubber left asks first.
     /// </summary>
     [Fact]
     public void AWhaleMetWhileHuntingIsFoughtOnTheScreenAndItsBlubberGoesIntoTheBlubberBarrels()
@@ -295,8 +295,14 @@ public class CombatScreenTests
         Assert.Equal(NewCombatManager.CombatResult.Win, manager.Result);
         Play.Run(player, output, "wait 0.5", "click EndPopupClose", "wait 0.5");
         float blubber = gameDB.Ship.Blubber, water = gameDB.Ship.Water;
-        int blubberIndex = (int)ShipDB.ResourceType.Blubber;
-        Play.Run(player, output, "click TakeResource" + blubberIndex, "click TakeResource" + blubberIndex, "click PostCombatClose", "wait 0.5", "click PopupButton1", "wait 0.5");
+        int blubberIndex = (int)ShipDB.ResourceType.Blubber, foodIndex = (int)ShipDB.ResourceType.Food;
+        // All the meat taken, but blubber left on the whale and room in the hold: closing asks first.
+        for (int i = 0; i < 10; i++)
+            player.Execute("click TakeResource" + foodIndex);
+        shown = Play.Run(player, output, "click TakeResource" + blubberIndex, "click TakeResource" + blubberIndex, "click PostCombatClose", "wait 0.5", "show");
+        Assert.Contains("text PopupTitle: Loot left behind", shown);
+        Assert.Contains("text ResourceEnemy" + foodIndex + ": 0", shown);
+        Play.Run(player, output, "click PopupButton1", "wait 0.5");
         Assert.Equal(blubber + 2, gameDB.Ship.Blubber);
         Assert.Equal(water, gameDB.Ship.Water);
         Assert.Empty(EngineLoop.ScriptErrors);

@@ -298,6 +298,11 @@ public class HarborTests
         // The seventh slot is the first level of the tab's third branch.
         Play.Run(player, output, "click SkillsCaptainSkillButton6", "click SkillsCaptainUnlockButton", "wait 0.2");
         Assert.Equal(new[] { SkillsDB.SkillLevelType.Fasten, SkillsDB.SkillLevelType.CleanBillOfHealth }, db.Captain.UnlockedSkills);
+        // Activated in the chosen slot in Fasten's place, it is the skill that the slot opens.
+        string reopened = Play.Run(player, output, "click SkillsCaptainUnlockButton", "wait 0.2", "click SkillsCaptainCloseButton", "wait 0.2",
+            "click CaptainSkillButton0", "wait 0.5", "show");
+        Assert.Equal(SkillsDB.SkillLevelType.CleanBillOfHealth, Assert.Single(db.Captain.ActiveSkills).Skill);
+        Assert.Contains("text UITextObject: The CleanBillOfHealth skill", reopened);
 
         // The captain takes the first object; assigning it to him again changes nothing.
         string inventory = Play.Run(player, output, "click SkillsCaptainCloseButton", "wait 0.2", "click CaptainObjectButton", "wait 0.5",
@@ -404,6 +409,30 @@ public class HarborTests
         Assert.DoesNotContain("{0}", rooms);
         string name = LevelManager.Instance.gameDB.Crew.GetCrewMemberFromID(member).Name;
         Assert.Contains("text Name: " + name + Environment.NewLine, Play.Run(player, output, "click CrewMember0", "wait 1.5", "show"));
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
+    /// <summary>
+    /// A sloop takes six hired, more than the arrangement finds room for before any optional room
+    /// is researched: the last hired are left without a room. The captain's prestige, which grows
+    /// over the voyages, is raised with the game's cheats panel to pay for six.
+    /// </summary>
+    [Fact]
+    public void AMemberHiredPastTheShipsRoomsIsHoveredAndSelectedInTheCrewList()
+    {
+        var output = new StringWriter();
+        Player player = InHarbor(output);
+        Play.Run(player, output, "key F1", "button SetPrestige", "field 0 100", "button Call SetPrestige", "key F1", "click Tavern", "wait 0.5",
+            "click ForHire0", "click HireButton", "click ForHire0", "click HireButton", "click ForHire0", "click HireButton", "click TabSailor", "wait 0.5",
+            "click ForHire0", "click HireButton", "click ForHire0", "click HireButton", "click ForHire0", "click HireButton", "click TavernOK", "wait 0.5",
+            "click SailAway", "wait 1", "click ShipExpandButton", "wait 1");
+        GameDB db = LevelManager.Instance.gameDB;
+        Assert.Equal(6, db.HiredCrew.Count);
+        int roomless = Enumerable.Range(0, 6).First(i => db.Ship.GetAssignmentFromCrewIndex(db.GetHiredMember(i).ID) == null);
+
+        // Hovered, he shows his tooltip; clicked, he is selected (no room lights up).
+        string name = db.GetHiredMember(roomless).Name;
+        Assert.Contains("text Name: " + name + Environment.NewLine, Play.Run(player, output, "click CrewMember" + roomless, "wait 1.5", "show"));
         Assert.Empty(EngineLoop.ScriptErrors);
     }
 

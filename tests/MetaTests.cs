@@ -344,6 +344,35 @@ public class MetaTests
     }
 
     [Fact]
+    public void TheTutorialsShipwrightShowsItsCloseButtonsWithTheForcedLevel()
+    {
+        // The tutorial shows the shipwright's screen of level 4; Nantucket's is of level 3.
+        string output = RunIn(NewFolder(), ToMenu, TutorialGame, new[]
+        {
+            "click TutorialNext", "wait 0.5", "click Tavern", "wait 1", "click TabSailor", "wait 0.5", "click TabHarpooner", "wait 0.5",
+            "click ForHire0", "click HireButton", "wait 0.5", "click TutorialNext", "wait 0.5", "click Shipwright", "wait 1", "show",
+        });
+        Assert.Contains("TutorialTitle: Upgrades", LastShow(output));
+        // The buttons go under the shown level's anchor, not under the city level's hidden one.
+        foreach (string back in new[] { "ShipwrightConfirmButtonBack", "ShipwrightCancelButtonBack" })
+            Assert.True(UnityEngine.EngineLoop.AllGameObjects.Single(g => g.name == back).activeInHierarchy, back + " is hidden");
+        Assert.Empty(UnityEngine.EngineLoop.ScriptErrors);
+    }
+
+    [Fact]
+    public void ABuildingTheTutorialDisablesOpensNothingWhenThePointerComesFromTheOpenOne()
+    {
+        // The step "The harbor" leaves only the tavern open; the pointer rests on it (a right
+        // click does nothing in the harbour), then the newspaper is clicked.
+        string output = RunIn(NewFolder(), ToMenu, TutorialGame, new[] { "click TutorialNext", "wait 0.5", "rclick Tavern", "click Newspaper", "wait 1", "show" });
+        string shown = LastShow(output);
+        Assert.DoesNotContain("TavernOK", shown);
+        Assert.Contains("TutorialTitle: The harbor", shown);
+        Assert.Equal(HarborGameManager.HarborGameState.Idle, HarborGUICoordinator.Instance.HarborManager.gameState);
+        Assert.Empty(UnityEngine.EngineLoop.ScriptErrors);
+    }
+
+    [Fact]
     public void EndingTheTutorialAsksThenStartsTheNewGame()
     {
         string dir = NewFolder();
@@ -449,6 +478,8 @@ public class MetaTests
         var stored = new System.Collections.Generic.List<string>();
         UnityEngine.Application.LogCallback onLog = (text, trace, type) => { if (text.StartsWith("Achievement '")) stored.Add(text); };
         UnityEngine.Application.logMessageReceived += onLog;
+        int stores = 0;
+        var onStored = Steamworks.Callback<Steamworks.UserStatsStored_t>.Create(r => stores++);
         Steamworks.SteamUserStats.ResetAllStats(true);
         try
         {
@@ -470,9 +501,13 @@ public class MetaTests
             Assert.Equal(new[] { "MasterOfMigrations" }, Unlocked());
             // Every AchievementsManager of the process's earlier runs still holds its Steam callback.
             Assert.Equal(new[] { "Achievement 'MasterOfMigrations' unlocked!" }, stored.Distinct());
+            // The unlock is stored once, not again on every frame that follows.
+            player.Execute("wait 2");
+            Assert.Equal(1, stores);
         }
         finally
         {
+            onStored.Dispose();
             UnityEngine.Application.logMessageReceived -= onLog;
             Steamworks.SteamUserStats.ResetAllStats(true);
         }

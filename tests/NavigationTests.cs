@@ -73,6 +73,27 @@ public class NavigationTests
     }
 
     [Fact]
+    public void TheYearsTurnKeepsTheHiredCrewWhenTheShipDocks()
+    {
+        var output = new StringWriter();
+        Player player = Play.Start(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        db.CurrentTime = new TimeStamp(31, 12, 1846);
+        player = AtSea(output, player, "click Tavern", "wait 0.5", "click ForHire0", "click HireButton", "click TavernOK", "wait 0.5");
+        CrewMember hired = db.Crew.GetCrewMemberFromID(db.HiredCrew.Single());
+
+        // The voyage to Peterhead crosses into 1847; the first harbour of the year renews the
+        // taverns' recruits, and the member hired stays in the crew.
+        Play.Run(player, output, "click Peterhead", "wait 12", "click Option1", "wait 1");
+        Assert.Equal(1847, db.CurrentTime.Year);
+        Assert.Equal(CrewMember.OwnershipType.Hired, db.Crew.GetCrewMemberFromID(hired.ID).Ownership);
+        Assert.Same(hired, db.Crew.GetCrewMemberFromID(hired.ID));
+        string tavern = Play.Run(player, output, "click ReportClose", "wait 0.5", "click Tavern", "wait 0.5", "show");
+        Assert.Contains("text UITextName: " + hired.Name, tavern);
+        Assert.Empty(EngineLoop.ScriptErrors);
+    }
+
+    [Fact]
     public void ATargetOnLandIsRefused()
     {
         var output = new StringWriter();
@@ -339,8 +360,14 @@ public class NavigationTests
         LevelManager.Instance.gameStaticDB.PirateSpecs.BaseMonthlyApperanceChance = 100;
         LevelManager.Instance.gameStaticDB.PirateSpecs.MonthlyCaptureChance = 0;
         db.CurrentTime = new TimeStamp(31, 3, 1846);
-        player = AtSea(output, player);
+        // The ship carries a cannon (a first level researched at a shipwright).
+        db.Ship.UpgradeLevels[(int)ShipsDB.ShipUpgradeType.Cannon] = 1;
+        player = AtSea(output, player, "click Tavern", "wait 0.5", "click ForHire0", "click HireButton", "click TavernOK", "wait 0.5");
         Assert.Empty(db.Pirates.Pirates);
+        // The member hired in the harbour is dragged to man the cannon, whose crew speeds pirates up.
+        System.Func<CrewRoomAssignment> hand = () => db.Ship.Assignments.Single(a => a.CrewIndex == db.HiredCrew[0]);
+        Play.Run(player, output, "click ShipExpandButton", "wait 1", "drag " + hand().Compartment + "Slot" + hand().Slot + " CannonSlot0", "wait 1", "click ShipCloseButton", "wait 1");
+        Assert.Equal(ShipsDB.ShipCompartmentType.Cannon, hand().Compartment);
 
         // The first of April places a pirate at sea near the new game's pirate area, south-east of
         // the island. The day's event, if one comes, is answered with its last option.
@@ -356,6 +383,7 @@ public class NavigationTests
         Play.Run(player, output, System.FormattableString.Invariant($"click {pirate.Position.x} {pirate.Position.y}"));
         for (int i = 0; i < 1500 && !pirate.CollidedInLastChase; i++)
             player.Frames(1);
+        Assert.Empty(UnityEngine.EngineLoop.ScriptErrors);
         Assert.Equal(PirateBehaviour.PirateStatus.Chasing, pirate.CurrentStatus);
         Assert.True(pirate.CollidedInLastChase);
         Assert.True(Vector2.Distance(pirate.Position, DBUtils.Instance.ShipNavigation.transform.position) < 1f);
@@ -426,6 +454,31 @@ public class NavigationTests
         db.Ship.Health = 5f;
         Play.Run(player, output, "wait 0.5", "click NotificationButton0");
         Assert.Equal(ActiveNotification.StatusType.Standard, db.Notifications.Notifications.Single(n => n.Notification == NotificationsDB.NotificationType.ShipLowHP).Status);
+    }
+
+    [Fact]
+    public void TheCrewStatesIconsClickMarksTheNewlySickMembersRowSeen()
+    {
+        var output = new StringWriter();
+        Player player = AtSea(output);
+        GameDB db = LevelManager.Instance.gameDB;
+        Cheats.HireMember("Harpooner");
+        Cheats.HireMember("Sailor");
+        int first = db.HiredCrew[0], second = db.HiredCrew[1];
+        System.Func<int, ActiveNotification> notice = id => db.Notifications.Notifications.Single(n =>
+            n.Notification == NotificationsDB.NotificationType.States && (int)n.GetParameters(NotificationsDB.ParameterType.MemberIndex)[0] == id);
+
+        // The second hand falls sick first (the spoiled bread's dysentery); a click on the icon
+        // reads his notice and opens his panel, which is closed again.
+        DBUtils.Instance.SetState(second, CrewStateSpecsDB.CrewStateType.Dysentery, true);
+        Play.Run(player, output, "wait 0.5", "click NotificationButton0", "click ShipCloseButton");
+        Assert.Equal(ActiveNotification.StatusType.Standard, notice(second).Status);
+
+        // Then the first: the icon's rows go in hiring order, and the next click takes his new one.
+        DBUtils.Instance.SetState(first, CrewStateSpecsDB.CrewStateType.Dysentery, true);
+        Play.Run(player, output, "wait 0.5", "click NotificationButton0");
+        Assert.Equal(ActiveNotification.StatusType.Standard, notice(first).Status);
+        Assert.Empty(EngineLoop.ScriptErrors);
     }
 
     [Fact]
