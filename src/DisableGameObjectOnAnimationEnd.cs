@@ -34,10 +34,6 @@ public class DisableGameObjectOnAnimationEnd : MonoBehaviour
     void OnDisable()
     {
         if (!returning && TextFactory != null)
-        {
-            returning = true;
-            TextFactory.DestroyObject(gameObject);
-            returning = false;
-        }
+            OnAnimationEnd();
     }
 }

@@ -572,8 +572,7 @@ public class NewCombatAnimationController : MonoBehaviour {
 
         //check ability GUI, if involved
         // Hover feedback is not bound to an effect, so ability feedback is never suppressed here.
-        var notStatusEffect = true;
-        if (notStatusEffect) {
+        {
             foreach (var abilitySpec in AbilityFeedbackSpecs.Where(s => s.OnHover.Contains((Combat2GUIManager.CombatGUIType)comp.GetGuiID()))) {
                 // Only one actor per ability is animated. Statuses, below, animate every actor
                 // that has them.
@@ -636,8 +635,7 @@ public class NewCombatAnimationController : MonoBehaviour {
 
         //check ability GUI, if involved
         // Click feedback is not bound to an effect, so ability feedback is never suppressed here.
-        var notStatusEffect = true;
-        if (notStatusEffect) {
+        {
             foreach (var abilitySpec in AbilityFeedbackSpecs.Where(s => s.OnClick.Contains((Combat2GUIManager.CombatGUIType)comp.GetGuiID()))) {
                 in_ActorAbilityStatus = Manager.GetActorWithAbility(abilitySpec.Ability);
                 if (in_ActorAbilityStatus != null) {

@@ -61,12 +61,7 @@ public class VisibilityGraphPathfindingInstance
         }
         for( var i = Open.Count-1; i >= 0; i-- )
         {
-            if( NodeInOpen[node] && Open[i] == node )
-            { // if node already exists in open, remove it to insert it in order
-                Open.RemoveAt(i);
-                NodeInOpen[node] = false;
-            }
-            else if( F[Open[i]] > priority )
+            if( F[Open[i]] > priority )
             { // keep orded list - pass the node in open with a HIGHER cost (will pop lower cost nodes first)
                 Open.Insert( i + 1, node ); // insert after
                 NodeInOpen[node] = true;
