@@ -44,8 +44,7 @@ public class CombatResultTextsExporter : MonoBehaviour
     void Export()
     {
         var strings = new List<string>();
-        // The header has four columns, but each row below has five fields.
-        strings.Add("ResultType;Enemies;PopupTitle;PopupDescription");
+        strings.Add("ResultType;EnemyCategories;EnemyActors;PopupTitle;PopupDescription");
 
         foreach (var spec in Singleton<CombatGUISingleton>.Instance.CombatResultsSpecs)
         {

@@ -224,8 +224,8 @@ public partial class DBUtils : Singleton<DBUtils>
 
     public int GetResourceDays(ShipDB.ResourceType resource)
     {
-        // Wood consumption can be zero when the hull needs no repair; the float division then
-        // gives infinity or NaN, so the int cast below is not meaningful for that case.
+        // Wood is consumed at the static WoodNeededForRepairPerDay rate, whatever the hull's
+        // state; a rate of zero in the data would make this division infinite.
         float resourceDays = gameDB.Ship.GetResource(resource) / GetResourceConsumedPerDay(resource, true);
         // Rounds a fractional day count up, so any leftover part of a day counts as a whole day:
         // 2.0 stays 2, 2.3 becomes 3.

@@ -18,10 +18,7 @@ public class DeathCombatEffect : CombatEffect
 	}
 	
 	
-	/// <summary>
-	/// Reports the fall-off type, so adding or removing this effect goes through that slot.
-	/// </summary>
-	public override CombatManager.Effect GetEffectType() { return CombatManager.Effect.FallOffWhaleboat; }
+	public override CombatManager.Effect GetEffectType() { return CombatManager.Effect.Death; }
 	public override string GetEffectName() { return "Death"; }
 	
 	

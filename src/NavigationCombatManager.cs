@@ -457,6 +457,11 @@ public class NavigationCombatManager : MonoBehaviour {
 		int vicParam, float ccr, List<CombatSpecialRuleSpec.SpecialRule> rules, int quest, int modifier)
     {
         startCombatSpecial = true;
+        // The older actor and victory types list the same values in the same order, and the rules
+        // share their names.
+        enemyActor2 = (NewCombatActorSpec.ActorType)enemy;
+        victory2 = (NewCombatOutcomeSpec.VictoryType)vicType;
+        specialRules2 = rules.Select(r => (NewCombatSpecialRuleSpec.SpecialRule)System.Enum.Parse(typeof(NewCombatSpecialRuleSpec.SpecialRule), r.ToString())).ToList();
         victoryParam = vicParam;
         challengeRating = ccr;
         IDQuest = quest;

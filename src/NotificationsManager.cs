@@ -65,7 +65,7 @@ public class NotificationsManager : MonoBehaviour
 
         bool changed = newNotifications.Count > 0 || toRemove.Count > 0;
 
-        // Fires LoadingFinished only when entries were added, not on removals.
+        // Fires NotificationsChanged only when entries were added, not on removals.
         if (newNotifications.Count > 0)
             SimEventManager.Fire(BaseSimulationEventManager.Slot.NotificationsChanged);
 

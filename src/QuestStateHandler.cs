@@ -423,10 +423,8 @@ public class QuestStateHandler : MonoBehaviour {
 					gameDB.Modifiers.Modifiers.Remove (mod);
 				}
 
-				// Unlinking the quest makes later lookups by IDRef return null.
-				// Shipwreck_Fail_Start and Shipwreck_Completed_Start then skip this quest, and a
-				// second run of this method changes nothing.
-				curQuest.IDRef = -1;
+				// The quest stays linked to its wreck, so a later start (in the harbor, or once
+				// completed) still finds it; with no marker left, a second run removes nothing.
 				shipwreck.IDModifier = -1;
 
 				var city = gameStaticDB.Cities.First (c => c.City == curQuest.City);

@@ -566,18 +566,18 @@ public class ShipGUIManager : GUIManager
 			return compartmentsAssigned.Contains(c);
 		});
 
-		// Each new compartment is bound to every compartment GUI that allows it, including one
-		// that already holds a compartment. When one GUI allows several new compartments, the last
-		// one in the unlocked list wins.
+		// Each new compartment is bound to the first free compartment GUI that allows it, so a GUI
+		// that already holds a compartment keeps it.
 		foreach (ShipsDB.ShipCompartmentType compartment in availableCompartments)
 		{
 			foreach (TaggedGUIComponent comp in compRoom)
 			{
 				ShipCompartmentGUIComponent compartmentGUI = (ShipCompartmentGUIComponent)comp.component;
 
-				if (compartmentGUI.CompartmentsAllowed.Contains(compartment))
+				if (compartmentGUI.CurrentCompartment == ShipsDB.ShipCompartmentType.NoCompartment && compartmentGUI.CompartmentsAllowed.Contains(compartment))
 				{
 					compartmentGUI.CurrentCompartment = compartment;
+					break;
 				}
 			}
 		}

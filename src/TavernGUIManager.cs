@@ -601,12 +601,9 @@ public class TavernGUIManager : GUIManager {
 
 		// The pair is normalised so that src is always the hired side. The db copy is fetched
 		// again for the new src so the Fired/Available decision below checks the right member. The
-		// hire/fire stats are written here because the branch below records its own pair the other
-		// way round.
+		// branch below records the hire and the fire.
 		if (srcMember.Ownership == CrewMember.OwnershipType.Available || srcMember.Ownership == CrewMember.OwnershipType.Fired) {
 			if (dstMember.Ownership == CrewMember.OwnershipType.Hired) {
-				stats.AddCrewMemberStat(CrewEventStat.CrewEventType.Hired, srcMember);
-				stats.AddCrewMemberStat(CrewEventStat.CrewEventType.Fired, dstMember);
 				CrewMember temp = srcMember;
 				srcMember = dstMember;
 				dstMember = temp;

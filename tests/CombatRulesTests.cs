@@ -412,8 +412,14 @@ public class CombatRulesTests
         player.Execute("drag Harpoon(Clone) Whale");
         Random.InitState(1);
         player.Execute("click PlayButton");
+        // The dying whale plays its death under its own effect until the turn ends.
+        for (int i = 0; i < 35 && whale.IsAlive; i++)
+            player.Execute("wait 0.1");
+        player.Execute("wait 0.1");
+        Assert.True(whale.HasEffect(CombatManager.Effect.Death));
         player.Execute("wait 3.5");
         Assert.False(whale.IsAlive);
+        Assert.False(whale.HasEffect(CombatManager.Effect.Death));
         Assert.Equal(CombatManager.CombatResult.Win, manager.Result);
         // The outcome is written back: the boat keeps the damage it had in the fight.
         Assert.Equal((int)boat.Health, LevelManager.Instance.gameDB.Ship.GetWhaleboat(boat.IDDB).HP);

@@ -66,6 +66,10 @@ public class SideQuestTests
         Play.Run(player, output, "wait 1", "click EventOption0", "wait 0.5", "click EventClose", "wait 0.5");
         Assert.Equal(QuestsSpecsDB.QuestStatusType.Success, quest.Status);
         Assert.DoesNotContain(db.Modifiers.Modifiers, m => m.ID == mod.ID);
+        // Back in a harbour, the job waits there for its reward.
+        Play.Run(player, output, "click Nantucket", "key Space", "wait 20", "click Option1", "wait 4");
+        quest = LevelManager.Instance.gameDB.ActiveQuests.Quests.Single(q => q.ID == quest.ID);
+        Assert.Equal("The shipwreck quest waits for its reward", quest.Description);
         Assert.Empty(EngineLoop.ScriptErrors);
     }
 

@@ -191,6 +191,18 @@ public class ToolsTests
         Assert.Equal("Leggila", bottle.Options[0].Description);
     }
 
+    [Fact]
+    public void CombatResultTextsExporterWritesAHeadingForEachColumnOfItsRows()
+    {
+        var output = new StringWriter();
+        Player player = StartLevel(output, Scenes.Navigation);
+        player.Execute("menu CombatGUISingleton Export");
+        string[] lines = File.ReadAllLines(Path.Combine(Application.persistentDataPath, "CombatResultTexts.csv"));
+        Assert.Equal("ResultType;EnemyCategories;EnemyActors;PopupTitle;PopupDescription", lines[0]);
+        Assert.True(lines.Length > 1);
+        Assert.All(lines, l => Assert.Equal(5, l.Split(';').Length));
+    }
+
     // Job 5
     [Fact]
     public void TestLevelBehavioursDoWhatTheirMenusAndKeysSay()
